@@ -9,6 +9,8 @@ namespace RenderingEngine
 	{
 		private Size szSize;
 		private Point pPosition;
+		//CRenderObject Type Parent of current node (declared here so CLayout variables reach it).
+		public CRenderObject oParent = null;
 
 		public	Size Size
 		{

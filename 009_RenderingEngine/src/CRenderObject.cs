@@ -1,4 +1,5 @@
 using System;
+using VelledexCollectionLayer;
 
 namespace RenderingEngine
 {
@@ -20,8 +21,6 @@ namespace RenderingEngine
         public string sSubType;
         //CKeyedList collection object that refers to the ParentChild and their childs recursively and stores them.
         public CKeyedList oMenuChildCollection = null;
-        //CRenderObject Type Parent of current node.
-        public CRenderObject oParent = null;
 
         //Default Constructor
         public CRenderObject()

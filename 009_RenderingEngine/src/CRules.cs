@@ -3,6 +3,7 @@ using Logger;
 using System.Diagnostics;
 using System.Drawing;
 using System.Reflection;
+using VelledexCollectionLayer;
 
 namespace RenderingEngine
 {

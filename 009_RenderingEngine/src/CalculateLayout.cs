@@ -20,6 +20,26 @@ namespace RenderingEngine
 		{
 		}
 		/// <summary>
+		/// Lays out the tree under the root: the root's size (the display area) becomes the client
+		/// area, then the sizes and positions of all its descendants are calculated.
+		/// </summary>
+		/// <param name="oRenderObject">root render object sized to the display area</param>
+		/// <returns>the same root, laid out; null on failure</returns>
+		public CRenderObject RenderDataObjects(CRenderObject oRenderObject)
+		{
+			try
+			{
+				szClientArea = oRenderObject.Size;
+				Calculations(oRenderObject);
+				return oRenderObject;
+			}
+			catch(Exception ex)
+			{
+				CLog.AddToErrorLog(ex.ToString(),"[CalculateLayout -" + MethodInfo.GetCurrentMethod().Name +  "] : ");
+			}
+			return null;
+		}
+		/// <summary>
 		/// Sizes and positions only the layout types listed; MENU and any other type keep their
 		/// current size and position. Size is set before position, though position is derived from
 		/// sibling and row data rather than from the new size.

@@ -62,6 +62,25 @@ namespace RenderingEngine
         public const int COLUMNWIDTH3           = 500;
         public const int COLUMNWIDTH4           = 455;
         public const int COLUMNWIDTH5           = 227;
+        /// <summary>
+        /// Pixel widths of content by column layout. DOUBLECOLUMN is the full width, three
+        /// SINGLECOLUMNONE columns with four 10-pixel gaps (3 * 247 + 40 = 781; in a three-column
+        /// row CRules widens a group of two or three inner columns to 781 + 247 = 1028 and
+        /// 781 + 2 * 247 = 1275). SINGLECOLUMN is one
+        /// of two columns (holds a VARABLEX field at 10), TWOCOLUMN a group of two inner columns,
+        /// SINGLECOLUMNGROUP and DOUBLECOLUMNGROUP the field and static text widths in three
+        /// columns or nested groups (VARABLE3CX, so labels line up with fields as 336 does in
+        /// one or two columns, and fit at 10 in a nested group of 247 - 20 pixels).
+        /// </summary>
+        public enum enumContentWidth
+        {
+            SINGLECOLUMN        = COLUMNWIDTH1,
+            SINGLECOLUMNONE     = COLUMNWIDTH2,
+            TWOCOLUMN           = COLUMNWIDTH3,
+            DOUBLECOLUMN        = COLUMNWIDTH0,
+            DOUBLECOLUMNGROUP   = VARABLE3CX,
+            SINGLECOLUMNGROUP   = VARABLE3CX
+        };
         public const int CHARTGAUGEX            = 247;
         public const int CHARTGAUGEY            = 200;
         /// <summary>
