@@ -18,7 +18,7 @@ namespace Common
 
         private BlockedParams(string path)
         {
-            strFilename = path + "\\DTM-GUI-Configuration.xml";
+            strFilename = Path.Combine(path, "DTM-GUI-Configuration.xml");
             xmlDoc = new System.Xml.XmlDocument();
         }
         /// <summary>
