@@ -1,12 +1,18 @@
 #!/usr/bin/env bash
 # Installs what a fresh Debian machine lacks, builds every part in FF.slnx and runs the tests
-# under Mono on a virtual display.
+# under Mono on a virtual display (Xvfb).
 set -euo pipefail
 cd "$(dirname "$0")"
-if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v xauth >/dev/null; then
+if ! command -v mono >/dev/null || ! command -v Xvfb >/dev/null || ! command -v xauth >/dev/null; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb xauth >/dev/null
 fi
-export MONO_IOMAP=all
 dotnet build FF.slnx -nologo -v q
-xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test FF.slnx --no-build -nologo
+# A display of our own: the first free number from 90 on.
+n=90
+while [ -e /tmp/.X$n-lock ] || [ -e /tmp/.X11-unix/X$n ]; do n=$((n + 1)); done
+Xvfb :$n -screen 0 1280x1024x24 -nolisten tcp >/dev/null 2>&1 &
+xvfb_pid=$!
+trap 'kill $xvfb_pid 2>/dev/null || true' EXIT
+for _ in $(seq 50); do [ -e /tmp/.X11-unix/X$n ] && break; sleep 0.1; done
+DISPLAY=:$n dotnet test FF.slnx --no-build -nologo
