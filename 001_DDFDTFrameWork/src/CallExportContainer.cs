@@ -1,5 +1,3 @@
-using CodeWrights.Audit;
-using CodeWrights.DeviceInterface;
 using CodeWrights.Tracer.Trace;
 using DeviceDriverAccess;
 using CWGenericBase;

@@ -1,8 +1,5 @@
 using System;
 using DeviceDriverAccess;
-using CodeWrights.Audit;
-using CWJobManager;
-using CWTracer;
 using System.ComponentModel;
 using System.Configuration.Install;
 using System.Reflection;
@@ -10,7 +7,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using CodeWrights.Tracer;
 #if XPD
-using XPDDSDK1Manager;
+using SydaTec.DDSDK1Manager;
 #endif
 
 

@@ -1,13 +1,10 @@
 using System;
 using DeviceDriverAccess;
-using CodeWrights.Audit;
-using CWJobManager;
-using CWTracer;
 using System.Configuration.Install;
 using System.Reflection;
 using CodeWrights.Tracer;
 #if XPD
-using XPDDSDK1Manager;
+using SydaTec.DDSDK1Manager;
 #endif
 
 namespace DDFDTFrameWork

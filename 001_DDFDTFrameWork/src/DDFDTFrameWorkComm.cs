@@ -4,6 +4,7 @@ using CWGenericBase;
 using CodeWrights.Communication;
 using CodeWrights.BaseDefinitions;
 using DeviceDriverAccess;
+using Types = DeviceDriverAccess.Types;
 using CodeWrights.Communication.FFH1;
 using CodeWrights.Tracer;
 using System.Threading;

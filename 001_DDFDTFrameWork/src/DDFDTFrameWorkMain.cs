@@ -7,15 +7,13 @@ using CodeWrights.ACF;
 using CodeWrights.BaseDefinitions;
 using CodeWrights.Communication;
 using CodeWrights.Communication.FFH1;
-using CodeWrights.DDBase;
 using CodeWrights.JobManager;
 using CodeWrights.Tracer;
 using Microsoft.Win32;
 
 using DeviceDriverAccess;
-using DDChangeManager;
 using CWGenericBase;
-using Types;
+using DeviceDriverAccess.Types;
 using SydaTec.DDSDK1Manager;
 
 namespace DDFDTFrameWork
@@ -515,20 +513,20 @@ namespace DDFDTFrameWork
 		{
 			string strRetVal = null;
 
-			// The config folder sits beside the dll and is named after it without ".dll". The path
-			// is lower-cased first, so the Replace also matches a ".DLL" extension.
-			string modulePathName = Assembly.GetExecutingAssembly().Location.ToLower().Replace(".dll", string.Empty);
+			// The config folder sits beside the dll and is named after it without ".dll" (in any
+			// case); the path keeps its case, as case-sensitive file systems need.
+			string modulePathName = System.IO.Path.ChangeExtension(Assembly.GetExecutingAssembly().Location, null);
 
 			if (strTagname != null)
 			{
-				string strConfigFilePath = System.IO.Path.Combine(modulePathName, "DT_DTMFF_WELVAZA\\DT_DTMFF_WELVAZA\\DTM-Configuration.xml");
+				string strConfigFilePath = System.IO.Path.Combine(modulePathName, "DT_DTMFF_WELVAZA/DT_DTMFF_WELVAZA/DTM-Configuration.xml");
 				System.Xml.XmlReader reader = null;
 				try
 				{						
 					//load xml config file
 					reader = new System.Xml.XmlTextReader(strConfigFilePath) { XmlResolver = null };
 					//load schema file for validation of xml config file
-					string strConfigSchemaPath = System.IO.Path.Combine(modulePathName, "DT_DTMFF_WELVAZA\\DT_DTMFF_WELVAZA\\DTM-Configuration.xsd");
+					string strConfigSchemaPath = System.IO.Path.Combine(modulePathName, "DT_DTMFF_WELVAZA/DT_DTMFF_WELVAZA/DTM-Configuration.xsd");
 					System.IO.StreamReader schemaReader = null;
 
 					try

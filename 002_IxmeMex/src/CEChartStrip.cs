@@ -1,5 +1,6 @@
 using SDKTYPELIBLib;
 using System;
+using VelledexCollectionLayer;
 namespace IxmeMex
 {
     /// <summary>
@@ -29,7 +30,7 @@ namespace IxmeMex
             eType = oDataParent.eType;
             bValidity = true;
             eStyle = oDataParent.eStyle;
-            oMenuChildCollection = new System.Collections.CKeyedList();
+            oMenuChildCollection = new CKeyedList();
             oCDataLayer = CDataLayer.Instance();
             SetParameters();
         }

@@ -1,6 +1,7 @@
 using Logger;
 using SDKTYPELIBLib;
 using System;
+using VelledexCollectionLayer;
 namespace IxmeMex
 {
     /// <summary>
@@ -32,7 +33,7 @@ namespace IxmeMex
             eType = oDataParent.eType;
             bValidity = true;
             eStyle = oDataParent.eStyle;
-            oMenuChildCollection = new System.Collections.CKeyedList();
+            oMenuChildCollection = new CKeyedList();
             oCDataLayer = CDataLayer.Instance();
             SetParameters();
         }

@@ -15,7 +15,7 @@ namespace IxmeMex
 	/// Drop-down control bound to an enumerated device variable. It shows the label, help tooltip
 	/// and choices, and sizes itself from the rendering layout when a value arrives.
 	/// </summary>
-	public class CEComboBoxCtrl : CBaseControl , IRelease
+	public partial class CEComboBoxCtrl : CBaseControl , IRelease
 	{
 	
 		#region ----- Local Class Members -----

@@ -15,7 +15,7 @@ namespace IxmeMex
 	/// Drop-down control bound to an indexed device variable. It follows CEComboBoxCtrl, but the
 	/// items are filled and the layout set before the screen-type check.
 	/// </summary>
-	public class CEComboBoxIndexCtrl : CBaseControl , IRelease
+	public partial class CEComboBoxIndexCtrl : CBaseControl , IRelease
 	{
 	
 		#region ----- Local Class Members -----

@@ -1,6 +1,7 @@
 namespace IxmeMex
 {
 	using System;
+	using VelledexCollectionLayer;
 	using System.Reflection;
 	using System.Resources;
 	using System.Windows.Forms;

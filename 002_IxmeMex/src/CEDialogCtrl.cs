@@ -163,13 +163,13 @@ namespace IxmeMex
                     {
                         CEWindow oWindow = (CEWindow)oUpdatedObject;
                         this.Text = oWindow.sLabel;
-                        this.Enabled = oWindow.ReadOnly;
+                        this.Enabled = !oWindow.ReadOnly;
                     }
                     else
                     {
                         CEDialog oDialog = (CEDialog)oUpdatedObject;
                         this.Text = oDialog.sLabel;
-                        this.Enabled = oDialog.ReadOnly;
+                        this.Enabled = !oDialog.ReadOnly;
                     }
                     Control oParentCtrl = null;
                     // While a method menu is first being shown, the method button data becomes the

@@ -1,6 +1,7 @@
 namespace IxmeMex
 {
     using System;
+    using VelledexCollectionLayer;
     using System.Reflection;
     using Common;
     using IxmeMex;
@@ -37,7 +38,7 @@ namespace IxmeMex
             sIdentifier = sIdentifierValue;
             eAccess = oDataParent.eAccess;
             ioISDKManager = oDataParent.ioISDKManager;
-            eStyle = Common.Global.enumMenuType.GRAPH;
+            eStyle = enumMenuType.GRAPH;
             oParent = oDataParent;
             bValidity = true;
             oMenuChildCollection = new CKeyedList();
@@ -183,7 +184,7 @@ namespace IxmeMex
                 {
                     for (
                         int loop = 0;
-                        loop < 8;
+                        loop < 9;
                         loop++
                     )
                     {

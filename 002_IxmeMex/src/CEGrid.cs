@@ -1,4 +1,5 @@
 using System;
+using VelledexCollectionLayer;
 using System.Collections;
 using System.Data;
 using System.Diagnostics;
@@ -43,7 +44,7 @@ public
   this.ReadOnly = oDataParent.ReadOnly;
   this.eType = oDataParent.eType;
   this.bValidity = true;
-  this.eStyle = Common.Global.enumMenuType.GRID;
+  this.eStyle = enumMenuType.GRID;
   this.dataGriDTable = new DataTable("Grid_Data");
   this.dtHandling = new DataTable("dataHandling");
   this.dsAllDataTables = new DataSet();
@@ -228,10 +229,10 @@ Update(int iObserver, Object oVarNewValue) {
         // One async result is raised after all vectors are processed.
         OnAsyncResult(0, this, true);
         break;
-      case 5:
+      case 8:
         this.sLength = Convert.ToString(oVarNewValue);
         break;
-      case 6:
+      case 5:
         this.sCycleTime = Convert.ToString(oVarNewValue);
         break;
       case 7:

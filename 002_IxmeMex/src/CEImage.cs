@@ -1,5 +1,6 @@
 namespace IxmeMex {
 using System;
+using VelledexCollectionLayer;
 using System.Drawing;
 using System.IO;
 using System.Reflection;

@@ -112,7 +112,7 @@ namespace IxmeMex
 		{
 			get
 			{
-				return VToolTip.GetToolTip(this.VListBox).Text;
+				return VToolTip.GetToolTip(this).Text;
 			}
 			set
 			{

@@ -1,11 +1,11 @@
 using System;
+using VelledexCollectionLayer;
 using System.Reflection;
 using System.Windows.Forms;
 
 using Common;
 using Logger;
 
-using RenderingEngine.Utilities;
 
 using UserInterfaceBase;
 

@@ -1,4 +1,5 @@
 using System;
+using VelledexCollectionLayer;
 using System.Reflection;
 using System.Windows.Forms;
 

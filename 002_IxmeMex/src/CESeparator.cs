@@ -4,14 +4,9 @@ using Common;
 using Logger;
 
 using RenderingEngine;
-using RenderingEngine.Attributes;
-using RenderingEngine.Datalayer;
-using RenderingEngine.Utilities;
-using RenderingEngine.DeviceCommunication;
 
 using UserInterfaceBase;
 
-using EDDSServices;
 using SDKTYPELIBLib;
 
 namespace IxmeMex

@@ -1,4 +1,5 @@
 using System;
+using VelledexCollectionLayer;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -6,13 +7,8 @@ using Common;
 using Logger;
 
 using RenderingEngine;
-using RenderingEngine.Attributes;
-using RenderingEngine.Datalayer;
-using RenderingEngine.Utilities;
-using RenderingEngine.DeviceCommunication;
 using UserInterfaceBase;
 
-using EDDSServices;
 using SDKTYPELIBLib;
 
 namespace IxmeMex
@@ -201,9 +197,7 @@ namespace IxmeMex
             {
                 if (ioSDKObservers != null && iObserverHandle != null)
                 {
-                    // The loop stops at 7, so the reference observer in slot 7 is not cleared
-                    // here.
-                    for (int i = 0; i < 7; i++)
+                    for (int i = 0; i < 8; i++)
                     {
                         ClearObserver(ref ioSDKObservers[i],
                                       ref iObserverHandle[i]);

@@ -1,4 +1,5 @@
 using System;
+using VelledexCollectionLayer;
 using IxmeMex.Controls;
 using System.Windows.Forms;
 

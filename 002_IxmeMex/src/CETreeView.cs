@@ -150,8 +150,8 @@ namespace IxmeMex
         public delegate void ItemSelectEventHandler(Object sender, ItemSelectEventArgs e);
 
         /// <summary>
-        /// Read by the click, collapse and expand handlers; if it is still null, those handlers
-        /// throw and the exception is caught.
+        /// Position of the last mouse press (TreeViewMouseDown), read by the click, collapse and
+        /// expand handlers; before any press those handlers throw and the exception is caught.
         /// </summary>
         private MouseEventArgs parentMouse = null;
 
@@ -228,6 +228,7 @@ namespace IxmeMex
             AfterCollapse += TreeViewAfterCollapse;
 
             AfterExpand += TreeViewAfterExpand;
+
             SetStyle(ControlStyles.DoubleBuffer, true);
             SetStyle(ControlStyles.ResizeRedraw, true);
             ResumeLayout(false);
@@ -445,6 +446,14 @@ namespace IxmeMex
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>
+        /// Keeps the position of the last press for the click, collapse and expand handlers.
+        /// </summary>
+        private void TreeViewMouseDown(Object sender, MouseEventArgs e)
+        {
+            parentMouse = e;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using SDKTYPELIBLib;
 using IxmeMex.Controls;
 using System;
 using System.Windows.Forms;
+using VelledexCollectionLayer;
 
 namespace IxmeMex
 {

@@ -2,6 +2,7 @@ using SDKTYPELIBLib;
 using System;
 using System.Windows.Forms;
 using IxmeMex.Controls;
+using VelledexCollectionLayer;
 
 namespace IxmeMex
 {
@@ -122,7 +123,7 @@ namespace IxmeMex
                 oTextBoxCtrl = null;
 			}
 			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariableStrings - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariableAscii - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 
 			base.Release();
 		}
@@ -234,7 +235,7 @@ namespace IxmeMex
 				}
 			}
 			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariableStrings - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariableAscii - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 		}
 
 		#endregion Public Function	

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Collections;
 using Logger;
+using VelledexCollectionLayer;
 
 namespace IxmeMex
 {
@@ -17,8 +18,8 @@ namespace IxmeMex
         protected CEListBoxCtrl			oListBoxCtrl	= null;
 		#endregion
 
-        public System.Collections.CKeyedList Items;
-        public System.Collections.CKeyedList Ranges;
+        public CKeyedList Items;
+        public CKeyedList Ranges;
         public ArrayList Help;
 
         public SDKTYPELIBLib.enumSDKHandlingFlags eHandling;
@@ -37,11 +38,11 @@ namespace IxmeMex
             this.eType    = oDataParent.eType;
 			this.eStyle = oDataParent.eStyle;
 			this.bValidity = oDataParent.bValidity;
-			this.oMenuChildCollection = new System.Collections.CKeyedList();
+			this.oMenuChildCollection = new CKeyedList();
 			this.oCDataLayer = CDataLayer.Instance();
 
-            Items = new System.Collections.CKeyedList();
-            Ranges = new System.Collections.CKeyedList();
+            Items = new CKeyedList();
+            Ranges = new CKeyedList();
             Help = new ArrayList();
 
             // Observers are registered before the control is built, so an update that arrives
@@ -196,12 +197,9 @@ namespace IxmeMex
                             for (int index = 0; index < ((Array)oVarNewValue).GetLength(0); ++index)
                             {
                                 Items.Add(((Array)oVarNewValue).GetValue(index, 0), ((Array)oVarNewValue).GetValue(index, 1));
-                                // The array must already be two-dimensional for GetValue(index,
-                                // 0), so this check holds for every row that gets this far.
-                                if (((Array)oVarNewValue).Rank == 2)
-                                {
-                                    Help.Add(((Array)oVarNewValue).GetValue(index, 2));
-                                }
+                                // Help texts come in a third column; without one each item gets
+                                // an empty help, so Help stays as long as Items.
+                                Help.Add(((Array)oVarNewValue).GetLength(1) > 2 ? ((Array)oVarNewValue).GetValue(index, 2) : string.Empty);
                             }
                             break;
                         case 1: //enumSDKStdAttributeObserverINFO_LABEL:

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Collections.Generic;
 using Logger;
+using VelledexCollectionLayer;
 
 namespace IxmeMex
 {
@@ -30,7 +31,7 @@ namespace IxmeMex
             this.eType    = oDataParent.eType;
 			this.eStyle = oDataParent.eStyle;
 			this.bValidity = oDataParent.bValidity;
-			this.oMenuChildCollection = new System.Collections.CKeyedList();
+			this.oMenuChildCollection = new CKeyedList();
 			this.oCDataLayer = CDataLayer.Instance();
 			SetParameters();
 			oDateTimeCtrl = new CEDateTimeCtrl(this, oDataParent.sIdentifier);
@@ -192,14 +193,14 @@ namespace IxmeMex
                             // Fields are read straight from bit ranges, not through DateTime, so
                             // out-of-range values are printed unchanged. The last field is
                             // milliseconds divided by 1000, shown as seconds.
-                            Int32 iYear = Convert.ToInt32(sBinary.Substring(57, 7), 2);
+                            Int32 iYear = Convert.ToInt32(sBinary.Substring(57, 7), 2);  // years since 1900, shown with two digits
                             Int32 iMonth = Convert.ToInt32(sBinary.Substring(50, 6), 2);
                             Int32 iDay = Convert.ToInt32(sBinary.Substring(43, 5), 2);
                             Int32 iHour = Convert.ToInt32(sBinary.Substring(35, 5), 2);
                             Int32 iMin = Convert.ToInt32(sBinary.Substring(26, 6), 2);
                             Int32 iMilSec = (Convert.ToInt32(sBinary.Substring(8, 16), 2) / 1000);
 
-                            sDateTime = iMonth.ToString("00") + "/" + iDay.ToString("00") + "/" + iYear.ToString("00") + " " +
+                            sDateTime = iMonth.ToString("00") + "/" + iDay.ToString("00") + "/" + (iYear % 100).ToString("00") + " " +
                                         iHour.ToString("00") + ":" + iMin.ToString("00") + ":" + iMilSec.ToString("00");
 							break;
                         }

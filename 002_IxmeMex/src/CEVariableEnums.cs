@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using SDKTYPELIBLib;
 using Logger;
 using Common;
+using VelledexCollectionLayer;
 
 namespace IxmeMex
 {

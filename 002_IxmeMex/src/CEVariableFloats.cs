@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using SDKTYPELIBLib;
 using Logger;
 using Common;
+using VelledexCollectionLayer;
 
 namespace IxmeMex
 {
@@ -139,9 +140,8 @@ namespace IxmeMex
             {
                 if (ioSDKObservers != null && iObserverHandle != null)
                 {
-                    // This loop stops at 9 although ten slots exist, so the observer in the last
-                    // slot is not cleared here.
-                    for (int iIndex = 0; iIndex < 9; iIndex++)
+                    // All ten slots are cleared, matching SetParameters.
+                    for (int iIndex = 0; iIndex < 10; iIndex++)
                     {
                         ClearObserver(ref ioSDKObservers[iIndex], ref iObserverHandle[iIndex]);
                     }

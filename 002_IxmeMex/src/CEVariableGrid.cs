@@ -134,7 +134,7 @@ namespace IxmeMex
             }
             catch (Exception ex)
             {
-                CLog.AddToErrorLog(ex.ToString(), "[CEVariableChart - " + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(ex.ToString(), "[CEVariableGrid - " + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
             }
             base.Release();
         }
@@ -197,7 +197,7 @@ namespace IxmeMex
             }
             catch (Exception ex)
             {
-                CLog.AddToErrorLog(ex.ToString(), "[CEVariableChart - " + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(ex.ToString(), "[CEVariableGrid - " + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
             }
         }
         #endregion

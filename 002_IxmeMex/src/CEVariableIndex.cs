@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using SDKTYPELIBLib;
 using Logger;
 using Common;
+using VelledexCollectionLayer;
 
 namespace IxmeMex
 {
@@ -184,7 +185,7 @@ namespace IxmeMex
             }
             catch (Exception ex)
             {
-                CLog.AddToErrorLog(ex.ToString(), "[CEVariableEnum - " + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(ex.ToString(), "[CEVariableIndex - " + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
             }
             base.Release();
         }
@@ -272,15 +273,12 @@ namespace IxmeMex
                         default:
                             break;
                     }
-                    // After any non-null notification the observer for that slot is cleared, so
-                    // each attribute is received at most once. This includes unknown indices that
-                    // fell through to default.
                     ClearIndividualObserver(iObserver);
                 }
             }
             catch (Exception ex)
             {
-                CLog.AddToErrorLog(ex.ToString(), "[CEVariableEnum - " + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(ex.ToString(), "[CEVariableIndex - " + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
             }
         }
         #endregion

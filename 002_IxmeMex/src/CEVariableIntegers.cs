@@ -5,6 +5,7 @@ using System.Reflection;
 
 using SDKTYPELIBLib;
 using Logger;
+using VelledexCollectionLayer;
 
 
 namespace IxmeMex

@@ -7,6 +7,7 @@ using System.Reflection;
 using Logger;
 
 using SDKTYPELIBLib;
+using VelledexCollectionLayer;
 
 
 
@@ -179,7 +180,7 @@ namespace IxmeMex
         catch (Exception oException)
         {
             // Errors are logged and the base release below still runs.
-            CLog.AddToErrorLog(oException.ToString(), "[CEVariableStrings - " + MethodBase.GetCurrentMethod().Name + "] : ");
+            CLog.AddToErrorLog(oException.ToString(), "[CEVariablePackedAscii - " + MethodBase.GetCurrentMethod().Name + "] : ");
         }
 
         //Call Base Method
@@ -316,7 +317,7 @@ namespace IxmeMex
 			}
 			catch (Exception oException)
 			{
-                CLog.AddToErrorLog(oException.ToString(), "[CEVariableStrings - " + MethodBase.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(oException.ToString(), "[CEVariablePackedAscii - " + MethodBase.GetCurrentMethod().Name + "] : ");
 			}
 		}
     }

@@ -7,6 +7,7 @@ using System.Reflection;
 using Logger;
 
 using SDKTYPELIBLib;
+using VelledexCollectionLayer;
 
 
 

@@ -172,7 +172,7 @@ namespace IxmeMex
 			catch (Exception oException)
 			{
                 // Errors are logged and the base release below still runs.
-                CLog.AddToErrorLog(oException.ToString(), "[CEVariableChart - " + MethodBase.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(oException.ToString(), "[CEVariableStripChart - " + MethodBase.GetCurrentMethod().Name + "] : ");
 			}
 
 			//Call Base Method
@@ -237,7 +237,7 @@ namespace IxmeMex
 			}
 			catch (Exception oException)
 			{
-                CLog.AddToErrorLog(oException.ToString(), "[CEVariableChart - " + MethodBase.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(oException.ToString(), "[CEVariableStripChart - " + MethodBase.GetCurrentMethod().Name + "] : ");
 			}
 		}
     }

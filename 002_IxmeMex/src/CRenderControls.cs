@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Drawing;
+using VelledexCollectionLayer;
 
 
 namespace IxmeMex
@@ -18,6 +19,13 @@ namespace IxmeMex
 		/// Display size
 		/// </summary>
 		public System.Drawing.Size szDisplayArea;
+		/// <summary>
+		/// Layout service for controls shown in an area of the given size.
+		/// </summary>
+		public CRenderControls(System.Drawing.Size szDisplay)
+		{
+			this.szDisplayArea = szDisplay;
+		}
 		
 
 		/// <summary>
@@ -357,6 +365,7 @@ namespace IxmeMex
 								break;
 							}
 							case SDKTYPELIBLib.enumSDKVariableType.SDKVTYPE_DDTIME:
+							case SDKTYPELIBLib.enumSDKVariableType.enumSDKVariableTypeDURATION:
 							{
 								oCRenderObject.sIdentifier = oDataMenuSelected.sIdentifier;
 								oCRenderObject.sType = "VDATETIME";
@@ -682,6 +691,7 @@ namespace IxmeMex
 									oCRenderObject.sType = "VSTRINGS";
 									break;
 								case SDKTYPELIBLib.enumSDKVariableType.SDKVTYPE_DDTIME:
+								case SDKTYPELIBLib.enumSDKVariableType.enumSDKVariableTypeDURATION:
 									if(!oCEData.bValidity)
 									{
 										continue;

@@ -1,6 +1,7 @@
 namespace IxmeMex
 {
     using System;
+    using VelledexCollectionLayer;
     using System.Collections;
     using System.Runtime.InteropServices;
     using System.IO;

@@ -1,4 +1,5 @@
 using System;
+using VelledexCollectionLayer;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Data;
@@ -7,7 +8,6 @@ using System.ComponentModel;
 using System.Windows.Forms; 
 using System.Windows;
 using System.Xml.Serialization;
-using UserInterfaceBase.DataLayer;
 using UserInterfaceBase;
 using SydaTec;
 using SydaTec.DDSDK1Manager;
@@ -52,6 +52,7 @@ namespace IxmeMex
         SEPERATOR = 10,
         GRID = 11,
         GRAPH = 12,
+        UP_DOWN_MENU = 13,
     }
 	#endregion
 

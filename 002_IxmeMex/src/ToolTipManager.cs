@@ -80,6 +80,20 @@ namespace IxmeMex
             _iMaxWidth = InfiniteToolTipMaxWidth;
         }
 
+        /// <summary>
+        /// Message ids of the native tool-tip control (commctrl.h): the wide forms where strings
+        /// are marshalled with two bytes a character, the ANSI forms otherwise.
+        /// </summary>
+        static ToolTipManager()
+        {
+            bool bWide = Marshal.SystemDefaultCharSize != 1;
+            TTM_ADDTOOL = bWide ? 0x432 : 0x404;
+            TTM_DELTOOL = bWide ? 0x433 : 0x405;
+            TTM_SETTOOLINFO = bWide ? 0x436 : 0x409;
+            TTM_SETTITLE = bWide ? 0x421 : 0x420;
+            HWND_TOP = new HandleRef(null, IntPtr.Zero);
+        }
+
         public ToolTipManager(IContainer cont) : this()
         {
             cont.Add(this);

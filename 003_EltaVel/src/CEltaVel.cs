@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using UserInterfaceBase;
+using VelledexCollectionLayer;
 
 namespace EltaVel
 {
@@ -14,7 +15,7 @@ namespace EltaVel
         public SDKTYPELIBLib.ISDKManager ioSDKManager = null;
 
         //Collection to store all IxmeMex elements
-        public System.Collections.CKeyedList oMasterCollection = null;
+        public CKeyedList oMasterCollection = null;
 
         //User Interface
         public CApplicationGUI oCApplicationGUI = null;
@@ -31,7 +32,7 @@ namespace EltaVel
         public CEltaVel(CApplicationGUI oApplicationGUI)
         {
             this.oCApplicationGUI = oApplicationGUI;
-            oMasterCollection = new System.Collections.CKeyedList();
+            oMasterCollection = new CKeyedList();
         }
         #endregion
 

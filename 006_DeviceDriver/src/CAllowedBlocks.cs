@@ -3,7 +3,7 @@ namespace DeviceDriver
     /// <summary>
     /// Holds no state or members; constructing it has no effect.
     /// </summary>
-    public class CAllowedBlocks
+    public partial class CAllowedBlocks
     {
         public CAllowedBlocks()
         { }

@@ -1,6 +1,6 @@
 using System;
 using DeviceDriverAccess;
-using Types;
+using DeviceDriverAccess.Types;
 using uint8 = System.Byte;
 using int8 = System.SByte;
 using uint32 = System.UInt32;

@@ -1,6 +1,6 @@
 using System;
 using DeviceDriverAccess;
-using Types;
+using DeviceDriverAccess.Types;
 using System.Runtime.InteropServices;
 using CoDIA.Infrastructure.DesignByContract;
 using uint8 = System.Byte;

@@ -1,6 +1,6 @@
 using System;
 using DeviceDriverAccess;
-using Types;
+using DeviceDriverAccess.Types;
 using CoDIA.Infrastructure.DesignByContract;
 using CoDIA.Infrastructure.Logging;
 using uint8 = System.Byte;

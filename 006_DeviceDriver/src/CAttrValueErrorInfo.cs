@@ -1,5 +1,5 @@
 using DeviceDriverAccess;
-using Types;
+using DeviceDriverAccess.Types;
 
 namespace DeviceDriver
 {

@@ -1,6 +1,6 @@
 using System;
 using DeviceDriverAccess;
-using Types;
+using DeviceDriverAccess.Types;
 using int8 = System.SByte;
 using int16 = System.Int16;
 using int32 = System.Int32;

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using DeviceDriverAccess;
-using Types;
+using DeviceDriverAccess.Types;
 using CoDIA.Infrastructure.Logging;
 
 namespace DeviceDriver

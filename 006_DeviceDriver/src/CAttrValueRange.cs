@@ -1,7 +1,6 @@
 using System;
 using DeviceDriverAccess;
-using UploadDownloadManager;
-using Types;
+using DeviceDriverAccess.Types;
 using CoDIA.Infrastructure.DesignByContract;
 using int8 = System.SByte;
 using int16 = System.Int16;

@@ -1,6 +1,6 @@
 using System;
 using DeviceDriverAccess;
-using Types;
+using DeviceDriverAccess.Types;
 
 namespace DeviceDriver
 {

@@ -1,8 +1,7 @@
 using System;
 using DeviceDriverAccess;
-using Types;
+using DeviceDriverAccess.Types;
 using CoDIA.Infrastructure.DesignByContract;
-using UploadDownloadManager;
 
 namespace DeviceDriver
 {

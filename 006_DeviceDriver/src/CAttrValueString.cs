@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using CoDIA.Infrastructure.XmlData;
 using DeviceDriverAccess;
 using uint8 = System.Byte;
 using int8 = System.SByte;
@@ -11,7 +10,7 @@ using int32 = System.Int32;
 using uint64 = System.UInt64;
 using float32 = System.Single;
 using float64 = System.Double;
-using Types;
+using DeviceDriverAccess.Types;
 
 namespace DeviceDriver
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using DeviceDriverAccess;
-using Types;
+using DeviceDriverAccess.Types;
 using CoDIA.Infrastructure.Logging;
 using CodeWrights.WinForms.EddDataTypes;
 

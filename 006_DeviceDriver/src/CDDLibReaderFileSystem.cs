@@ -5,7 +5,6 @@ namespace DeviceDriver
     using System.IO;
     using CoDIA.Infrastructure.Logging;
     using DeviceDriverAccess;
-    using CoDIA.Infrastructure.Constants;
 
     /// <summary>
     /// Reads information about ff devices from a filesystem located DD repository.

@@ -1,20 +1,14 @@
 namespace DeviceDriver
 {
-    using Intergen.Datasets.EddMetadata;
     using System;
     using System.Collections;
     using System.Collections.Specialized;
     using System.IO;
     using System.Reflection;
+    using Module = global::Module;
     using System.Text;
     using System.Threading;
     using CoDIA.Infrastructure.Logging; 
-    using CodeWrights.DeviceDriverAccess;
-    using CodeWrights.DeviceDriver;
-    using CodeWrights.DeviceDriver.DDLibrary;
-    using CodeWrights.DeviceDriver.UploadDownload;
-    using CodeWrights.DeviceDriver.DevMetaData;
-    using CodeWrights.DeviceDriver.ResponseCodeConfiguration;
     using SDKTYPELIBLib;
     using OFCMETADATALib;
     using System.Collections.Generic;
@@ -62,65 +56,101 @@ namespace DeviceDriver
             _ControlManagement.ValueMenuItemSetValue(attributeId, enOnOffline, value, pCallback);
         }
 
-        public virtual string get_DeviceTypeVersion()
+        public virtual string DeviceTypeVersion
         {
-            return _DeviceTypeInformation.get_DeviceTypeVersion();
+            get
+            {
+                return _DeviceTypeInformation.DeviceTypeVersion;
+            }
         }
 
-        public virtual int get_ClassificationId()
+        public virtual int ClassificationId
         {
-            return _DeviceTypeInformation.get_ClassificationId();
+            get
+            {
+                return _DeviceTypeInformation.ClassificationId;
+            }
         }
 
-        public virtual string get_ClassificationName()
+        public virtual string ClassificationName
         {
-            return _DeviceTypeInformation.get_ClassificationName();
+            get
+            {
+                return _DeviceTypeInformation.ClassificationName;
+            }
         }
 
-        public virtual DateTime get_CompileDate()
+        public virtual DateTime CompileDate
         {
-            DateTime _result = _DeviceTypeInformation.get_CompileDate();
-            return _result;
+            get
+            {
+                DateTime _result = _DeviceTypeInformation.CompileDate;
+                return _result;
+            }
         }
 
-        public virtual uint get_DDRevisionId()
+        public virtual uint DDRevisionId
         {
-            return _DeviceTypeInformation.get_DDRevisionId();
+            get
+            {
+                return _DeviceTypeInformation.DDRevisionId;
+            }
         }
 
-        public virtual string get_DeviceName()
+        public virtual string DeviceName
         {
-            return _DeviceTypeInformation.get_DeviceName();
+            get
+            {
+                return _DeviceTypeInformation.DeviceName;
+            }
         }
 
-        public virtual uint get_DeviceRevisionId()
+        public virtual uint DeviceRevisionId
         {
-            return _DeviceTypeInformation.get_DeviceRevisionId();
+            get
+            {
+                return _DeviceTypeInformation.DeviceRevisionId;
+            }
         }
 
-        public virtual uint get_DeviceTypeId()
+        public virtual uint DeviceTypeId
         {
-            return _DeviceTypeInformation.get_DeviceTypeId();
+            get
+            {
+                return _DeviceTypeInformation.DeviceTypeId;
+            }
         }
 
-        public virtual string get_Information()
+        public virtual string Information
         {
-            return _DeviceTypeInformation.get_Information();
+            get
+            {
+                return _DeviceTypeInformation.Information;
+            }
         }
 
-        public virtual uint get_ManufacturerId()
+        public virtual uint ManufacturerId
         {
-            return _DeviceTypeInformation.get_ManufacturerId();
+            get
+            {
+                return _DeviceTypeInformation.ManufacturerId;
+            }
         }
 
-        public virtual string get_SubDeviceType()
+        public virtual string SubDeviceType
         {
-            return _DeviceTypeInformation.get_SubDeviceType();
+            get
+            {
+                return _DeviceTypeInformation.SubDeviceType;
+            }
         }
 
-        public virtual string get_VendorName()
+        public virtual string VendorName
         {
-            return _DeviceTypeInformation.get_VendorName();
+            get
+            {
+                return _DeviceTypeInformation.VendorName;
+            }
         }
 
         public virtual void CancelUpDownload()
@@ -229,9 +259,9 @@ namespace DeviceDriver
             }
         }
 
-        public virtual Types.IAttributeValueBase TriggerObserve(int attributeId, Types.eOnOfflineIdx enOnOffline, ref Types.tAttributeFlags attrflags, ref Types.tParamFlags paramflags)
+        public virtual Types.IAttributeValueBase TriggerObserve(int attributeId, Types.eOnOfflineIdx enOnOffline, out Types.tAttributeFlags attrflags, out Types.tParamFlags paramflags)
         {
-            return _TLODataset.TriggerObserve(attributeId, enOnOffline, ref attrflags, ref paramflags);
+            return _TLODataset.TriggerObserve(attributeId, enOnOffline, out attrflags, out paramflags);
         }
 
         public virtual void LockGUI()
@@ -369,7 +399,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMCollection* vmCollection = Module.GetCollection(block.GetVMBlock(enOnOffline), itemId);
+                VMCollection* vmCollection = Module.BlockGetCollection(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmCollection);
                 if (dataItem != null)
                 {
@@ -386,7 +416,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMItemArray* vmItemArray = Module.GetItemArray(block.GetVMBlock(enOnOffline), itemId);
+                VMItemArray* vmItemArray = Module.BlockGetItemArray(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmItemArray);
                 if (dataItem != null)
                 {
@@ -416,7 +446,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMList* vmList = Module.GetList(block.GetVMBlock(enOnOffline), itemId);
+                VMList* vmList = Module.BlockGetList(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmList);
                 if (dataItem != null)
                 {
@@ -433,7 +463,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMAxis* vmAxis = Module.GetAxis(block.GetVMBlock(enOnOffline), itemId);
+                VMAxis* vmAxis = Module.BlockGetAxis(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmAxis);
                 if (dataItem != null)
                 {
@@ -450,7 +480,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMChart* vmChart = Module.GetChart(block.GetVMBlock(enOnOffline), itemId);
+                VMChart* vmChart = Module.BlockGetChart(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmChart);
                 if (dataItem != null)
                 {
@@ -467,7 +497,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMFile* vmFile = Module.GetFile(block.GetVMBlock(enOnOffline), itemId);
+                VMFile* vmFile = Module.BlockGetFile(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmFile);
                 if (dataItem != null)
                 {
@@ -484,7 +514,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMGraph* vmGraph = Module.GetGraph(block.GetVMBlock(enOnOffline), itemId);
+                VMGraph* vmGraph = Module.BlockGetGraph(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmGraph);
                 if (dataItem != null)
                 {
@@ -501,7 +531,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMGrid* vmGrid = Module.GetGrid(block.GetVMBlock(enOnOffline), itemId);
+                VMGrid* vmGrid = Module.BlockGetGrid(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmGrid);
                 if (dataItem != null)
                 {
@@ -518,7 +548,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMImage* vmImage = Module.GetImage(block.GetVMBlock(enOnOffline), itemId);
+                VMImage* vmImage = Module.BlockGetImage(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmImage);
                 if (dataItem != null)
                 {
@@ -535,7 +565,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMWaveForm * vmWaveForm = Module.GetWaveForm(block.GetVMBlock(enOnOffline), itemId);
+                VMWaveForm * vmWaveForm = Module.BlockGetWaveForm(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmWaveForm);
                 if (dataItem != null)
                 {
@@ -552,7 +582,7 @@ namespace DeviceDriver
         {
             if (CanHandleOfcEvents(enOnOffline))
             {
-                VMSource* vmSource = Module.GetSource(block.GetVMBlock(enOnOffline), itemId);
+                VMSource* vmSource = Module.BlockGetSource(block.GetVMBlock(enOnOffline), itemId);
                 CTLODataItemOFC dataItem = GetDataItemOFC(block, (VMBlockItem*)vmSource);
                 if (dataItem != null)
                 {
@@ -638,13 +668,13 @@ namespace DeviceDriver
             VMBlock* vmOnlineBlock = ffBlock.GetVMBlock(Types.eOnOfflineIdx.kOnline);
             if (vmOnlineBlock != null)
             {
-                VMList* vmList = Module.GetList(vmOnlineBlock, list_id);
+                VMList* vmList = Module.BlockGetList(vmOnlineBlock, list_id);
                 if (vmList != null)
                 {
                     ffError = 1802;
 
                     //insert the element
-                    if (Module.InsertListElement(vmList, (uint)index, vmOnlineBlock, element))
+                    if (Module.ListInsertElement(vmList, (uint)index, vmOnlineBlock, element))
                     {
                         ffError = 0;
 
@@ -680,10 +710,10 @@ namespace DeviceDriver
             VMBlock* vmOnlineBlock = ffBlock.GetVMBlock(Types.eOnOfflineIdx.kOnline);
             if (vmOnlineBlock != null)
             {
-                VMList* vmList = Module.GetList(vmOnlineBlock, list_id);
+                VMList* vmList = Module.BlockGetList(vmOnlineBlock, list_id);
                 if (vmList != null)
                 {
-                    if (Module.DeleteListElement(vmList, (uint)index))
+                    if (Module.ListDeleteElement(vmList, (uint)index))
                     {
                         ffError = 0;
 
@@ -724,10 +754,10 @@ namespace DeviceDriver
             VMBlock* vmOnlineBlock = ffBlock.GetVMBlock(Types.eOnOfflineIdx.kOnline);
             if (vmOnlineBlock != null)
             {
-                VMList* vmList = Module.GetList(vmOnlineBlock, list_id);
+                VMList* vmList = Module.BlockGetList(vmOnlineBlock, list_id);
                 if (vmList != null)
                 {
-                    if (Module.ReadListElement(vmList, out_elem_data, (uint)index, vmOnlineBlock, subelement, subsubelement))
+                    if (Module.ListReadElement(vmList, out_elem_data, (uint)index, vmOnlineBlock, subelement, subsubelement))
                     {
                         ffError = 0;
                     }
@@ -747,10 +777,10 @@ namespace DeviceDriver
             VMBlock* vmOnlineBlock = ffBlock.GetVMBlock(Types.eOnOfflineIdx.kOnline);
             if (vmOnlineBlock != null)
             {
-                VMList* vmList = Module.GetList(vmOnlineBlock, list_id);
+                VMList* vmList = Module.BlockGetList(vmOnlineBlock, list_id);
                 if (vmList != null)
                 {
-                    *count = (uint)Module.GetListElementCount(vmList);
+                    *count = (uint)Module.ListCountElements(vmList);
                     ffError = 0;
                 }
             }
@@ -1044,7 +1074,7 @@ namespace DeviceDriver
 
             Types.tParamFlags enFlags = 0;
             Types.tAttributeFlags byFlags = 0;
-            return TriggerObserve(attributeId, enOnOffline, ref byFlags, ref enFlags);
+            return TriggerObserve(attributeId, enOnOffline, out byFlags, out enFlags);
         }
 
         public Types.IAttributeValueBase GetTLOValue(string strTLOName) //assume offline by default

@@ -11,7 +11,7 @@ namespace DeviceDriver
     /// <summary>
     /// Class to implement the background task that handles dynamic attribute updating
     /// </summary>
-    public class CDynamicUpdates
+    public partial class CDynamicUpdates
     {
 
         #region Embedded classes

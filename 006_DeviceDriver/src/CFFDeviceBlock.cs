@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Thread = DDServices.Thread;
 using System.Windows;
 
 using ICSharpCode.SharpZipLib.Zip;
@@ -10,16 +11,13 @@ using CoDIA.Infrastructure;
 using CoDIA.Infrastructure.DesignByContract;
 using CoDIA.Infrastructure.Logging;
 using DeviceDriverAccess;
-using DeviceDriverAccess.XmlHelpers;
-using ResponseCodeConfiguration;
-using UploadDownloadManager;
 
 namespace DeviceDriver
 {
   /// <summary>
   /// Functionblock-level implementation of device driver
   /// </summary>
-  public class CFFDeviceBlock
+  public partial class CFFDeviceBlock
   {
     #region Constructors
 

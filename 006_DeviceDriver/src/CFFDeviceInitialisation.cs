@@ -76,7 +76,7 @@ namespace DeviceDriver
             if (other.GetType() == typeof(CFFDeviceBlockInfo))
             {
                 var otherBlockInfo = other as CFFDeviceBlockInfo;
-                if (otherBlockInfo.get_DDItemId() == _DDItemId && otherBlockInfo.get_StartIndex() == _StartIndex)
+                if (otherBlockInfo.DDItemId == _DDItemId && otherBlockInfo.StartIndex == _StartIndex)
                 {
                     result = true;
                 }
@@ -85,69 +85,108 @@ namespace DeviceDriver
             return result;
         }
 
-        public string get_Tag()
+        public string Tag
         {
-            return _Tag;
+            get
+            {
+                return _Tag;
+            }
         }
 
-        public ushort get_Type()
+        public ushort Type
         {
-            return _Type;
+            get
+            {
+                return _Type;
+            }
         }
 
-        public ushort get_TypeIndex()
+        public ushort TypeIndex
         {
-            return _TypeIndex;
+            get
+            {
+                return _TypeIndex;
+            }
         }
 
-        public ushort get_StartIndex()
+        public ushort StartIndex
         {
-            return _StartIndex;
+            get
+            {
+                return _StartIndex;
+            }
         }
 
-        public uint get_DDMemberId()
+        public uint DDMemberId
         {
-            return _DDMemberId;
+            get
+            {
+                return _DDMemberId;
+            }
         }
 
-        public uint get_DDItemId()
+        public uint DDItemId
         {
-            return _DDItemId;
+            get
+            {
+                return _DDItemId;
+            }
         }
 
-        public ushort get_DDRevision()
+        public ushort DDRevision
         {
-            return _DDRevision;
+            get
+            {
+                return _DDRevision;
+            }
         }
 
-        public ushort get_Profile()
+        public ushort Profile
         {
-            return _Profile;
+            get
+            {
+                return _Profile;
+            }
         }
 
-        public ushort get_ProfileRevision()
+        public ushort ProfileRevision
         {
-            return _ProfileRevision;
+            get
+            {
+                return _ProfileRevision;
+            }
         }
 
-        public ushort get_ParameterCount()
+        public ushort ParameterCount
         {
-            return _ParameterCount;
+            get
+            {
+                return _ParameterCount;
+            }
         }
 
-        public ushort get_ViewIndex()
+        public ushort ViewIndex
         {
-            return _ViewIndex;
+            get
+            {
+                return _ViewIndex;
+            }
         }
 
-        public byte get_NumView3Objects()
+        public byte NumView3Objects
         {
-            return _NumView3Objects;
+            get
+            {
+                return _NumView3Objects;
+            }
         }
 
-        public byte get_NumView4Objects()
+        public byte NumView4Objects
         {
-            return _NumView4Objects;
+            get
+            {
+                return _NumView4Objects;
+            }
         }
 
         /// <summary>
@@ -376,7 +415,7 @@ namespace DeviceDriver
             CFFDeviceBlockInfo resourceBlockInfo = _FoundFFDeviceBlocks[0] as CFFDeviceBlockInfo;
             // Each identification parameter lives at a fixed offset from the resource block start
             // index, e.g. start 400 reads the manufacturer id from index 410.
-            uint resourceBlockFirstIndex = resourceBlockInfo.get_StartIndex();
+            uint resourceBlockFirstIndex = resourceBlockInfo.StartIndex;
             dataBuffer = _FFCommunication.ReadIndex(resourceBlockFirstIndex + _ciParamOffsetManufacturerId);
             if (dataBuffer.Length != _ciParamSizeManufacturerId)
             {

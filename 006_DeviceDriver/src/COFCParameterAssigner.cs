@@ -1,7 +1,6 @@
 using System;
-using Types;
+using DeviceDriverAccess.Types;
 using DeviceDriverAccess;
-using UploadDownloadManager;
 using int8 = System.SByte;
 using int16 = System.Int16;
 using int32 = System.Int32;

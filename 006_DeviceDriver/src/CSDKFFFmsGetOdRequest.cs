@@ -51,14 +51,16 @@ namespace DeviceDriver
             _Type = default(enumSDKFFFmsOdAccessSpecificationType);
         }
 
-        public virtual UInt32 get_VfdHandle()
+        public virtual UInt32 VfdHandle
         {
-            return _VfdHandle;
-        }
-
-        public virtual void set_VfdHandle(UInt32 vfdHandle)
-        {
-            _VfdHandle = vfdHandle;
+            get
+            {
+                return _VfdHandle;
+            }
+            set
+            {
+                _VfdHandle = value;
+            }
         }
 
         /// <summary>
@@ -66,101 +68,114 @@ namespace DeviceDriver
         /// VARIANT_BOOL value. The other Boolean accessors here do the same, and the getter and
         /// setter of each pair must stay in step.
         /// </summary>
-        [return
-        : MarshalAs(UnmanagedType.U1)]
-        public virtual Boolean get_StartFlag()
+        public virtual Boolean StartFlag
         {
-            return _StartFlag;
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return _StartFlag;
+            }
+            [param: MarshalAs(UnmanagedType.U1)] set
+            {
+                _StartFlag = value;
+            }
         }
 
-        public virtual void set_StartFlag([MarshalAs(UnmanagedType.U1)] Boolean startFlag)
+        public virtual Boolean AllAttributes
         {
-            _StartFlag = startFlag;
-        }
-
-        [return
-        : MarshalAs(UnmanagedType.U1)]
-        public virtual Boolean get_AllAttributes()
-        {
-            return _AllAttributes;
-        }
-
-        public virtual void set_AllAttributes([MarshalAs(UnmanagedType.U1)] Boolean allAttributes)
-        {
-            _AllAttributes = allAttributes;
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return _AllAttributes;
+            }
+            [param: MarshalAs(UnmanagedType.U1)] set
+            {
+                _AllAttributes = value;
+            }
         }
 
         /// <summary>
         /// The reply data is held as an untyped Object. The caller that reads it has to know which
         /// shape the service put there.
         /// </summary>
-        public virtual Object get_ReplyData()
+        public virtual Object ReplyData
         {
-            return _ReplyData;
+            get
+            {
+                return _ReplyData;
+            }
+            // <summary>
+            // Stores the reply as given. Fields set earlier on the request are not changed.
+            // </summary>
+            set
+            {
+                _ReplyData = value;
+            }
         }
 
-        /// <summary>
-        /// Stores the reply as given. Fields set earlier on the request are not changed.
-        /// </summary>
-        public virtual void set_ReplyData(Object replyData)
+        public virtual Boolean MoreFollows
         {
-            _ReplyData = replyData;
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return _MoreFollows;
+            }
+            // <summary>
+            // Only stores the flag. Going on to the next part of a sequence of requests is left to the
+            // caller.
+            // </summary>
+            [param: MarshalAs(UnmanagedType.U1)] set
+            {
+                _MoreFollows = value;
+            }
         }
 
-        [return
-        : MarshalAs(UnmanagedType.U1)]
-        public virtual Boolean get_MoreFollows()
+        public virtual UInt32 Index
         {
-            return _MoreFollows;
+            get
+            {
+                return _Index;
+            }
+            set
+            {
+                _Index = value;
+            }
         }
 
-        /// <summary>
-        /// Only stores the flag. Going on to the next part of a sequence of requests is left to the
-        /// caller.
-        /// </summary>
-        public virtual void set_MoreFollows([MarshalAs(UnmanagedType.U1)] Boolean moreFollows)
+        public virtual UInt32 NumObjectDescriptions
         {
-            _MoreFollows = moreFollows;
+            get
+            {
+                return _NumObjectDescriptions;
+            }
+            set
+            {
+                _NumObjectDescriptions = value;
+            }
         }
 
-        public virtual UInt32 get_Index()
+        public virtual String Name
         {
-            return _Index;
+            get
+            {
+                return _Name;
+            }
+            set
+            {
+                _Name = value;
+            }
         }
 
-        public virtual void set_Index(UInt32 index)
+        public virtual enumSDKFFFmsOdAccessSpecificationType Type
         {
-            _Index = index;
-        }
-
-        public virtual UInt32 get_NumObjectDescriptions()
-        {
-            return _NumObjectDescriptions;
-        }
-
-        public virtual void set_NumObjectDescriptions(UInt32 numObjectDescriptions)
-        {
-            _NumObjectDescriptions = numObjectDescriptions;
-        }
-
-        public virtual String get_Name()
-        {
-            return _Name;
-        }
-
-        public virtual void set_Name(String name)
-        {
-            _Name = name;
-        }
-
-        public virtual enumSDKFFFmsOdAccessSpecificationType get_Type()
-        {
-            return _Type;
-        }
-
-        public virtual void set_Type(enumSDKFFFmsOdAccessSpecificationType type)
-        {
-            _Type = type;
+            get
+            {
+                return _Type;
+            }
+            set
+            {
+                _Type = value;
+            }
         }
     }
 }

@@ -10,7 +10,7 @@ namespace DeviceDriver
     /// <summary>
     /// Cares about all the ddl symbols defined in <see cref="SDDSymbol"/>.
     /// </summary>
-    public class CSymbolicNames
+    public partial class CSymbolicNames
     {
         /// <summary>
         /// Dictionary containing all symbolname -> ddid mappings.

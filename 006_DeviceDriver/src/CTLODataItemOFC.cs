@@ -6,8 +6,6 @@ using System.Threading;
 
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
-using CodeWrights.WinForms.Edd.MSAC;
-using CoDIA.Infrastructure.Common;
 using CoDIA.Infrastructure.Logging;
 using CoDIA.Infrastructure.DesignByContract;
 

@@ -3,7 +3,6 @@
 
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
-using CodeWrights.WinForms.Edd.MSAC;
 
 namespace DeviceDriver
 {

@@ -1,6 +1,6 @@
 using System;
 using CoDIA.Infrastructure.DesignByContract;
-using Types;
+using DeviceDriverAccess.Types;
 
 namespace DeviceDriver
 {
@@ -11,7 +11,7 @@ namespace DeviceDriver
     /// Reason for the use of this class is an inconsistent situation in the device description. There are
     /// different DataItems in faceplate and toolbar pointing to the same attribute/value in the device.
     /// </summary>
-    public class CTLODataItemProxy : CTLODataItem
+    public partial class CTLODataItemProxy : CTLODataItem
     {
         public enum ProxyType : int
         {

@@ -3,7 +3,7 @@ namespace DeviceDriver
     using System.IO;
 
     /// <summary>Represents the context of a zip-file read.</summary>
-    internal class CZipFileReadContext
+    internal partial class CZipFileReadContext
     {
         /// <summary>The file handle.</summary>
         private int _FileHandle;

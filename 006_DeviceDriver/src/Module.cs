@@ -4,6 +4,8 @@ using System.Runtime.InteropServices;
 using System.Security;
 using CoDIA.Infrastructure.Logging;
 using DeviceDriver;
+using ArrayList = DDServices.ArrayList;
+using Thread = DDServices.Thread;
 
 internal partial class Module
 {

@@ -52,64 +52,76 @@ namespace DeviceDriver
 		#region ISDKFFFmsServiceError Members
 
 
-		public virtual int get_ErrorCode()
+		public virtual int ErrorCode
 		{
-			return _ErrorCode;
+			get
+			{
+				return _ErrorCode;
+			}
+			set
+			{
+				_ErrorCode = value;
+			}
 		}
 
-		public virtual void set_ErrorCode(int errorCode)
+		public virtual int ErrorAdditionalCode
 		{
-			_ErrorCode = errorCode;
+			get
+			{
+				return _ErrorAdditionalCode;
+			}
+			set
+			{
+				_ErrorAdditionalCode = value;
+			}
 		}
 
-		public virtual int get_ErrorAdditionalCode()
+		public virtual int ErrorClass
 		{
-			return _ErrorAdditionalCode;
+			get
+			{
+				return _ErrorClass;
+			}
+			set
+			{
+				_ErrorClass = value;
+			}
 		}
 
-		public virtual void set_ErrorAdditionalCode(int errorAdditionalCode)
+		public virtual enumSDKFFFmsErrorType ErrorType
 		{
-			_ErrorAdditionalCode = errorAdditionalCode;
+			get
+			{
+				return _ErrorType;
+			}
+			set
+			{
+				_ErrorType = value;
+			}
 		}
 
-		public virtual int get_ErrorClass()
+		public virtual string ErrorAdditionalDesc
 		{
-			return _ErrorClass;
+			get
+			{
+				return _ErrorAdditionalDesc;
+			}
+			set
+			{
+				_ErrorAdditionalDesc = value;
+			}
 		}
 
-		public virtual void set_ErrorClass(int errorClass)
+		public virtual uint ErrorOdIndex
 		{
-			_ErrorClass = errorClass;
-		}
-
-		public virtual enumSDKFFFmsErrorType get_ErrorType()
-		{
-			return _ErrorType;
-		}
-
-		public virtual void set_ErrorType(enumSDKFFFmsErrorType errorType)
-		{
-			_ErrorType = errorType;
-		}
-
-		public virtual string get_ErrorAdditionalDesc()
-		{
-			return _ErrorAdditionalDesc;
-		}
-
-		public virtual void set_ErrorAdditionalDesc(string errorAdditionalDesc)
-		{
-			_ErrorAdditionalDesc = errorAdditionalDesc;
-		}
-
-		public virtual uint get_ErrorOdIndex()
-		{
-			return _ErrorOdIndex;
-		}
-
-		public virtual void set_ErrorOdIndex(uint errorOdIndex)
-		{
-			_ErrorOdIndex = errorOdIndex;
+			get
+			{
+				return _ErrorOdIndex;
+			}
+			set
+			{
+				_ErrorOdIndex = value;
+			}
 		}
 
 		#endregion
@@ -140,34 +152,40 @@ namespace DeviceDriver
 
 		#region ISDKFFFmsReadIndexRequest Members
 
-		public virtual uint get_VfdHandle()
+		public virtual uint VfdHandle
 		{
-			return _VfdHandle;
+			get
+			{
+				return _VfdHandle;
+			}
+			set
+			{
+				_VfdHandle = value;
+			}
 		}
 
-		public virtual void set_VfdHandle(uint vfdHandle)
+		public virtual uint Index
 		{
-			_VfdHandle = vfdHandle;
+			get
+			{
+				return _Index;
+			}
+			set
+			{
+				_Index = value;
+			}
 		}
 
-		public virtual uint get_Index()
+		public virtual object ReplyData
 		{
-			return _Index;
-		}
-		
-		public virtual void set_Index(uint index)
-		{
-			_Index = index;
-		}
-
-		public virtual object get_ReplyData()
-		{
-			return _ReplyData;
-		}
-
-		public virtual void set_ReplyData(object replyData)
-		{
-			_ReplyData = replyData;
+			get
+			{
+				return _ReplyData;
+			}
+			set
+			{
+				_ReplyData = value;
+			}
 		}
 
 		#endregion
@@ -196,14 +214,16 @@ namespace DeviceDriver
 
 		#region ISDKFFFmsReadSubIndexRequest Members
 
-		public virtual uint get_SubIndex()
+		public virtual uint SubIndex
 		{
-			return _SubIndex;
-		}
-
-		public virtual void set_SubIndex(uint subIndex)
-		{
-			_SubIndex = subIndex;
+			get
+			{
+				return _SubIndex;
+			}
+			set
+			{
+				_SubIndex = value;
+			}
 		}
 
 		#endregion
@@ -235,34 +255,40 @@ namespace DeviceDriver
 
 		#region ISDKFFFmsWriteIndexRequest Members
 
-		public virtual uint get_VfdHandle()
+		public virtual uint VfdHandle
 		{
-			return _VfdHandle;
+			get
+			{
+				return _VfdHandle;
+			}
+			set
+			{
+				_VfdHandle = value;
+			}
 		}
 
-		public virtual void set_VfdHandle(uint vfdHandle)
+		public virtual uint Index
 		{
-			_VfdHandle = vfdHandle;
+			get
+			{
+				return _Index;
+			}
+			set
+			{
+				_Index = value;
+			}
 		}
 
-		public virtual uint get_Index()
+		public virtual object RequestData
 		{
-			return _Index;
-		}
-
-		public virtual void set_Index(uint index)
-		{
-			_Index = index;
-		}
-
-		public virtual object get_RequestData()
-		{
-			return _RequestData;
-		}
-
-		public virtual void set_RequestData(object requestData)
-		{
-			_RequestData = requestData;
+			get
+			{
+				return _RequestData;
+			}
+			set
+			{
+				_RequestData = value;
+			}
 		}
 
 		#endregion
@@ -291,14 +317,16 @@ namespace DeviceDriver
 
 		#region ISDKFFFmsWriteSubIndexRequest Members
 
-		public virtual uint get_SubIndex()
+		public virtual uint SubIndex
 		{
-			return _SubIndex;
-		}
-
-		public virtual void set_SubIndex(uint subIndex)
-		{
-			_SubIndex = subIndex;
+			get
+			{
+				return _SubIndex;
+			}
+			set
+			{
+				_SubIndex = value;
+			}
 		}
 
 		#endregion

@@ -1,11 +1,10 @@
 using System;
 using Types = DeviceDriverAccess.Types;
-using ZenbeFen.BaseDefinitions;
+using CodeWrights.BaseDefinitions;
 using SDKTYPELIBLib;
 using System.Xml.XPath;
 using DeviceDriverAccess;
-using ZenbeFen.WindowsServices;
-using ZenbeFen.Tracer;
+using CodeWrights.Tracer;
 
 namespace SydaTec.DDSDK1Manager
 {

@@ -5,14 +5,13 @@ using System.Windows.Forms;
 using System.ComponentModel;
 
 using Logger;			// class CLog is in Logger(SyncLogger) DLL
-using Common.DataTypes;			// STextMessage
-using XPDDSDK1Manager;
 using ChartDirector;
 using System.Reflection;
 using RenderingEngine;
 using UserInterfaceBase;
 using System.Windows.Forms.VisualStyles;
 using System.Collections.Generic;
+using VelledexCollectionLayer;
 
 
 namespace IxmeMex.Controls
@@ -39,7 +38,7 @@ namespace IxmeMex.Controls
         /// them, so a new chart clears the state of the ones created before it.
         /// </summary>
         private static System.Collections.ArrayList valueSourceIDList = null;
-        private static System.Collections.CKeyedList sourceIDColourList = null;
+        private static CKeyedList sourceIDColourList = null;
         private static bool valueColourListFill;
         protected bool bRearranged = false; //flag to check whether layout has rearranged the sizes properly or not
         public int nSourceCount = 0;

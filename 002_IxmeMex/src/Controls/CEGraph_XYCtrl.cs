@@ -11,6 +11,7 @@ using SydaTec.DDSDK1Manager;
 using Logger;
 using Common;
 using RenderingEngine;
+using VelledexCollectionLayer;
 
 namespace IxmeMex.Controls
 {
@@ -1133,7 +1134,7 @@ namespace IxmeMex.Controls
 			}
 			catch(Exception oException)
 			{
-				CLog.AddToErrorLog(oException.Message, "[CEChartCtrl -" + (System.Reflection.MethodBase.GetCurrentMethod()).Name + "] : ");
+				CLog.AddToErrorLog(oException.Message, "[CEGraph_XYCtrl -" + (System.Reflection.MethodBase.GetCurrentMethod()).Name + "] : ");
 			}
 		}
 	}

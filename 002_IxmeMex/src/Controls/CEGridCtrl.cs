@@ -227,7 +227,7 @@ namespace IxmeMex.Controls
 							// room for grid lines.
 							dataGrid1.PreferredColumnWidth = dataGrid1.PreferredColumnWidth - 3;
 
-							switch (oVariable.sHeight)
+							switch (oData.oParent.sHeight)
 							{
 								case "sdkNSXXLarge":
 									nHeight = 671;
@@ -310,7 +310,7 @@ namespace IxmeMex.Controls
 			}
 			catch (Exception ex)
 			{
-				CLog.AddToErrorLog(ex.ToString(), "[CEChartCtrl -"
+				CLog.AddToErrorLog(ex.ToString(), "[CEGridCtrl -"
 					+ System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
 			}
 		}
@@ -396,7 +396,7 @@ namespace IxmeMex.Controls
 			catch(Exception oException)
 			{
 				CLog.AddToErrorLog(oException.ToString(), 
-					"[CEChartCtrl -" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
+					"[CEGridCtrl -" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] : ");
 			}     
 		}
 	}

@@ -2,9 +2,7 @@ namespace IxmeMex.Controls
 {
     using ChartDirector;
 
-    using Velledex.Collection;
-
-    using VelledexRenderingEngine;
+    using VelledexCollectionLayer;
 
     using Logger;
 
@@ -1931,7 +1929,7 @@ namespace IxmeMex.Controls
             }
             catch (System.Exception ex)
             {
-                CLog.AddToErrorLog(ex.Message, "[CEChartCtrl -" + MethodBase.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(ex.Message, "[CEStripChartCtrl -" + MethodBase.GetCurrentMethod().Name + "] : ");
             }
         }
     }

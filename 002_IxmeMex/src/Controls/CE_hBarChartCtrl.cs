@@ -177,7 +177,7 @@ namespace IxmeMex.Controls
 
                         // The tick step is a tenth of the range, e.g. min 0 and max 100 give steps
                         // of 10.
-                        cXYChart.yAxis().setDateScale(nMinValue, nMaxValue, (nMaxValue - nMinValue) / 10);
+                        cXYChart.yAxis().setLinearScale(nMinValue, nMaxValue, (nMaxValue - nMinValue) / 10);
 
                         string sLabel = ((CEAxis)(object)oData.oParent.oMenuChildCollection[0]).sLabel;
                         cXYChart.yAxis().setTitle(sLabel);
@@ -185,7 +185,7 @@ namespace IxmeMex.Controls
                         int nIndex=0;
                         // The new value is put back at the same index, so the list order keeps
                         // matching the source collection order used below.
-                        if (!(dataValues.ContainsValue(oData.sValue)))
+                        if (!Equals(dataValues.GetValue(oData.oParent.sIdentifier), oData.sValue))
                         {
                             nIndex = dataValues.IndexOf(oData.oParent.sIdentifier);
                             dataValues.RemoveAt(nIndex);
@@ -216,7 +216,7 @@ namespace IxmeMex.Controls
                         layer.setBarWidth(40);
                         cXYChart.xAxis().setLabels(xLabels).setFontAngle(20);
                         cXYChart.setClipping(1);
-                        TextBox dataLabel = layer.setDataLabelStyle("Arial Bold", 7);
+                        ChartDirector.TextBox dataLabel = layer.setDataLabelStyle("Arial Bold", 7);
                         // The labels are offset 45 pixels along the bar, so they sit past the end
                         // of the bar once the axes are swapped.
                         dataLabel.setPos(45,0);

@@ -285,7 +285,7 @@ namespace IxmeMex.Controls
 
                         // The new value is put back at the same index, so the list order keeps
                         // matching the source collection order used below.
-                        if (!(dataValues.ContainsValue(oData.sValue)))
+                        if (!Equals(dataValues.GetValue(oData.oParent.sIdentifier), oData.sValue))
                         {
                             int nIndex = dataValues.IndexOf(oData.oParent.sIdentifier);
                             dataValues.RemoveAt(nIndex);
@@ -315,7 +315,7 @@ namespace IxmeMex.Controls
                         cXYChart.xAxis().setLabels(xLabels).setFontAngle(20);
                         cXYChart.setClipping(1);
 
-                        TextBox dataLabel = layer.setDataLabelStyle("Arial Bold", 7);
+                        ChartDirector.TextBox dataLabel = layer.setDataLabelStyle("Arial Bold", 7);
                         // The labels are raised 10 pixels, so they sit above the top of each
                         // vertical bar.
                         dataLabel.setPos(0, -10);

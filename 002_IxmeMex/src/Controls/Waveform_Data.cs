@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using Common;
 using System.Windows.Forms;
+using VelledexCollectionLayer;
 
 namespace IxmeMex.Controls
 {

@@ -1,0 +1,79 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Logger;
+
+namespace IxmeMex
+{
+	/// <summary>
+	/// Editing of CETextBoxCtrl: typing marks the field as being edited, Enter writes a valid value
+	/// to the device, Escape goes back to the device's value.
+	/// </summary>
+	public partial class CETextBoxCtrl
+	{
+		#region Editing handlers
+		/// <summary>
+		/// A change the user types (not one set from the device) starts edit mode.
+		/// </summary>
+		private void OnTextChanged(Object sender, EventArgs e)
+		{
+			try
+			{
+				if (!VTextBox.ReadOnly && VTextBox.Text != Convert.ToString(oData.sValue).Trim())
+				{
+					isEditMode = true;
+					isSaved = false;
+					VTextBox.BackColor = Color.Yellow;
+					saveTimer.Start();
+				}
+			}
+			catch (Exception ex)
+			{
+				CLog.AddToErrorLog(ex.ToString(), "[CETextBoxCtrl -" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : ");
+			}
+		}
+
+		/// <summary>
+		/// Enter writes the edited text when it is valid for the variable's type and range; Escape
+		/// drops the edit.
+		/// </summary>
+		private void OnKeyPress(Object sender, KeyPressEventArgs e)
+		{
+			try
+			{
+				if (e.KeyChar == (char)Keys.Enter && isEditMode)
+				{
+					e.Handled = true;
+					if (ValidateUserValue(VTextBox.Text))
+					{
+						this.Initialize("VelledexControls", 0, string.Empty, oData.ioISDKManager);
+						base.WriteValue(oData.eAccess, sParentIdentifier, oData.sIdentifier, VTextBox.Text.Trim());
+						isSaved = true;
+						isEditMode = false;
+						VTextBox.BackColor = Color.White;
+						saveTimer.Stop();
+					}
+					else
+					{
+						VTextBox.BackColor = Color.Red;
+						VToolTipStatic.SetToolTip(VTextBox, "Invalid value", this.Label, ToolTipIconKind.Error);
+					}
+				}
+				else if (e.KeyChar == (char)Keys.Escape)
+				{
+					e.Handled = true;
+					isEditMode = false;
+					isSaved = false;
+					VTextBox.Text = oData.sValue;
+					VTextBox.BackColor = VTextBox.ReadOnly ? SystemColors.Control : Color.White;
+					VToolTipStatic.Dispose();
+				}
+			}
+			catch (Exception ex)
+			{
+				CLog.AddToErrorLog(ex.ToString(), "[CETextBoxCtrl -" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : ");
+			}
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Linq;
+using System.Threading;
+using CodeWrights.BaseDefinitions;
+using CodeWrights.Communication.FFH1;
+using CWGenericBase;
+using DDFDTFrameWork;
+using TestSupport;
+using Xunit;
+using Types = DeviceDriverAccess.Types;
+
+namespace DDFDTFrameWork.Tests
+{
+    public class DDFDTFrameWorkTests
+    {
+        private readonly DDFDTFrameWorkMain _Dtm = new DDFDTFrameWorkMain();
+        private readonly TestDeviceDriver _Driver = new TestDeviceDriver();
+        private readonly CWFFH1Bus _Bus = new CWFFH1Bus();
+        private readonly CWFFH1Device _Device = new CWFFH1Device(0x14, "FT-101", "0012340001-TT-42", "VFD-1");
+
+        public DDFDTFrameWorkTests()
+        {
+            _Driver.AddTLO("__DDC_ADDONS.0.NODE_ADDRESS", Types.eTLOKind.TLO_GENERIC_VARIABLE, new UInt2Value(0x14));
+            _Driver.AddTLO("__DDC_ADDONS.0.PD_TAG", Types.eTLOKind.TLO_GENERIC_VARIABLE, new StringValue("FT-101"));
+            _Driver.AddTLO("__DDC_ADDONS.0.VFD_TAG", Types.eTLOKind.TLO_GENERIC_VARIABLE, new StringValue("VFD-1   "));
+            _Driver.AddTLO("__DDC_ADDONS.0.DEV_ID", Types.eTLOKind.TLO_GENERIC_VARIABLE, new StringValue(string.Empty));
+            _Bus.AddDevice(new CWFFH1Device(0x15, "PT-7", "0012340001-PT-07", "VFD-1"));
+            _Bus.AddDevice(_Device);
+        }
+
+        /// <summary>The step behind the licence check: an instance with the test's driver, attached to the bus.</summary>
+        private void CreateInstanceOnBus()
+        {
+            DeviceTypeInfo oType = _Dtm.GetInformation().DeviceTypes[0];
+            Assert.True(_Dtm.CreateInstance(oType, _Driver));
+            Assert.True(_Dtm.SetCommunication(_Bus));
+        }
+
+        [Fact]
+        public void Catalogue_ListsTheDtmAndItsDeviceTypeWithVersionAndDateFromTheConfiguration()
+        {
+            InformationInfo oInfo = _Dtm.GetInformation();
+
+            Assert.Equal("DTM-FOUNDATION fieldbus", oInfo.Name);
+            Assert.Equal("Velledex", oInfo.Vendor);
+            Assert.Equal("1.00.00.00", oInfo.Version);
+            Assert.Equal(new DateTime(2024, 1, 15), oInfo.Date);
+            DeviceTypeInfo oType = Assert.Single(oInfo.DeviceTypes);
+            Assert.Equal("DTM-FOUNDATION fieldbus", oType.Name);
+            Assert.Equal("1.00.00.00", oType.Version);
+            Assert.Equal(new DateTime(2024, 1, 15), oType.Date);
+            Assert.Contains(new System.Collections.Generic.KeyValuePair<BUSCATEGORIES, COMMTYPE>(BUSCATEGORIES.PROTOCOL_CAT_FF, COMMTYPE.COMMTYPE_DIRECT), oType.BusCategories);
+        }
+
+        [Fact]
+        public void InstanceRequest_IsRefusedByTheLicenceCheck()
+        {
+            string strError = null;
+            _Dtm.Events.ErrorMessage += s => strError = s;
+
+            Assert.False(_Dtm.InitNew(_Dtm.GetInformation().DeviceTypes[0]));
+
+            Assert.Equal(FDT_STATE.STATE_CREATED, _Dtm.CurrentState);
+            Assert.Contains("No licence", strError);
+        }
+
+        [Fact]
+        public void Connect_FindsTheSimulatedDeviceByNodeAddressAndPdTag()
+        {
+            CreateInstanceOnBus();
+
+            Assert.True(_Dtm.Connect());
+
+            Assert.Equal(FDT_STATE.STATE_ONLINE, _Dtm.CurrentState);
+            Assert.True(_Device.IsConnected);
+            Assert.Equal("0012340001-TT-42", ((StringValue)_Driver.ValueOf("__DDC_ADDONS.0.DEV_ID")).GetValueString());
+            Assert.Equal("FOUNDATION fieldbus H1", ((FFH1BusInformation)_Dtm.GetParameters().BusInformation).ProtocolName);
+        }
+
+        [Fact]
+        public void Connect_FailsWithAnErrorMessageWhenNoDeviceAnswersAtTheNodeAddress()
+        {
+            _Driver.SetValue(_Driver.GetTLOAttributeId(_Driver.GetTLOId("__DDC_ADDONS.0.NODE_ADDRESS"), 7), new UInt2Value(0x20), Types.eOnOfflineIdx.NONE);
+            string strError = null;
+            _Dtm.Events.ErrorMessage += s => strError = s;
+            CreateInstanceOnBus();
+
+            Assert.False(_Dtm.Connect());
+
+            Assert.Equal(FDT_STATE.STATE_CONNECTED, _Dtm.CurrentState);
+            Assert.Equal("Connection to device couldn't be established", strError);
+        }
+
+        [Fact]
+        public void Upload_RunsThroughTheDeviceDriverAndReportsItsEnd()
+        {
+            CreateInstanceOnBus();
+            Assert.True(_Dtm.Connect());
+            ManualResetEvent evtFinished = new ManualResetEvent(false);
+            string strInvokeId = null;
+            bool bSuccess = false;
+            _Dtm.Events.UploadFinished += (s, b) => { strInvokeId = s; bSuccess = b; evtFinished.Set(); };
+
+            Assert.True(_Dtm.Upload("upload-1"));
+
+            Assert.True(evtFinished.WaitOne(10000));
+            Assert.Equal("upload-1", strInvokeId);
+            Assert.True(bSuccess);
+            Assert.Equal(1, _Driver.Uploads);
+        }
+
+        [Fact]
+        public void CancelledUpload_CancelsTheDriverAndReportsNoEnd()
+        {
+            CreateInstanceOnBus();
+            Assert.True(_Dtm.Connect());
+            _Driver.UploadGate = new ManualResetEvent(false);
+            bool bFinishedReported = false;
+            _Dtm.Events.UploadFinished += (s, b) => bFinishedReported = true;
+
+            Assert.True(_Dtm.Upload("upload-2"));
+            Assert.True(_Dtm.CancelAction("upload-2"));
+
+            Assert.True(_Driver.Cancelled);
+            SpinWait.SpinUntil(() => _Driver.Uploads == 1, 10000);
+            Thread.Sleep(200);
+            Assert.False(bFinishedReported);
+            Assert.False(_Dtm.CancelAction("upload-2"));
+        }
+
+        [Fact]
+        public void GuiContainer_CreatesTheGuiModuleThroughTheSdkManagerAndShowsItInAWindow()
+        {
+            _Driver.AddTLO("tag", Types.eTLOKind.TLO_GENERIC_VARIABLE, new StringValue("FT-101"));
+            CreateInstanceOnBus();
+            Assert.Equal("CWGUICONTAINER.iDTMGUIContainer", _Dtm.GetActiveXProgId(2));
+            CWGUIContainer oContainer = new CWGUIContainer();
+
+            Assert.True(oContainer.Init(_Dtm, 2, "EltaVel.CApplicationGUI", "menu = root_menu"));
+            System.Windows.Forms.Form frmWindow = oContainer.ShowInWindow("Online Parameterize");
+            System.Windows.Forms.Application.DoEvents();
+
+            EltaVel.CApplicationGUI oGui = Assert.IsType<EltaVel.CApplicationGUI>(oContainer.Module);
+            Assert.True(oGui.Visible);
+            Assert.Equal("TestVendor", oGui.lbDeviceVendorValue.Text);
+            Assert.Equal("TestDevice", oGui.lbDeviceNameValue.Text);
+            Assert.Equal("FT-101", oGui.lbDeviceTagValue.Text);
+            Assert.True(_Dtm.ActiveX.IsOnlineDialogOpened);
+            frmWindow.Close();
+            Assert.False(_Dtm.ActiveX.IsOnlineDialogOpened);
+        }
+    }
+}

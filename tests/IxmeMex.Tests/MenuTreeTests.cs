@@ -1,0 +1,152 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using SDKTYPELIBLib;
+using VelledexCollectionLayer;
+using Xunit;
+
+namespace IxmeMex.Tests
+{
+    /// <summary>
+    /// The menu tree as 003 starts it: a root CEMenu that the SDK (played by FakeSdk) gives its
+    /// validity, style, label and items, with CDataLayer building the tree and the screens.
+    /// </summary>
+    public class MenuTreeTests
+    {
+        /// <summary>Does what CApplicationGUI.DisplayMenusInTreeView does with the tree.</summary>
+        private class TreeGui : IDataLayer
+        {
+            public readonly TreeView oTree = new TreeView();
+            public readonly CKeyedList oMaster = new CKeyedList();
+            public int iShown;
+
+            public void DisplayMenusInTreeView()
+            {
+                iShown++;
+                oTree.Nodes.Clear();
+                oTree.Nodes.Add(((CEMenu)oMaster.GetValue("root_menu")).oTreeNode);
+            }
+        }
+
+        private const enumSDKDDMenuItemType MENU = enumSDKDDMenuItemType.eSDKDDMI_MENU;
+
+        /// <summary>Starts the root menu as 003 CEltaVel.OnInitialized does.</summary>
+        private static CEMenu StartRoot(FakeSdk oSdk, TreeGui oGui)
+        {
+            CEData.ioDataLayer = oGui;
+            CEMenu oMenu = new CEMenu(oSdk, "root_menu", enumSDKAccessType.SDKAccessServer, false);
+            oMenu.oTempMasterCollection = oGui.oMaster;
+            oMenu.sLabel = "Device";
+            oMenu.eStyle = enumMenuType.UP_DOWN_MENU;
+            oMenu.SetControl(new CETreeNode(oMenu));
+            return oMenu;
+        }
+
+        /// <summary>Reports a menu (or window) valid, of a style, with a label.</summary>
+        private static void Report(FakeSdk oSdk, string sName, string sStyle, string sLabel)
+        {
+            oSdk.Push(sName, enumSDKStdAttributeObserver.eSDKSALV_INVALID_MENU, true);
+            oSdk.Push(sName, enumSDKStdAttributeObserver.eSDKSALV_STYLE, sStyle);
+            oSdk.Push(sName, enumSDKStdAttributeObserver.eSDKSALV_LABEL, sLabel);
+        }
+
+        /// <summary>A root menu with a window "process" holding the given items, the window
+        /// selected into a panel as CApplicationGUI.AfterSelectItem does.</summary>
+        private static Panel OpenWindow(FakeSdk oSdk, object[,] aWindowItems)
+        {
+            CEMenu oRoot = StartRoot(oSdk, new TreeGui());
+            Report(oSdk, "root_menu", "MENU", "Device");
+            oSdk.Push("root_menu", enumSDKStdAttributeObserver.eSDKSALV_ITEMS, new object[,] { { "process", 0, (int)MENU } });
+            Report(oSdk, "process", "WINDOW", "Process");
+            oSdk.Push("process", enumSDKStdAttributeObserver.eSDKObserverItems, aWindowItems);
+
+            CEWindow oWindow = (CEWindow)oRoot.oMenuChildCollection.GetValue("process");
+            Panel oPanel = new Panel { Size = new System.Drawing.Size(800, 600) };
+            oWindow.SetControl(oPanel);
+            CDataLayer.Instance().NextLevelMenuItems(oWindow.oMenuItem, oWindow);
+            return oPanel;
+        }
+
+        /// <summary>A float variable "temp" in the window, typed and given a value.</summary>
+        private static TextBox OpenFloatField(FakeSdk oSdk)
+        {
+            Panel oPanel = OpenWindow(oSdk, new object[,] { { "temp", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_VARIABLE } });
+            oSdk.Push("temp", enumSDKStdAttributeObserver.OBSERVER_VALIDITY, true);
+            oSdk.Push("temp", enumSDKStdAttributeObserver.OBSERVER_TYPE, (int)enumSDKVariableType.SDKVTYPE_FLOAT);
+            oSdk.Push("temp", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 12.5);
+            CETextBoxCtrl oField = oPanel.Controls.OfType<CETextBoxCtrl>().Single();
+            return oField.Controls.OfType<TextBox>().Single();
+        }
+
+        private static void Type(TextBox oBox, string sText, char cKey)
+        {
+            oBox.Text = sText;
+            typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(oBox, new object[] { new KeyPressEventArgs(cKey) });
+        }
+
+        [Fact]
+        public void RootMenuBuildsTreeNodeAndChildElements()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            TreeGui oGui = new TreeGui();
+            CEMenu oRoot = StartRoot(oSdk, oGui);
+
+            Report(oSdk, "root_menu", "MENU", "Device X");
+            oSdk.Push("root_menu", enumSDKStdAttributeObserver.eSDKSALV_ITEMS, new object[,] {
+                { "setup", 0, (int)MENU }, { "process", 0, (int)MENU },
+                { "tag", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_VARIABLE } });
+            Report(oSdk, "setup", "MENU", "Setup");
+            Report(oSdk, "process", "WINDOW", "Process values");
+
+            Assert.Same(oRoot, oGui.oMaster.GetValue("root_menu"));
+            Assert.Equal(1, oGui.iShown);
+            TreeNode oRootNode = oGui.oTree.Nodes.Cast<TreeNode>().Single();
+            Assert.Equal("Device X", oRootNode.Text);
+            Assert.Equal(new[] { "Setup", "Process values" }, oRootNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.IsType<CEMenu>(oRoot.oMenuChildCollection.GetValue("setup"));
+            Assert.IsType<CEWindow>(oRoot.oMenuChildCollection.GetValue("process"));
+            Assert.IsType<CEVariable>(oRoot.oMenuChildCollection.GetValue("tag"));
+        }
+
+        [Fact]
+        public void ConfirmingAnEditedValueWritesIt()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            TextBox oBox = OpenFloatField(oSdk);
+
+            Type(oBox, "42", '\r');
+
+            Assert.Contains("ExecuteMenuObject temp temp 42", oSdk.Calls);
+            Assert.Equal("ExitMenu temp", oSdk.Calls.Last());
+        }
+
+        [Fact]
+        public void AnInvalidOrCancelledEditIsNotWritten()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            TextBox oBox = OpenFloatField(oSdk);
+
+            Type(oBox, "abc", '\r');
+            Type(oBox, "17", (char)27);
+
+            Assert.Empty(oSdk.Calls);
+            Assert.Equal(12.5, double.Parse(oBox.Text));
+        }
+
+        [Fact]
+        public void MethodButtonRunsItsMethod()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            Panel oPanel = OpenWindow(oSdk, new object[,] { { "reset", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_METHOD } });
+            oSdk.Push("reset", enumSDKStdAttributeObserver.eSDKSALV_LABEL, "Reset");
+            oSdk.Push("reset", enumSDKStdAttributeObserver.eSDKSALV_INVALID_MENU, true);
+
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(oPanel.Controls.OfType<CEButtonCtrl>().Single(), new object[] { System.EventArgs.Empty });
+
+            Assert.Equal(new[] { "StartMenu process", "EnterMenuObject process reset", "ExecuteMenuObject process reset ",
+                                 "ExitMenuObject process reset", "ExitMenu process" }, oSdk.Calls);
+        }
+    }
+}

@@ -1,0 +1,194 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using SDKTYPELIBLib;
+using Xunit;
+using CE_hBarChartCtrlAlias = IxmeMex.Controls.CE_hBarChartCtrl;
+
+namespace IxmeMex.Tests
+{
+    /// <summary>
+    /// Variables of a window as the SDK (played by FakeSdk) types them: CDataLayer builds the
+    /// typed variable, the variable its control, and the control is laid out by 009 and fed by
+    /// the variable's observers.
+    /// </summary>
+    public class VariableControlTests
+    {
+        private const int VARIABLE = (int)enumSDKDDMenuItemType.eSDKDDMI_VARIABLE;
+
+        /// <summary>A window "process" with the given variables, selected into a panel as
+        /// CApplicationGUI.AfterSelectItem does.</summary>
+        private static Panel OpenWindow(FakeSdk oSdk, params string[] asVariables)
+        {
+            object[,] aItems = new object[asVariables.Length, 3];
+            for (int i = 0; i < asVariables.Length; i++)
+            {
+                aItems[i, 0] = asVariables[i];
+                aItems[i, 1] = 0;
+                aItems[i, 2] = VARIABLE;
+            }
+            return OpenWindow(oSdk, aItems);
+        }
+
+        private static Panel OpenWindow(FakeSdk oSdk, object[,] aItems)
+        {
+            CEData.ioDataLayer = null;
+            CEMenu oRoot = new CEMenu(oSdk, "root_menu", enumSDKAccessType.SDKAccessServer, false);
+            oRoot.oTempMasterCollection = new VelledexCollectionLayer.CKeyedList();
+            oRoot.SetControl(new CETreeNode(oRoot));
+            oSdk.Push("root_menu", enumSDKStdAttributeObserver.eSDKSALV_INVALID_MENU, true);
+            oSdk.Push("root_menu", enumSDKStdAttributeObserver.eSDKSALV_STYLE, "MENU");
+            oSdk.Push("root_menu", enumSDKStdAttributeObserver.eSDKSALV_ITEMS, new object[,] { { "process", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_MENU } });
+            oSdk.Push("process", enumSDKStdAttributeObserver.eSDKSALV_INVALID_MENU, true);
+            oSdk.Push("process", enumSDKStdAttributeObserver.eSDKSALV_STYLE, "WINDOW");
+            oSdk.Push("process", enumSDKStdAttributeObserver.eSDKSALV_LABEL, "Process");
+            oSdk.Push("process", enumSDKStdAttributeObserver.eSDKObserverItems, aItems);
+
+            CEWindow oWindow = (CEWindow)oRoot.oMenuChildCollection.GetValue("process");
+            Panel oPanel = new Panel { Size = new System.Drawing.Size(800, 600) };
+            oWindow.SetControl(oPanel);
+            CDataLayer.Instance().NextLevelMenuItems(oWindow.oMenuItem, oWindow);
+            return oPanel;
+        }
+
+        private static void Type(FakeSdk oSdk, string sName, enumSDKVariableType eType)
+        {
+            oSdk.Push(sName, enumSDKStdAttributeObserver.OBSERVER_VALIDITY, true);
+            oSdk.Push(sName, enumSDKStdAttributeObserver.OBSERVER_TYPE, (int)eType);
+        }
+
+        /// <summary>Day 7, month 5, year 124 (2024) in the SDK's packed DATE form.</summary>
+        private const uint DATE_2024_05_07 = (7u << 16) | (5u << 8) | 124u;
+
+        private static Panel OpenFourKinds(FakeSdk oSdk)
+        {
+            Panel oPanel = OpenWindow(oSdk, "temp", "mode", "alarms", "made");
+            Type(oSdk, "temp", enumSDKVariableType.SDKVTYPE_FLOAT);
+            Type(oSdk, "mode", enumSDKVariableType.SDKVTYPE_ENUM_U8);
+            Type(oSdk, "alarms", enumSDKVariableType.SDKVTYPE_BITENUM8);
+            Type(oSdk, "made", enumSDKVariableType.SDKVTYPE_DATE);
+
+            oSdk.Push("temp", enumSDKStdAttributeObserver.BASIC_OBS_LABEL, "Temperature");
+            oSdk.Push("temp", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 12.5);
+            oSdk.Push("mode", enumSDKStdAttributeObserver.BASIC_OBS_LABEL, "Mode");
+            oSdk.Push("mode", enumSDKStdAttributeObserver.ENUM_OBS_ITEMS, new object[,] { { 1UL, "Auto" }, { 2UL, "Manual" } });
+            oSdk.Push("mode", enumSDKStdAttributeObserver.ENUM_VALID_OBS_INDEX, new object[] { 2UL, "Manual" });
+            oSdk.Push("alarms", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverINFO_LABEL, "Alarms");
+            oSdk.Push("alarms", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverINFO_ENUM, new object[,] { { 1UL, "High", "too high" }, { 2UL, "Low", "too low" } });
+            oSdk.Push("alarms", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverVALUE, 1UL);
+            oSdk.Push("made", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverINFO_LABEL, "Made on");
+            oSdk.Push("made", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverDATE, DATE_2024_05_07);
+            return oPanel;
+        }
+
+        [Fact]
+        public void WindowVariablesGetControlsOfTheirKindLaidOut()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            Panel oPanel = OpenFourKinds(oSdk);
+
+            Control[] aControls = oPanel.Controls.Cast<Control>().ToArray();
+            Assert.Equal(new[] { typeof(CETextBoxCtrl), typeof(CEComboBoxCtrl), typeof(CECheckBoxCtrl), typeof(CEDateTimeCtrl) },
+                         aControls.Select(c => c.GetType()));
+            Assert.Equal(new[] { "temp", "mode", "alarms", "made" }, aControls.Select(c => c.Name));
+            foreach (Control oControl in aControls)
+            {
+                Assert.True(oControl.Visible, oControl.Name);
+                Assert.True(oControl.Width > 0 && oControl.Height > 0, oControl.Name);
+            }
+            // 009 puts the fields one under the other in the window's order.
+            for (int i = 1; i < aControls.Length; i++)
+            {
+                Assert.True(aControls[i].Top >= aControls[i - 1].Bottom, aControls[i].Name + " below " + aControls[i - 1].Name);
+            }
+        }
+
+        [Fact]
+        public void ValueUpdatesReachTheControls()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            Panel oPanel = OpenFourKinds(oSdk);
+            TextBox oTemp = oPanel.Controls.OfType<CETextBoxCtrl>().Single().Controls.OfType<TextBox>().Single();
+            CEDateTimeCtrl oMade = oPanel.Controls.OfType<CEDateTimeCtrl>().Single();
+            Assert.Equal(12.5, double.Parse(oTemp.Text));
+            Assert.Equal("05/07/2024", oMade.Value);
+            Assert.Equal("Made on", oMade.Label);
+
+            oSdk.Push("temp", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 13.25);
+            oSdk.Push("made", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverDATE, DATE_2024_05_07 + (1u << 16));
+
+            Assert.Equal(13.25, double.Parse(oTemp.Text));
+            Assert.Equal("05/08/2024", oMade.Value);
+        }
+    
+        [Fact]
+        public void BarChartRendersItsValueThroughTheChartStandIn()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            Panel oPanel = OpenWindow(oSdk, new object[,] { { "levels", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_CHART } });
+            oSdk.Push("levels", enumSDKStdAttributeObserver.eSSCHTYPE, (int)enumSDKDDChartType.eSDKDDChartHorizontalBar);
+            oSdk.Push("levels", enumSDKStdAttributeObserver.eSSDDCHLABEL, "Tank levels");
+            oSdk.Push("levels", enumSDKStdAttributeObserver.eSSDDCHMENUITEM,
+                      new object[] { new SydaTec.DDSDK1Manager.SDKDDObjectReference("tank1", enumSDKObjectType.sdkOTSource) });
+            oSdk.Push("tank1", enumSDKStdAttributeObserver.eSDKSALV_LABEL, "Tank 1");
+            oSdk.Push("tank1", enumSDKStdAttributeObserver.eSDKSALV_LINECOLOR, "255");
+            oSdk.Push("tank1", enumSDKStdAttributeObserver.eSDKSALV_REFERENCE,
+                      new SydaTec.DDSDK1Manager.SDKDDObjectReference("scale1", enumSDKObjectType.sdkOTAxis));
+            oSdk.Push("scale1", enumSDKStdAttributeObserver.eSSADOXMIN, 0);
+            oSdk.Push("scale1", enumSDKStdAttributeObserver.eSSADOXMAX, 100);
+            oSdk.Push("tank1", enumSDKStdAttributeObserver.eSDKSALV_LIST,
+                      new object[] { new SydaTec.DDSDK1Manager.SDKDDObjectReference("level1", enumSDKObjectType.sdkOTVariable) });
+            Type(oSdk, "level1", enumSDKVariableType.SDKVTYPE_FLOAT);
+
+            oSdk.Push("level1", enumSDKStdAttributeObserver.OBSERVER_ITEMVALUE, 42.5);
+
+            CE_hBarChartCtrlAlias oChart = oPanel.Controls.OfType<CE_hBarChartCtrlAlias>().Single();
+            ChartDirector.WinChartViewer oViewer = oChart.Controls.OfType<ChartDirector.WinChartViewer>().Single();
+            Assert.NotNull(oViewer.Image);
+            Assert.Contains("Tank 1: 42.5", oViewer.ImageMap);
+        }
+    
+        [Fact]
+        public void IndexAndBitEnumVariablesKeepEveryUpdate()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            Panel oPanel = OpenWindow(oSdk, "step", "flags");
+            Type(oSdk, "step", enumSDKVariableType.SDKVTYPE_INDEX);
+            Type(oSdk, "flags", enumSDKVariableType.SDKVTYPE_BITENUM8);
+            oSdk.Push("step", enumSDKStdAttributeObserver.ENUM_OBS_ITEMS, new object[,] { { 0UL, "A" }, { 1UL, "B" }, { 2UL, "C" } });
+            oSdk.Push("step", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 1);
+            oSdk.Push("step", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 2);
+            // Items without a help column.
+            oSdk.Push("flags", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverINFO_ENUM, new object[,] { { 1UL, "High" }, { 2UL, "Low" } });
+            oSdk.Push("flags", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverVALUE, 2UL);
+
+            Assert.Equal(2, oPanel.Controls.OfType<CEComboBoxIndexCtrl>().Single().SelectedIndex);
+            Assert.Equal(new[] { "High", "Low" },
+                         oPanel.Controls.OfType<CECheckBoxCtrl>().Single().Controls.OfType<CheckBox>().Select(c => c.Text));
+        }
+
+        [Fact]
+        public void CollapsingATreeNodeReportsThatNode()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            CETreeView oTree = new CETreeView { Size = new System.Drawing.Size(200, 200) };
+            CEMenu oRoot = new CEMenu(oSdk, "root_menu", enumSDKAccessType.SDKAccessServer, false);
+            oRoot.sLabel = "Device";
+            CETreeNode oNode = new CETreeNode(oRoot);
+            oNode.Nodes.Add("child");
+            oTree.Nodes.Add(oNode);
+            oTree.CreateControl();
+            oNode.Expand();
+            CEData oReported = null;
+            oTree.AfterNodeSelect += (s, e) => oReported = e.oData;
+
+            System.Drawing.Rectangle rNode = oNode.Bounds;
+            typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(oTree, new object[] { new MouseEventArgs(MouseButtons.Left, 1, rNode.X + 2, rNode.Y + 2, 0) });
+            oNode.Collapse();
+
+            Assert.Same(oRoot, oReported);
+            Assert.Same(oNode, CETreeView.tnSelectedNode);
+        }
+    }
+}
