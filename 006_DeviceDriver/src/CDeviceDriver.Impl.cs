@@ -99,6 +99,7 @@ namespace DeviceDriver
             _OnlineInitialisationCompleteEvent = new ManualResetEvent(false);
             _OfflineInitialisationCompleteEvent = new ManualResetEvent(false);
             _AllBlockReadWriteQueueEmptyEvent = new AutoResetEvent(false);
+            _progressBarOnInitialization = !"false".Equals(_Configuration.GetString("progress-on-init"), StringComparison.OrdinalIgnoreCase);
             _DDSDeviceHandleOnline = -1;
             _DDSDeviceHandleOffline = -1;
             _DDLibReaderFileSystem = new CDDLibReaderFileSystem(strDDLibraryPath);
@@ -163,6 +164,7 @@ namespace DeviceDriver
                 path.__dtor();
             }
             InitializeZippedLibSupport(libraryPath);
+            Module.RegisterCallbackDispatcher(_OFCInterpreter);
         }
 
         private uint GetUpdateTime(string strKey, uint defaultTime)
@@ -270,6 +272,8 @@ namespace DeviceDriver
             {
                 _FFCommunication = new CFFCommunication(commServer, _Configuration.GetString("communication-log"));
             }
+            // Replies cached during an earlier connection's initialisation must not answer this one.
+            _FFCommunication.ClearReadCache();
             _FFCommunication.Start();
             _ConnectionState.IsConnected = true;
             _FFDeviceInitialisation = new CFFDeviceInitialisation(this);

@@ -80,7 +80,7 @@ namespace DeviceDriver
 
         public override string ToString()
         {
-            return string.Format("Host Parameter \"{0}\" (TLO-Id: {1}", _strTLOName, _TLOId);
+            return string.Format("Host Parameter \"{0}\" (TLO-Id: {1})", _strTLOName, _TLOId);
         }
     }
 }

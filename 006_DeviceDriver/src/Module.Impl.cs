@@ -1,4 +1,7 @@
+using System;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using DeviceDriver;
 using System.Security;
 
 /// <summary>
@@ -27,4 +30,17 @@ internal partial class Module
     /// <summary>Native constructor of FFErrorState.</summary>
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern FFErrorState* ala(FFErrorState* errorState);
+
+    /// <summary>
+    /// Hands the communications and method UI delegators to the DD services as their providers
+    /// and makes the callback dispatcher the target of the DDS built-in delegator's handle (which
+    /// its constructor leaves empty).
+    /// </summary>
+    public unsafe static void RegisterCallbackDispatcher(OFC_DDSWrapper* wrapper)
+    {
+        DDSWrapperSetCommunicationsProvider(wrapper, (OFC_CommunicationsProvider*)GetCommunicationsProviderDelegator());
+        DDSWrapperSetMethodUIProvider(wrapper, (OFC_MethodUIProvider*)GetMethodUIProviderDelegator());
+        GCHandle handle = (GCHandle)new IntPtr(*(int*)GetDDSBuiltinDelegator());
+        handle.Target = CCallbackDispatcher.getInstance();
+    }
 }

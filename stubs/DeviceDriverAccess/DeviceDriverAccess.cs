@@ -79,7 +79,6 @@ namespace DeviceDriverAccess.Types
         OFFLINE = 1,
         kOffline = OFFLINE,
         eOffline = OFFLINE,
-        OFF_LINE_IDX = OFFLINE,
         /// <summary>No side chosen: host values that are stored once for both sides.</summary>
         NONE = 2
     }
@@ -88,7 +87,6 @@ namespace DeviceDriverAccess.Types
     public enum tAttributeFlags
     {
         kValid = 0x01,
-        eAttrFlag_Valid = kValid,
         eAttrFlag_NoCheck = 0x02
     }
 
@@ -100,13 +98,8 @@ namespace DeviceDriverAccess.Types
         kDisplay = 0x00000004,
         kQuery = 0x00000008,
         kReadOnly = 0x00000010,
-        kChanged = 0x00000040,
-        kNotRead = 0x00000080,
-        kOfflineRead = 0x00000100,
         kRefreshPending = 0x00000400,
-        kInsecure = 0x00000800,
         kInvalidValue = 0x00008000,
-        kDynamic = 0x00010000,
         kLocal = 0x00080000,
         RECONCILE = 0x00100000
     }
@@ -115,7 +108,6 @@ namespace DeviceDriverAccess.Types
     {
         TLO_UNKNOWN = 0,
         kStaticAttribute = 1,
-        TLO_STATIC_ATTRIBUTE = kStaticAttribute,
         TLO_GENERIC_VARIABLE = 2,
         TLO_ENUMERATED_VARIABLE = 3,
         TLO_VARIABLE_LIST = 4,
@@ -150,7 +142,7 @@ namespace DeviceDriverAccess.Types
 
     public enum eNamedSize { XX_SMALL, X_SMALL, SMALL, MEDIUM, LARGE, X_LARGE, XX_LARGE }
 
-    public enum eMenuItemQualifier { NONE = 0, READ_ONLY = 1, DISPLAY_VALUE = 2, REVIEW = 4, NO_LABEL = 8, NO_UNIT = 16, INLINE = 32 }
+    public enum eMenuItemQualifier { NONE = 0 }
 
     public enum eHandling { READ_AND_WRITE, READ_ONLY, WRITE_ONLY, EDD_ACCESS_RESTRICTED }
 
