@@ -229,6 +229,7 @@ namespace IxmeMex
 
             AfterExpand += TreeViewAfterExpand;
 
+            MouseDown += TreeViewMouseDown;
             SetStyle(ControlStyles.DoubleBuffer, true);
             SetStyle(ControlStyles.ResizeRedraw, true);
             ResumeLayout(false);

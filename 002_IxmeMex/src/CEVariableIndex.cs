@@ -273,7 +273,6 @@ namespace IxmeMex
                         default:
                             break;
                     }
-                    ClearIndividualObserver(iObserver);
                 }
             }
             catch (Exception ex)

@@ -901,7 +901,7 @@ namespace MethodGUI
 
             // When Next is hidden while a menu is being displayed, the whole form hides instead
             // and Next is made visible again for the next step.
-            if (this.buttonMethod.Visible == false)
+            if ((iNewValue & 16) == 0)
             {
                 if (Global.isMenuDisplay == true)
                 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 using SDKTYPELIBLib;
 using Xunit;
-using CE_hBarChartCtrlAlias = IxmeMex.Controls.CE_hBarChartCtrl;
 
 namespace IxmeMex.Tests
 {
@@ -110,23 +109,27 @@ namespace IxmeMex.Tests
             Panel oPanel = OpenFourKinds(oSdk);
             TextBox oTemp = oPanel.Controls.OfType<CETextBoxCtrl>().Single().Controls.OfType<TextBox>().Single();
             CEDateTimeCtrl oMade = oPanel.Controls.OfType<CEDateTimeCtrl>().Single();
+            CEComboBoxCtrl oMode = oPanel.Controls.OfType<CEComboBoxCtrl>().Single();
             Assert.Equal(12.5, double.Parse(oTemp.Text));
+            Assert.Equal(1, oMode.SelectedIndex);
             Assert.Equal("05/07/2024", oMade.Value);
             Assert.Equal("Made on", oMade.Label);
 
             oSdk.Push("temp", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 13.25);
             oSdk.Push("made", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverDATE, DATE_2024_05_07 + (1u << 16));
+            oSdk.Push("mode", enumSDKStdAttributeObserver.ENUM_VALID_OBS_INDEX, new object[] { 1UL, "Auto" });
 
             Assert.Equal(13.25, double.Parse(oTemp.Text));
             Assert.Equal("05/08/2024", oMade.Value);
+            Assert.Equal(0, oMode.SelectedIndex);
         }
     
-        [Fact]
-        public void BarChartRendersItsValueThroughTheChartStandIn()
+        /// <summary>A chart "levels" of the given type in the window with one source "tank1" (scale
+        /// 0..100) showing the float variable "level1".</summary>
+        private static Panel OpenChart(FakeSdk oSdk, enumSDKDDChartType eChartType)
         {
-            FakeSdk oSdk = new FakeSdk();
             Panel oPanel = OpenWindow(oSdk, new object[,] { { "levels", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_CHART } });
-            oSdk.Push("levels", enumSDKStdAttributeObserver.eSSCHTYPE, (int)enumSDKDDChartType.eSDKDDChartHorizontalBar);
+            oSdk.Push("levels", enumSDKStdAttributeObserver.eSSCHTYPE, (int)eChartType);
             oSdk.Push("levels", enumSDKStdAttributeObserver.eSSDDCHLABEL, "Tank levels");
             oSdk.Push("levels", enumSDKStdAttributeObserver.eSSDDCHMENUITEM,
                       new object[] { new SydaTec.DDSDK1Manager.SDKDDObjectReference("tank1", enumSDKObjectType.sdkOTSource) });
@@ -139,15 +142,43 @@ namespace IxmeMex.Tests
             oSdk.Push("tank1", enumSDKStdAttributeObserver.eSDKSALV_LIST,
                       new object[] { new SydaTec.DDSDK1Manager.SDKDDObjectReference("level1", enumSDKObjectType.sdkOTVariable) });
             Type(oSdk, "level1", enumSDKVariableType.SDKVTYPE_FLOAT);
+            return oPanel;
+        }
+
+        [Fact]
+        public void BarChartRendersItsValueThroughTheChartStandIn()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            Panel oPanel = OpenChart(oSdk, enumSDKDDChartType.eSDKDDChartHorizontalBar);
 
             oSdk.Push("level1", enumSDKStdAttributeObserver.OBSERVER_ITEMVALUE, 42.5);
 
-            CE_hBarChartCtrlAlias oChart = oPanel.Controls.OfType<CE_hBarChartCtrlAlias>().Single();
+            Control oChart = oPanel.Controls.OfType<IxmeMex.Controls.CE_hBarChartCtrl>().Single();
             ChartDirector.WinChartViewer oViewer = oChart.Controls.OfType<ChartDirector.WinChartViewer>().Single();
             Assert.NotNull(oViewer.Image);
             Assert.Contains("Tank 1: 42.5", oViewer.ImageMap);
         }
-    
+
+        [Fact]
+        public void StripChartSamplesItsValueOnEachTimerTick()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            Panel oPanel = OpenChart(oSdk, enumSDKDDChartType.eSDKDDChartStrip);
+            IxmeMex.Controls.CEStripChartCtrl oChart = oPanel.Controls.OfType<IxmeMex.Controls.CEStripChartCtrl>().Single();
+            Assert.False(oChart.stripChartTimer.Enabled);
+
+            oSdk.Push("level1", enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_RAW_VALUE, 42.5);
+            Assert.True(oChart.stripChartTimer.Enabled);
+            oChart.stripChartTimer_Tick(null, EventArgs.Empty);
+            oSdk.Push("level1", enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_RAW_VALUE, 43.0);
+            oChart.stripChartTimer_Tick(null, EventArgs.Empty);
+
+            string sMap = oChart.Controls.OfType<ChartDirector.WinChartViewer>().Single().ImageMap;
+            Assert.Equal(new[] { "42.5", "43" }, System.Text.RegularExpressions.Regex.Matches(sMap, "title='   ([^ ]*) '")
+                                                     .Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
+            oChart.stripChartTimer.Stop();
+        }
+
         [Fact]
         public void IndexAndBitEnumVariablesKeepEveryUpdate()
         {

@@ -35,7 +35,8 @@ namespace MethodGUI.Tests
         [Fact]
         public void RunningMethodShowsDialog_NextAndCancelWrite_FinishedHidesIt()
         {
-            System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener("/tmp/hgui/trace.txt")); System.Diagnostics.Trace.AutoFlush = true;
+            // The test thread plays the GUI thread: its jobs run there, as under Application.Run.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             FakeSdk oSdk = new FakeSdk();
             MethodGUIBO oBO = new MethodGUIBO();
             IXPSDKModule oModule = (IXPSDKModule)oBO.GetSDKModuleInterface();
@@ -57,6 +58,9 @@ namespace MethodGUI.Tests
             Assert.Equal("Apply zero trim?", Field<Label>(oDialog, "labelPromptMessage").Text);
             Assert.Equal(new object[] { "Yes", "No" }, oChoices.Items.Cast<object>().ToArray());
 
+            Assert.True(Field<Button>(oDialog, "buttonMethod").Visible);
+            Assert.True(oChoices.Visible);
+
             oChoices.SelectedIndex = 1;
             Field<Button>(oDialog, "buttonMethod").PerformClick();
             WaitUntil(() => oSdk.WritesSoFar().Contains(Addon + "DIALOGBUTTON1_ENUM=2"), "Next");
@@ -67,8 +71,7 @@ namespace MethodGUI.Tests
 
             oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.FINISHED);
             WaitUntil(() => !oDialog.Visible, "the dialog to hide");
-            System.Threading.Thread.Sleep(1000); Assert.Equal("", string.Join("|", oSdk.WritesSoFar()));
-            WaitUntil(() => oSdk.WritesSoFar().Last() == Addon + "GUISTATUS_ENUM=1", "status NoMethodRunning again");
+                        WaitUntil(() => oSdk.WritesSoFar().Last() == Addon + "GUISTATUS_ENUM=1", "status NoMethodRunning again");
             oModule.ReleaseModule();
         }
     }
