@@ -79,6 +79,8 @@ namespace SydaTec.DDSDK1Manager
         private const string _cstrModule = "[DDSDKManager - ";
         /// <summary>The SDK module that shows the dialogs of running DD methods.</summary>
         private const string _cstrMethodModuleId = "MethodGUI.MethodGUIBO";
+        /// <summary>The module id of the instance's device driver.</summary>
+        private const string _cstrDeviceDriverModuleId = "DeviceDriver";
         #endregion
 
         #region Variables
@@ -158,6 +160,11 @@ namespace SydaTec.DDSDK1Manager
         private void OnDtmStateChanged(FDT_STATE enOldState, FDT_STATE enNewState)
         {
             enumSDKConnectionState enState;
+            if (enNewState == FDT_STATE.STATE_INITIALIZED && enOldState == FDT_STATE.STATE_CREATED)
+            {
+                InitializeDeviceDriverModule();
+                return;
+            }
             if (enNewState == FDT_STATE.STATE_ONLINE)
                 enState = enumSDKConnectionState.SDK_CONNSTATE_READY;
             else if (enOldState == FDT_STATE.STATE_ONLINE)
@@ -167,6 +174,17 @@ namespace SydaTec.DDSDK1Manager
             foreach (CModuleEntry oEntry in ModuleEntries())
             {
                 oEntry._HandOver.ConnectionStateChange(enState);
+            }
+        }
+
+        /// <summary>The new instance's device driver is an SDK module too: it gets this manager
+        /// for user interaction, audit trail and the communication object.</summary>
+        private void InitializeDeviceDriverModule()
+        {
+            global::DeviceDriver.CDeviceDriver oDriver = DeviceDriver as global::DeviceDriver.CDeviceDriver;
+            if (oDriver != null)
+            {
+                oDriver.InitializeModule(this, _cstrDeviceDriverModuleId, string.Empty);
             }
         }
         #endregion
@@ -187,6 +205,7 @@ namespace SydaTec.DDSDK1Manager
                 case enumSDKStdAttributeObserver.eSDKObserverUnit:
                     return (short)Types.eAttributeIndex.kUnit;
                 case enumSDKStdAttributeObserver.eSDKObserverValue:
+                case enumSDKStdAttributeObserver.eSDKSALV_ITEMS:    // a menu's items are its value
                     return (short)Types.eAttributeIndex.kValue;
                 case enumSDKStdAttributeObserver.eSDKObserverErrorInformation:
                     return (short)Types.eAttributeIndex.kErrorInfo;

@@ -159,6 +159,12 @@ namespace CWGenericBase
             return Functions.GetFunctionEntry(iFunctionId) != null;
         }
 
+        /// <summary>The device driver of an instance of the device type (none here).</summary>
+        protected virtual IDeviceDriver CreateDeviceDriver(DeviceTypeInfo pDeviceType)
+        {
+            return null;
+        }
+
         protected virtual bool ReleaseComponents()
         {
             SetState(FDT_STATE.STATE_CREATED);
@@ -191,7 +197,16 @@ namespace CWGenericBase
                 Events.OnErrorMessage(strReason);
                 return false;
             }
-            return CreateInstance(pDeviceType, pDeviceType.DeviceType as IDeviceDriver);
+            return CreateInstance(pDeviceType);
+        }
+
+        /// <summary>
+        /// The step behind the licence check with the device driver the framework creates for
+        /// the device type (see CreateDeviceDriver).
+        /// </summary>
+        public bool CreateInstance(DeviceTypeInfo pDeviceType)
+        {
+            return CreateInstance(pDeviceType, CreateDeviceDriver(pDeviceType));
         }
 
         /// <summary>

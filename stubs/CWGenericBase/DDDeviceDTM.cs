@@ -1,6 +1,6 @@
 // Part of the stand-in for CWGenericBase (outside code: the CodeWrights DTM framework): the base
-// classes of DD-interpreting device DTMs. They hold the instance's device driver and build the
-// catalogue's device types from the device-type assemblies found in the DTM's data folder.
+// classes of DD-interpreting device DTMs. They create and hold the instance's device driver and
+// build the catalogue's device types from the device-type assemblies found in the DTM's data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +13,11 @@ namespace CWGenericBase
     /// <summary>Common part of the DD device DTMs.</summary>
     public abstract class CWDDBaseDTM : CWBaseDTM
     {
+        /// <summary>Type name of the device driver of the DD device DTMs.</summary>
+        private const string _cstrDeviceDriverType = "DeviceDriver.CDeviceDriver, DeviceDriver";
+        /// <summary>Folder of the DD library (device type folders) in the DTM's data folder.</summary>
+        private const string _cstrDDLibraryFolder = "DDLibrary";
+
         /// <summary>The device driver of this instance (null before the instance is created).</summary>
         public IDeviceDriver DeviceDriver
         {
@@ -62,6 +67,24 @@ namespace CWGenericBase
                 }
             }
             return lstTypes;
+        }
+
+        /// <summary>
+        /// The DD interpreter's device driver (found by type name) for the device type, with the
+        /// DTM's data folder and the DD library in it; it is initialised (loads the device type's
+        /// DD) before the instance gets it.
+        /// </summary>
+        protected override IDeviceDriver CreateDeviceDriver(DeviceTypeInfo pDeviceType)
+        {
+            Type tDriver = Type.GetType(_cstrDeviceDriverType);
+            if (tDriver == null)
+            {
+                Tracer.Trace(TRACE_MODULE.TRM_CONFIG, TRACE_LEVEL.TRCL_ERROR, "device driver " + _cstrDeviceDriverType + " not found");
+                return null;
+            }
+            object oDriver = Activator.CreateInstance(tDriver, pDeviceType.DeviceType, DtmDataPath, Path.Combine(DtmDataPath, _cstrDDLibraryFolder));
+            tDriver.GetMethod("Initialize", Type.EmptyTypes).Invoke(oDriver, null);
+            return (IDeviceDriver)oDriver;
         }
 
         protected virtual bool GenerateDeviceName(IDeviceType pDeviceType, ref string strDeviceName, ref string strDeviceTypeInformation)

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using CodeWrights.BaseDefinitions;
 using CodeWrights.Communication.FFH1;
 using CWGenericBase;
 using DDFDTFrameWork;
+using DeviceDriverAccess;
+using SDKTYPELIBLib;
 using TestSupport;
 using Xunit;
 using Types = DeviceDriverAccess.Types;
@@ -13,6 +16,17 @@ namespace DDFDTFrameWork.Tests
 {
     public class DDFDTFrameWorkTests
     {
+        /// <summary>Collects the values an SDK attribute observer reports.</summary>
+        private class CValueCallback : ISDKObserverCallback
+        {
+            public readonly List<object> Values = new List<object>();
+
+            public void Update(int hObserver, object varNewValue)
+            {
+                Values.Add(varNewValue);
+            }
+        }
+
         private readonly DDFDTFrameWorkMain _Dtm = new DDFDTFrameWorkMain();
         private readonly TestDeviceDriver _Driver = new TestDeviceDriver();
         private readonly CWFFH1Bus _Bus = new CWFFH1Bus();
@@ -148,6 +162,32 @@ namespace DDFDTFrameWork.Tests
             Assert.True(_Dtm.ActiveX.IsOnlineDialogOpened);
             frmWindow.Close();
             Assert.False(_Dtm.ActiveX.IsOnlineDialogOpened);
+        }
+
+        [Fact]
+        public void RealDeviceDriver_ServesThePdTagAdoptedOnConnectToAnObserverOfTheGuiModule()
+        {
+            Assert.True(_Dtm.CreateInstance(_Dtm.GetInformation().DeviceTypes[0]));
+            IDeviceDriver oDriver = Assert.IsType<DeviceDriver.CDeviceDriver>(_Dtm.DeviceDriver);
+            // The host values the frame (bus address) and the DD library (VFD tag, no PD tag yet) give.
+            Action<string, object> SetHostValue = (strName, oValue) =>
+                oDriver.ValueMenuItemSetValue(oDriver.GetTLOAttributeId(oDriver.GetTLOId(strName), 7), Types.eOnOfflineIdx.NONE, oValue, null);
+            SetHostValue("__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14);
+            SetHostValue("__DDC_ADDONS.0.VFD_TAG", "VFD-1");
+            SetHostValue("__DDC_ADDONS.0.PD_TAG", string.Empty);
+            CWGUIContainer oContainer = new CWGUIContainer();
+            Assert.True(oContainer.Init(_Dtm, 2, "EltaVel.CApplicationGUI", "menu = root"));
+            ISDKManager oModuleManager = ((UserInterfaceBase.CBaseControl)((CWBASEINTERFACESLib.ISDKModuleProvider)oContainer.Module).GetSDKModuleInterface()).SDKManager;
+            ISDKObserver oObserver = oModuleManager.GetObjectObserver(oModuleManager.GetObjectID(enumSDKAccessType.SDK_READ, "__DDC_ADDONS.0.PD_TAG"))
+                .GetStdAttributeObserver(enumSDKStdAttributeObserver.eSDKObserverValue);
+            CValueCallback oCallback = new CValueCallback();
+            oObserver.Enable(oObserver.Attach(1, oCallback));
+
+            Assert.True(_Dtm.SetCommunication(_Bus));
+            Assert.True(_Dtm.Connect());
+
+            Assert.Equal(new object[] { string.Empty, "FT-101" }, oCallback.Values);
+            oContainer.Close();
         }
     }
 }
