@@ -91,7 +91,7 @@ namespace IxmeMex
                                 oWindow.SetControl(oNode);
                                 oParentNode.AddChilds(oNode);
                             }
-                            else
+                            else if (!(oParentData is CEImage))
                             {
                                 new CEButtonCtrl(oWindow);
                             }
@@ -102,7 +102,11 @@ namespace IxmeMex
                             CEDialog oDialog = new CEDialog(oData, false);
                             oDialog.sLabel = oData.sLabel;
                             ReplaceChild(oData, oDialog);
-                            new CEButtonCtrl(oDialog);
+                            // Under an image the picture itself opens the dialog.
+                            if (!(oParentData is CEImage))
+                            {
+                                new CEButtonCtrl(oDialog);
+                            }
                             break;
                         }
                     case enumMenuType.PAGE:
@@ -160,9 +164,8 @@ namespace IxmeMex
                     oShown = new CEWindow(oRoot, true);
                 }
                 oShown.sLabel = oRoot.sLabel;
+                ReplaceChild(oRoot, oShown);
                 OpenWindow(oShown, false);
-                // The generic root has handed its item over to the shown window.
-                oRoot.ClearIndividualObserver(3);
             }
         }
 
@@ -199,10 +202,9 @@ namespace IxmeMex
                 {
                     return;
                 }
-                // A dialog or a window opened from a button builds its items only once its form
-                // exists.
-                if ((oParentData is CEDialog || (oParentData is CEWindow && ((CEWindow)oParentData).oTreeNode == null))
-                    && oParentData.GetControl() == null && oParentData.oParent != null)
+                // A window or dialog builds its items only once it is on screen (selected in the
+                // tree or opened in its own form).
+                if ((oParentData is CEDialog || oParentData is CEWindow) && oParentData.GetControl() == null)
                 {
                     return;
                 }
@@ -235,6 +237,25 @@ namespace IxmeMex
                                     CEData oParentData, int iRow)
         {
             string sKey = sName;
+            // A menu that is not on screen only builds its sub-menus (for the tree); its other
+            // items are built when it is selected.
+            if (eItemType != enumSDKDDMenuItemType.eSDKDDMI_MENU && oParentData is CEMenu && oParentData.GetControl() == null)
+            {
+                return;
+            }
+            // The same text or break may stand more than once in a list, so its key carries the row.
+            if (eItemType == enumSDKDDMenuItemType.eSDKDDMI_STATICTEXT)
+            {
+                sKey = sName + "$" + iRow;
+            }
+            else if (eItemType == enumSDKDDMenuItemType.eSDKDDMI_ROWBREAK || eItemType == enumSDKDDMenuItemType.eSDKDDMI_SEPARATOR)
+            {
+                sKey = Default.ROWBREAK + "$" + iRow;
+            }
+            else if (eItemType == enumSDKDDMenuItemType.eSDKDDMI_COLUMNBREAK)
+            {
+                sKey = Default.COLUMNBREAK + "$" + iRow;
+            }
             // An item that is already there keeps its object (and its control).
             if (oParentData.oMenuChildCollection != null && oParentData.oMenuChildCollection.ContainsKey(sKey))
             {
@@ -286,17 +307,13 @@ namespace IxmeMex
                     oChild = new CEGrid(oParentData, sName);
                     break;
                 case enumSDKDDMenuItemType.eSDKDDMI_STATICTEXT:
-                    // The same text may stand more than once in a list, so its key carries the row.
-                    sKey = sName + "$" + iRow;
                     oChild = new CEStaticText(oParentData, sName, sKey);
                     break;
                 case enumSDKDDMenuItemType.eSDKDDMI_ROWBREAK:
                 case enumSDKDDMenuItemType.eSDKDDMI_SEPARATOR:
-                    sKey = Default.ROWBREAK + "$" + iRow;
                     oChild = new CESeparator(oParentData, sKey, Default.ROWBREAK);
                     break;
                 case enumSDKDDMenuItemType.eSDKDDMI_COLUMNBREAK:
-                    sKey = Default.COLUMNBREAK + "$" + iRow;
                     oChild = new CESeparator(oParentData, sKey, Default.COLUMNBREAK);
                     break;
             }
@@ -307,7 +324,8 @@ namespace IxmeMex
         }
 
         /// <summary>
-        /// Puts oNew in the place oOld holds in its parent's child list (or adds it there).
+        /// Puts oNew in the place oOld holds in its parent's child list (or adds it there) and
+        /// detaches oOld from the SDK.
         /// </summary>
         private static void ReplaceChild(CEData oOld, CEData oNew)
         {
@@ -330,17 +348,13 @@ namespace IxmeMex
         }
 
         /// <summary>
-        /// The tree node of a menu or window shown in the tree, or null.
+        /// The tree node of a menu shown in the tree, or null.
         /// </summary>
         private static CETreeNode GetTreeNode(CEData oData)
         {
             if (oData is CEMenu)
             {
                 return ((CEMenu)oData).oTreeNode;
-            }
-            if (oData is CEWindow)
-            {
-                return ((CEWindow)oData).oTreeNode;
             }
             return null;
         }

@@ -18,6 +18,8 @@ namespace IxmeMex
 			{
 				isEditMode = true;
 				isSaved = false;
+				toolTipInfo = new ToolTipInfo("Press ENTER to write the value, ESC to cancel.", this.Label, ToolTipIconKind.Info);
+				VToolTipStatic.SetStaticToolTip((Control)sender, toolTipInfo, ToolTipManager.ToolTipStaticPosition.BottomLeft);
 				saveTimer.Start();
 			}
 			catch (Exception exception)

@@ -21,6 +21,8 @@ namespace IxmeMex
 					isEditMode = true;
 					isSaved = false;
 					VComboBox.BackColor = Color.Yellow;
+					toolTipInfo = new ToolTipInfo("Press ENTER to write the value, ESC to cancel.", this.Label, ToolTipIconKind.Info);
+					VToolTipStatic.SetStaticToolTip(VComboBox, toolTipInfo, ToolTipManager.ToolTipStaticPosition.BottomLeft);
 					saveTimer.Start();
 				}
 			}

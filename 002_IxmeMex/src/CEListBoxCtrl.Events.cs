@@ -17,6 +17,8 @@ namespace IxmeMex
 			{
 				isSaved = false;
 				VListBox.BackColor = Color.Yellow;
+				toolTipInfo = new ToolTipInfo("Press ENTER to write the value, ESC to cancel.", "Help", ToolTipIconKind.Info);
+				VToolTipStatic.SetStaticToolTip(VListBox, toolTipInfo, ToolTipManager.ToolTipStaticPosition.BottomLeft);
 			}
 			catch (Exception ex)
 			{

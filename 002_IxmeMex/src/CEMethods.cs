@@ -263,9 +263,9 @@ namespace IxmeMex
                 // The method state is written as "false" in the registry before the exit step
                 // starts, and again after ExitMenu is requested. A missing key or lack of write
                 // access is ignored.
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\\Velledex Process Management\\EltaVelFF\", true);
                 try
                 {
+                    RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\\Velledex Process Management\\EltaVelFF\", true);
                     key.SetValue("MethodStatus", "false");
                 }
                 catch (Exception ex)

@@ -218,7 +218,11 @@ namespace IxmeMex
 
         public void ReStartObservers()
         {
-            // Observers are registered again without clearing the old ones first.
+            // The old observers are cleared first, so the page is not subscribed twice.
+            for (int i = 0; ioSDKObservers != null && i < ioSDKObservers.Length; i++)
+            {
+                ClearIndividualObserver(i);
+            }
             SetParameters();
         }
 

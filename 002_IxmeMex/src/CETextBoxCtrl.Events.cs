@@ -24,6 +24,8 @@ namespace IxmeMex
 					isEditMode = true;
 					isSaved = false;
 					VTextBox.BackColor = Color.Yellow;
+					toolTipInfo = new ToolTipInfo("Press ENTER to write the value, ESC to cancel.", this.Label, ToolTipIconKind.Info);
+					VToolTipStatic.SetStaticToolTip(VTextBox, toolTipInfo, ToolTipManager.ToolTipStaticPosition.BottomLeft);
 					saveTimer.Start();
 				}
 			}

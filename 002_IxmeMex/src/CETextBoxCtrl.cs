@@ -231,8 +231,7 @@ namespace IxmeMex
 
         /// <summary>
         /// Builds the label, text box and unit and keeps the control hidden until the first value
-        /// arrives. It requires oData to be set. The grandparent of oData must be a CEWindow,
-        /// otherwise the cast throws. The control joins the parent only when oData.bValidity is
+        /// arrives. It requires oData to be set. The control joins the parent only when oData.bValidity is
         /// true. SizeChanged is hooked before Size is assigned, so that assignment can already run
         /// OnSizeChanged.
         /// </summary>
@@ -684,19 +683,23 @@ namespace IxmeMex
                         {
                             case CHECK_LESS_THAN:                               
                                 if (dblValue < Convert.ToDouble(this.oData.sMinValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_GREATER_THAN:                               
                                 if (dblValue > Convert.ToDouble(this.oData.sMaxValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_IN_RANGE:                              
                                 if (Convert.ToDouble(this.oData.sMinValue1) <= dblValue && dblValue <= Convert.ToDouble(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_OUT_OF_RANGE:                               
                                 if (Convert.ToDouble(this.oData.sMinValue1) <= dblValue || dblValue <= Convert.ToDouble(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_NONE:
                                 if (Double.MinValue <= dblValue && dblValue <= Double.MaxValue)
@@ -711,19 +714,23 @@ namespace IxmeMex
                         {
                             case CHECK_LESS_THAN:                               
                                 if (iValue8 < Convert.ToSByte(this.oData.sMinValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_GREATER_THAN:                               
                                 if (iValue8 > Convert.ToSByte(this.oData.sMaxValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_IN_RANGE:                               
                                 if (Convert.ToSByte(this.oData.sMinValue1) <= iValue8 && iValue8 <= Convert.ToSByte(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_OUT_OF_RANGE:                               
                                 if (Convert.ToSByte(this.oData.sMinValue1) <= iValue8 || iValue8 <= Convert.ToSByte(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_NONE:
                                 if (SByte.MinValue <= iValue8 && iValue8 <= SByte.MaxValue)
@@ -738,19 +745,23 @@ namespace IxmeMex
                         {
                             case CHECK_LESS_THAN:                                
                                 if (iValue16 < Convert.ToInt16(this.oData.sMinValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_GREATER_THAN:                               
                                 if (iValue16 > Convert.ToInt16(this.oData.sMaxValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_IN_RANGE:                               
                                 if (Convert.ToInt16(this.oData.sMinValue1) <= iValue16 && iValue16 <= Convert.ToInt16(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_OUT_OF_RANGE:                               
                                 if (Convert.ToInt16(this.oData.sMinValue1) <= iValue16 || iValue16 <= Convert.ToInt16(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_NONE:
                                 if (Int16.MinValue <= iValue16 && iValue16 <= Int16.MaxValue)
@@ -765,19 +776,23 @@ namespace IxmeMex
                         {
                             case CHECK_LESS_THAN:                                
                                 if (iValue32 < Convert.ToInt32(this.oData.sMinValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_GREATER_THAN:                               
                                 if (iValue32 > Convert.ToInt32(this.oData.sMaxValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_IN_RANGE:                              
                                 if (Convert.ToInt32(this.oData.sMinValue1) <= iValue32 && iValue32 <= Convert.ToInt32(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_OUT_OF_RANGE:
                                 if (Convert.ToInt32(this.oData.sMinValue1) <= iValue32 || iValue32 <= Convert.ToInt32(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_NONE:
                                 if (Int32.MinValue <= iValue32 && iValue32 <= Int32.MaxValue)
@@ -792,19 +807,23 @@ namespace IxmeMex
                         {
                             case CHECK_LESS_THAN:                               
                                 if (uiValue8 < Convert.ToByte(this.oData.sMinValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_GREATER_THAN:                               
                                 if (uiValue8 > Convert.ToByte(this.oData.sMaxValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_IN_RANGE:
                                 if (Convert.ToByte(this.oData.sMinValue1) <= uiValue8 && uiValue8 <= Convert.ToByte(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_OUT_OF_RANGE:
                                 if (Convert.ToByte(this.oData.sMinValue1) <= uiValue8 || uiValue8 <= Convert.ToByte(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_NONE:
                                 if (Byte.MinValue <= uiValue8 && uiValue8 <= Byte.MaxValue)
@@ -819,19 +838,23 @@ namespace IxmeMex
                         {
                             case CHECK_LESS_THAN:                               
                                 if (uiValue16 < Convert.ToUInt16(this.oData.sMinValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_GREATER_THAN:                               
                                 if (uiValue16 > Convert.ToUInt16(this.oData.sMaxValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_IN_RANGE:                           
                                 if (Convert.ToUInt16(this.oData.sMinValue1) <= uiValue16 && uiValue16 <= Convert.ToUInt16(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_OUT_OF_RANGE:
                                 if (Convert.ToUInt16(this.oData.sMinValue1) <= uiValue16 || uiValue16 <= Convert.ToUInt16(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_NONE:
                                 if (UInt16.MinValue <= uiValue16 && uiValue16 <= UInt16.MaxValue)
@@ -846,19 +869,23 @@ namespace IxmeMex
                         {
                             case CHECK_LESS_THAN:                               
                                 if (uiValue32 < Convert.ToUInt32(this.oData.sMinValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_GREATER_THAN:                               
                                 if (uiValue32 > Convert.ToUInt32(this.oData.sMaxValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_IN_RANGE:                               
                                 if (Convert.ToUInt32(this.oData.sMinValue1) <= uiValue32 && uiValue32 <= Convert.ToUInt32(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_OUT_OF_RANGE:                               
                                 if (Convert.ToUInt32(this.oData.sMinValue1) <= uiValue32 || uiValue32 <= Convert.ToUInt32(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_NONE:
                                 if (UInt32.MinValue <= uiValue32 && uiValue32 <= UInt32.MaxValue)
@@ -873,19 +900,23 @@ namespace IxmeMex
                         {
                             case CHECK_LESS_THAN:                               
                                 if (lValue64 < Int64.Parse(this.oData.sMinValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_GREATER_THAN:                               
                                 if (lValue64 > Int64.Parse(this.oData.sMaxValue1))
-                                    isValid = true;
+                                    isValid = false;
                                 break;
                             case CHECK_IN_RANGE:                               
                                 if (Int64.Parse(this.oData.sMinValue1) <= lValue64 && lValue64 <= Int64.Parse(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_OUT_OF_RANGE:                              
                                 if (Int64.Parse(this.oData.sMinValue1) <= lValue64 || lValue64 <= Int64.Parse(this.oData.sMaxValue1))
                                     isValid = true;
+                                else
+                                    isValid = false;
                                 break;
                             case CHECK_NONE:
                                 if (Int64.MinValue <= lValue64 && lValue64 <= Int64.MaxValue)

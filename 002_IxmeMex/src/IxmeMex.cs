@@ -370,6 +370,7 @@ namespace IxmeMex
                             }
                             break;
                         case 6:
+                        case 7:
                             oCDataLayer.NextLevelObjectReference((ISDKDDObjectReference)oVarNewValue, this);
                             break;
                         case 8:
@@ -551,6 +552,9 @@ namespace IxmeMex
                         {
                             ReadOnly = true;
                         }
+                        break;
+                    case 6:
+                        bValidity = Convert.ToBoolean(oVarNewValue);
                         break;
                     case 7:
                         // The cast throws if the error information is not an object array. The

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using SDKTYPELIBLib;
 
+// 002 keeps process-wide state (CEData.ioDataLayer, the CDataLayer singleton, Common.Global) and
+// its controls belong to the thread that made them, so the tests of this assembly run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IxmeMex.Tests
 {
     /// <summary>

@@ -13,18 +13,22 @@ namespace IxmeMex.Tests
     /// </summary>
     public class MenuTreeTests
     {
-        /// <summary>Does what CApplicationGUI.DisplayMenusInTreeView does with the tree.</summary>
+        /// <summary>Does what CApplicationGUI.DisplayMenusInTreeView does: shows the root's node
+        /// and selects it, which puts the root's screen into the work panel.</summary>
         private class TreeGui : IDataLayer
         {
             public readonly TreeView oTree = new TreeView();
+            public readonly Panel oPanel = new Panel();
             public readonly CKeyedList oMaster = new CKeyedList();
             public int iShown;
 
             public void DisplayMenusInTreeView()
             {
                 iShown++;
+                CEMenu oRoot = (CEMenu)oMaster.GetValue("root_menu");
                 oTree.Nodes.Clear();
-                oTree.Nodes.Add(((CEMenu)oMaster.GetValue("root_menu")).oTreeNode);
+                oTree.Nodes.Add(oRoot.oTreeNode);
+                oRoot.SetControl(oPanel);
             }
         }
 
@@ -67,15 +71,21 @@ namespace IxmeMex.Tests
             return oPanel;
         }
 
-        /// <summary>A float variable "temp" in the window, typed and given a value.</summary>
-        private static TextBox OpenFloatField(FakeSdk oSdk)
+        /// <summary>A variable "temp" of the given type in the window, typed and given a value
+        /// through the given attribute; gives the text box of its field.</summary>
+        private static TextBox OpenField(FakeSdk oSdk, enumSDKVariableType eType, enumSDKStdAttributeObserver eValue, object oValue)
         {
             Panel oPanel = OpenWindow(oSdk, new object[,] { { "temp", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_VARIABLE } });
             oSdk.Push("temp", enumSDKStdAttributeObserver.OBSERVER_VALIDITY, true);
-            oSdk.Push("temp", enumSDKStdAttributeObserver.OBSERVER_TYPE, (int)enumSDKVariableType.SDKVTYPE_FLOAT);
-            oSdk.Push("temp", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 12.5);
+            oSdk.Push("temp", enumSDKStdAttributeObserver.OBSERVER_TYPE, (int)eType);
+            oSdk.Push("temp", eValue, oValue);
             CETextBoxCtrl oField = oPanel.Controls.OfType<CETextBoxCtrl>().Single();
             return oField.Controls.OfType<TextBox>().Single();
+        }
+
+        private static TextBox OpenFloatField(FakeSdk oSdk)
+        {
+            return OpenField(oSdk, enumSDKVariableType.SDKVTYPE_FLOAT, enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 12.5);
         }
 
         private static void Type(TextBox oBox, string sText, char cKey)
@@ -132,6 +142,20 @@ namespace IxmeMex.Tests
 
             Assert.Empty(oSdk.Calls);
             Assert.Equal(12.5, double.Parse(oBox.Text));
+        }
+
+        [Fact]
+        public void AnIntegerOutsideItsRangeIsNotWritten()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            TextBox oBox = OpenField(oSdk, enumSDKVariableType.SDKVTYPE_INTEGER32, enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_VALUE, 7);
+            oSdk.Push("temp", enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_ITEMS, new object[] { 0, 100 });
+
+            Type(oBox, "150", '\r');
+            Assert.Empty(oSdk.Calls);
+
+            Type(oBox, "50", '\r');
+            Assert.Contains("ExecuteMenuObject temp temp 50", oSdk.Calls);
         }
 
         [Fact]
