@@ -34,7 +34,7 @@ namespace DeviceDriver
       {
         CSDKFFFmsReadIndexRequest fmsRequest = new CSDKFFFmsReadIndexRequest();
         fmsRequest.Index = index;
-        return ExecuteRead(fmsRequest, fmsRequest);
+        return ExecuteRead(fmsRequest, () => fmsRequest.ReplyData);
       }
 
     public byte[] ReadSubIndex(UInt32 index, UInt32 subIndex, CommunicationPriority priority)
@@ -42,10 +42,10 @@ namespace DeviceDriver
         CSDKFFFmsReadSubIndexRequest fmsRequest = new CSDKFFFmsReadSubIndexRequest();
         fmsRequest.Index = index;
         fmsRequest.SubIndex = subIndex;
-        return ExecuteRead(fmsRequest, fmsRequest);
+        return ExecuteRead(fmsRequest, () => fmsRequest.ReplyData);
       }
 
-    private byte[] ExecuteRead(CSDKFFFmsReadIndexRequest fmsRequest, ISDKFFFmsServiceError fmsError)
+    private byte[] ExecuteRead(CSDKFFFmsServiceError fmsRequest, Func<object> fnReplyData)
       {
         if (!_bCommunicationAllowed)
         {
@@ -64,45 +64,6 @@ namespace DeviceDriver
           RemoveTransaction(transactionStatus);
         }
 
-        if (transactionStatus.Status != enumSDKAsyncStatus.SDK_ASYNC_STATUS_COMPLETED)
-        {
-          throw (new CFFCommunicationException(fmsError, _cstrCommExceptionTransactionAborted));
-        }
-        if (fmsRequest.ErrorType != enumSDKFFFmsErrorType.SDK_FFFMS_NO_ERROR)
-        {
-          throw (new CFFCommunicationException(fmsError, fmsRequest.ErrorAdditionalDesc));
-        }
-        byte[] abReplyData = fmsRequest.ReplyData as byte[];
-        if (abReplyData == null)
-        {
-          throw (new CFFCommunicationException(fmsError, _cstrCommExceptionNoDataReturned, true));
-        }
-        return abReplyData;
-      }
-
-    /// <summary>The object description of an index (FMS GetOD, all attributes).</summary>
-    public byte[] GetObjectDescription(UInt32 index)
-      {
-        if (!_bCommunicationAllowed)
-        {
-          throw (new CFFCommunicationException(_cstrCommExceptionWrongDTMState));
-        }
-        CSDKFFFmsGetOdRequest fmsRequest = new CSDKFFFmsGetOdRequest();
-        fmsRequest.Index = index;
-        fmsRequest.StartFlag = true;
-        fmsRequest.AllAttributes = true;
-        fmsRequest.NumObjectDescriptions = 1;
-        CSDKAsyncStatus transactionStatus = new CSDKAsyncStatus();
-        AddTransaction(transactionStatus);
-        try
-        {
-          _SDKCommServer.AsynchronousTransaction(transactionStatus, fmsRequest);
-          transactionStatus.WaitOne();
-        }
-        finally
-        {
-          RemoveTransaction(transactionStatus);
-        }
         if (transactionStatus.Status != enumSDKAsyncStatus.SDK_ASYNC_STATUS_COMPLETED)
         {
           throw (new CFFCommunicationException(fmsRequest, _cstrCommExceptionTransactionAborted));
@@ -111,12 +72,23 @@ namespace DeviceDriver
         {
           throw (new CFFCommunicationException(fmsRequest, fmsRequest.ErrorAdditionalDesc));
         }
-        byte[] abReplyData = fmsRequest.ReplyData as byte[];
+        byte[] abReplyData = fnReplyData() as byte[];
         if (abReplyData == null)
         {
           throw (new CFFCommunicationException(fmsRequest, _cstrCommExceptionNoDataReturned, true));
         }
         return abReplyData;
+      }
+
+    /// <summary>The object description of an index (FMS GetOD, all attributes).</summary>
+    public byte[] GetObjectDescription(UInt32 index)
+      {
+        CSDKFFFmsGetOdRequest fmsRequest = new CSDKFFFmsGetOdRequest();
+        fmsRequest.Index = index;
+        fmsRequest.StartFlag = true;
+        fmsRequest.AllAttributes = true;
+        fmsRequest.NumObjectDescriptions = 1;
+        return ExecuteRead(fmsRequest, () => fmsRequest.ReplyData);
       }
 
     /// <summary>Copies the reply into the native value's buffer.</summary>

@@ -583,7 +583,7 @@ namespace SydaTec.DDSDK1Manager
                         if (bReported) return;
                         bReported = true;
                         bool bValid = (enFlags & Types.tParamFlags.kInvalidValue) == 0;
-                        Report(pAsyncStatus, bValid ? ResultOf(enSide) : enumSDKAsyncStatus.eSDKSAS_INVALID_INPUT, bValid ? null : "Value refused for " + pElementID.Name);
+                        Report(pAsyncStatus, bValid ? ResultOf(enDoneSide) : enumSDKAsyncStatus.eSDKSAS_INVALID_INPUT, bValid ? null : "Value refused for " + pElementID.Name);
                     });
                 }
             }

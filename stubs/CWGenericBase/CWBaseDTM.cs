@@ -60,7 +60,7 @@ namespace CWGenericBase
         public CTracer Tracer { get; private set; }
 
         /// <summary>The licence client the framework asks through CheckLicense.</summary>
-        public CLicense2 License { protected get; set; }
+        protected CLicense2 License { private get; set; }
 
         public FDT_STATE CurrentState
         {

@@ -107,15 +107,6 @@ namespace CWGenericBase
     {
         public CWChannel(string strChannelName, CWBaseDTM pDTMModule, CWBaseComm pComm, CWBaseBusinessObject pBO, bool bIsGateway, string[] astrProtocols)
         {
-            ChannelName = strChannelName;
-            DTMModule = pDTMModule;
-            CommunicationModule = pComm;
-            BusinessObject = pBO;
         }
-
-        public string ChannelName { get; private set; }
-        public CWBaseDTM DTMModule { get; private set; }
-        public CWBaseComm CommunicationModule { get; private set; }
-        public CWBaseBusinessObject BusinessObject { get; private set; }
     }
 }

@@ -21,14 +21,11 @@ namespace ChartDirector
         public const int Top = 8;
         public const int TopLeft2 = 10;
 
-        private static string s_strLicenseCode;
-
         /// <summary>
-        /// Keeps the code; no code is ever accepted, so every image is marked unlicensed.
+        /// Accepts and ignores the code; no code is ever accepted, so every image is marked unlicensed.
         /// </summary>
         public static void setLicenseCode(string strCode)
         {
-            s_strLicenseCode = strCode;
         }
     }
 
@@ -92,11 +89,6 @@ namespace ChartDirector
         public void setLinearScale(double dLow, double dHigh, double dTick)
         {
             _dMin = dLow; _dMax = dHigh; _dTick = dTick; _bScaleSet = true;
-        }
-
-        public void setDateScale(double dLow, double dHigh, double dTick)
-        {
-            setLinearScale(dLow, dHigh, dTick);
         }
 
         public void setLabelFormat(string strFormat) { sLabelFormat = strFormat; }

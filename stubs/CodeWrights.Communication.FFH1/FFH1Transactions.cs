@@ -121,9 +121,6 @@ namespace CodeWrights.Communication.FFH1
 
         public FF_ERROR_CODE ErrorCode { get; private set; }
 
-        /// <summary>The device the connection was opened to, or null.</summary>
-        public CWFFH1Device ConnectedDevice { get; private set; }
-
         protected override void Execute(object oChannel)
         {
             CWFFH1Bus uBus = oChannel as CWFFH1Bus;
@@ -155,7 +152,6 @@ namespace CodeWrights.Communication.FFH1
             else
             {
                 uDevice.IsConnected = true;
-                ConnectedDevice = uDevice;
                 TransactionSuccessful = true;
             }
         }

@@ -14,22 +14,19 @@ namespace CodeWrights.JobManager
     public delegate bool delAsyncJobExecute(clsAsyncJob uAsyncJob, bool bSynchronous);
 
     /// <summary>
-    /// A unit of work: a type id, a description and the delegate that executes it.
+    /// A unit of work: a description and the delegate that executes it.
     /// </summary>
     public class clsAsyncJob
     {
-        private readonly int _iJobTypeID;
         private readonly string _strJobTypeDescription;
         private readonly delAsyncJobExecute _delExecutor;
 
         public clsAsyncJob(int newJobTypeID, string newJobTypeDescription, delAsyncJobExecute Executor)
         {
-            _iJobTypeID = newJobTypeID;
             _strJobTypeDescription = newJobTypeDescription;
             _delExecutor = Executor;
         }
 
-        public int JobTypeID { get { return _iJobTypeID; } }
         public string JobTypeDescription { get { return _strJobTypeDescription; } }
         public delAsyncJobExecute Executor { get { return _delExecutor; } }
     }

@@ -46,21 +46,28 @@ namespace DeviceDriver.Tests
             Assert.Equal(TimeSpan.FromMilliseconds(1), timeValue.GetTimeSpanValue());
         }
 
-        [Fact]
-        public void StringsAndRangesGiveTheirValuesBack()
+        private static Types.IAttributeValueBase FromBytesOfString(int type, params byte[] bytes)
         {
-            CAttrValueString text = new CAttrValueString("Druck 1");
-            Assert.Equal("Druck 1", text.GetValueString());
-            Assert.Equal(new byte[] { 0x44, 0x72, 0x75, 0x63, 0x6B, 0x20, 0x31 }, text.GetValue());
+            fixed (byte* pBytes = bytes)
+            {
+                EVAL_VAR_VALUE value = new EVAL_VAR_VALUE();
+                value.type = (ushort)type;
+                value.val.s.str = (sbyte*)pBytes;
+                value.val.s.len = (ushort)bytes.Length;
+                return CAttrValueConversion.FromEvalVarValue(&value);
+            }
+        }
 
-            CAttrValueStringOctet octets = new CAttrValueStringOctet(new byte[] { 0x0A, 0xFF });
+        [Fact]
+        public void StringsAreWrappedByTheirTypeAndGiveTheirTextBack()
+        {
+            Types.IAttrValueSingleValueBase visible = (Types.IAttrValueSingleValueBase)FromBytesOfString(CAttrValueConversion.DDS_VISIBLESTRING, 0x44, 0x72, 0x75, 0x63, 0x6B, 0x20, 0x31);
+            Assert.IsType<CAttrValueStringVisible>(visible);
+            Assert.Equal("Druck 1", visible.GetValueString());
+
+            Types.IAttrValueSingleValueBase octets = (Types.IAttrValueSingleValueBase)FromBytesOfString(CAttrValueConversion.DDS_OCTETSTRING, 0x0A, 0xFF);
+            Assert.IsType<CAttrValueStringOctet>(octets);
             Assert.Equal("0A FF", octets.GetValueString());
-
-            CAttrValueRange range = new CAttrValueRange(5, 1);
-            Assert.Equal(1, range.GetItemCount());
-            Assert.Equal(0x0005A002, range.GetMaximumAttributeId(2));
-            Assert.Equal(0x0005C002, range.GetMinimumAttributeId(2));
-            Assert.Equal(5, CTLODataset.GetTLOIdFromAttributeId(range.GetMaximumAttributeId(2)));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using RenderingEngine;
 using Xunit;
 using static RenderingEngine.Tests.CalculateLayoutTests;
@@ -59,12 +60,14 @@ namespace RenderingEngine.Tests
         }
 
         [Fact]
-        public void StaticTextIsMeasuredAtLeastFortyHighAndWraps()
+        public void StaticTextIsAtLeastFortyHighAndWrapsAtTheGivenWidth()
         {
-            Assert.Equal(40, CRules.CalculateStaticText(336, string.Empty).Height);
-            Size szLong = CRules.CalculateStaticText(207, string.Join(" ", new string[60]).Replace(" ", "word "));
-            Assert.True(szLong.Width <= 207);
-            Assert.True(szLong.Height > 40);
+            Assert.Equal(40, CRules.CalculateStaticText(336, "word").Height);
+            string sLong = string.Join(" ", Enumerable.Repeat("word", 60));
+            Size szNarrow = CRules.CalculateStaticText(207, sLong);
+            Size szWide = CRules.CalculateStaticText(336, sLong);
+            Assert.InRange(szNarrow.Width, 207 - 40, 207);                // lines filled up to the width
+            Assert.True(szNarrow.Height > szWide.Height && szWide.Height > 40);
         }
     }
 }

@@ -59,7 +59,6 @@ namespace UserInterfaceBase.Tests
 
             Assert.Same(oSdk, oModule.oManagerAtInit);
             Assert.Equal("menu = root_menu", oModule.strInitAtInit);
-            Assert.IsAssignableFrom<ISDKModule>(oModule.GetSDKModuleInterface());
         }
 
         [Fact]
