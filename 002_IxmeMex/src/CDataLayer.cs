@@ -20,6 +20,10 @@ namespace IxmeMex
         #region Variable Declaration
         private static CDataLayer oInstance = null;
         private static readonly object oLock = new object();
+        /// <summary>Width of the data column in percent of the available width.</summary>
+        public static float maxWidth = 100;
+        /// <summary>Width in percent that the data column gains on a large display (dRatio 100 and over).</summary>
+        public static float minWidth = 0;
         #endregion
 
         #region Constructors

@@ -77,5 +77,55 @@ namespace IxmeMex
 			}
 		}
 		#endregion
+
+		#region DPI
+		/// <summary>
+		/// Scale (DPI / 96) already applied to the sizes of this control's data object.
+		/// </summary>
+		private float fDpiScale = 1F;
+
+		/// <summary>
+		/// Converts the data object's layout sizes (sWidth, sHeight: pixels at 96 dpi) to the DPI
+		/// of the display the control is on and gives back the data object to render. At 96 dpi
+		/// nothing changes; a size that is not a number (a size name) is kept. A size is scaled
+		/// once, however often the layout runs.
+		/// </summary>
+		private CEData KolConvertDPI(CEData oDataObject, Control oCtrl)
+		{
+			try
+			{
+				float fDpi;
+				using (Graphics oGraphics = oCtrl.IsHandleCreated ? oCtrl.CreateGraphics() : Graphics.FromHwnd(IntPtr.Zero))
+				{
+					fDpi = oGraphics.DpiX;
+				}
+				float fFactor = (fDpi / 96F) / fDpiScale;
+				if (fFactor != 1F)
+				{
+					oDataObject.sWidth = ScaleSize(oDataObject.sWidth, fFactor);
+					oDataObject.sHeight = ScaleSize(oDataObject.sHeight, fFactor);
+					fDpiScale = fDpi / 96F;
+				}
+			}
+			catch (Exception ex)
+			{
+				CLog.AddToErrorLog(ex.ToString(), "[CETextBoxCtrl -" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : ");
+			}
+			return oDataObject;
+		}
+
+		/// <summary>
+		/// A size in pixels times fFactor, rounded; anything but a whole number is given back as is.
+		/// </summary>
+		private static string ScaleSize(string sSize, float fFactor)
+		{
+			int iSize;
+			if (int.TryParse(sSize, out iSize))
+			{
+				return Convert.ToString((int)Math.Round(iSize * fFactor));
+			}
+			return sSize;
+		}
+		#endregion
 	}
 }

@@ -412,6 +412,38 @@ namespace IxmeMex
                         Control ctrlParent = oData.oParent.GetControl();
 
 
+                       // FA 622397-Assign category color to parent panel backcolor property
+                        if (oData.sIdentifier.Contains("ve-category"))
+                        {
+                            ctrlParent.BackColor = CTheme.dictActiveTheme[CTRuntime.provider.currentCategory];
+                            // The six-level ancestor check decides whether the field sits in the
+                            // left category container. Only there is a splitter distance computed.
+                            bool isLeft = this.oData.oParent.oParent.oParent.oParent.oParent.oParent is CEGroup;
+                            bool isRearrangeDD4Data = false;
+
+                            if (isLeft && this.oData.oParent.oParent.oParent.oParent.sIdentifier.Equals("leftVEContainerMenu"))
+                            {
+                                isRearrangeDD4Data = true;
+                            }
+
+                            // A splitter distance of 0 is passed to the renderer when the field is
+                            // not in the left container.
+                            float splitterDistance = 0;
+                            if (isRearrangeDD4Data)
+                            {
+                                if (((CEWindow)((CEGroup)this.oData.oParent.oParent.oParent.oParent.oParent.oParent).oParent).bUseSplitter)
+                                {
+                                    splitterDistance = ((CEWindow)((CEGroup)this.oData.oParent.oParent.oParent.oParent.oParent.oParent).oParent).dVeCategoriesContainerWidth;
+                                }
+                                else
+                                {
+                                    if (!this.oData.oParent.oParent.oParent.oParent.oParent.oParent.oParent.oParent.sIdentifier.Equals("veRootMenu"))
+                                        splitterDistance = Convert.ToInt32(this.oData.oParent.oParent.oParent.oParent.oParent.oParent.oParent.GetControl().Width * (CDataLayer.maxWidth / 100.0F));
+                                    else
+                                        splitterDistance = Convert.ToInt32(((SplitContainer)((CEGroup)this.oData.oParent.oParent.oParent.oParent.oParent.oParent).oParent.oParent.oParent.GetControl()).Panel1.Width);
+                                }
+                            }
+
                             CRenderControls renderControl = null;
                             // With no parent control the renderer is given a size of 0 by 0
                             // instead of a parent size.
@@ -420,7 +452,7 @@ namespace IxmeMex
                             else
                                 renderControl = new CRenderControls(ctrlParent.Size);
 
-                            RenderingEngine.CRenderObject cRenderObject = renderControl.InitCreateControls(oData);
+                            RenderingEngine.CRenderObject cRenderObject = renderControl.InitCreateControls(KolConvertDPI(oData, this), splitterDistance);
 
                             if (cRenderObject != null)
                             {
@@ -432,6 +464,7 @@ namespace IxmeMex
                                     ctrlParent.Size = new Size((int)cRenderObject.oParent.Size.Width, (int)cRenderObject.oParent.Size.Height);
                                 }
                             }
+                        }
 
 
                         // Only a parent that is not a plain Panel, under a window flagged
@@ -466,7 +499,41 @@ namespace IxmeMex
                         else
                             renderControl = new CRenderControls(ctrlParent.Size);
 
-                        RenderingEngine.CRenderObject cRenderObject = renderControl.InitCreateControls(oData);
+                        // Code added for DCS based system FA 629294
+                        CEWindow root = (oData.oParent.oParent.oParent as CEWindow);
+
+                        // The parent is resized only for a Panel parent whose window has content.
+                        // Other parents keep their size for the render call.
+                        if (ctrlParent.ToString().StartsWith("System.Windows.Forms.Panel") && root?.oWindObject != null && root.oWindObject.oContent != null) 
+                        {
+                            renderControl.menutype = root.oWindObject.oContent.eMenuType;
+                            // The width is a percentage of the device width. For example,
+                            // dDeviceWidth 1000 with maxWidth 30 gives 300 while dRatio is below
+                            // 100; otherwise maxWidth plus minWidth is used.
+                            float RtDataWidth = (((CEWindow)root.oParent).dDeviceWidth) * (CRenderControls.dRatio < 100 ? CDataLayer.maxWidth : (CDataLayer.maxWidth + CDataLayer.minWidth)) / 100;
+                            // Converts a percentage to a fraction. For example, 50 becomes 0.5.
+                            float windRelativeWidth = (((CEWindow)root.oParent).dWinRelativeWidth) / 100;
+                            if (root.oWindObject.bSplitView)
+                            {
+                                if (!root.oWindObject.bUseSplitter)
+                                {
+                                    ctrlParent.Size = new Size((int)(Math.Min(RtDataWidth, ctrlParent.Size.Width)), ctrlParent.Size.Height);
+                                }
+                                else
+                                {
+                                    // The parent width leaves room for the splitter. The control's
+                                    // maximum width does not subtract it, and both heights are
+                                    // capped by the content height.
+                                    ctrlParent.Size = new Size((int)((windRelativeWidth * root.oWindObject.dWinRelativeWidth) - root.splitter.Width), (int)(Math.Min(root.oWindObject.dContentHeight, ctrlParent.Size.Height)));
+                                    this.MaximumSize = new Size((int)((windRelativeWidth * root.oWindObject.dWinRelativeWidth)), (int)(Math.Min(root.oWindObject.dContentHeight, ctrlParent.Size.Height)));
+                                }
+                            }
+                            else
+                                    ctrlParent.Size = new Size((int)windRelativeWidth - 20, (int)(Math.Min(root.oWindObject.dContentHeight, ctrlParent.Size.Height)));
+                        }
+
+                        
+                        RenderingEngine.CRenderObject cRenderObject = renderControl.InitCreateControls(KolConvertDPI(oData, this), ctrlParent.Size.Width);
                         if (cRenderObject != null)
                         {
                             this.Size = new Size((int)cRenderObject.Size.Width, (int) cRenderObject.Size.Height);

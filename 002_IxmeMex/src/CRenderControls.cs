@@ -20,6 +20,14 @@ namespace IxmeMex
 		/// </summary>
 		public System.Drawing.Size szDisplayArea;
 		/// <summary>
+		/// Menu type of the window content the controls are laid out in
+		/// </summary>
+		public enumMenuType menutype = enumMenuType.UNKNOWN;
+		/// <summary>
+		/// Display scaling in percent (100 at 96 dpi)
+		/// </summary>
+		public static double dRatio = 100;
+		/// <summary>
 		/// Layout service for controls shown in an area of the given size.
 		/// </summary>
 		public CRenderControls(System.Drawing.Size szDisplay)
@@ -149,6 +157,19 @@ namespace IxmeMex
 				Logger.CLog.AddToErrorLog(ex.ToString(),"[CRenderControls -" + MethodBase.GetCurrentMethod().Name + "] : ");			
 			}
 			return oCRenderObject;
+		}
+
+		/// <summary>
+		/// Same as InitCreateControls(CEData), with the layout width bounded by fMaxWidth (a
+		/// splitter distance or a width in pixels) where it is greater than 0.
+		/// </summary>
+		public RenderingEngine.CRenderObject InitCreateControls(CEData oDataMenuSelected, float fMaxWidth)
+		{
+			if(fMaxWidth > 0 && fMaxWidth < this.szDisplayArea.Width)
+			{
+				this.szDisplayArea.Width = (int)fMaxWidth;
+			}
+			return this.InitCreateControls(oDataMenuSelected);
 		}
 
 		// Parameter is a renderObject instead of data object since the data

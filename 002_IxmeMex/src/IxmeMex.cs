@@ -585,6 +585,18 @@ namespace IxmeMex
         protected bool IsGoNextLevel = true;
         public bool bDD4Window = false;
         public bool bChaildIsPage = true;
+        /// <summary>The window's content shows a splitter (see splitter) between its panes.</summary>
+        public bool bUseSplitter = false;
+        /// <summary>Width in pixels of the category container left of the splitter.</summary>
+        public float dVeCategoriesContainerWidth = 0;
+        /// <summary>Width in pixels of the device area that holds the window.</summary>
+        public float dDeviceWidth = 0;
+        /// <summary>Width of the window relative to the device area, in percent.</summary>
+        public float dWinRelativeWidth = 0;
+        /// <summary>Window layout (split view, content); null for a plain window.</summary>
+        public CWindObject oWindObject = null;
+        /// <summary>The splitter between the panes when bUseSplitter is set.</summary>
+        public Splitter splitter = null;
 
         public CEWindow(CEData oDataParent, bool IsGoNext)
         {
