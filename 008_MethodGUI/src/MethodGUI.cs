@@ -397,7 +397,7 @@ namespace MethodGUI
                             int count = -1;
 
                             listBoxChoices.Items.Clear();
-                            if (strChoices != null || strChoices != "")
+                            if (strChoices != null && strChoices != "")
                             {
                                 // "Yes;No" adds "Yes" as an item, and the remainder "No" is
                                 // handled below. Each piece split off raises count by one, so
@@ -410,7 +410,7 @@ namespace MethodGUI
                                     count++;
                                 }
                                 // A remainder containing ':' is added only when at least one ';'
-                                // piece came before it. That step also closes this form and passes
+                                // piece came before it. That step also hides this form and passes
                                 // the remainder to CEMenu. A remainder without ':' is added with
                                 // trailing spaces trimmed, and the first item is then selected.
                                 if (strChoices.IndexOf(':') > -1)
@@ -418,7 +418,7 @@ namespace MethodGUI
                                     if (count > -1)
                                     {
                                         listBoxChoices.Items.Add(strChoices);
-                                        this.Close();
+                                        this.Hide();
                                         count++;
                                         CEMenu MenuListItems = new CEMenu(this._SDKManager, strChoices, this.m_enCurrentAccessType, false);
                                     }

@@ -1,6 +1,7 @@
 // Stand-in for the outside CodeWrights.JobManager library: a job carries its executor delegate,
 // and the job manager queues jobs and runs them one after another, in the order queued, on a
-// worker thread.
+// worker thread; the executors, which show forms and set controls, are handed to the GUI thread
+// that created the manager.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -41,6 +42,8 @@ namespace CodeWrights.JobManager
         private readonly string _strLoggerName;
         private readonly Queue<clsAsyncJob> _Queue = new Queue<clsAsyncJob>();
         private bool _bWorkerRunning;
+        // The GUI thread's context where the manager was created there (null elsewhere).
+        private readonly SynchronizationContext _Context = SynchronizationContext.Current;
 
         /// <param name="bSynchronous">true runs every job in the thread that queues it.</param>
         /// <param name="iMaxThreads">-1 as every caller passes it: one worker, jobs in order.</param>
@@ -99,7 +102,12 @@ namespace CodeWrights.JobManager
         {
             try
             {
-                if (uJob.Executor == null || !uJob.Executor(uJob, bSynchronous))
+                bool bDone = false;
+                if (_Context != null && !bSynchronous)
+                    _Context.Send(delegate { bDone = uJob.Executor != null && uJob.Executor(uJob, false); }, null);
+                else
+                    bDone = uJob.Executor != null && uJob.Executor(uJob, bSynchronous);
+                if (!bDone)
                     Trace.WriteLine(_strLoggerName + ": job '" + uJob.JobTypeDescription + "' failed");
             }
             catch (Exception ex)

@@ -25,7 +25,7 @@ namespace EltaVel.Tests
         /// Hosts a GUI in a shown form and hands its module the SDK manager and init string, as
         /// the SDK manager does when it requests the module.
         /// </summary>
-        private static CApplicationGUI StartGui(FakeSdk oSdk, out Form oHost)
+        private static CApplicationGUI StartGui(GuiSdk oSdk, out Form oHost)
         {
             oHost = new Form { Size = new System.Drawing.Size(1000, 800) };
             CApplicationGUI oGui = new CApplicationGUI { Dock = DockStyle.Fill };
@@ -39,7 +39,7 @@ namespace EltaVel.Tests
         [Fact]
         public void HeaderTreeAndWorkPanelFollowTheSdk()
         {
-            FakeSdk oSdk = new FakeSdk { Vendor = "Acme", Device = "Flow 3000" };
+            GuiSdk oSdk = new GuiSdk { Vendor = "Acme", Device = "Flow 3000" };
             Form oHost;
             CApplicationGUI oGui = StartGui(oSdk, out oHost);
             Assert.Equal("Acme", oGui.lbDeviceVendorValue.Text);
@@ -69,10 +69,26 @@ namespace EltaVel.Tests
         }
 
         [Fact]
+        public void HeaderFieldKeepsItsFirstNonEmptyValue()
+        {
+            GuiSdk oSdk = new GuiSdk();
+            Form oHost;
+            CApplicationGUI oGui = StartGui(oSdk, out oHost);
+            enumSDKStdAttributeObserver eRaw = enumSDKStdAttributeObserver.SDKStdAttributeObserverRawValue;
+
+            oSdk.Push("tag", eRaw, "  ");
+            oSdk.Push("tag", eRaw, "PT-7");
+            oSdk.Push("tag", eRaw, "PT-8");
+            Assert.Equal("PT-7", oGui.lbDeviceTagValue.Text);
+            Assert.Equal("PT-7", Common.Global.DEVICETAG);
+            oHost.Dispose();
+        }
+
+        [Fact]
         public void ToolbarTogglesTreeAndHeader()
         {
             Form oHost;
-            CApplicationGUI oGui = StartGui(new FakeSdk(), out oHost);
+            CApplicationGUI oGui = StartGui(new GuiSdk(), out oHost);
             ToolBar oToolBar = Field<ToolBar>(oGui, "tbMain");
             Control oTree = Field<Control>(oGui, "MenuTree");
             Control oHeader = Field<Control>(oGui, "PanelIdentification");

@@ -32,17 +32,27 @@ namespace MethodGUI.Tests
             }
         }
 
-        [Fact]
-        public void RunningMethodShowsDialog_NextAndCancelWrite_FinishedHidesIt()
+        /// <summary>
+        /// Starts the method module as the SDK manager does; the test thread plays the GUI thread,
+        /// where the module's jobs run as under Application.Run.
+        /// </summary>
+        private static IXPSDKModule StartModule(GuiSdk oSdk, out global::MethodGUI.MethodGUI oDialog)
         {
-            // The test thread plays the GUI thread: its jobs run there, as under Application.Run.
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            FakeSdk oSdk = new FakeSdk();
             MethodGUIBO oBO = new MethodGUIBO();
             IXPSDKModule oModule = (IXPSDKModule)oBO.GetSDKModuleInterface();
             oModule.InitializeModule(oSdk, "", null);
-            global::MethodGUI.MethodGUI oDialog = Field<global::MethodGUI.MethodGUI>(oBO, "_MethodGUI");
-            WaitUntil(() => oSdk.WritesSoFar().Contains(Addon + "GUISTATUS_ENUM=1"), "status NoMethodRunning");
+            oDialog = Field<global::MethodGUI.MethodGUI>(oBO, "_MethodGUI");
+            WaitUntil(() => oSdk.Writes().Contains(Addon + "GUISTATUS_ENUM=1"), "status NoMethodRunning");
+            return oModule;
+        }
+
+        [Fact]
+        public void RunningMethodShowsDialog_NextAndCancelWrite_FinishedHidesIt()
+        {
+            GuiSdk oSdk = new GuiSdk();
+            global::MethodGUI.MethodGUI oDialog;
+            IXPSDKModule oModule = StartModule(oSdk, out oDialog);
 
             oSdk.Push(Addon + "METHODNAME", Value, "Zero Trim");
             oSdk.Push(Addon + "PROMPTMESSAGE", Value, "Apply  zero    trim?  ");
@@ -53,25 +63,44 @@ namespace MethodGUI.Tests
 
             ListBox oChoices = Field<ListBox>(oDialog, "listBoxChoices");
             WaitUntil(() => oDialog.Visible && oChoices.Items.Count == 2, "the dialog with its choices");
-            WaitUntil(() => oSdk.WritesSoFar().Contains(Addon + "GUISTATUS_ENUM=3"), "status MethodRunningOpen");
+            WaitUntil(() => oSdk.Writes().Contains(Addon + "GUISTATUS_ENUM=3"), "status MethodRunningOpen");
             Assert.Equal("Zero Trim", oDialog.Text);
             Assert.Equal("Apply zero trim?", Field<Label>(oDialog, "labelPromptMessage").Text);
             Assert.Equal(new object[] { "Yes", "No" }, oChoices.Items.Cast<object>().ToArray());
-
-            Assert.True(Field<Button>(oDialog, "buttonMethod").Visible);
-            Assert.True(oChoices.Visible);
+            Assert.True(oChoices.Visible && Field<Button>(oDialog, "buttonMethod").Visible);
 
             oChoices.SelectedIndex = 1;
             Field<Button>(oDialog, "buttonMethod").PerformClick();
-            WaitUntil(() => oSdk.WritesSoFar().Contains(Addon + "DIALOGBUTTON1_ENUM=2"), "Next");
-            Assert.Contains(Addon + "CHOICESRESULT=2", oSdk.WritesSoFar());
+            WaitUntil(() => oSdk.Writes().Contains(Addon + "DIALOGBUTTON1_ENUM=2"), "Next");
+            Assert.Contains(Addon + "CHOICESRESULT=2", oSdk.Writes());
 
             Field<Button>(oDialog, "buttonCancel").PerformClick();
-            WaitUntil(() => oSdk.WritesSoFar().Contains(Addon + "BUTTONBARABORT_ENUM=2"), "Cancel");
+            WaitUntil(() => oSdk.Writes().Contains(Addon + "BUTTONBARABORT_ENUM=2"), "Cancel");
 
             oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.FINISHED);
             WaitUntil(() => !oDialog.Visible, "the dialog to hide");
-                        WaitUntil(() => oSdk.WritesSoFar().Last() == Addon + "GUISTATUS_ENUM=1", "status NoMethodRunning again");
+            WaitUntil(() => oSdk.Writes().Last() == Addon + "GUISTATUS_ENUM=1", "status NoMethodRunning again");
+            oModule.ReleaseModule();
+        }
+
+        [Fact]
+        public void FinishedInsideNestedSequenceKeepsDialogOpen()
+        {
+            GuiSdk oSdk = new GuiSdk();
+            global::MethodGUI.MethodGUI oDialog;
+            IXPSDKModule oModule = StartModule(oSdk, out oDialog);
+
+            oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.BEGIN_METHOD_SEQUENCE);
+            oSdk.Push(Addon + "VISIBLEDIALOGELEMENTS", Value, 16);
+            WaitUntil(() => oDialog.Visible, "the dialog");
+            oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.FINISHED);
+            oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.END_METHOD_SEQUENCE);
+            DateTime tEnd = DateTime.Now.AddMilliseconds(500);
+            WaitUntil(() => DateTime.Now > tEnd, "the updates");
+            Assert.True(oDialog.Visible);
+
+            oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.FINISHED);
+            WaitUntil(() => !oDialog.Visible, "the dialog to hide");
             oModule.ReleaseModule();
         }
     }
