@@ -309,7 +309,7 @@ namespace IxmeMex
 						}
 						// The window ancestry is checked only when the parent control is not a
 						// Panel, going by its type name.
-						if(oParentCtrl != null && !oParentCtrl.ToString().StartsWith("System.Windows.Forms.Panel"))
+						if(!oParentCtrl.ToString().StartsWith("System.Windows.Forms.Panel"))
 						{
 							if(oData.oParent.oParent.oParent != null && oData.oParent.oParent.oParent is IxmeMex.CEWindow)
 							{

@@ -84,6 +84,8 @@ namespace IxmeMex
 				}
 
                 oStaticCtrl = null;
+                // The parent lists this text under sKey (name$row), not under sIdentifier.
+                oParent?.RemoveChild(sKey);
 
 		
 			}

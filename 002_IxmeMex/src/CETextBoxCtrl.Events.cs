@@ -19,7 +19,7 @@ namespace IxmeMex
 		{
 			try
 			{
-				if (!VTextBox.ReadOnly && VTextBox.Text != Convert.ToString(oData.sValue).Trim())
+				if (!VTextBox.ReadOnly && VTextBox.Text.Trim() != Convert.ToString(oData.sValue).Trim())
 				{
 					isEditMode = true;
 					isSaved = false;

@@ -58,6 +58,13 @@ namespace IxmeMex.Tests
         /// selected into a panel as CApplicationGUI.AfterSelectItem does.</summary>
         private static Panel OpenWindow(FakeSdk oSdk, object[,] aWindowItems)
         {
+            Panel oPanel = new Panel { Size = new System.Drawing.Size(800, 600) };
+            OpenWindow(oSdk, aWindowItems, oPanel);
+            return oPanel;
+        }
+
+        private static CEWindow OpenWindow(FakeSdk oSdk, object[,] aWindowItems, Panel oPanel)
+        {
             CEMenu oRoot = StartRoot(oSdk, new TreeGui());
             Report(oSdk, "root_menu", "MENU", "Device");
             oSdk.Push("root_menu", enumSDKStdAttributeObserver.eSDKSALV_ITEMS, new object[,] { { "process", 0, (int)MENU } });
@@ -65,10 +72,9 @@ namespace IxmeMex.Tests
             oSdk.Push("process", enumSDKStdAttributeObserver.eSDKObserverItems, aWindowItems);
 
             CEWindow oWindow = (CEWindow)oRoot.oMenuChildCollection.GetValue("process");
-            Panel oPanel = new Panel { Size = new System.Drawing.Size(800, 600) };
             oWindow.SetControl(oPanel);
             CDataLayer.Instance().NextLevelMenuItems(oWindow.oMenuItem, oWindow);
-            return oPanel;
+            return oWindow;
         }
 
         /// <summary>A variable "temp" of the given type in the window, typed and given a value
@@ -132,7 +138,7 @@ namespace IxmeMex.Tests
         }
 
         [Fact]
-        public void AnInvalidOrCancelledEditIsNotWritten()
+        public void AnInvalidOutOfRangeOrCancelledEditIsNotWritten()
         {
             FakeSdk oSdk = new FakeSdk();
             TextBox oBox = OpenFloatField(oSdk);
@@ -142,20 +148,29 @@ namespace IxmeMex.Tests
 
             Assert.Empty(oSdk.Calls);
             Assert.Equal(12.5, double.Parse(oBox.Text));
+
+            oSdk = new FakeSdk();
+            oBox = OpenField(oSdk, enumSDKVariableType.SDKVTYPE_INTEGER32, enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_VALUE, 7);
+            oSdk.Push("temp", enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_ITEMS, new object[] { 0, 100 });
+            Type(oBox, "150", '\r');
+            Assert.Empty(oSdk.Calls);
+            Type(oBox, "50", '\r');
+            Assert.Contains("ExecuteMenuObject temp temp 50", oSdk.Calls);
         }
 
         [Fact]
-        public void AnIntegerOutsideItsRangeIsNotWritten()
+        public void ReselectedWindowRebuildsItsStaticText()
         {
             FakeSdk oSdk = new FakeSdk();
-            TextBox oBox = OpenField(oSdk, enumSDKVariableType.SDKVTYPE_INTEGER32, enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_VALUE, 7);
-            oSdk.Push("temp", enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_ITEMS, new object[] { 0, 100 });
+            CEPanelCtrl oPanel = new CEPanelCtrl { Size = new System.Drawing.Size(800, 600) };
+            CEWindow oWindow = OpenWindow(oSdk, new object[,] { { "note", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_STATICTEXT } }, oPanel);
+            Assert.Single(oPanel.Controls.OfType<CEStaticCtrl>());
 
-            Type(oBox, "150", '\r');
-            Assert.Empty(oSdk.Calls);
+            oPanel.Clear();   // another node selected (CApplicationGUI.AfterSelectItem)
+            oWindow.SetControl(oPanel);
+            CDataLayer.Instance().NextLevelMenuItems(oWindow.oMenuItem, oWindow);
 
-            Type(oBox, "50", '\r');
-            Assert.Contains("ExecuteMenuObject temp temp 50", oSdk.Calls);
+            Assert.Single(oPanel.Controls.OfType<CEStaticCtrl>());
         }
 
         [Fact]

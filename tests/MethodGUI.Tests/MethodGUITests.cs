@@ -95,8 +95,9 @@ namespace MethodGUI.Tests
             WaitUntil(() => oDialog.Visible, "the dialog");
             oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.FINISHED);
             oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.END_METHOD_SEQUENCE);
-            DateTime tEnd = DateTime.Now.AddMilliseconds(500);
-            WaitUntil(() => DateTime.Now > tEnd, "the updates");
+            // A later job in the same (ordered) queue as the status jobs: once it has run, they have.
+            oSdk.Push(Addon + "GUITIMERINTERVAL", Value, 3000);
+            WaitUntil(() => Field<System.Timers.Timer>(oModule, "m_TimerShowGUI").Interval == 3000, "the updates");
             Assert.True(oDialog.Visible);
 
             oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.FINISHED);
