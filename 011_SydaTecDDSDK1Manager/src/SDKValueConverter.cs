@@ -11,7 +11,7 @@ namespace SydaTec.DDSDK1Manager
     /// big-endian encodings (UInt32 for a date, UInt64 for date-time, time and duration, Int64
     /// for a time value), handling as enumSDKHandlingFlags, references and lists as
     /// SDKDDObjectReference and SDKSingleValueList, grid vectors and image data as the SDK's
-    /// interfaces.
+    /// interfaces, a menu's items as object[n,3] rows (name, qualifier bits, enumSDKDDMenuItemType).
     /// </summary>
     internal static class SDKValueConverter
     {
@@ -56,6 +56,7 @@ namespace SydaTec.DDSDK1Manager
             }
             if (oValue is Types.IAttrValueErrorInfo) return ((Types.IAttrValueErrorInfo)oValue).GetErrorNumber();
             if (oValue is Types.IAttrValueReference) return ToReference((Types.IAttrValueReference)oValue);
+            if (oValue is global::DeviceDriver.CAttrValueMenuItems) return ToMenuItems((global::DeviceDriver.CAttrValueMenuItems)oValue);
             if (oValue is Types.IAttrValueReferenceList)
             {
                 Types.IAttrValueReferenceList oList = (Types.IAttrValueReferenceList)oValue;
@@ -114,6 +115,37 @@ namespace SydaTec.DDSDK1Manager
                     return enumSDKObjectType.sdkOTList;
                 default:
                     return enumSDKObjectType.sdkOTUnknown;
+            }
+        }
+
+        /// <summary>A menu's items as the modules read them: per row the item's name, its qualifier
+        /// bits and its kind (enumSDKDDMenuItemType) as int.</summary>
+        private static object[,] ToMenuItems(global::DeviceDriver.CAttrValueMenuItems oItems)
+        {
+            object[,] aoRows = new object[oItems.GetItemCount(), 3];
+            for (ushort i = 0; i < oItems.GetItemCount(); i++)
+            {
+                aoRows[i, 0] = oItems.GetItemAttribute_Name(i);
+                aoRows[i, 1] = (int)oItems.GetItemAttribute_Qualifier(i);
+                aoRows[i, 2] = (int)ToMenuItemType(oItems.GetItemAttribute_Kind(i));
+            }
+            return aoRows;
+        }
+
+        /// <summary>The menu item kind of a TLO kind; a menu item that is none of the others is a
+        /// variable (the driver resolves items to variables, menus and methods).</summary>
+        private static enumSDKDDMenuItemType ToMenuItemType(Types.eTLOKind enKind)
+        {
+            switch (enKind)
+            {
+                case Types.eTLOKind.TLO_MENU: return enumSDKDDMenuItemType.eSDKDDMI_MENU;
+                case Types.eTLOKind.TLO_METHOD: return enumSDKDDMenuItemType.eSDKDDMI_METHOD;
+                case Types.eTLOKind.TLO_IMAGE: return enumSDKDDMenuItemType.eSDKDDMI_IMAGE;
+                case Types.eTLOKind.TLO_CHART: return enumSDKDDMenuItemType.eSDKDDMI_CHART;
+                case Types.eTLOKind.TLO_GRAPH: return enumSDKDDMenuItemType.eSDKDDMI_GRAPH;
+                case Types.eTLOKind.TLO_GRID: return enumSDKDDMenuItemType.eSDKDDMI_GRID;
+                case Types.eTLOKind.kStaticAttribute: return enumSDKDDMenuItemType.eSDKDDMI_STATICTEXT;
+                default: return enumSDKDDMenuItemType.eSDKDDMI_VARIABLE;
             }
         }
 

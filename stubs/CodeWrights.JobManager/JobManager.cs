@@ -42,7 +42,8 @@ namespace CodeWrights.JobManager
         private readonly string _strLoggerName;
         private readonly Queue<clsAsyncJob> _Queue = new Queue<clsAsyncJob>();
         private bool _bWorkerRunning;
-        // The GUI thread's context where the manager was created there (null elsewhere).
+        // The synchronisation context of the creating thread (the GUI thread's when created there);
+        // null where that thread has none installed.
         private readonly SynchronizationContext _Context = SynchronizationContext.Current;
 
         /// <param name="bSynchronous">true runs every job in the thread that queues it.</param>

@@ -136,10 +136,11 @@ namespace DDFDTFrameWork.Tests
             Assert.True(_Dtm.CancelAction("upload-2"));
 
             Assert.True(_Driver.Cancelled);
-            SpinWait.SpinUntil(() => _Driver.Uploads == 1, 10000);
-            Thread.Sleep(200);
+            Assert.True(SpinWait.SpinUntil(() => _Driver.Uploads == 1, 10000));
+            // The worker clears the active flag under the lock in which it decides on the finish
+            // event: once a cancel finds nothing to cancel, that decision has been made.
+            Assert.True(SpinWait.SpinUntil(() => !_Dtm.CancelAction("upload-2"), 10000));
             Assert.False(bFinishedReported);
-            Assert.False(_Dtm.CancelAction("upload-2"));
         }
 
         [Fact]

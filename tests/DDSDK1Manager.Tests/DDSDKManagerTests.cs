@@ -10,7 +10,7 @@ using Types = DeviceDriverAccess.Types;
 
 namespace DDSDK1Manager.Tests
 {
-    /// <summary>A GUI module that watches the value of the variable "PV" once initialised.</summary>
+    /// <summary>A GUI module that watches the value of the variable "PV" and the items of "MENU" once initialised.</summary>
     [ProgId("DDSDK1Manager.Tests.ObserverModule")]
     public class ObserverModule : CBaseControl, IXPObserverCallback
     {
@@ -19,6 +19,7 @@ namespace DDSDK1Manager.Tests
         protected override void OnInitialized()
         {
             ComponentManager.AddComponent("PV", new CSingleObserver(enumSDKAccessType.SDKAccessServer, "PV", this, 7, enumSDKStdAttributeObserver.eSDKObserverValue));
+            ComponentManager.AddComponent("MENU", new CSingleObserver(enumSDKAccessType.SDKACCESS_USER, "MENU", this, 8, enumSDKStdAttributeObserver.eSDKSALV_ITEMS));
         }
 
         public void OnUpdate(int iVariable, enumSDKStdAttributeObserver enObserver, object oNewValue)
@@ -57,6 +58,21 @@ namespace DDSDK1Manager.Tests
             Assert.Equal(new object[] { 1.5f }, oModule.Values);
             _Driver.SetValue(_Driver.GetTLOAttributeId(_Driver.GetTLOId("PV"), 7), new RealValue(2.5f), Types.eOnOfflineIdx.OFFLINE);
             Assert.Equal(2.5f, oModule.Values.Last());
+        }
+
+        [Fact]
+        public void MenuItemsOfTheDriver_ReachAnItemsObserverAsRowsOfNameQualifierAndKind()
+        {
+            DeviceDriver.CAttrValueMenuItems oItems = new DeviceDriver.CAttrValueMenuItems();
+            oItems.AddItem(new DeviceDriver.CAttrValueReference("PV", 2, Types.eTLOKind.TLO_GENERIC_VARIABLE), (Types.eMenuItemQualifier)enumSDKDDItemQualifierFlags.READ_ONLY);
+            oItems.AddItem(new DeviceDriver.CAttrValueReference("RESET", 3, Types.eTLOKind.TLO_METHOD), Types.eMenuItemQualifier.NONE);
+            oItems.AddItem(new DeviceDriver.CAttrValueReference("SUB", 4, Types.eTLOKind.TLO_MENU), Types.eMenuItemQualifier.NONE);
+            _Driver.SetValue(_Driver.GetTLOAttributeId(_Driver.GetTLOId("MENU"), 7), oItems, Types.eOnOfflineIdx.OFFLINE);
+
+            ObserverModule oModule = RequestModule();
+
+            Assert.Equal(new object[,] { { "PV", 1, (int)enumSDKDDMenuItemType.eSDKDDMI_VARIABLE }, { "RESET", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_METHOD },
+                { "SUB", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_MENU } }, Assert.IsType<object[,]>(oModule.Values.Last()));
         }
 
         [Fact]
