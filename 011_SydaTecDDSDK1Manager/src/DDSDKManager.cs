@@ -9,6 +9,9 @@ using CWBASEINTERFACESLib;
 using DeviceDriverAccess;
 using CWGenericBase;
 using CodeWrights.BaseDefinitions;
+using CodeWrights.Communication;
+using CodeWrights.Communication.FFH1;
+using SDKFFPROTOCOLLib;
 using UserInterfaceBase;
 using Logger;
 using Types = DeviceDriverAccess.Types;
@@ -62,15 +65,59 @@ namespace SydaTec.DDSDK1Manager
             }
         }
 
-        /// <summary>The communication object of the instance. The FF H1 channel offers no FMS
-        /// read/write service, so every request ends with an error naming that.</summary>
+        /// <summary>The communication object of the instance: it carries the device driver's FMS
+        /// requests out as FF H1 transactions on the channel the DTM is connected through and
+        /// hands back the device's reply or its FMS error. A request that reaches no device ends
+        /// with an error.</summary>
         private class SDKCommServer : ISDKCommServer
         {
+            private readonly DDSDKManager _Manager;
+
+            internal SDKCommServer(DDSDKManager oManager)
+            {
+                _Manager = oManager;
+            }
+
             public void AsynchronousTransaction(ISDKAsyncStatus pAsyncStatus, object pRequest)
             {
                 if (pAsyncStatus == null) return;
-                pAsyncStatus.ErrorInformation = "The communication channel offers no FMS service for " + (pRequest == null ? "the request" : pRequest.GetType().Name) + ".";
-                pAsyncStatus.Status = enumSDKAsyncStatus.SDK_ASYNC_ERROR;
+                CWFFH1FmsTransaction oTransaction = TransactionOf(pRequest);
+                if (oTransaction == null || _Manager._DTM == null || !_Manager._DTM.RunTransaction(oTransaction) || oTransaction.CommError != COMM_ERROR.IEC_COMM_OK)
+                {
+                    pAsyncStatus.ErrorInformation = "No device answered " + (pRequest == null ? "the request" : pRequest.GetType().Name) + " on the communication channel.";
+                    pAsyncStatus.Status = enumSDKAsyncStatus.SDK_ASYNC_ERROR;
+                    return;
+                }
+                ISDKFFFmsServiceError oError = (ISDKFFFmsServiceError)pRequest;
+                if (!oTransaction.TransactionSuccessful)
+                {
+                    oError.ErrorType = enumSDKFFFmsErrorType.FMS_SERVICE_ERROR;
+                    oError.ErrorClass = (int)oTransaction.ErrorClass;
+                    oError.ErrorCode = (int)oTransaction.ErrorCode;
+                    oError.ErrorAdditionalDesc = "The device refused the FMS service on index " + oTransaction.Index + ": " + oTransaction.ErrorCode + ".";
+                }
+                else if (pRequest is ISDKFFFmsReadIndexRequest)
+                {
+                    ((ISDKFFFmsReadIndexRequest)pRequest).ReplyData = oTransaction.Data;
+                }
+                else if (pRequest is ISDKFFFmsGetOdRequest)
+                {
+                    ((ISDKFFFmsGetOdRequest)pRequest).ReplyData = oTransaction.Data;
+                }
+                pAsyncStatus.Status = enumSDKAsyncStatus.SDK_ASYNC_STATUS_COMPLETED;
+            }
+
+            /// <summary>The FF H1 transaction of an FMS request (null for another request).</summary>
+            private static CWFFH1FmsTransaction TransactionOf(object pRequest)
+            {
+                ISDKFFFmsReadSubIndexRequest oReadSub = pRequest as ISDKFFFmsReadSubIndexRequest;
+                ISDKFFFmsReadIndexRequest oRead = pRequest as ISDKFFFmsReadIndexRequest;
+                ISDKFFFmsWriteSubIndexRequest oWriteSub = pRequest as ISDKFFFmsWriteSubIndexRequest;
+                ISDKFFFmsWriteIndexRequest oWrite = pRequest as ISDKFFFmsWriteIndexRequest;
+                ISDKFFFmsGetOdRequest oGetOd = pRequest as ISDKFFFmsGetOdRequest;
+                if (oRead != null) return new CWFFH1FmsReadTransaction(oRead.Index, (oReadSub != null) ? oReadSub.SubIndex : 0);
+                if (oWrite != null) return new CWFFH1FmsWriteTransaction(oWrite.Index, (oWriteSub != null) ? oWriteSub.SubIndex : 0, oWrite.RequestData as byte[]);
+                return (oGetOd != null) ? new CWFFH1FmsGetOdTransaction(oGetOd.Index) : null;
             }
         }
         #endregion
@@ -280,7 +327,7 @@ namespace SydaTec.DDSDK1Manager
 
         public ISDKCommServer CreateCommunicationObject()
         {
-            return new SDKCommServer();
+            return new SDKCommServer(this);
         }
 
         public string GetProjectRelatedPath()

@@ -111,6 +111,18 @@ namespace CWGenericBase
             }
         }
 
+        /// <summary>
+        /// Carries one transaction of the instance or of a component (the SDK manager's FMS
+        /// requests) out on the channel while the instance is online; false otherwise.
+        /// </summary>
+        public bool RunTransaction(BaseTransactionInfo TInfo)
+        {
+            if (_enState != FDT_STATE.STATE_ONLINE) return false;
+            TransactionBlock uBlock = new TransactionBlock(TRANSACTION_TYPE.TRANSACTION, string.Empty);
+            uBlock.AddTransaction(TInfo);
+            return uBlock.Run(_oChannel, TResponse => { }) == BLOCK_RESULT.SUCCEEDED;
+        }
+
         public static void RegisterAll(string strKey, string strClsId)
         {
             using (RegistryKey uKey = Registry.ClassesRoot.CreateSubKey(@"CLSID\{" + strClsId + @"}\Implemented Categories\" + _cstrCatIdDtm))

@@ -1,5 +1,6 @@
 // Part of the CodeWrights.Communication.FFH1 stand-in: a plain FF H1 bus segment with simulated
-// devices (node address, PD tag, device id, VFD tags), on which the transactions are carried out.
+// devices (node address, PD tag, device id, VFD tags, object dictionary), on which the
+// transactions are carried out.
 using System.Collections.Generic;
 
 namespace CodeWrights.Communication.FFH1
@@ -25,6 +26,9 @@ namespace CodeWrights.Communication.FFH1
 
         /// <summary>True once an FMS Initiate opened a connection to it.</summary>
         public bool IsConnected { get; set; }
+
+        /// <summary>The objects FMS services reach (none: the device answers no FMS Read, Write or GetOD).</summary>
+        public CWFFH1ObjectDictionary ObjectDictionary { get; set; }
     }
 
     /// <summary>An FF H1 segment: the devices on it form the live list.</summary>
@@ -43,6 +47,16 @@ namespace CodeWrights.Communication.FFH1
             List<CWFFH1Device> lstSorted = new List<CWFFH1Device>(_lstDevices);
             lstSorted.Sort((a, b) => a.NodeAddress.CompareTo(b.NodeAddress));
             return lstSorted;
+        }
+
+        /// <summary>The first device of the live list that matches (null if none).</summary>
+        public CWFFH1Device Find(System.Predicate<CWFFH1Device> fnMatch)
+        {
+            foreach (CWFFH1Device uDevice in LiveList())
+            {
+                if (fnMatch(uDevice)) return uDevice;
+            }
+            return null;
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for CodeWrights.Communication.FFH1 (outside code: the CodeWrights FOUNDATION fieldbus
-// H1 protocol stack, which cannot be had): the SM Identify and FMS Initiate transactions, their
-// enums, the XML converter and bus information. Transactions are carried out on a CWFFH1Bus.
+// H1 protocol stack, which cannot be had): the SM Identify, FMS Initiate and FMS Read, Write and
+// GetOD transactions, their enums, the XML converter and bus information. Transactions are
+// carried out on a CWFFH1Bus.
 using System.Collections.Generic;
 using CodeWrights.Communication;
 
@@ -20,7 +21,8 @@ namespace CodeWrights.Communication.FFH1
     {
         FF_ER_CLASS_APPLICATION,
         FF_ER_CLASS_INITIATE,
-        FF_ER_CLASS_VFD_STATE
+        FF_ER_CLASS_VFD_STATE,
+        FF_ER_CLASS_ACCESS = 5
     }
 
     /// <summary>FMS error code; "other" (0) is the code of every class that has no finer one.</summary>
@@ -28,7 +30,11 @@ namespace CodeWrights.Communication.FFH1
     {
         FF_ER_CODE_OTHER,
         FF_ER_CODE_PD_TAG_MISMATCH,
-        FF_ER_CODE_VFD_UNKNOWN
+        FF_ER_CODE_VFD_UNKNOWN,
+        // Codes of the access class.
+        FF_ER_CODE_OBJECT_ACCESS_DENIED = 3,
+        FF_ER_CODE_OBJECT_NON_EXISTENT = 7,
+        FF_ER_CODE_TYPE_CONFLICT = 8
     }
 
     /// <summary>Connect option of an FMS Initiate.</summary>
@@ -124,19 +130,8 @@ namespace CodeWrights.Communication.FFH1
         protected override void Execute(object oChannel)
         {
             CWFFH1Bus uBus = oChannel as CWFFH1Bus;
-            CWFFH1Device uDevice = null;
-            if (uBus != null)
-            {
-                foreach (CWFFH1Device uCandidate in uBus.LiveList())
-                {
-                    if ((NodeAddress != 0 && uCandidate.NodeAddress == NodeAddress) ||
-                        (NodeAddress == 0 && uCandidate.PDTag == PDTag))
-                    {
-                        uDevice = uCandidate;
-                        break;
-                    }
-                }
-            }
+            CWFFH1Device uDevice = (uBus == null) ? null : uBus.Find(d => (NodeAddress != 0 && d.NodeAddress == NodeAddress) ||
+                (NodeAddress == 0 && d.PDTag == PDTag));
             if (uDevice == null)
             {
                 SetError(FF_ERROR_CLASS.FF_ER_CLASS_INITIATE, FF_ERROR_CODE.FF_ER_CODE_OTHER);
@@ -161,6 +156,101 @@ namespace CodeWrights.Communication.FFH1
             ErrorClass = enClass;
             ErrorCode = enCode;
             TransactionSuccessful = false;
+        }
+    }
+
+    /// <summary>
+    /// An FMS service on the connection an FMS Initiate opened: the connected device answers it
+    /// from its object dictionary. Without such a device the transaction gets no response
+    /// (CommError); a refusal of the device is an error of the access class.
+    /// </summary>
+    public abstract class CWFFH1FmsTransaction : BaseTransactionInfo
+    {
+        protected CWFFH1FmsTransaction(uint nIndex, uint nSubIndex)
+        {
+            Index = nIndex;
+            SubIndex = nSubIndex;
+            CommError = COMM_ERROR.IEC_COMM_NO_RESPONSE;
+        }
+
+        public uint Index { get; private set; }
+
+        public uint SubIndex { get; private set; }
+
+        /// <summary>The reply of a read or GetOD.</summary>
+        public byte[] Data { get; protected set; }
+
+        public COMM_ERROR CommError { get; private set; }
+
+        public bool TransactionSuccessful { get; private set; }
+
+        public FF_ERROR_CLASS ErrorClass { get; private set; }
+
+        public FF_ERROR_CODE ErrorCode { get; private set; }
+
+        protected override void Execute(object oChannel)
+        {
+            CWFFH1Bus uBus = oChannel as CWFFH1Bus;
+            CWFFH1Device uDevice = (uBus == null) ? null : uBus.Find(d => d.IsConnected && d.ObjectDictionary != null);
+            if (uDevice == null) return;
+            CommError = COMM_ERROR.IEC_COMM_OK;
+            ErrorCode = Serve(uDevice.ObjectDictionary);
+            TransactionSuccessful = ErrorCode == FF_ERROR_CODE.FF_ER_CODE_OTHER;
+            ErrorClass = TransactionSuccessful ? FF_ERROR_CLASS.FF_ER_CLASS_APPLICATION : FF_ERROR_CLASS.FF_ER_CLASS_ACCESS;
+        }
+
+        /// <summary>Carries the service out on the object dictionary: its error code, "other" when none.</summary>
+        protected abstract FF_ERROR_CODE Serve(CWFFH1ObjectDictionary uObjectDictionary);
+    }
+
+    /// <summary>FMS Read of an object (sub-index 0: all of it).</summary>
+    public class CWFFH1FmsReadTransaction : CWFFH1FmsTransaction
+    {
+        public CWFFH1FmsReadTransaction(uint nIndex, uint nSubIndex)
+            : base(nIndex, nSubIndex)
+        {
+        }
+
+        protected override FF_ERROR_CODE Serve(CWFFH1ObjectDictionary uObjectDictionary)
+        {
+            byte[] abData;
+            FF_ERROR_CODE enCode = uObjectDictionary.Read(Index, SubIndex, out abData);
+            Data = abData;
+            return enCode;
+        }
+    }
+
+    /// <summary>FMS Write of an object (sub-index 0: all of it).</summary>
+    public class CWFFH1FmsWriteTransaction : CWFFH1FmsTransaction
+    {
+        private readonly byte[] _abRequestData;
+
+        public CWFFH1FmsWriteTransaction(uint nIndex, uint nSubIndex, byte[] abRequestData)
+            : base(nIndex, nSubIndex)
+        {
+            _abRequestData = abRequestData;
+        }
+
+        protected override FF_ERROR_CODE Serve(CWFFH1ObjectDictionary uObjectDictionary)
+        {
+            return uObjectDictionary.Write(Index, SubIndex, _abRequestData);
+        }
+    }
+
+    /// <summary>FMS GetOD of one object description.</summary>
+    public class CWFFH1FmsGetOdTransaction : CWFFH1FmsTransaction
+    {
+        public CWFFH1FmsGetOdTransaction(uint nIndex)
+            : base(nIndex, 0)
+        {
+        }
+
+        protected override FF_ERROR_CODE Serve(CWFFH1ObjectDictionary uObjectDictionary)
+        {
+            byte[] abData;
+            FF_ERROR_CODE enCode = uObjectDictionary.GetObjectDescription(Index, out abData);
+            Data = abData;
+            return enCode;
         }
     }
 

@@ -11,7 +11,9 @@ namespace CodeWrights.Communication
     {
         START_CONNECTION,
         UPLOAD,
-        DOWNLOAD
+        DOWNLOAD,
+        // A single request of the DTM or one of its components.
+        TRANSACTION
     }
 
     /// <summary>Result of a transaction block.</summary>

@@ -42,6 +42,12 @@ namespace DDFDTFrameWork.Tests
             _Bus.AddDevice(_Device);
         }
 
+        /// <summary>Sets a host value of the instance's driver (as the frame and the DD library give them).</summary>
+        private static void SetHostValue(IDeviceDriver oDriver, string strName, object oValue)
+        {
+            oDriver.ValueMenuItemSetValue(oDriver.GetTLOAttributeId(oDriver.GetTLOId(strName), 7), Types.eOnOfflineIdx.NONE, oValue, null);
+        }
+
         /// <summary>The step behind the licence check: an instance with the test's driver, attached to the bus.</summary>
         private void CreateInstanceOnBus()
         {
@@ -171,11 +177,9 @@ namespace DDFDTFrameWork.Tests
             Assert.True(_Dtm.CreateInstance(_Dtm.GetInformation().DeviceTypes[0]));
             IDeviceDriver oDriver = Assert.IsType<DeviceDriver.CDeviceDriver>(_Dtm.DeviceDriver);
             // The host values the frame (bus address) and the DD library (VFD tag, no PD tag yet) give.
-            Action<string, object> SetHostValue = (strName, oValue) =>
-                oDriver.ValueMenuItemSetValue(oDriver.GetTLOAttributeId(oDriver.GetTLOId(strName), 7), Types.eOnOfflineIdx.NONE, oValue, null);
-            SetHostValue("__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14);
-            SetHostValue("__DDC_ADDONS.0.VFD_TAG", "VFD-1");
-            SetHostValue("__DDC_ADDONS.0.PD_TAG", string.Empty);
+            SetHostValue(oDriver, "__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14);
+            SetHostValue(oDriver, "__DDC_ADDONS.0.VFD_TAG", "VFD-1");
+            SetHostValue(oDriver, "__DDC_ADDONS.0.PD_TAG", string.Empty);
             CWGUIContainer oContainer = new CWGUIContainer();
             Assert.True(oContainer.Init(_Dtm, 2, "EltaVel.CApplicationGUI", "menu = root"));
             ISDKManager oModuleManager = ((UserInterfaceBase.CBaseControl)((CWBASEINTERFACESLib.ISDKModuleProvider)oContainer.Module).GetSDKModuleInterface()).SDKManager;
@@ -189,6 +193,31 @@ namespace DDFDTFrameWork.Tests
 
             Assert.Equal(new object[] { string.Empty, "FT-101" }, oCallback.Values);
             oContainer.Close();
+        }
+
+        [Fact]
+        public void RealDeviceDriver_ReadsTheDeviceIdentityThroughTheSdkManagersCommunicationObject()
+        {
+            DeviceTypeInfo oType = _Dtm.GetInformation().DeviceTypes[0];
+            oType.DeviceType = new Velledex.DeviceTypes.CVLXTT100();
+            Assert.True(_Dtm.CreateInstance(oType));
+            DeviceDriver.CDeviceDriver oDriver = Assert.IsType<DeviceDriver.CDeviceDriver>(_Dtm.DeviceDriver);
+            SetHostValue(oDriver, "__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14);
+            SetHostValue(oDriver, "__DDC_ADDONS.0.VFD_TAG", "VFD-1");
+            SetHostValue(oDriver, "__DDC_ADDONS.0.PD_TAG", "FT-101");
+            _Device.ObjectDictionary = new CWFFH1ObjectDictionary(System.IO.Path.Combine(_Dtm.DtmDataPath, "DDLibrary", "001234", "0001", "0101.ddt"));
+            Assert.True(_Dtm.SetCommunication(_Bus));
+            Assert.True(_Dtm.Connect());
+            int iResultId = oDriver.GetTLOAttributeId(oDriver.GetTLOId("FFIdentCheckResult"), 7);
+            Types.tAttributeFlags enAttrFlags;
+            Types.tParamFlags enParamFlags;
+
+            // What the first online observer asks of the driver: the SDK manager's communication
+            // object, then the online initialisation (block list from the S-OD, identity check).
+            oDriver.RequestOnlineConnection(true);
+
+            Assert.True(SpinWait.SpinUntil(() => oDriver.TriggerObserve(iResultId, Types.eOnOfflineIdx.ONLINE, out enAttrFlags, out enParamFlags) != null, 10000));
+            Assert.Equal(1u, ((Types.IAttrValueIndex4)oDriver.TriggerObserve(iResultId, Types.eOnOfflineIdx.ONLINE, out enAttrFlags, out enParamFlags)).GetValue());
         }
     }
 }
