@@ -1,11 +1,11 @@
 #!/usr/bin/env bash
-# Installs what a fresh Debian machine lacks, builds every part in FF.slnx and runs the tests
-# under Mono on a virtual display (Xvfb).
+# Installs what a fresh Debian machine lacks, builds every part in FF.slnx (gcc builds the C
+# stand-in of the DD-services library) and runs the tests under Mono on a virtual display (Xvfb).
 set -euo pipefail
 cd "$(dirname "$0")"
-if ! command -v mono >/dev/null || ! command -v Xvfb >/dev/null || ! command -v xauth >/dev/null; then
+if ! command -v mono >/dev/null || ! command -v Xvfb >/dev/null || ! command -v xauth >/dev/null || ! command -v gcc >/dev/null; then
     apt-get update -qq
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb xauth >/dev/null
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb xauth gcc >/dev/null
 fi
 # A display of our own (the first free number from 90 on; -noreset: a server that resets when its
 # last client leaves refuses the next test process meanwhile), started before the build so that it
