@@ -27,6 +27,7 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void DestroyEventListener(EventListener* listener);
 
+    [DllImport("ddsstandin", EntryPoint = "dds_delete")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void delete(void* pointer);
 
@@ -42,6 +43,7 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void DeleteArray(void* pointer);
 
+    [DllImport("ddsstandin", EntryPoint = "dds_new")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* @new(uint size);
 
@@ -76,26 +78,32 @@ internal partial class Module
     /// MarshalAs U1 reads the native one-byte bool. Without it, the default 4-byte BOOL marshalling
     /// would read three extra bytes and could turn false into true.
     /// </summary>
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DDSWrapperInitialise(OFC_DDSWrapper* wrapper);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DDSWrapperLoadDevice(OFC_DDSWrapper* wrapper, uint manufacturer, ushort deviceType, ushort deviceRevision);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DDSWrapperSetLibraryPath(OFC_DDSWrapper* wrapper, sbyte* path);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DDSWrapperSetMethodUIProvider(OFC_DDSWrapper* wrapper, OFC_MethodUIProvider* provider);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DDSWrapperSetCommunicationsProvider(OFC_DDSWrapper* wrapper, OFC_CommunicationsProvider* provider);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern OFC_DDSWrapper* GetDDSWrapper();
 
@@ -142,30 +150,38 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMItemArray* BlockGetItemArray(VMBlock* block, uint itemId);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMParameter* BlockGetParameter(VMBlock* block, uint itemId);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMAxis* BlockGetAxis(VMBlock* block, uint itemId);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMChart* BlockGetChart(VMBlock* block, uint itemId);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMFile* BlockGetFile(VMBlock* block, uint itemId);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMGraph* BlockGetGraph(VMBlock* block, uint itemId);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMGrid* BlockGetGrid(VMBlock* block, uint itemId);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMImage* BlockGetImage(VMBlock* block, uint itemId);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMWaveForm* BlockGetWaveForm(VMBlock* block, uint itemId);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMSource* BlockGetSource(VMBlock* block, uint itemId);
 
@@ -208,12 +224,15 @@ internal partial class Module
     /// Block handles are plain ints from the native wrapper. DDSWrapperOpenBlock returns one
     /// through its blockHandle out pointer.
     /// </summary>
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMBlock* DDSWrapperGetBlock(OFC_DDSWrapper* wrapper, int blockHandle);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern InterpreterDeviceImage* ConstructDeviceImage(InterpreterDeviceImage* image, int blockHandle, short mode, bool online, ArrayList* items);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DDSWrapperOpenBlock(OFC_DDSWrapper* wrapper, sbyte* tag, uint manufacturer, uint deviceType, ushort deviceRevision, byte ddRevision, byte cffRevision, ushort stationAddress, ushort options, int* blockHandle, int* status, uint flags);
@@ -221,9 +240,11 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void DestroyDeviceImage(InterpreterDeviceImage* image);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMVar* BlockGetVariable(VMBlock* block, uint itemId, int subindex);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMMenu* BlockGetMenu(VMBlock* block, uint itemId);
 
@@ -246,6 +267,7 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void resetTraversal(LIST* list, LISTCURSOR* cursor);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern OP_REF_TRAIL* MenuGetItemTrail(VMMenu* menu, int index);
 
@@ -272,6 +294,7 @@ internal partial class Module
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DeviceImageIsVariableVisible(InterpreterDeviceImage* image, VMVar* variable, VMMenu* menu);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DeviceImageExecuteMethod(InterpreterDeviceImage* image, VMMethod* method, bool wait);
@@ -345,37 +368,46 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern sbyte* strncpy(sbyte* destination, sbyte* source, uint count);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool VarIsReadable(VMVar* variable);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool VarIsWritable(VMVar* variable);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool VarIsValid(VMVar* variable);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern sbyte* VarGetLabel(VMVar* variable);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern sbyte* VarGetHelp(VMVar* variable);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int VarGetType(VMVar* variable);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern sbyte* VarGetUnit(VMVar* variable);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void VarSetEnvironment(VMVar* variable, ENV_INFO* envInfo);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool VarGetValue(VMVar* variable, EVAL_VAR_VALUE* value, bool fromDevice);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMMethod* BlockGetMethod(VMBlock* block, uint itemId);
 
@@ -426,6 +458,7 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int pc_conv_pc_p_ref_to_ip_ref(int blockHandle, P_REF* pcRef, P_REF* ipRef);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool VarSetValue(VMVar* variable, EVAL_VAR_VALUE* value);
@@ -444,10 +477,12 @@ internal partial class Module
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool ListGetElements(VMList* list, ArrayList* items);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DDSWrapperReadValue(OFC_DDSWrapper* wrapper, uint blockId, uint itemId, uint subindex, uint options);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DDSWrapperWriteValue(OFC_DDSWrapper* wrapper, uint blockId, uint itemId, uint subindex, uint options);
@@ -455,10 +490,12 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint RecordGetMemberId(VMRecord* record, int index);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool VarIsLocal(VMVar* variable);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool DDSWrapperResolveTrail(OFC_DDSWrapper* wrapper, int blockHandle, OP_REF_TRAIL* trail, uint* itemId, int* subindex, ushort* index);
@@ -484,6 +521,7 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int GridGetVectorCount(VMGrid* grid);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool VarReadValue(VMVar* variable, EVAL_VAR_VALUE* value, bool* changed, bool fromDevice);
@@ -573,9 +611,11 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern double AxisGetMaxValue(VMAxis* axis);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern sbyte* VarGetDisplayFormat(VMVar* variable);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMMenuItem* MenuGetItem(VMMenu* menu, int index);
 

@@ -1,7 +1,7 @@
 // Declarations of the native types of the FF DD-services library (the DD interpreter the device
 // driver was linked against). Only the fields and member functions the device driver uses are
-// declared; member functions are native (extern, no body), like the functions in Module.cs.
-// Binding them to a running library is not part of this stand-in: a call fails at run time.
+// declared; the member functions pass their own address to the stand-in library libddsstandin.so
+// (ddsstandin.h declares the same layouts).
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -11,7 +11,8 @@ public unsafe struct VMBlockItem
 {
     public int ItemType;
     public uint ItemId;
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern sbyte* GetAlias();
+    public sbyte* GetAlias() { fixed (VMBlockItem* self = &this) return VMBlockItem_GetAlias(self); }
+    [DllImport("ddsstandin")] private static extern sbyte* VMBlockItem_GetAlias(VMBlockItem* self);
 }
 
 public unsafe struct VMVar { public VMBlockItem Base; }
@@ -34,19 +35,24 @@ public unsafe struct VMList { public VMBlockItem Base; public int modified; }
 /// <summary>The variables of a block, by DDS name or by item id and subindex.</summary>
 public unsafe struct VMVarTable
 {
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern VMVar* GetByDDSName(sbyte* name);
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern VMVar* Get(uint id, int subindex);
+    public VMVar* GetByDDSName(sbyte* name) { fixed (VMVarTable* self = &this) return VMVarTable_GetByDDSName(self, name); }
+    public VMVar* Get(uint id, int subindex) { fixed (VMVarTable* self = &this) return VMVarTable_Get(self, id, subindex); }
+    [DllImport("ddsstandin")] private static extern VMVar* VMVarTable_GetByDDSName(VMVarTable* self, sbyte* name);
+    [DllImport("ddsstandin")] private static extern VMVar* VMVarTable_Get(VMVarTable* self, uint id, int subindex);
 }
 
 public unsafe struct VMMenuTable
 {
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern VMMenu* GetByDDSName(sbyte* name);
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern VMMenu* Get(uint id);
+    public VMMenu* GetByDDSName(sbyte* name) { fixed (VMMenuTable* self = &this) return VMMenuTable_GetByDDSName(self, name); }
+    public VMMenu* Get(uint id) { fixed (VMMenuTable* self = &this) return VMMenuTable_Get(self, id); }
+    [DllImport("ddsstandin")] private static extern VMMenu* VMMenuTable_GetByDDSName(VMMenuTable* self, sbyte* name);
+    [DllImport("ddsstandin")] private static extern VMMenu* VMMenuTable_Get(VMMenuTable* self, uint id);
 }
 
 public unsafe struct VMMethodTable
 {
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern VMMethod* GetByDDSName(sbyte* name);
+    public VMMethod* GetByDDSName(sbyte* name) { fixed (VMMethodTable* self = &this) return VMMethodTable_GetByDDSName(self, name); }
+    [DllImport("ddsstandin")] private static extern VMMethod* VMMethodTable_GetByDDSName(VMMethodTable* self, sbyte* name);
 }
 
 /// <summary>A counted array of item pointers (axes, sources, charts, ...).</summary>
@@ -76,10 +82,14 @@ public unsafe struct VMBlock
 /// <summary>The read/write request pool of a device image.</summary>
 public unsafe struct VarReadWritePool
 {
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern void ReadInitialVariables();
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern void IssueCallbackEvents();
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern DDServices.Thread* StartProcessingThreadDuringMethodExecution();
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern void StopProcessingThreadDuringMethodExecution(DDServices.Thread* thread);
+    public void ReadInitialVariables() { fixed (VarReadWritePool* self = &this) VarReadWritePool_ReadInitialVariables(self); }
+    public void IssueCallbackEvents() { fixed (VarReadWritePool* self = &this) VarReadWritePool_IssueCallbackEvents(self); }
+    public DDServices.Thread* StartProcessingThreadDuringMethodExecution() { fixed (VarReadWritePool* self = &this) return VarReadWritePool_StartProcessingThreadDuringMethodExecution(self); }
+    public void StopProcessingThreadDuringMethodExecution(DDServices.Thread* thread) { fixed (VarReadWritePool* self = &this) VarReadWritePool_StopProcessingThreadDuringMethodExecution(self, thread); }
+    [DllImport("ddsstandin")] private static extern void VarReadWritePool_ReadInitialVariables(VarReadWritePool* self);
+    [DllImport("ddsstandin")] private static extern void VarReadWritePool_IssueCallbackEvents(VarReadWritePool* self);
+    [DllImport("ddsstandin")] private static extern DDServices.Thread* VarReadWritePool_StartProcessingThreadDuringMethodExecution(VarReadWritePool* self);
+    [DllImport("ddsstandin")] private static extern void VarReadWritePool_StopProcessingThreadDuringMethodExecution(VarReadWritePool* self, DDServices.Thread* thread);
 }
 
 public unsafe struct InterpreterDeviceImage { public VarReadWritePool* Pool; }
@@ -91,8 +101,10 @@ public unsafe struct FFErrorState
     public uint ErrorClass;
     public uint ErrorCode;
     public uint AdditionalCode;
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern void Reset();
-    [MethodImpl(MethodImplOptions.Unmanaged)] public extern void set(uint errorClass, uint errorCode, uint additionalCode, sbyte* text);
+    public void Reset() { fixed (FFErrorState* self = &this) FFErrorState_Reset(self); }
+    public void set(uint errorClass, uint errorCode, uint additionalCode, sbyte* text) { fixed (FFErrorState* self = &this) FFErrorState_set(self, errorClass, errorCode, additionalCode, text); }
+    [DllImport("ddsstandin")] private static extern void FFErrorState_Reset(FFErrorState* self);
+    [DllImport("ddsstandin")] private static extern void FFErrorState_set(FFErrorState* self, uint errorClass, uint errorCode, uint additionalCode, sbyte* text);
 }
 
 /// <summary>A raw device value: DataLength bytes at Data, in a buffer of BufferSize bytes.</summary>
@@ -188,7 +200,8 @@ public struct VMVarDate { }
 public struct VMVarTime { }
 public struct VMVarDuration { }
 public struct VMVarTimeValue { }
-public struct SELECT_LIST { }
+/// <summary>The choices of a method's selection: count texts (native-owned).</summary>
+public unsafe struct SELECT_LIST { public int count; public sbyte** items; }
 public struct OFC_RoutingInformation { }
 public struct OFC_DDSWrapper { }
 public struct OFC_CommunicationsProvider { }
@@ -223,4 +236,34 @@ namespace DDServices
     public struct ArrayList { }
     /// <summary>The library's own thread type (not System.Threading.Thread).</summary>
     public struct Thread { }
+}
+
+namespace DDServices
+{
+    // The signatures of the driver's statics the DD services call back (registered through
+    // DDS.DDSWrapperRegisterCallbacks, ddsstandin.h DDS_CALLBACKS).
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe delegate bool DeviceConnectionCallback(CCommunicationsProviderDelegator* delegator, int connectionKey, OFC_RoutingInformation* route, ushort stationAddress);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe delegate bool ParameterValueCallback(CCommunicationsProviderDelegator* delegator, int connectionKey, sbyte* blockTag, uint parameterOffset, uint subindex, OFC_DeviceValue* value);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public unsafe delegate FFErrorState* LastCommResultCallback(CCommunicationsProviderDelegator* delegator, int connectionKey);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate uint ResponseCodeCallback(int blockHandle);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public unsafe delegate void ListenerVariableCallback(CVarReadWriteListenerDelegator* delegator, int blockHandle, sbyte* varname, int type);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public unsafe delegate void ListenerBlockCallback(CVarReadWriteListenerDelegator* delegator, int blockHandle);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public unsafe delegate int MethodItemCallback(CMethodUIProviderDelegator* delegator, ENV_INFO* envInfo, uint methodId);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public unsafe delegate int MethodResultCallback(CMethodUIProviderDelegator* delegator, ENV_INFO* envInfo, uint methodId, int result);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public unsafe delegate int MethodMessageCallback(CMethodUIProviderDelegator* delegator, ENV_INFO* envInfo, sbyte* text);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public unsafe delegate int MethodInputCallback(CMethodUIProviderDelegator* delegator, ENV_INFO* envInfo, sbyte* text, P_REF* reference, EVAL_VAR_VALUE* value);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public unsafe delegate int MethodSelectionCallback(CMethodUIProviderDelegator* delegator, ENV_INFO* envInfo, sbyte* text, SELECT_LIST* selectList, int* selection);
 }
