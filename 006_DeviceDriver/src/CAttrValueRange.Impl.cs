@@ -9,11 +9,11 @@ namespace DeviceDriver
             _nSize = nSize;
         }
 
-        /// <summary>A variable with a value has one min/max pair, one without none.</summary>
+        /// <summary>The min/max pairs of the variable's range in the DD.</summary>
         private unsafe void InitializeInternal(short tloID, VMVar* var, Types.eOnOfflineIdx enOnOffline)
         {
             _TLOId = tloID;
-            _nSize = (var != null && Module.VarIsValid(var)) ? 1 : 0;
+            _nSize = (var != null) ? DDS.VarGetRangeCount(var) : 0;
         }
     }
 }

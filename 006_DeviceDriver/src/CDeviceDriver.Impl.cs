@@ -325,6 +325,7 @@ namespace DeviceDriver
                 SetBlockByHandle(block.GetBlockHandle(enOnOffline), block);
                 _CallbackDispatcher.registerBlock(this, block, enOnOffline);
                 block.CreateTLOs(enOnOffline);
+                LoadUploadDownloadMenus(block, enOnOffline, enOnOffline == Types.eOnOfflineIdx.OFFLINE);
             }
             return block;
         }

@@ -974,7 +974,7 @@ namespace DeviceDriver
         public void ShowErrorMessage(string msg)
         {
             Log.Warn(GetType().Name + ".ShowErrorMessage", msg);
-            ((_SDKManager as ISDKUserInteraction)).ErrorMessage(_strModuleId, msg);
+            ((_SDKManager as ISDKUserInteraction))?.ErrorMessage(_strModuleId, msg);
         }
 
         public void ShowProgressBar(string label, short value, bool show)
@@ -984,7 +984,7 @@ namespace DeviceDriver
             // and progress-on-init is off. In that state all progress calls are suppressed,
             // including the hide call from StopCommunication.
             if ((_progressBarOnInitialization == bShowProgressOnInit) ||
-                (_FFCommunication.iInitProgress != (int)EFFCommunicationState.eFFState_Initializing))
+                (_FFCommunication?.iInitProgress != (int)EFFCommunicationState.eFFState_Initializing))
             {
                 Log.Info(GetType().Name + ".ShowProgressBar", string.Format("{0} ({1},{2})", label, value, show));
 

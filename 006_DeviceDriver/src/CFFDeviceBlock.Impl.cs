@@ -212,7 +212,7 @@ namespace DeviceDriver
       }
     }
 
-    /// <summary>Local and read-only state of a variable, from the DD.</summary>
+    /// <summary>Local, read-only and dynamic state of a variable, from the DD.</summary>
     public unsafe void ComputeVariableAttributeRelations(CTLODataItemOFC dataItem, Types.eOnOfflineIdx enOnOffline)
     {
       VMVar* variable = (VMVar*)dataItem.GetVMBlockItem(enOnOffline);
@@ -227,6 +227,11 @@ namespace DeviceDriver
         resetFlags |= (int)Types.tParamFlags.kReadOnly;
       else
         setFlags |= (int)Types.tParamFlags.kReadOnly;
+      // 0x10000: the dynamic flag CTLODataItemOFC.IsDynamic/IsStatic read.
+      if (DDS.VarIsDynamic(variable))
+        setFlags |= 0x10000;
+      else
+        resetFlags |= 0x10000;
       dataItem.updateParamFlags(setFlags, resetFlags);
     }
 

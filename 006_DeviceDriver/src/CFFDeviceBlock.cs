@@ -352,9 +352,9 @@ namespace DeviceDriver
       }
       else
       {
-        // StRev parameters are registered with the dynamic-update observer so changes to them can
-        // be tracked.
-        if (pTLODataItem.IsStRevParameter())
+        // StRev parameters of the online side are registered with the dynamic-update observer so
+        // changes to them can be tracked (it reads the online block).
+        if (enOnOffline == Types.eOnOfflineIdx.ONLINE && pTLODataItem.IsStRevParameter())
         {
           _DeviceDriver.GetDynamicUpdates().UpdateStRevObserverInfo(pTLODataItem);
         }

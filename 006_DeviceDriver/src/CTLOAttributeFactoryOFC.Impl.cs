@@ -19,9 +19,11 @@ namespace DeviceDriver
         }
 
         /// <summary>
-        /// Builds the value of an attribute of an OFC item from the DD services: for variables
-        /// label (0), help (1), handling (2), unit (3), display format (4), range list (5),
-        /// value (7) and error info (14); for menus their items (7). Null for any other attribute.
+        /// Builds the value of an attribute of an OFC item from the DD services: label (0), help
+        /// (1) and validity (12) of every kind; for variables handling (2), unit (3), display
+        /// format (4), range list (5) with its minimum and maximum values, edit format (6), value
+        /// (7), type (9), size (10), enumeration (11) and error info (14); for menus their items
+        /// (7) and style (13). Null for any other attribute.
         /// </summary>
         public unsafe Types.IAttributeValueBase createAttribute(CTLODataItemOFC dataItem, short attributeIndex, Types.eOnOfflineIdx enOnOffline, ref Types.tAttributeFlags attrFlags)
         {
@@ -31,10 +33,6 @@ namespace DeviceDriver
                 return null;
             }
             attrFlags = Types.tAttributeFlags.kValid;
-            if (attributeIndex == (short)Types.eAttributeIndex.kErrorInfo)
-            {
-                return new CAttrValueErrorInfo(dataItem);
-            }
             switch (dataItem.getTLOKind())
             {
                 case Types.eTLOKind.TLO_GENERIC_VARIABLE:
@@ -45,13 +43,23 @@ namespace DeviceDriver
                     {
                         return CreateMenuItems(dataItem, (VMMenu*)item, enOnOffline);
                     }
+                    if (attributeIndex == (short)Types.eAttributeIndex.kStyle)
+                    {
+                        return new CAttrValueString(Text(DDS.MenuGetStyle((VMMenu*)item)));
+                    }
                     break;
             }
-            if (attributeIndex == (short)Types.eAttributeIndex.kLabel)
+            switch (attributeIndex)
             {
-                return new CAttrValueString(dataItem.getTLOName());
+                case (short)Types.eAttributeIndex.kLabel:
+                    return new CAttrValueString(Text(DDS.ItemGetLabel(item)));
+                case (short)Types.eAttributeIndex.kHelp:
+                    return new CAttrValueString(Text(DDS.ItemGetHelp(item)));
+                case (short)Types.eAttributeIndex.kValidity:
+                    return new CAttrValueIndex4(DDS.ItemIsValid(item) ? 1u : 0u);
+                default:
+                    return null;
             }
-            return null;
         }
 
         private unsafe Types.IAttributeValueBase CreateVariableAttribute(CTLODataItemOFC dataItem, VMVar* variable, short attributeIndex, Types.eOnOfflineIdx enOnOffline, ref Types.tAttributeFlags attrFlags)
@@ -67,10 +75,12 @@ namespace DeviceDriver
                     return new CAttrValueHandling(Module.VarIsReadable(variable), Module.VarIsWritable(variable));
                 case (short)Types.eAttributeIndex.kUnit:
                     return new CAttrValueString(Text(Module.VarGetUnit(variable)));
-                case 4:
+                case (short)Types.eAttributeIndex.kDisplayFormat:
                     return new CAttrValueString(Text(Module.VarGetDisplayFormat(variable)));
-                case 5:
+                case (short)Types.eAttributeIndex.kRange:
                     return new CAttrValueRange(dataItem.getTLOId(), variable, enOnOffline);
+                case (short)Types.eAttributeIndex.kEditFormat:
+                    return new CAttrValueString(Text(DDS.VarGetEditFormat(variable)));
                 case (short)Types.eAttributeIndex.kValue:
                     EVAL_VAR_VALUE value = new EVAL_VAR_VALUE();
                     if (!Module.VarGetValue(variable, &value, false))
@@ -80,9 +90,58 @@ namespace DeviceDriver
                     }
                     attrFlags = Module.VarIsValid(variable) ? Types.tAttributeFlags.kValid : 0;
                     return CAttrValueConversion.FromEvalVarValue(&value);
+                case (short)Types.eAttributeIndex.kType:
+                    return new CAttrValueUnsignedInt2((ushort)Module.VarGetType(variable));
+                case (short)Types.eAttributeIndex.kSize:
+                    return new CAttrValueUnsignedInt2((ushort)DDS.VarGetSize(variable));
+                case (short)Types.eAttributeIndex.kEnumItems:
+                    return (dataItem.getTLOKind() == Types.eTLOKind.TLO_ENUMERATED_VARIABLE) ? CreateEnumItems(variable) : null;
+                case (short)Types.eAttributeIndex.kValidity:
+                    return new CAttrValueIndex4(Module.VarIsValid(variable) ? 1u : 0u);
+                case (short)Types.eAttributeIndex.kErrorInfo:
+                    return new CAttrValueErrorInfo(dataItem);
                 default:
-                    return null;
+                    return ((attributeIndex & 0xE000) == 0xA000 || (attributeIndex & 0xE000) == 0xC000) ? CreateRangeLimit(variable, attributeIndex) : null;
             }
+        }
+
+        /// <summary>
+        /// The minimum (0xC000 | n) or maximum (0xA000 | n) of range pair n of a variable, as a
+        /// value of the variable's type.
+        /// </summary>
+        private unsafe Types.IAttributeValueBase CreateRangeLimit(VMVar* variable, short attributeIndex)
+        {
+            int pair = attributeIndex & 0x1FFF;
+            if (pair >= DDS.VarGetRangeCount(variable))
+            {
+                return null;
+            }
+            double limit = ((attributeIndex & 0xE000) == 0xC000) ? DDS.VarGetRangeMin(variable, pair) : DDS.VarGetRangeMax(variable, pair);
+            EVAL_VAR_VALUE value = new EVAL_VAR_VALUE();
+            value.type = (ushort)Module.VarGetType(variable);
+            switch (value.type)
+            {
+                case CAttrValueConversion.DDS_INTEGER: value.val.i = (int)limit; break;
+                case CAttrValueConversion.DDS_FLOAT: value.val.f = (float)limit; break;
+                case CAttrValueConversion.DDS_DOUBLE: value.val.d = limit; break;
+                default: value.val.u = (uint)limit; break;
+            }
+            return CAttrValueConversion.FromEvalVarValue(&value);
+        }
+
+        /// <summary>The entries of an enumeration: each a list of its value, label and help.</summary>
+        private unsafe CAttrValueSingleValueList CreateEnumItems(VMVar* variable)
+        {
+            CAttrValueSingleValueList items = new CAttrValueSingleValueList();
+            for (int i = 0; i < DDS.VarGetEnumCount(variable); i++)
+            {
+                CAttrValueSingleValueList entry = new CAttrValueSingleValueList();
+                entry.AddItem(new CAttrValueIndex4(DDS.VarGetEnumValue(variable, i)));
+                entry.AddItem(new CAttrValueString(Text(DDS.VarGetEnumLabel(variable, i))));
+                entry.AddItem(new CAttrValueString(Text(DDS.VarGetEnumHelp(variable, i))));
+                items.AddItem(entry);
+            }
+            return items;
         }
 
         /// <summary>The items of a menu, resolved to TLOs of the menu's block.</summary>
@@ -104,9 +163,13 @@ namespace DeviceDriver
                 VMBlockItem* member = (VMBlockItem*)Module.BlockGetVariable(vmBlock, itemId, subindex);
                 if (member == null) member = (VMBlockItem*)Module.BlockGetMenu(vmBlock, itemId);
                 if (member == null) member = (VMBlockItem*)Module.BlockGetMethod(vmBlock, itemId);
+                if (member == null) member = (VMBlockItem*)Module.BlockGetChart(vmBlock, itemId);
+                if (member == null) member = (VMBlockItem*)Module.BlockGetGraph(vmBlock, itemId);
+                if (member == null) member = (VMBlockItem*)Module.BlockGetGrid(vmBlock, itemId);
+                if (member == null) member = (VMBlockItem*)Module.BlockGetImage(vmBlock, itemId);
                 if (member != null)
                 {
-                    AddMemberToCollection(items, member, enOnOffline, Types.eTLOKind.TLO_UNKNOWN);
+                    AddMemberToCollection(items, member, enOnOffline, Types.eTLOKind.TLO_UNKNOWN, Types.eMenuItemQualifier.NONE, block);
                 }
                 else
                 {
@@ -117,13 +180,13 @@ namespace DeviceDriver
         }
 
         /// <summary>
-        /// Adds a DD member to a menu item collection, creating its TLO in the member's block when
-        /// it does not exist yet.
+        /// Adds a DD member to a menu item collection, creating its TLO in the member's block (the
+        /// menu's, else the first initialized one) when it does not exist yet.
         /// </summary>
-        private unsafe void AddMemberToCollection(CAttrValueMenuItems collection, VMBlockItem* member, Types.eOnOfflineIdx enOnOffline, Types.eTLOKind kind, Types.eMenuItemQualifier qualifier)
+        private unsafe void AddMemberToCollection(CAttrValueMenuItems collection, VMBlockItem* member, Types.eOnOfflineIdx enOnOffline, Types.eTLOKind kind, Types.eMenuItemQualifier qualifier, CFFDeviceBlock memberBlock = null)
         {
             CTLODataItemOFC memberItem = null;
-            CFFDeviceBlock block = null;
+            CFFDeviceBlock block = memberBlock;
             foreach (CFFDeviceBlock blockLoop in _DeviceDriver.GetFFDeviceBlocks())
             {
                 memberItem = _DeviceDriver.GetDataItemOFC(blockLoop, member);

@@ -80,10 +80,10 @@ namespace DeviceDriver
             return item != null && symbolicNames != null && _StRevSymbolName.Equals(symbolicNames.GetSymbolName(item->ItemId));
         }
 
-        /// <summary>Attributes 0..14 of variables, 0..8 of the other kinds.</summary>
+        /// <summary>Attributes 0..14 of every kind (Types.eAttributeIndex).</summary>
         public override short getMaxAttributeIndex()
         {
-            return (short)((_enTLOKind == Types.eTLOKind.TLO_GENERIC_VARIABLE || _enTLOKind == Types.eTLOKind.TLO_ENUMERATED_VARIABLE) ? 14 : 8);
+            return (short)Types.eAttributeIndex.kErrorInfo;
         }
 
         /// <summary>
