@@ -204,4 +204,14 @@ int dds_value_to_device(const DDS_ITEM *var, unsigned char *bytes, int capacity)
 /* Stores device bytes as the value (trailing blanks of strings dropped); 0 if they don't fit. */
 int dds_value_from_device(DDS_ITEM *var, const unsigned char *bytes, int count);
 
+/* Exports of the other files, as 006 binds them (lazily, by name):
+   dds_online.c  unsigned char DDSWrapperReadValue(void *wrapper, unsigned blockHandle, unsigned itemId, unsigned subindex, unsigned options);
+                 unsigned char DDSWrapperWriteValue(void *wrapper, unsigned blockHandle, unsigned itemId, unsigned subindex, unsigned options);
+                 unsigned char VarReadValue(DDS_ITEM *var, EVAL_VAR_VALUE *value, unsigned char *changed, int fromDevice);
+                 void VarReadWritePool_ReadInitialVariables(DDS_BLOCK *pool);
+                 void VarReadWritePool_IssueCallbackEvents(DDS_BLOCK *pool);
+   dds_method.c  unsigned char DeviceImageExecuteMethod(InterpreterDeviceImage *image, DDS_ITEM *method, int wait);
+   dds_charts.c  the Chart*, Graph*, Grid*, Axis*, Source*, WaveForm* and Image* getters (BlockGet<kind>
+                 and the item texts are in ddsstandin.c). */
+
 #endif
