@@ -93,7 +93,7 @@ namespace CWGenericBase
         }
 
         /// <summary>The device type found in a device-type assembly (null for the DTM's own entry).</summary>
-        public IDeviceType DeviceType { get; set; }
+        public IDeviceType DeviceType { get; internal set; }
 
         public void SetIcon(string strPath)
         {

@@ -198,9 +198,7 @@ namespace DDFDTFrameWork.Tests
         [Fact]
         public void RealDeviceDriver_ReadsTheDeviceIdentityThroughTheSdkManagersCommunicationObject()
         {
-            DeviceTypeInfo oType = _Dtm.GetInformation().DeviceTypes[0];
-            oType.DeviceType = new Velledex.DeviceTypes.CVLXTT100();
-            Assert.True(_Dtm.CreateInstance(oType));
+            Assert.True(_Dtm.CreateInstance(VLXTT100Instance.DeviceTypeInfo(_Dtm)));
             DeviceDriver.CDeviceDriver oDriver = Assert.IsType<DeviceDriver.CDeviceDriver>(_Dtm.DeviceDriver);
             SetHostValue(oDriver, "__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14);
             SetHostValue(oDriver, "__DDC_ADDONS.0.VFD_TAG", "VFD-1");
