@@ -181,7 +181,8 @@ namespace DeviceDriver
 
         /// <summary>
         /// Adds a DD member to a menu item collection, creating its TLO in the member's block (the
-        /// menu's, else the first initialized one) when it does not exist yet.
+        /// menu's, else the first initialized one) when it does not exist yet, or binding the TLO
+        /// of the other side to this side's item.
         /// </summary>
         private unsafe void AddMemberToCollection(CAttrValueMenuItems collection, VMBlockItem* member, Types.eOnOfflineIdx enOnOffline, Types.eTLOKind kind, Types.eMenuItemQualifier qualifier, CFFDeviceBlock memberBlock = null)
         {
@@ -199,7 +200,7 @@ namespace DeviceDriver
                     block = blockLoop;
                 }
             }
-            if (memberItem == null && block != null)
+            if ((memberItem == null || memberItem.GetVMBlockItem(enOnOffline) == null) && block != null)
             {
                 memberItem = block.AddTLODataItemOFC(member, enOnOffline);
             }

@@ -74,7 +74,7 @@ namespace CodeWrights.Communication.FFH1
 
         #region FMS services
         /// <summary>FMS Read: the object's value, or the error code of the access class.</summary>
-        public FF_ERROR_CODE Read(uint nIndex, uint nSubIndex, out byte[] abData)
+        public virtual FF_ERROR_CODE Read(uint nIndex, uint nSubIndex, out byte[] abData)
         {
             CObject uObject;
             lock (_dictObjects)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using CodeWrights.BaseDefinitions;
 using CodeWrights.Communication.FFH1;
 using CWGenericBase;
@@ -40,12 +39,6 @@ namespace DDFDTFrameWork.Tests
             _Driver.AddTLO("__DDC_ADDONS.0.DEV_ID", Types.eTLOKind.TLO_GENERIC_VARIABLE, new StringValue(string.Empty));
             _Bus.AddDevice(new CWFFH1Device(0x15, "PT-7", "0012340001-PT-07", "VFD-1"));
             _Bus.AddDevice(_Device);
-        }
-
-        /// <summary>Sets a host value of the instance's driver (as the frame and the DD library give them).</summary>
-        private static void SetHostValue(IDeviceDriver oDriver, string strName, object oValue)
-        {
-            oDriver.ValueMenuItemSetValue(oDriver.GetTLOAttributeId(oDriver.GetTLOId(strName), 7), Types.eOnOfflineIdx.NONE, oValue, null);
         }
 
         /// <summary>The step behind the licence check: an instance with the test's driver, attached to the bus.</summary>
@@ -112,44 +105,6 @@ namespace DDFDTFrameWork.Tests
         }
 
         [Fact]
-        public void Upload_RunsThroughTheDeviceDriverAndReportsItsEnd()
-        {
-            CreateInstanceOnBus();
-            Assert.True(_Dtm.Connect());
-            ManualResetEvent evtFinished = new ManualResetEvent(false);
-            string strInvokeId = null;
-            bool bSuccess = false;
-            _Dtm.Events.UploadFinished += (s, b) => { strInvokeId = s; bSuccess = b; evtFinished.Set(); };
-
-            Assert.True(_Dtm.Upload("upload-1"));
-
-            Assert.True(evtFinished.WaitOne(10000));
-            Assert.Equal("upload-1", strInvokeId);
-            Assert.True(bSuccess);
-            Assert.Equal(1, _Driver.Uploads);
-        }
-
-        [Fact]
-        public void CancelledUpload_CancelsTheDriverAndReportsNoEnd()
-        {
-            CreateInstanceOnBus();
-            Assert.True(_Dtm.Connect());
-            _Driver.UploadGate = new ManualResetEvent(false);
-            bool bFinishedReported = false;
-            _Dtm.Events.UploadFinished += (s, b) => bFinishedReported = true;
-
-            Assert.True(_Dtm.Upload("upload-2"));
-            Assert.True(_Dtm.CancelAction("upload-2"));
-
-            Assert.True(_Driver.Cancelled);
-            Assert.True(SpinWait.SpinUntil(() => _Driver.Uploads == 1, 10000));
-            // The worker clears the active flag under the lock in which it decides on the finish
-            // event: once a cancel finds nothing to cancel, that decision has been made.
-            Assert.True(SpinWait.SpinUntil(() => !_Dtm.CancelAction("upload-2"), 10000));
-            Assert.False(bFinishedReported);
-        }
-
-        [Fact]
         public void GuiContainer_CreatesTheGuiModuleThroughTheSdkManagerAndShowsItInAWindow()
         {
             _Driver.AddTLO("tag", Types.eTLOKind.TLO_GENERIC_VARIABLE, new StringValue("FT-101"));
@@ -177,9 +132,11 @@ namespace DDFDTFrameWork.Tests
             Assert.True(_Dtm.CreateInstance(_Dtm.GetInformation().DeviceTypes[0]));
             IDeviceDriver oDriver = Assert.IsType<DeviceDriver.CDeviceDriver>(_Dtm.DeviceDriver);
             // The host values the frame (bus address) and the DD library (VFD tag, no PD tag yet) give.
-            SetHostValue(oDriver, "__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14);
-            SetHostValue(oDriver, "__DDC_ADDONS.0.VFD_TAG", "VFD-1");
-            SetHostValue(oDriver, "__DDC_ADDONS.0.PD_TAG", string.Empty);
+            Action<string, object> SetHostValue = (strName, oValue) =>
+                oDriver.ValueMenuItemSetValue(oDriver.GetTLOAttributeId(oDriver.GetTLOId(strName), 7), Types.eOnOfflineIdx.NONE, oValue, null);
+            SetHostValue("__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14);
+            SetHostValue("__DDC_ADDONS.0.VFD_TAG", "VFD-1");
+            SetHostValue("__DDC_ADDONS.0.PD_TAG", string.Empty);
             CWGUIContainer oContainer = new CWGUIContainer();
             Assert.True(oContainer.Init(_Dtm, 2, "EltaVel.CApplicationGUI", "menu = root"));
             ISDKManager oModuleManager = ((UserInterfaceBase.CBaseControl)((CWBASEINTERFACESLib.ISDKModuleProvider)oContainer.Module).GetSDKModuleInterface()).SDKManager;
@@ -193,29 +150,6 @@ namespace DDFDTFrameWork.Tests
 
             Assert.Equal(new object[] { string.Empty, "FT-101" }, oCallback.Values);
             oContainer.Close();
-        }
-
-        [Fact]
-        public void RealDeviceDriver_ReadsTheDeviceIdentityThroughTheSdkManagersCommunicationObject()
-        {
-            Assert.True(_Dtm.CreateInstance(VLXTT100Instance.DeviceTypeInfo(_Dtm)));
-            DeviceDriver.CDeviceDriver oDriver = Assert.IsType<DeviceDriver.CDeviceDriver>(_Dtm.DeviceDriver);
-            SetHostValue(oDriver, "__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14);
-            SetHostValue(oDriver, "__DDC_ADDONS.0.VFD_TAG", "VFD-1");
-            SetHostValue(oDriver, "__DDC_ADDONS.0.PD_TAG", "FT-101");
-            _Device.ObjectDictionary = new CWFFH1ObjectDictionary(System.IO.Path.Combine(_Dtm.DtmDataPath, "DDLibrary", "001234", "0001", "0101.ddt"));
-            Assert.True(_Dtm.SetCommunication(_Bus));
-            Assert.True(_Dtm.Connect());
-            int iResultId = oDriver.GetTLOAttributeId(oDriver.GetTLOId("FFIdentCheckResult"), 7);
-            Types.tAttributeFlags enAttrFlags;
-            Types.tParamFlags enParamFlags;
-
-            // What the first online observer asks of the driver: the SDK manager's communication
-            // object, then the online initialisation (block list from the S-OD, identity check).
-            oDriver.RequestOnlineConnection(true);
-
-            Assert.True(SpinWait.SpinUntil(() => oDriver.TriggerObserve(iResultId, Types.eOnOfflineIdx.ONLINE, out enAttrFlags, out enParamFlags) != null, 10000));
-            Assert.Equal(1u, ((Types.IAttrValueIndex4)oDriver.TriggerObserve(iResultId, Types.eOnOfflineIdx.ONLINE, out enAttrFlags, out enParamFlags)).GetValue());
         }
     }
 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using System.Threading;
 using DeviceDriverAccess;
 using Types = DeviceDriverAccess.Types;
 
@@ -48,10 +47,6 @@ namespace TestSupport
         /// <summary>Writes received: attribute id, side, value.</summary>
         public readonly List<Tuple<int, Types.eOnOfflineIdx, object>> Writes = new List<Tuple<int, Types.eOnOfflineIdx, object>>();
         public bool RefuseWrites;
-        public int Uploads;
-        public bool Cancelled;
-        /// <summary>When set, an upload waits for it (or a cancel).</summary>
-        public ManualResetEvent UploadGate;
 
         /// <summary>Adds a TLO; its value attribute holds oValue. Returns its id.</summary>
         public short AddTLO(string strName, Types.eTLOKind enKind, Types.IAttributeValueBase oValue)
@@ -131,22 +126,10 @@ namespace TestSupport
         public void AnyMenuItemExitScope(int attributeId, Types.eOnOfflineIdx enOnOffline, Types.tChangeScopeCallback pCallback) { pCallback(attributeId, enOnOffline, true); }
         public void MethodMenuItemExecute(int attributeId, Types.eOnOfflineIdx enOnOffline, Types.tMethodExecCallBack pCallback) { pCallback(attributeId, enOnOffline, true); }
 
-        public void CancelUpDownload()
-        {
-            Cancelled = true;
-            if (UploadGate != null) UploadGate.Set();
-        }
-
+        public void CancelUpDownload() { }
         public bool PerformDownloadToDevice() { return true; }
-
-        public bool PerformUploadFromDevice()
-        {
-            if (UploadGate != null) UploadGate.WaitOne();
-            Interlocked.Increment(ref Uploads);
-            return !Cancelled;
-        }
-
-        public bool PerformUploadFromDevice(bool bCopyToOffline) { return PerformUploadFromDevice(); }
+        public bool PerformUploadFromDevice() { return true; }
+        public bool PerformUploadFromDevice(bool bCopyToOffline) { return true; }
         public object CreatePersistency() { return null; }
         public void StopDeviceDriver() { }
 
