@@ -43,23 +43,35 @@ namespace DeviceDriver
             }
         }
 
+        /// <summary>Enters the scope of an item: online, a DD item's INIT actions start. The
+        /// callback reports whether the item exists.</summary>
         public void AnyMenuItemEnterScope(int attributeId, Types.eOnOfflineIdx enOnOffline, Types.tChangeScopeCallback pCallback)
         {
-            CTLODataItemOFC dataItem = GetDataItem(attributeId) as CTLODataItemOFC;
-            bool bStarted = dataItem != null && enOnOffline == Types.eOnOfflineIdx.ONLINE && dataItem.PerformInitActions();
+            CTLODataItem dataItem = GetDataItem(attributeId);
+            CTLODataItemOFC dataItemOFC = dataItem as CTLODataItemOFC;
+            if (dataItemOFC != null && enOnOffline == Types.eOnOfflineIdx.ONLINE)
+            {
+                dataItemOFC.PerformInitActions();
+            }
             if (pCallback != null)
             {
-                pCallback(attributeId, enOnOffline, bStarted);
+                pCallback(attributeId, enOnOffline, dataItem != null);
             }
         }
 
+        /// <summary>Leaves the scope of an item: online, a DD item's EXIT actions start. The
+        /// callback reports whether the item exists.</summary>
         public void AnyMenuItemExitScope(int attributeId, Types.eOnOfflineIdx enOnOffline, Types.tChangeScopeCallback pCallback)
         {
-            CTLODataItemOFC dataItem = GetDataItem(attributeId) as CTLODataItemOFC;
-            bool bStarted = dataItem != null && enOnOffline == Types.eOnOfflineIdx.ONLINE && dataItem.PerformExitActions();
+            CTLODataItem dataItem = GetDataItem(attributeId);
+            CTLODataItemOFC dataItemOFC = dataItem as CTLODataItemOFC;
+            if (dataItemOFC != null && enOnOffline == Types.eOnOfflineIdx.ONLINE)
+            {
+                dataItemOFC.PerformExitActions();
+            }
             if (pCallback != null)
             {
-                pCallback(attributeId, enOnOffline, bStarted);
+                pCallback(attributeId, enOnOffline, dataItem != null);
             }
         }
 
