@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using SDKTYPELIBLib;
 using CWBASEINTERFACESLib;
@@ -95,6 +96,8 @@ namespace SydaTec.DDSDK1Manager
         private string _strDataPath;
         private string _strProjectPath;
         private Form _frmProgress;
+        /// <summary>The GUI thread of the modules (the thread of the first RequestModule).</summary>
+        private SynchronizationContext _GuiContext;
         #endregion
 
         public DDSDKManager()
@@ -190,9 +193,11 @@ namespace SydaTec.DDSDK1Manager
         #endregion
 
         #region DD objects
-        /// <summary>The DD attribute index of an SDK standard attribute; -1 if the device driver
-        /// has no such attribute.</summary>
-        private static short AttributeIndexOf(enumSDKStdAttributeObserver enObserver)
+        /// <summary>The DD attribute index of an SDK standard attribute of a TLO; -1 if the device
+        /// driver has no such attribute. An enumeration's items are its enumeration items; a
+        /// string's (whose "items" give its maximum length) is its size, any other variable's its
+        /// range.</summary>
+        private short AttributeIndexOf(enumSDKStdAttributeObserver enObserver, short iTLO)
         {
             switch (enObserver)
             {
@@ -200,15 +205,49 @@ namespace SydaTec.DDSDK1Manager
                     return (short)Types.eAttributeIndex.kLabel;
                 case enumSDKStdAttributeObserver.eSDKSALV_HELP:
                     return (short)Types.eAttributeIndex.kHelp;
+                case enumSDKStdAttributeObserver.eSDKSALV_STYLE:
+                    return (short)Types.eAttributeIndex.kStyle;
                 case enumSDKStdAttributeObserver.eSDKObserverHandling:
                     return (short)Types.eAttributeIndex.kHandling;
                 case enumSDKStdAttributeObserver.eSDKObserverUnit:
                     return (short)Types.eAttributeIndex.kUnit;
                 case enumSDKStdAttributeObserver.eSDKObserverValue:
                 case enumSDKStdAttributeObserver.eSDKSALV_ITEMS:    // a menu's items are its value
+                case enumSDKStdAttributeObserver.FLOAT_OBS_VALID_VALUE:
+                case enumSDKStdAttributeObserver.ENUM_VALID_OBS_INDEX:
+                case (enumSDKStdAttributeObserver)enumSDKAsciiAttributeObserver.OBSERVER_VAL_LEGALCHARS:    // 002 CEVariableAscii's value
                     return (short)Types.eAttributeIndex.kValue;
+                case enumSDKStdAttributeObserver.eSDKSALV_INVALID_MENU:
+                case enumSDKStdAttributeObserver.eSDKObserverValidity:
+                    return (short)Types.eAttributeIndex.kValidity;
                 case enumSDKStdAttributeObserver.eSDKObserverErrorInformation:
                     return (short)Types.eAttributeIndex.kErrorInfo;
+                case enumSDKStdAttributeObserver.eSDKObserverDisplayFormat:
+                    return (short)Types.eAttributeIndex.kDisplayFormat;
+                case enumSDKStdAttributeObserver.FLOAT_OBS_EDIT_FORMAT:
+                    return (short)Types.eAttributeIndex.kEditFormat;
+                case enumSDKStdAttributeObserver.BASIC_OBS_RANGE:
+                case enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_MAX_VALUE:
+                    return (short)Types.eAttributeIndex.kRange;
+                case enumSDKStdAttributeObserver.OBSERVER_TYPE:
+                    return (short)Types.eAttributeIndex.kType;
+                case enumSDKStdAttributeObserver.OBSERVER_ERRORLEVEL:    // 002 CEVariableAscii's maximum length
+                    return (short)Types.eAttributeIndex.kSize;
+                case enumSDKStdAttributeObserver.ENUM_OBS_ITEMS:
+                    switch (SDKValueConverter.DDSTypeOf(DeviceDriver, iTLO))
+                    {
+                        case global::DeviceDriver.CAttrValueConversion.DDS_ENUMERATED:
+                        case global::DeviceDriver.CAttrValueConversion.DDS_BIT_ENUMERATED:
+                            return (short)Types.eAttributeIndex.kEnumItems;
+                        case global::DeviceDriver.CAttrValueConversion.DDS_ASCII:
+                        case global::DeviceDriver.CAttrValueConversion.DDS_PACKED_ASCII:
+                        case global::DeviceDriver.CAttrValueConversion.DDS_PASSWORD:
+                        case global::DeviceDriver.CAttrValueConversion.DDS_EUC:
+                        case global::DeviceDriver.CAttrValueConversion.DDS_VISIBLESTRING:
+                            return (short)Types.eAttributeIndex.kSize;
+                        default:
+                            return (short)Types.eAttributeIndex.kRange;
+                    }
                 default:
                     return -1;
             }
@@ -217,8 +256,8 @@ namespace SydaTec.DDSDK1Manager
         /// <summary>The device driver's attribute id of an object's standard attribute (0: none).</summary>
         internal int GetAttributeId(ISDKDDObjectID pObjectID, enumSDKStdAttributeObserver enObserver)
         {
-            short iIndex = AttributeIndexOf(enObserver);
-            if (iIndex < 0 || DeviceDriver == null)
+            short iIndex = (DeviceDriver == null) ? (short)-1 : AttributeIndexOf(enObserver, (short)pObjectID.ID);
+            if (iIndex < 0)
             {
                 CLog.AddToErrorLog("No attribute " + enObserver + " for " + pObjectID.Name, _cstrModule + "GetAttributeId] : ");
                 return 0;
@@ -312,6 +351,11 @@ namespace SydaTec.DDSDK1Manager
             string strInitString = (pSDKAsyncObject != null) ? (pSDKAsyncObject.WorkerData as string) ?? string.Empty : string.Empty;
             try
             {
+                if (_GuiContext == null) _GuiContext = new WindowsFormsSynchronizationContext();
+                // A module asks for the DD objects at once: they are there once the driver's
+                // offline initialisation (started when the instance was created) has ended.
+                global::DeviceDriver.CDeviceDriver oDriver = DeviceDriver as global::DeviceDriver.CDeviceDriver;
+                if (oDriver != null && !oDriver.HasInitialisationErrors) oDriver.WaitForOfflineInitialisation();
                 Type tModule = FindModuleType(moduleID);
                 if (tModule == null)
                 {
@@ -429,6 +473,16 @@ namespace SydaTec.DDSDK1Manager
             return null;
         }
 
+        /// <summary>Runs a delivery to the modules on their GUI thread, after the current call, as
+        /// the SDK's observer callbacks come; directly while no module was requested.</summary>
+        internal void Dispatch(SendOrPostCallback delDeliver)
+        {
+            if (_GuiContext != null)
+                _GuiContext.Post(delDeliver, null);
+            else
+                delDeliver(null);
+        }
+
         /// <summary>A DD method shows its dialogs through the method module: it is requested once.</summary>
         private void EnsureMethodModule()
         {
@@ -492,10 +546,11 @@ namespace SydaTec.DDSDK1Manager
         #endregion
 
         #region ISDKDDProcessing
-        /// <summary>Sets the status of a call: success by the data set used, else the error.</summary>
+        /// <summary>Sets the status of a call: completed (the modules go on after it on either data
+        /// set), else the error.</summary>
         private void Report(ISDKAsyncStatus pStatus, bool bSuccess, string strError)
         {
-            Report(pStatus, bSuccess ? (IsOnline ? enumSDKAsyncStatus.SDK_ASYNC_OK_ONLINE : enumSDKAsyncStatus.SDK_ASYNC_OK_OFF) : enumSDKAsyncStatus.SDK_ASYNC_ERROR, strError);
+            Report(pStatus, bSuccess ? enumSDKAsyncStatus.eSDKSAS_COMPLETED : enumSDKAsyncStatus.SDK_ASYNC_ERROR, strError);
         }
 
         private static void Report(ISDKAsyncStatus pStatus, enumSDKAsyncStatus enStatus, string strError)
@@ -503,11 +558,6 @@ namespace SydaTec.DDSDK1Manager
             if (pStatus == null) return;
             if (strError != null) pStatus.ErrorInformation = strError;
             pStatus.Status = enStatus;
-        }
-
-        private static enumSDKAsyncStatus ResultOf(Types.eOnOfflineIdx enSide)
-        {
-            return (enSide == Types.eOnOfflineIdx.ONLINE) ? enumSDKAsyncStatus.SDK_ASYNC_OK_ONLINE : enumSDKAsyncStatus.SDK_ASYNC_OK_OFF;
         }
 
         /// <summary>The value attribute of a DD object (0: unknown object).</summary>
@@ -532,7 +582,7 @@ namespace SydaTec.DDSDK1Manager
             {
                 if (bReported) return;
                 bReported = true;
-                Report(pAsyncStatus, bSuccess ? ResultOf(enDoneSide) : enumSDKAsyncStatus.SDK_ASYNC_ERROR, bSuccess ? null : "Scope of " + pID.Name + " refused");
+                Report(pAsyncStatus, bSuccess ? enumSDKAsyncStatus.eSDKSAS_COMPLETED : enumSDKAsyncStatus.SDK_ASYNC_ERROR, bSuccess ? null : "Scope of " + pID.Name + " refused");
             };
             try
             {
@@ -569,7 +619,7 @@ namespace SydaTec.DDSDK1Manager
                     {
                         if (bReported) return;
                         bReported = true;
-                        Report(pAsyncStatus, bSuccess ? ResultOf(enDoneSide) : enumSDKAsyncStatus.SDK_ASYNC_ERROR, bSuccess ? null : "Method " + pElementID.Name + " failed");
+                        Report(pAsyncStatus, bSuccess ? enumSDKAsyncStatus.eSDKSAS_COMPLETED : enumSDKAsyncStatus.SDK_ASYNC_ERROR, bSuccess ? null : "Method " + pElementID.Name + " failed");
                     });
                 }
                 else if (NewValue == null)
@@ -583,7 +633,7 @@ namespace SydaTec.DDSDK1Manager
                         if (bReported) return;
                         bReported = true;
                         bool bValid = (enFlags & Types.tParamFlags.kInvalidValue) == 0;
-                        Report(pAsyncStatus, bValid ? ResultOf(enDoneSide) : enumSDKAsyncStatus.eSDKSAS_INVALID_INPUT, bValid ? null : "Value refused for " + pElementID.Name);
+                        Report(pAsyncStatus, bValid ? enumSDKAsyncStatus.eSDKSAS_COMPLETED : enumSDKAsyncStatus.eSDKSAS_INVALID_INPUT, bValid ? null : "Value refused for " + pElementID.Name);
                     });
                 }
             }

@@ -7,8 +7,9 @@ namespace SydaTec.DDSDK1Manager
     /// <summary>
     /// Observes one attribute of the device driver for any number of SDK callbacks. The driver is
     /// observed while at least one callback is enabled; an enabled callback gets the current value
-    /// at once and every new value after it, converted to the value the modules read, under the
-    /// id it was attached with.
+    /// and every new value after it, converted to the form the observed kind is read in, under the
+    /// id it was attached with. The values reach the callbacks through the manager's dispatch (on
+    /// the modules' GUI thread, after the call that enabled them), while they are enabled.
     /// </summary>
     public class SDKAttributeObserver : ISDKObserver
     {
@@ -25,6 +26,7 @@ namespace SydaTec.DDSDK1Manager
         private readonly DDSDKManager _Manager;
         private readonly int _iAttributeId;
         private readonly Types.eOnOfflineIdx _enSide;
+        private readonly enumSDKStdAttributeObserver _enObserver;
         private readonly Types.tObserverCallBack _delDriverCallback;
         private readonly Dictionary<int, CAttachment> _dictAttachments = new Dictionary<int, CAttachment>();
         private int _hLastHandle;
@@ -32,8 +34,9 @@ namespace SydaTec.DDSDK1Manager
         private object _oLastValue;
         #endregion
 
-        internal SDKAttributeObserver(DDSDKManager oManager, int iAttributeId, Types.eOnOfflineIdx enSide)
+        internal SDKAttributeObserver(DDSDKManager oManager, int iAttributeId, Types.eOnOfflineIdx enSide, enumSDKStdAttributeObserver enObserver)
         {
+            _enObserver = enObserver;
             _Manager = oManager;
             _iAttributeId = iAttributeId;
             _enSide = enSide;
@@ -70,13 +73,13 @@ namespace SydaTec.DDSDK1Manager
                     Types.tParamFlags enParamFlags = 0;
                     Types.IAttributeValueBase oCurrent = _Manager.DeviceDriver.StartObserve(_iAttributeId, _enSide, _delDriverCallback, ref enAttrFlags, ref enParamFlags);
                     _bObserving = true;
-                    _oLastValue = SDKValueConverter.ToSDKValue(oCurrent, _Manager.DeviceDriver, _enSide);
+                    _oLastValue = SDKValueConverter.ToObservedValue(oCurrent, _enObserver, _iAttributeId, _Manager.DeviceDriver, _enSide);
                 }
                 oValue = _oLastValue;
             }
             if (oValue != null)
             {
-                oAttachment._Callback.Update(oAttachment._iObserverId, oValue);
+                Deliver(oAttachment, oValue);
             }
         }
 
@@ -119,7 +122,7 @@ namespace SydaTec.DDSDK1Manager
         private void OnDriverUpdate(Types.IAttributeValueBase oValue, Types.tAttributeFlags enAttrFlags, Types.tParamFlags enParamFlags, int iAttributeId, Types.eOnOfflineIdx enSide)
         {
             List<CAttachment> lstEnabled = new List<CAttachment>();
-            object oSDKValue = SDKValueConverter.ToSDKValue(oValue, _Manager.DeviceDriver, enSide);
+            object oSDKValue = SDKValueConverter.ToObservedValue(oValue, _enObserver, _iAttributeId, _Manager.DeviceDriver, enSide);
             lock (_dictAttachments)
             {
                 _oLastValue = oSDKValue;
@@ -130,8 +133,17 @@ namespace SydaTec.DDSDK1Manager
             }
             foreach (CAttachment oAttachment in lstEnabled)
             {
-                oAttachment._Callback.Update(oAttachment._iObserverId, oSDKValue);
+                Deliver(oAttachment, oSDKValue);
             }
+        }
+
+        /// <summary>Hands a value to a callback that is still enabled when the dispatch runs.</summary>
+        private void Deliver(CAttachment oAttachment, object oValue)
+        {
+            _Manager.Dispatch(delegate
+            {
+                if (oAttachment._bEnabled) oAttachment._Callback.Update(oAttachment._iObserverId, oValue);
+            });
         }
     }
 }

@@ -33,7 +33,7 @@ namespace SydaTec.DDSDK1Manager
                     {
                         return null;
                     }
-                    oObserver = new SDKAttributeObserver(_Manager, iAttributeId, _Manager.GetSide(_ObjectID.AccessMode));
+                    oObserver = new SDKAttributeObserver(_Manager, iAttributeId, _Manager.GetSide(_ObjectID.AccessMode), enObserver);
                     _dictObservers[enObserver] = oObserver;
                 }
                 return oObserver;

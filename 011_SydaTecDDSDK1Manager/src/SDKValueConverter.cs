@@ -97,6 +97,136 @@ namespace SydaTec.DDSDK1Manager
             return null;
         }
 
+        /// <summary>
+        /// The value an observer of the kind enObserver reads from the driver attribute it watches
+        /// (DDSDKManager.AttributeIndexOf): validity as bool, a variable's type as
+        /// enumSDKVariableType (from its DDS type code and size), enumeration items as object[n,3]
+        /// rows (value as UInt64, label, help), the current enumeration entry as { value, label },
+        /// a range as its bounds { min1, max1, min2, max2, ... } and a string's size as the bounds
+        /// of its length { 0, size }; any other as ToSDKValue gives it.
+        /// </summary>
+        public static object ToObservedValue(Types.IAttributeValueBase oValue, enumSDKStdAttributeObserver enObserver, int iAttributeId, IDeviceDriver pDriver, Types.eOnOfflineIdx enSide)
+        {
+            if (oValue == null) return null;
+            short iTLO = (short)(iAttributeId >> 16);
+            switch (enObserver)
+            {
+                case enumSDKStdAttributeObserver.eSDKSALV_INVALID_MENU:
+                case enumSDKStdAttributeObserver.eSDKObserverValidity:
+                    return Convert.ToUInt32(ToSDKValue(oValue, pDriver, enSide)) != 0;
+                case enumSDKStdAttributeObserver.OBSERVER_TYPE:
+                    Types.eTLOKind enKind = pDriver.GetTLOKind(iTLO);
+                    if (enKind == Types.eTLOKind.TLO_GENERIC_VARIABLE || enKind == Types.eTLOKind.TLO_ENUMERATED_VARIABLE)
+                    {
+                        return ToVariableType(Convert.ToInt32(ToSDKValue(oValue, pDriver, enSide)), Convert.ToInt32(ToSDKValue(Attribute(pDriver, iTLO, Types.eAttributeIndex.kSize, enSide), pDriver, enSide)));
+                    }
+                    break;
+                case enumSDKStdAttributeObserver.ENUM_VALID_OBS_INDEX:
+                    object oCurrent = ToSDKValue(oValue, pDriver, enSide);
+                    object[,] aoItems = ToEnumItems(Attribute(pDriver, iTLO, Types.eAttributeIndex.kEnumItems, enSide) as Types.IAttrValueSingleValueList, pDriver, enSide);
+                    for (int i = 0; aoItems != null && i < aoItems.GetLength(0); i++)
+                    {
+                        if (Convert.ToUInt64(aoItems[i, 0]) == Convert.ToUInt64(oCurrent)) return new object[] { aoItems[i, 0], aoItems[i, 1] };
+                    }
+                    return new object[] { oCurrent, string.Empty };
+            }
+            if (oValue is Types.IAttrValueRange)
+            {
+                Types.IAttrValueRange oRange = (Types.IAttrValueRange)oValue;
+                object[] aoBounds = new object[2 * oRange.GetItemCount()];
+                for (ushort i = 0; i < oRange.GetItemCount(); i++)
+                {
+                    aoBounds[2 * i] = ToSDKValue(Attribute(pDriver, oRange.GetMinimumAttributeId(i), enSide), pDriver, enSide);
+                    aoBounds[2 * i + 1] = ToSDKValue(Attribute(pDriver, oRange.GetMaximumAttributeId(i), enSide), pDriver, enSide);
+                }
+                return aoBounds;
+            }
+            if (enObserver == enumSDKStdAttributeObserver.ENUM_OBS_ITEMS || enObserver == enumSDKStdAttributeObserver.OBSERVER_ERRORLEVEL)
+            {
+                if (oValue is Types.IAttrValueUnsignedInteger2) return new object[] { 0, (int)((Types.IAttrValueUnsignedInteger2)oValue).GetValue() };
+                if (oValue is Types.IAttrValueSingleValueList) return ToEnumItems((Types.IAttrValueSingleValueList)oValue, pDriver, enSide);
+            }
+            return ToSDKValue(oValue, pDriver, enSide);
+        }
+
+        /// <summary>The DDS type code of a variable (0 for a TLO without one).</summary>
+        public static int DDSTypeOf(IDeviceDriver pDriver, short iTLO)
+        {
+            object oType = ToSDKValue(Attribute(pDriver, iTLO, Types.eAttributeIndex.kType, Types.eOnOfflineIdx.OFFLINE), pDriver, Types.eOnOfflineIdx.OFFLINE);
+            return (oType == null) ? 0 : Convert.ToInt32(oType);
+        }
+
+        /// <summary>The current value of another attribute of a TLO.</summary>
+        private static Types.IAttributeValueBase Attribute(IDeviceDriver pDriver, short iTLO, Types.eAttributeIndex enIndex, Types.eOnOfflineIdx enSide)
+        {
+            return Attribute(pDriver, pDriver.GetTLOAttributeId(iTLO, (short)enIndex), enSide);
+        }
+
+        private static Types.IAttributeValueBase Attribute(IDeviceDriver pDriver, int iAttributeId, Types.eOnOfflineIdx enSide)
+        {
+            Types.tAttributeFlags enAttrFlags;
+            Types.tParamFlags enParamFlags;
+            return (iAttributeId == 0) ? null : pDriver.TriggerObserve(iAttributeId, enSide, out enAttrFlags, out enParamFlags);
+        }
+
+        /// <summary>An enumeration's items as rows of value (UInt64), label and help.</summary>
+        private static object[,] ToEnumItems(Types.IAttrValueSingleValueList oItems, IDeviceDriver pDriver, Types.eOnOfflineIdx enSide)
+        {
+            if (oItems == null) return null;
+            object[,] aoRows = new object[oItems.GetItemCount(), 3];
+            for (ushort i = 0; i < oItems.GetItemCount(); i++)
+            {
+                Types.IAttrValueSingleValueList oItem = (Types.IAttrValueSingleValueList)oItems.GetItem(i);
+                aoRows[i, 0] = Convert.ToUInt64(ToSDKValue(oItem.GetItem(0), pDriver, enSide));
+                aoRows[i, 1] = Convert.ToString(ToSDKValue(oItem.GetItem(1), pDriver, enSide));
+                aoRows[i, 2] = (oItem.GetItemCount() > 2) ? Convert.ToString(ToSDKValue(oItem.GetItem(2), pDriver, enSide)) : string.Empty;
+            }
+            return aoRows;
+        }
+
+        /// <summary>The SDK's type of a variable of a DDS type code and size in bytes.</summary>
+        private static enumSDKVariableType ToVariableType(int iDDSType, int iSize)
+        {
+            switch (iDDSType)
+            {
+                case global::DeviceDriver.CAttrValueConversion.DDS_INTEGER:
+                    return (iSize <= 1) ? enumSDKVariableType.SDKVTYPE_INTEGER8 : (iSize == 2) ? enumSDKVariableType.SDKVTYPE_INTEGER16 : (iSize <= 4) ? enumSDKVariableType.SDKVTYPE_INTEGER32 : enumSDKVariableType.SDKVTYPE_INTEGER64;
+                case global::DeviceDriver.CAttrValueConversion.DDS_UNSIGNED:
+                    return (iSize <= 1) ? enumSDKVariableType.SDKVTYPE_UINTEGER8 : (iSize == 2) ? enumSDKVariableType.SDKVTYPE_UINTEGER16 : (iSize <= 4) ? enumSDKVariableType.SDKVTYPE_UINTEGER32 : enumSDKVariableType.SDKVTYPE_UINTEGER64;
+                case global::DeviceDriver.CAttrValueConversion.DDS_FLOAT:
+                    return enumSDKVariableType.SDKVTYPE_FLOAT;
+                case global::DeviceDriver.CAttrValueConversion.DDS_DOUBLE:
+                    return enumSDKVariableType.SDKVTYPE_DOUBLE;
+                case global::DeviceDriver.CAttrValueConversion.DDS_ENUMERATED:
+                    return (iSize <= 1) ? enumSDKVariableType.SDKVTYPE_ENUM_U8 : (iSize == 2) ? enumSDKVariableType.SDKVTYPE_ENUM_U16 : enumSDKVariableType.SDKVTYPE_ENUM_U32;
+                case global::DeviceDriver.CAttrValueConversion.DDS_BIT_ENUMERATED:
+                    return (iSize <= 1) ? enumSDKVariableType.SDKVTYPE_BITENUM8 : (iSize == 2) ? enumSDKVariableType.SDKVTYPE_BITENUM16 : (iSize <= 4) ? enumSDKVariableType.SDKVTYPE_BITENUM32 : enumSDKVariableType.SDKVTYPE_BITENUM64;
+                case global::DeviceDriver.CAttrValueConversion.DDS_INDEX:
+                    return enumSDKVariableType.SDKVTYPE_INDEX;
+                case global::DeviceDriver.CAttrValueConversion.DDS_ASCII:
+                case global::DeviceDriver.CAttrValueConversion.DDS_VISIBLESTRING:
+                    return enumSDKVariableType.SDKVTYPE_ASCII;
+                case global::DeviceDriver.CAttrValueConversion.DDS_PACKED_ASCII:
+                    return enumSDKVariableType.SDKVTYPE_PACKED_ASCII;
+                case global::DeviceDriver.CAttrValueConversion.DDS_PASSWORD:
+                    return enumSDKVariableType.SDKVTYPE_PASSWORD;
+                case global::DeviceDriver.CAttrValueConversion.DDS_EUC:
+                    return enumSDKVariableType.SDKVTYPE_EUC;
+                case global::DeviceDriver.CAttrValueConversion.DDS_DATE:
+                    return enumSDKVariableType.SDKVTYPE_DATE;
+                case global::DeviceDriver.CAttrValueConversion.DDS_TIME:
+                    return enumSDKVariableType.SDKVTYPE_TIME;
+                case global::DeviceDriver.CAttrValueConversion.DDS_DATE_AND_TIME:
+                    return enumSDKVariableType.SDKVTYPE_DDTIME;
+                case global::DeviceDriver.CAttrValueConversion.DDS_DURATION:
+                    return enumSDKVariableType.enumSDKVariableTypeDURATION;
+                case global::DeviceDriver.CAttrValueConversion.DDS_TIME_VALUE:
+                    return enumSDKVariableType.SDKVTYPE_TIME_VALUE;
+                default:
+                    return enumSDKVariableType.SDKVTYPE_NONE;
+            }
+        }
+
         /// <summary>The SDK's kind of a TLO kind.</summary>
         public static enumSDKObjectType ToObjectType(Types.eTLOKind enKind)
         {

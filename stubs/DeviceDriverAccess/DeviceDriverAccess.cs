@@ -136,7 +136,15 @@ namespace DeviceDriverAccess.Types
         kHelp = 1,
         kHandling = 2,
         kUnit = 3,
+        kDisplayFormat = 4,
+        kRange = 5,
+        kEditFormat = 6,
         kValue = 7,
+        kType = 9,
+        kSize = 10,
+        kEnumItems = 11,
+        kValidity = 12,
+        kStyle = 13,
         kErrorInfo = 14
     }
 

@@ -187,6 +187,7 @@ namespace DDFDTFrameWork.Tests
             Assert.True(_Dtm.SetCommunication(_Bus));
             Assert.True(_Dtm.Connect());
 
+            Assert.True(SpinWait.SpinUntil(() => { System.Windows.Forms.Application.DoEvents(); return oCallback.Values.Count == 2; }, 10000));
             Assert.Equal(new object[] { string.Empty, "FT-101" }, oCallback.Values);
             oContainer.Close();
         }

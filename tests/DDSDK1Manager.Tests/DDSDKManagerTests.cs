@@ -46,6 +46,7 @@ namespace DDSDK1Manager.Tests
             SDKAsyncStatus oStatus = new SDKAsyncStatus();
             _Manager.RequestModule("DDSDK1Manager.Tests.ObserverModule", oStatus);
             Assert.Equal(enumSDKAsyncStatus.SDK_ASYNC_OK_OFF, oStatus.Status);
+            System.Windows.Forms.Application.DoEvents();
             return (ObserverModule)oStatus.Result;
         }
 
@@ -57,6 +58,7 @@ namespace DDSDK1Manager.Tests
             Assert.IsType<SDKManagerProxy4Modules>(oModule.SDKManager);
             Assert.Equal(new object[] { 1.5f }, oModule.Values);
             _Driver.SetValue(_Driver.GetTLOAttributeId(_Driver.GetTLOId("PV"), 7), new RealValue(2.5f), Types.eOnOfflineIdx.OFFLINE);
+            System.Windows.Forms.Application.DoEvents();
             Assert.Equal(2.5f, oModule.Values.Last());
         }
 
@@ -81,6 +83,7 @@ namespace DDSDK1Manager.Tests
             ObserverModule oModule = RequestModule();
 
             oModule.WriteValue(enumSDKAccessType.SDKACCESS_USER, "MENU", "PV", 42.5);
+            System.Windows.Forms.Application.DoEvents();
 
             var oWrite = Assert.Single(_Driver.Writes);
             Assert.Equal(_Driver.GetTLOAttributeId(_Driver.GetTLOId("PV"), 7), oWrite.Item1);
