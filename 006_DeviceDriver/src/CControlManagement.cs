@@ -43,15 +43,12 @@ namespace DeviceDriver
             }
         }
 
-        /// <summary>Enters the scope of an item: online, a DD item's INIT actions start. The
-        /// callback reports whether the item exists.</summary>
         public void AnyMenuItemEnterScope(int attributeId, Types.eOnOfflineIdx enOnOffline, Types.tChangeScopeCallback pCallback)
         {
             CTLODataItem dataItem = GetDataItem(attributeId);
-            CTLODataItemOFC dataItemOFC = dataItem as CTLODataItemOFC;
-            if (dataItemOFC != null && enOnOffline == Types.eOnOfflineIdx.ONLINE)
+            if (dataItem is CTLODataItemOFC && enOnOffline == Types.eOnOfflineIdx.ONLINE)
             {
-                dataItemOFC.PerformInitActions();
+                ((CTLODataItemOFC)dataItem).PerformInitActions();
             }
             if (pCallback != null)
             {
@@ -59,15 +56,12 @@ namespace DeviceDriver
             }
         }
 
-        /// <summary>Leaves the scope of an item: online, a DD item's EXIT actions start. The
-        /// callback reports whether the item exists.</summary>
         public void AnyMenuItemExitScope(int attributeId, Types.eOnOfflineIdx enOnOffline, Types.tChangeScopeCallback pCallback)
         {
             CTLODataItem dataItem = GetDataItem(attributeId);
-            CTLODataItemOFC dataItemOFC = dataItem as CTLODataItemOFC;
-            if (dataItemOFC != null && enOnOffline == Types.eOnOfflineIdx.ONLINE)
+            if (dataItem is CTLODataItemOFC && enOnOffline == Types.eOnOfflineIdx.ONLINE)
             {
-                dataItemOFC.PerformExitActions();
+                ((CTLODataItemOFC)dataItem).PerformExitActions();
             }
             if (pCallback != null)
             {
