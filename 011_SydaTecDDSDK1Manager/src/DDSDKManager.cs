@@ -98,6 +98,12 @@ namespace SydaTec.DDSDK1Manager
         private Form _frmProgress;
         /// <summary>The GUI thread of the modules (the thread of the first RequestModule).</summary>
         private SynchronizationContext _GuiContext;
+        private int _iGuiThreadId;
+        /// <summary>The deliveries to the modules not yet run, in the order they run.</summary>
+        private readonly LinkedList<SendOrPostCallback> _lstDeliveries = new LinkedList<SendOrPostCallback>();
+        /// <summary>The deliveries the one running now asked for (they run right after it).</summary>
+        private List<SendOrPostCallback> _lstNested;
+        private bool _bDrainPosted;
         #endregion
 
         public DDSDKManager()
@@ -351,7 +357,11 @@ namespace SydaTec.DDSDK1Manager
             string strInitString = (pSDKAsyncObject != null) ? (pSDKAsyncObject.WorkerData as string) ?? string.Empty : string.Empty;
             try
             {
-                if (_GuiContext == null) _GuiContext = new WindowsFormsSynchronizationContext();
+                if (_GuiContext == null)
+                {
+                    _GuiContext = new WindowsFormsSynchronizationContext();
+                    _iGuiThreadId = Thread.CurrentThread.ManagedThreadId;
+                }
                 // A module asks for the DD objects at once: they are there once the driver's
                 // offline initialisation (started when the instance was created) has ended.
                 global::DeviceDriver.CDeviceDriver oDriver = DeviceDriver as global::DeviceDriver.CDeviceDriver;
@@ -473,14 +483,65 @@ namespace SydaTec.DDSDK1Manager
             return null;
         }
 
-        /// <summary>Runs a delivery to the modules on their GUI thread, after the current call, as
-        /// the SDK's observer callbacks come; directly while no module was requested.</summary>
+        /// <summary>Runs a delivery to the modules on their GUI thread after the current call, as
+        /// the SDK's observer callbacks come: in the order asked, and what a delivery asks for on
+        /// the GUI thread (the values of the objects it creates) right after it. Directly while no
+        /// module was requested.</summary>
         internal void Dispatch(SendOrPostCallback delDeliver)
         {
-            if (_GuiContext != null)
-                _GuiContext.Post(delDeliver, null);
-            else
+            if (_GuiContext == null)
+            {
                 delDeliver(null);
+                return;
+            }
+            lock (_lstDeliveries)
+            {
+                if (_lstNested != null && Thread.CurrentThread.ManagedThreadId == _iGuiThreadId)
+                {
+                    _lstNested.Add(delDeliver);
+                    return;
+                }
+                _lstDeliveries.AddLast(delDeliver);
+                if (_bDrainPosted) return;
+                _bDrainPosted = true;
+            }
+            // One posted call runs the list: the GUI thread's posted calls may run out of order.
+            _GuiContext.Post(DrainDeliveries, null);
+        }
+
+        private void DrainDeliveries(object oState)
+        {
+            while (true)
+            {
+                SendOrPostCallback delNext;
+                lock (_lstDeliveries)
+                {
+                    if (_lstDeliveries.Count == 0)
+                    {
+                        _bDrainPosted = false;
+                        return;
+                    }
+                    delNext = _lstDeliveries.First.Value;
+                    _lstDeliveries.RemoveFirst();
+                    _lstNested = new List<SendOrPostCallback>();
+                }
+                try
+                {
+                    delNext(null);
+                }
+                catch (Exception ex)
+                {
+                    CLog.AddToErrorLog(ex.ToString(), _cstrModule + "DrainDeliveries] : ");
+                }
+                lock (_lstDeliveries)
+                {
+                    for (int i = _lstNested.Count - 1; i >= 0; i--)
+                    {
+                        _lstDeliveries.AddFirst(_lstNested[i]);
+                    }
+                    _lstNested = null;
+                }
+            }
         }
 
         /// <summary>A DD method shows its dialogs through the method module: it is requested once.</summary>

@@ -100,10 +100,11 @@ namespace SydaTec.DDSDK1Manager
         /// <summary>
         /// The value an observer of the kind enObserver reads from the driver attribute it watches
         /// (DDSDKManager.AttributeIndexOf): validity as bool, a variable's type as
-        /// enumSDKVariableType (from its DDS type code and size), enumeration items as object[n,3]
+        /// enumSDKVariableType (from its DDS type code and size), error information as object[]
+        /// { error number }, enumeration items as object[n,3]
         /// rows (value as UInt64, label, help), the current enumeration entry as { value, label },
-        /// a range as its bounds { min1, max1, min2, max2, ... } and a string's size as the bounds
-        /// of its length { 0, size }; any other as ToSDKValue gives it.
+        /// a range as its bounds { min1, max1, min2, max2, ... } (none without one) and a string's
+        /// size as the bounds of its length { 0, size }; any other as ToSDKValue gives it.
         /// </summary>
         public static object ToObservedValue(Types.IAttributeValueBase oValue, enumSDKStdAttributeObserver enObserver, int iAttributeId, IDeviceDriver pDriver, Types.eOnOfflineIdx enSide)
         {
@@ -121,6 +122,8 @@ namespace SydaTec.DDSDK1Manager
                         return ToVariableType(Convert.ToInt32(ToSDKValue(oValue, pDriver, enSide)), Convert.ToInt32(ToSDKValue(Attribute(pDriver, iTLO, Types.eAttributeIndex.kSize, enSide), pDriver, enSide)));
                     }
                     break;
+                case enumSDKStdAttributeObserver.eSDKObserverErrorInformation:
+                    return new object[] { ToSDKValue(oValue, pDriver, enSide) };
                 case enumSDKStdAttributeObserver.ENUM_VALID_OBS_INDEX:
                     object oCurrent = ToSDKValue(oValue, pDriver, enSide);
                     object[,] aoItems = ToEnumItems(Attribute(pDriver, iTLO, Types.eAttributeIndex.kEnumItems, enSide) as Types.IAttrValueSingleValueList, pDriver, enSide);
@@ -133,6 +136,7 @@ namespace SydaTec.DDSDK1Manager
             if (oValue is Types.IAttrValueRange)
             {
                 Types.IAttrValueRange oRange = (Types.IAttrValueRange)oValue;
+                if (oRange.GetItemCount() == 0) return null;
                 object[] aoBounds = new object[2 * oRange.GetItemCount()];
                 for (ushort i = 0; i < oRange.GetItemCount(); i++)
                 {
