@@ -96,8 +96,8 @@ namespace SydaTec.DDSDK1Manager
         private string _strDataPath;
         private string _strProjectPath;
         private Form _frmProgress;
-        /// <summary>The GUI thread of the modules (the thread of the first RequestModule).</summary>
-        private SynchronizationContext _GuiContext;
+        /// <summary>A control of the modules' GUI thread (the thread of the first RequestModule).</summary>
+        private Control _ctlGui;
         private int _iGuiThreadId;
         /// <summary>The deliveries to the modules not yet run, in the order they run.</summary>
         private readonly LinkedList<SendOrPostCallback> _lstDeliveries = new LinkedList<SendOrPostCallback>();
@@ -357,9 +357,10 @@ namespace SydaTec.DDSDK1Manager
             string strInitString = (pSDKAsyncObject != null) ? (pSDKAsyncObject.WorkerData as string) ?? string.Empty : string.Empty;
             try
             {
-                if (_GuiContext == null)
+                if (_ctlGui == null)
                 {
-                    _GuiContext = new WindowsFormsSynchronizationContext();
+                    _ctlGui = new Control();
+                    _ctlGui.CreateControl();
                     _iGuiThreadId = Thread.CurrentThread.ManagedThreadId;
                 }
                 // A module asks for the DD objects at once: they are there once the driver's
@@ -489,7 +490,7 @@ namespace SydaTec.DDSDK1Manager
         /// module was requested.</summary>
         internal void Dispatch(SendOrPostCallback delDeliver)
         {
-            if (_GuiContext == null)
+            if (_ctlGui == null)
             {
                 delDeliver(null);
                 return;
@@ -506,7 +507,7 @@ namespace SydaTec.DDSDK1Manager
                 _bDrainPosted = true;
             }
             // One posted call runs the list: the GUI thread's posted calls may run out of order.
-            _GuiContext.Post(DrainDeliveries, null);
+            _ctlGui.BeginInvoke(new SendOrPostCallback(DrainDeliveries), new object[] { null });
         }
 
         private void DrainDeliveries(object oState)
@@ -693,7 +694,8 @@ namespace SydaTec.DDSDK1Manager
                     {
                         if (bReported) return;
                         bReported = true;
-                        bool bValid = (enFlags & Types.tParamFlags.kInvalidValue) == 0;
+                        // The driver marks a value it took with RECONCILE.
+                        bool bValid = (enFlags & Types.tParamFlags.RECONCILE) != 0;
                         Report(pAsyncStatus, bValid ? enumSDKAsyncStatus.eSDKSAS_COMPLETED : enumSDKAsyncStatus.eSDKSAS_INVALID_INPUT, bValid ? null : "Value refused for " + pElementID.Name);
                     });
                 }

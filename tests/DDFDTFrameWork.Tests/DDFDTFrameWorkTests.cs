@@ -144,28 +144,6 @@ namespace DDFDTFrameWork.Tests
         }
 
         [Fact]
-        public void GuiContainer_CreatesTheGuiModuleThroughTheSdkManagerAndShowsItInAWindow()
-        {
-            _Driver.AddTLO("tag", Types.eTLOKind.TLO_GENERIC_VARIABLE, new StringValue("FT-101"));
-            CreateInstanceOnBus();
-            Assert.Equal("CWGUICONTAINER.iDTMGUIContainer", _Dtm.GetActiveXProgId(2));
-            CWGUIContainer oContainer = new CWGUIContainer();
-
-            Assert.True(oContainer.Init(_Dtm, 2, "EltaVel.CApplicationGUI", "menu = root_menu"));
-            System.Windows.Forms.Form frmWindow = oContainer.ShowInWindow("Online Parameterize");
-            System.Windows.Forms.Application.DoEvents();
-
-            EltaVel.CApplicationGUI oGui = Assert.IsType<EltaVel.CApplicationGUI>(oContainer.Module);
-            Assert.True(oGui.Visible);
-            Assert.Equal("TestVendor", oGui.lbDeviceVendorValue.Text);
-            Assert.Equal("TestDevice", oGui.lbDeviceNameValue.Text);
-            Assert.Equal("FT-101", oGui.lbDeviceTagValue.Text);
-            Assert.True(_Dtm.ActiveX.IsOnlineDialogOpened);
-            frmWindow.Close();
-            Assert.False(_Dtm.ActiveX.IsOnlineDialogOpened);
-        }
-
-        [Fact]
         public void RealDeviceDriver_ServesThePdTagAdoptedOnConnectToAnObserverOfTheGuiModule()
         {
             Assert.True(_Dtm.CreateInstance(_Dtm.GetInformation().DeviceTypes[0]));

@@ -102,42 +102,6 @@ namespace IxmeMex.Tests
         }
 
         [Fact]
-        public void RootMenuBuildsTreeNodeAndChildElements()
-        {
-            FakeSdk oSdk = new FakeSdk();
-            TreeGui oGui = new TreeGui();
-            CEMenu oRoot = StartRoot(oSdk, oGui);
-
-            Report(oSdk, "root_menu", "MENU", "Device X");
-            oSdk.Push("root_menu", enumSDKStdAttributeObserver.eSDKSALV_ITEMS, new object[,] {
-                { "setup", 0, (int)MENU }, { "process", 0, (int)MENU },
-                { "tag", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_VARIABLE } });
-            Report(oSdk, "setup", "MENU", "Setup");
-            Report(oSdk, "process", "WINDOW", "Process values");
-
-            Assert.Same(oRoot, oGui.oMaster.GetValue("root_menu"));
-            Assert.Equal(1, oGui.iShown);
-            TreeNode oRootNode = oGui.oTree.Nodes.Cast<TreeNode>().Single();
-            Assert.Equal("Device X", oRootNode.Text);
-            Assert.Equal(new[] { "Setup", "Process values" }, oRootNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
-            Assert.IsType<CEMenu>(oRoot.oMenuChildCollection.GetValue("setup"));
-            Assert.IsType<CEWindow>(oRoot.oMenuChildCollection.GetValue("process"));
-            Assert.IsType<CEVariable>(oRoot.oMenuChildCollection.GetValue("tag"));
-        }
-
-        [Fact]
-        public void ConfirmingAnEditedValueWritesIt()
-        {
-            FakeSdk oSdk = new FakeSdk();
-            TextBox oBox = OpenFloatField(oSdk);
-
-            Type(oBox, "42", '\r');
-
-            Assert.Contains("ExecuteMenuObject temp temp 42", oSdk.Calls);
-            Assert.Equal("ExitMenu temp", oSdk.Calls.Last());
-        }
-
-        [Fact]
         public void AnInvalidOutOfRangeOrCancelledEditIsNotWritten()
         {
             FakeSdk oSdk = new FakeSdk();

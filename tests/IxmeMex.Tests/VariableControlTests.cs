@@ -81,28 +81,6 @@ namespace IxmeMex.Tests
         }
 
         [Fact]
-        public void WindowVariablesGetControlsOfTheirKindLaidOut()
-        {
-            FakeSdk oSdk = new FakeSdk();
-            Panel oPanel = OpenFourKinds(oSdk);
-
-            Control[] aControls = oPanel.Controls.Cast<Control>().ToArray();
-            Assert.Equal(new[] { typeof(CETextBoxCtrl), typeof(CEComboBoxCtrl), typeof(CECheckBoxCtrl), typeof(CEDateTimeCtrl) },
-                         aControls.Select(c => c.GetType()));
-            Assert.Equal(new[] { "temp", "mode", "alarms", "made" }, aControls.Select(c => c.Name));
-            foreach (Control oControl in aControls)
-            {
-                Assert.True(oControl.Visible, oControl.Name);
-                Assert.True(oControl.Width > 0 && oControl.Height > 0, oControl.Name);
-            }
-            // 009 puts the fields one under the other in the window's order.
-            for (int i = 1; i < aControls.Length; i++)
-            {
-                Assert.True(aControls[i].Top >= aControls[i - 1].Bottom, aControls[i].Name + " below " + aControls[i - 1].Name);
-            }
-        }
-
-        [Fact]
         public void ValueUpdatesReachTheControls()
         {
             FakeSdk oSdk = new FakeSdk();

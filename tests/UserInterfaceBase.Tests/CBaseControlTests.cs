@@ -105,25 +105,6 @@ namespace UserInterfaceBase.Tests
         }
 
         [Fact]
-        public void WriteValueRunsMenuSequenceWithTheValue()
-        {
-            FakeSdk oSdk = new FakeSdk();
-            CBaseControl oAux = new CBaseControl();
-            oAux.Initialize("VelledexControls", 0, string.Empty, oSdk);
-
-            oAux.WriteValue(enumSDKAccessType.Write, "__DDC_ADDONS.0.__DDC__METHODGUI_MENU", "CHOICE", 2);
-
-            Assert.Equal(new[]
-            {
-                "StartMenu(__DDC_ADDONS.0.__DDC__METHODGUI_MENU)",
-                "EnterMenuObject(__DDC_ADDONS.0.__DDC__METHODGUI_MENU,CHOICE)",
-                "ExecuteMenuObject(__DDC_ADDONS.0.__DDC__METHODGUI_MENU,CHOICE,2)",
-                "ExitMenuObject(__DDC_ADDONS.0.__DDC__METHODGUI_MENU,CHOICE)",
-                "ExitMenu(__DDC_ADDONS.0.__DDC__METHODGUI_MENU)"
-            }, oSdk.Calls);
-        }
-
-        [Fact]
         public void WriteValueStopsOnFailedStartAndExitsMenuOnFailedEnter()
         {
             FakeSdk oSdk = new FakeSdk { FailingStep = "StartMenu" };

@@ -1,0 +1,259 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CWGenericBase;
+using DDFDTFrameWork;
+using IxmeMex;
+using SydaTec.DDSDK1Manager;
+using TestSupport;
+using Xunit;
+using Types = DeviceDriverAccess.Types;
+
+// 002 and 003 keep process-wide state (CEData.ioDataLayer, Common.Global, the tree's node list)
+// and their controls belong to the thread that made them: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace EltaVel.Tests
+{
+    /// <summary>
+    /// The device GUI as the frame opens it behind the licence check: the VLX-TT100's instance
+    /// with its real driver over the DD-services stand-in, the GUI container asking the DTM's SDK
+    /// manager for the GUI module on the transducer block's root menu, shown in a window.
+    /// </summary>
+    public class DeviceGuiTests
+    {
+        private sealed class CGuiWindow : IDisposable
+        {
+            internal readonly DDFDTFrameWorkMain Dtm = new DDFDTFrameWorkMain();
+            internal readonly CWGUIContainer Container = new CWGUIContainer();
+            internal readonly Form Window;
+
+            /// <summary>Opens the GUI, the settings file (lines of DTM-GUI-Configuration.xml)
+            /// written to the DTM's data folder first when given.</summary>
+            internal CGuiWindow(params string[] asSettings)
+            {
+                Assert.True(Dtm.CreateInstance(VLXTT100Instance.DeviceTypeInfo(Dtm)));
+                if (asSettings.Length > 0) File.WriteAllLines(SettingsFile, asSettings);
+                Assert.True(Container.Init(Dtm, 2, "EltaVel.CApplicationGUI", "menu = root_menu"));
+                Window = Container.ShowInWindow("Online Parameterize");
+                Pump(() => Tree.Nodes.Count == 1 && Tree.Nodes[0].Nodes.Count > 0);
+            }
+
+            internal string SettingsFile { get { return Path.Combine(Dtm.DtmDataPath, "DTM-GUI-Configuration.xml"); } }
+            internal CApplicationGUI Gui { get { return (CApplicationGUI)Container.Module; } }
+            internal CETreeView Tree { get { return Field<CETreeView>(Gui, "MenuTree"); } }
+            internal CEPanelCtrl Panel { get { return Field<CEPanelCtrl>(Gui, "PanelCtrl"); } }
+            internal DeviceDriver.CDeviceDriver Driver { get { return (DeviceDriver.CDeviceDriver)Dtm.DeviceDriver; } }
+
+            /// <summary>Selects the menu with that label in the tree, as a click does.</summary>
+            internal void Select(string strLabel)
+            {
+                Tree.SelectedNode = Tree.Nodes[0].Text == strLabel ? Tree.Nodes[0] : Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == strLabel);
+            }
+
+            /// <summary>The control of the variable with that label in the work panel, once shown.</summary>
+            internal T Control<T>(string strLabel) where T : Control
+            {
+                T oControl = null;
+                Pump(() => (oControl = All(Panel).OfType<T>().FirstOrDefault(c => c.Controls.Find("VLabel", false).Any(l => l.Text == strLabel))) != null);
+                return oControl;
+            }
+
+            /// <summary>The offline value of a DD variable in the driver, as text.</summary>
+            internal string DriverValue(string strDDSName)
+            {
+                Types.tAttributeFlags enAttrFlags;
+                Types.tParamFlags enParamFlags;
+                int iAttributeId = Driver.GetTLOAttributeId(Driver.GetTLOId(strDDSName), (short)Types.eAttributeIndex.kValue);
+                return ((Types.IAttrValueSingleValueBase)Driver.TriggerObserve(iAttributeId, Types.eOnOfflineIdx.OFFLINE, out enAttrFlags, out enParamFlags)).GetValueString();
+            }
+
+            public void Dispose()
+            {
+                Window.Close();
+            }
+        }
+
+        private static T Field<T>(object o, string strName)
+        {
+            return (T)o.GetType().GetField(strName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> All(Control oParent)
+        {
+            return oParent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
+        /// <summary>Runs the GUI thread's messages (the SDK's deliveries, timers) until the
+        /// condition holds.</summary>
+        private static void Pump(Func<bool> fnDone)
+        {
+            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return fnDone(); }, 20000));
+        }
+
+        private static string Text(Control oControl, string strName)
+        {
+            return oControl.Controls.Find(strName, false).Single().Text;
+        }
+
+        /// <summary>Types into a field and presses a key there.</summary>
+        private static void Type(TextBox oBox, string strText, char cKey)
+        {
+            oBox.Focus();
+            oBox.Text = strText;
+            typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oBox, new object[] { new KeyPressEventArgs(cKey) });
+        }
+
+        private static void Click(CApplicationGUI oGui, string strButton)
+        {
+            typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(Field<ToolBar>(oGui, "tbMain"), new object[] { new ToolBarButtonClickEventArgs(Field<ToolBarButton>(oGui, strButton)) });
+        }
+
+        [Fact]
+        public void Job9_HeaderShowsTheDeviceTypeAndTheTagAndIdOfTheDD_TreeShowsTheDDsMenus()
+        {
+            using (CGuiWindow oWindow = new CGuiWindow())
+            {
+                CApplicationGUI oGui = oWindow.Gui;
+                Pump(() => oGui.lbDeviceIdValue.Text != string.Empty);
+
+                Assert.Equal("Velledex", oGui.lbDeviceVendorValue.Text);
+                Assert.Equal("VLX-TT100", oGui.lbDeviceNameValue.Text);
+                Assert.Equal("TT-100", oGui.lbDeviceTagValue.Text);
+                Assert.Equal("0012340001-VLX-0001", oGui.lbDeviceIdValue.Text);
+                TreeNode oRoot = oWindow.Tree.Nodes.Cast<TreeNode>().Single();
+                Assert.Equal("VLX-TT100", oRoot.Text);
+                Assert.Equal(new[] { "Process values", "Setup", "Diagnosis" }, oRoot.Nodes.Cast<TreeNode>().Select(n => n.Text));
+            }
+        }
+
+        [Fact]
+        public void Job10_SelectedWindowLaysOutItsGroupsAndPagesWithLabelsValuesUnitsAndEnumerationTexts()
+        {
+            using (CGuiWindow oWindow = new CGuiWindow())
+            {
+                oWindow.Select("Process values");
+                CETextBoxCtrl oTemperature = oWindow.Control<CETextBoxCtrl>("Temperature");
+                CETextBoxCtrl oTag = oWindow.Control<CETextBoxCtrl>("Tag");
+                Pump(() => Text(oTag, "VTextBox") == "TT-100");
+                Assert.Equal(new[] { "21.50", "degC" }, new[] { Text(oTemperature, "VTextBox"), Text(oTemperature, "VUnit") });
+                // 009 puts the second group under the first.
+                GroupBox[] aGroups = oWindow.Panel.Controls.OfType<GroupBox>().ToArray();
+                Assert.Equal(new[] { "Measurement", "Identification" }, aGroups.Select(g => g.Text));
+                Assert.True(aGroups[1].Top >= aGroups[0].Bottom);
+
+                oWindow.Select("Setup");
+                CETextBoxCtrl oDamping = oWindow.Control<CETextBoxCtrl>("Damping");
+                CEComboBoxCtrl oMode = oWindow.Control<CEComboBoxCtrl>("Mode");
+                CECheckBoxCtrl oAlarms = oWindow.Control<CECheckBoxCtrl>("Alarms");
+                Pump(() => Text(oMode, "VComboBox") == "Auto");
+                Assert.Equal(new[] { "Basic setup", "Maintenance" }, All(oWindow.Panel).OfType<TabPage>().Select(p => p.Text));
+                Assert.Equal(new[] { "2.0", "s" }, new[] { Text(oDamping, "VTextBox"), Text(oDamping, "VUnit") });
+                Assert.Equal(new[] { "Auto", "Manual", "Out of service" }, ((ComboBox)oMode.Controls.Find("VComboBox", false).Single()).Items.Cast<object>().Select(Convert.ToString));
+                Assert.Equal(new[] { "High alarm:True", "Low alarm:True", "Sensor fault:False" }, oAlarms.Controls.OfType<CheckBox>().Select(c => c.Text + ":" + c.Checked));
+                Assert.True(oDamping.Bottom <= oMode.Top && oMode.Bottom <= oAlarms.Top);
+            }
+        }
+
+        [Fact]
+        public void Job11_ConfirmedEditIsWrittenToTheDriverWithAnAuditEntry_ARefusedOneIsNot()
+        {
+            using (CGuiWindow oWindow = new CGuiWindow())
+            {
+                oWindow.Select("Setup");
+                TextBox oDamping = (TextBox)oWindow.Control<CETextBoxCtrl>("Damping").Controls.Find("VTextBox", false).Single();
+                Pump(() => oDamping.Text == "2.0");
+                DDSDKManager oManager = (DDSDKManager)oWindow.Dtm.Components.GetComponent(CWGUIContainer.SDKManagerComponentName);
+
+                Type(oDamping, "7", '\r');
+
+                Pump(() => oDamping.Text == "7.0");
+                Assert.Equal("7", oWindow.DriverValue("DAMPING"));
+                SDKAuditTrailData oEntry = oManager.AuditTrailHelper.Entries.Single();
+                Assert.Equal(new[] { "2", "7" }, new[] { oEntry.OldValue, oEntry.NewValue });
+
+                // Out of the range 0..32 and not a number: marked, nothing written.
+                foreach (string strRefused in new[] { "40", "fast" })
+                {
+                    Type(oDamping, strRefused, '\r');
+                    Assert.Equal(System.Drawing.Color.Red, oDamping.BackColor);
+                }
+                Application.DoEvents();
+                Assert.Equal("7", oWindow.DriverValue("DAMPING"));
+                Assert.Single(oManager.AuditTrailHelper.Entries);
+            }
+        }
+
+        [Fact]
+        public void ValueTheDriverRefuses_IsReportedAsInvalidInputWithItsMessageAndNotAudited()
+        {
+            using (CGuiWindow oWindow = new CGuiWindow())
+            {
+                SDKTYPELIBLib.ISDKManager oSdk = ((UserInterfaceBase.CBaseControl)oWindow.Gui.GetSDKModuleInterface()).SDKManager;
+                SDKTYPELIBLib.ISDKDDObjectID oDamping = oSdk.GetObjectID(SDKTYPELIBLib.enumSDKAccessType.SDKACCESS_USER, "DAMPING");
+                SDKAsyncStatus oStatus = new SDKAsyncStatus();
+
+                oSdk.DDProcessing.ExecuteMenuObject(oDamping, oDamping, "40", oStatus);
+
+                Assert.Equal(SDKTYPELIBLib.enumSDKAsyncStatus.eSDKSAS_INVALID_INPUT, oStatus.Status);
+                Assert.Equal("Value refused for DAMPING", oStatus.ErrorInformation);
+                Assert.Equal("2", oWindow.DriverValue("DAMPING"));
+                Assert.Empty(((DDSDKManager)oWindow.Dtm.Components.GetComponent(CWGUIContainer.SDKManagerComponentName)).AuditTrailHelper.Entries);
+            }
+        }
+
+        [Fact]
+        public void Job13_SettingsFileToolbarAndRefreshTimerActOnTheGui()
+        {
+            string strLog = @"C:\DTM-GUI-Error.log";
+            File.Delete(strLog);
+            Common.Global.blockedLabels = string.Empty;
+            Common.Global.logEnableSts = Common.Global.writeInvalid = Common.Global.ddMenuOverride = -1;
+            CGuiWindow oWindow = new CGuiWindow("<Configuration>", "<BlockedParameters><Parameter>Diagnosis</Parameter></BlockedParameters>",
+                "<LogSetting>1</LogSetting>", "<WriteSetting>0</WriteSetting>", "<DDMenuOverride>0</DDMenuOverride>", "</Configuration>");
+            try
+            {
+                CApplicationGUI oGui = oWindow.Gui;
+                TreeNode oRoot = oWindow.Tree.Nodes[0];
+                Pump(() => oRoot.Nodes.Count == 2);
+
+                // The blocked window is not in the tree; logging is on (the manager logs the
+                // attribute kinds it has no attribute for), write and menu override are read.
+                Assert.Equal(new[] { "Process values", "Setup" }, oRoot.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.NotEmpty(File.ReadAllLines(strLog));
+                Assert.Equal(new[] { 0, 0 }, new[] { Common.Global.writeInvalid, Common.Global.ddMenuOverride });
+
+                // Toolbar: the header (hidden at start) and the tree toggle.
+                Control oHeader = Field<Control>(oGui, "PanelIdentification");
+                Click(oGui, "tbnToggleHeader");
+                Assert.True(oHeader.Visible);
+                Click(oGui, "tbnToggleTree");
+                Assert.False(oWindow.Tree.Visible);
+                Click(oGui, "tbnToggleTree");
+                Assert.True(oWindow.Tree.Visible);
+
+                // The refresh timer brings a disconnected device's root back on screen.
+                Assert.True(oGui.refreshTimer.Enabled);
+                oWindow.Select("Setup");
+                oWindow.Control<CETextBoxCtrl>("Damping");
+                Common.Global.disConnectedDevice = oRoot.Text;
+                Common.Global.currentStatus = "sdkCSDisconnected";
+                Pump(() => oWindow.Tree.SelectedNode == oRoot);
+                Pump(() => oWindow.Panel.Controls.OfType<CEButtonCtrl>().Any(b => b.Text == "Configure"));
+            }
+            finally
+            {
+                Common.Global.currentStatus = Common.Global.disConnectedDevice = null;
+                File.Delete(oWindow.SettingsFile);
+                File.Delete(strLog);
+                Common.Global.blockedLabels = string.Empty;
+                Common.Global.logEnableSts = Common.Global.writeInvalid = Common.Global.ddMenuOverride = -1;
+                oWindow.Dispose();
+            }
+        }
+    }
+}
