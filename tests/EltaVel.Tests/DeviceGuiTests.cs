@@ -132,6 +132,24 @@ namespace EltaVel.Tests
         }
 
         [Fact]
+        public void HeaderKeepsTheFirstTagWhileTheTagChangesOnScreen()
+        {
+            using (CGuiWindow oWindow = new CGuiWindow())
+            {
+                oWindow.Select("Process values");
+                Control oTag = oWindow.Control<CETextBoxCtrl>("Tag");
+                Pump(() => oWindow.Gui.lbDeviceTagValue.Text == "TT-100" && Text(oTag, "VTextBox") == "TT-100");
+                int iTag = oWindow.Driver.GetTLOAttributeId(oWindow.Driver.GetTLOId("tag"), (short)Types.eAttributeIndex.kValue);
+
+                oWindow.Driver.ValueMenuItemSetValue(iTag, Types.eOnOfflineIdx.OFFLINE, "PT-7", null);
+
+                Pump(() => Text(oTag, "VTextBox") == "PT-7");
+                Assert.Equal("TT-100", oWindow.Gui.lbDeviceTagValue.Text);
+                Assert.Equal("TT-100", Common.Global.DEVICETAG);
+            }
+        }
+
+        [Fact]
         public void Job10_SelectedWindowLaysOutItsGroupsAndPagesWithLabelsValuesUnitsAndEnumerationTexts()
         {
             using (CGuiWindow oWindow = new CGuiWindow())
