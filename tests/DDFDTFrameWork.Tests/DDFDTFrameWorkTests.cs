@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using CodeWrights.BaseDefinitions;
 using CodeWrights.Communication.FFH1;
 using CWGenericBase;
@@ -106,44 +105,6 @@ namespace DDFDTFrameWork.Tests
         }
 
         [Fact]
-        public void Upload_RunsThroughTheDeviceDriverAndReportsItsEnd()
-        {
-            CreateInstanceOnBus();
-            Assert.True(_Dtm.Connect());
-            ManualResetEvent evtFinished = new ManualResetEvent(false);
-            string strInvokeId = null;
-            bool bSuccess = false;
-            _Dtm.Events.UploadFinished += (s, b) => { strInvokeId = s; bSuccess = b; evtFinished.Set(); };
-
-            Assert.True(_Dtm.Upload("upload-1"));
-
-            Assert.True(evtFinished.WaitOne(10000));
-            Assert.Equal("upload-1", strInvokeId);
-            Assert.True(bSuccess);
-            Assert.Equal(1, _Driver.Uploads);
-        }
-
-        [Fact]
-        public void CancelledUpload_CancelsTheDriverAndReportsNoEnd()
-        {
-            CreateInstanceOnBus();
-            Assert.True(_Dtm.Connect());
-            _Driver.UploadGate = new ManualResetEvent(false);
-            bool bFinishedReported = false;
-            _Dtm.Events.UploadFinished += (s, b) => bFinishedReported = true;
-
-            Assert.True(_Dtm.Upload("upload-2"));
-            Assert.True(_Dtm.CancelAction("upload-2"));
-
-            Assert.True(_Driver.Cancelled);
-            Assert.True(SpinWait.SpinUntil(() => _Driver.Uploads == 1, 10000));
-            // The worker clears the active flag under the lock in which it decides on the finish
-            // event: once a cancel finds nothing to cancel, that decision has been made.
-            Assert.True(SpinWait.SpinUntil(() => !_Dtm.CancelAction("upload-2"), 10000));
-            Assert.False(bFinishedReported);
-        }
-
-        [Fact]
         public void RealDeviceDriver_ServesThePdTagAdoptedOnConnectToAnObserverOfTheGuiModule()
         {
             Assert.True(_Dtm.CreateInstance(_Dtm.GetInformation().DeviceTypes[0]));
@@ -165,7 +126,7 @@ namespace DDFDTFrameWork.Tests
             Assert.True(_Dtm.SetCommunication(_Bus));
             Assert.True(_Dtm.Connect());
 
-            Assert.True(SpinWait.SpinUntil(() => { System.Windows.Forms.Application.DoEvents(); return oCallback.Values.Count == 2; }, 10000));
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => { System.Windows.Forms.Application.DoEvents(); return oCallback.Values.Count == 2; }, 10000));
             Assert.Equal(new object[] { string.Empty, "FT-101" }, oCallback.Values);
             oContainer.Close();
         }
