@@ -1,6 +1,7 @@
 namespace DeviceDriver
 {
     using System;
+    using System.Runtime.InteropServices;
     using CoDIA.Infrastructure.Logging;
 
     public partial class CTLOAttributeFactoryOFC
@@ -23,7 +24,8 @@ namespace DeviceDriver
         /// (1) and validity (12) of every kind; for variables handling (2), unit (3), display
         /// format (4), range list (5) with its minimum and maximum values, edit format (6), value
         /// (7), type (9), size (10), enumeration (11) and error info (14); for menus their items
-        /// (7) and style (13). Null for any other attribute.
+        /// (7) and style (13); for charts, graphs, axes, sources, waveforms, grids and images see
+        /// CreateEnhancementAttribute. Null for any other attribute.
         /// </summary>
         public unsafe Types.IAttributeValueBase createAttribute(CTLODataItemOFC dataItem, short attributeIndex, Types.eOnOfflineIdx enOnOffline, ref Types.tAttributeFlags attrFlags)
         {
@@ -46,6 +48,19 @@ namespace DeviceDriver
                     if (attributeIndex == (short)Types.eAttributeIndex.kStyle)
                     {
                         return new CAttrValueString(Text(DDS.MenuGetStyle((VMMenu*)item)));
+                    }
+                    break;
+                case Types.eTLOKind.TLO_AXIS:
+                case Types.eTLOKind.TLO_SOURCE:
+                case Types.eTLOKind.TLO_WAVEFORM:
+                case Types.eTLOKind.TLO_CHART:
+                case Types.eTLOKind.TLO_GRAPH:
+                case Types.eTLOKind.TLO_GRID:
+                case Types.eTLOKind.TLO_IMAGE:
+                    Types.IAttributeValueBase value = CreateEnhancementAttribute(dataItem, item, attributeIndex, enOnOffline);
+                    if (value != null)
+                    {
+                        return value;
                     }
                     break;
             }
@@ -129,6 +144,128 @@ namespace DeviceDriver
             return CAttrValueConversion.FromEvalVarValue(&value);
         }
 
+        /// <summary>
+        /// The attributes of charts, graphs, axes, sources, waveforms, grids and images besides
+        /// their texts and validity: the members of charts (sources), graphs (waveforms) and
+        /// sources (variables), a waveform's points (a list of its X and of its Y values, each a
+        /// number or a variable) and a grid's vectors as value (7); chart and waveform type (9);
+        /// the named height (15) and width (16) of charts, graphs and grids; a chart's length (17)
+        /// and cycle time (18); an axis' unit (3), minimum (19), maximum (20) and scaling (21); the
+        /// line colour (22) and Y axis (23) of sources and waveforms; an image's data (7).
+        /// </summary>
+        private unsafe Types.IAttributeValueBase CreateEnhancementAttribute(CTLODataItemOFC dataItem, VMBlockItem* item, short attributeIndex, Types.eOnOfflineIdx enOnOffline)
+        {
+            CFFDeviceBlock block = dataItem.GetFFDeviceBlock();
+            CAttrValueNamedMembers members = new CAttrValueNamedMembers();
+            switch ((int)dataItem.getTLOKind() * 100 + attributeIndex)
+            {
+                case (int)Types.eTLOKind.TLO_CHART * 100 + (int)Types.eAttributeIndex.kValue:
+                    for (int i = 0; i < Module.ChartGetSourceCount((VMChart*)item); i++)
+                    {
+                        AddNamedMember(members, (VMBlockItem*)Module.ChartGetSource((VMChart*)item, i), enOnOffline, block);
+                    }
+                    return members;
+                case (int)Types.eTLOKind.TLO_GRAPH * 100 + (int)Types.eAttributeIndex.kValue:
+                    for (int i = 0; i < Module.GraphGetWaveFormCount((VMGraph*)item, true); i++)
+                    {
+                        AddNamedMember(members, (VMBlockItem*)Module.GraphGetWaveForm((VMGraph*)item, i, true), enOnOffline, block);
+                    }
+                    return members;
+                case (int)Types.eTLOKind.TLO_SOURCE * 100 + (int)Types.eAttributeIndex.kValue:
+                    for (int i = 0; i < Module.SourceGetMemberCount((VMSource*)item, true); i++)
+                    {
+                        AddNamedMember(members, (VMBlockItem*)Module.SourceGetMember((VMSource*)item, i, true), enOnOffline, block);
+                    }
+                    return members;
+                case (int)Types.eTLOKind.TLO_WAVEFORM * 100 + (int)Types.eAttributeIndex.kValue:
+                    DATA_ITEM_LIST xValues = new DATA_ITEM_LIST();
+                    DATA_ITEM_LIST yValues = new DATA_ITEM_LIST();
+                    CAttrValueSingleValueList points = new CAttrValueSingleValueList();
+                    points.AddItem(CreatePoints(Module.WaveFormGetXValues((VMWaveForm*)item, &xValues), enOnOffline, block));
+                    points.AddItem(CreatePoints(Module.WaveFormGetYValues((VMWaveForm*)item, &yValues), enOnOffline, block));
+                    return points;
+                case (int)Types.eTLOKind.TLO_GRID * 100 + (int)Types.eAttributeIndex.kValue:
+                    CAttrValueGridVectors vectors = new CAttrValueGridVectors();
+                    for (int v = 0; v < Module.GridGetVectorCount((VMGrid*)item); v++)
+                    {
+                        CAttrValueSingleValueList vector = new CAttrValueSingleValueList();
+                        for (int i = 0; i < DDS.GridGetVectorItemCount((VMGrid*)item, v); i++)
+                        {
+                            vector.AddItem(GetMemberReference((VMBlockItem*)DDS.GridGetVectorItem((VMGrid*)item, v, i), enOnOffline, block));
+                        }
+                        vectors.AddItem(new CAttrValueReference(Text(DDS.GridGetVectorLabel((VMGrid*)item, v)), 0, Types.eTLOKind.kStaticAttribute), vector);
+                    }
+                    return vectors;
+                case (int)Types.eTLOKind.TLO_IMAGE * 100 + (int)Types.eAttributeIndex.kValue:
+                    byte[] data = new byte[Module.ImageGetDataSize((VMImage*)item)];
+                    Marshal.Copy((IntPtr)Module.ImageGetData((VMImage*)item), data, 0, data.Length);
+                    return new CAttrValueImageData(data);
+                case (int)Types.eTLOKind.TLO_CHART * 100 + (int)Types.eAttributeIndex.kType:
+                    return new CAttrValueUnsignedInt2((ushort)DDS.ChartGetType((VMChart*)item));
+                case (int)Types.eTLOKind.TLO_WAVEFORM * 100 + (int)Types.eAttributeIndex.kType:
+                    return new CAttrValueUnsignedInt2((ushort)Module.WaveFormGetType((VMWaveForm*)item));
+                case (int)Types.eTLOKind.TLO_CHART * 100 + (int)Types.eAttributeIndex.kHeight:
+                    return new CAttrValueIndex4((uint)convertNamedSize((uint)DDS.ChartGetHeight((VMChart*)item)));
+                case (int)Types.eTLOKind.TLO_CHART * 100 + (int)Types.eAttributeIndex.kWidth:
+                    return new CAttrValueIndex4((uint)convertNamedSize((uint)DDS.ChartGetWidth((VMChart*)item)));
+                case (int)Types.eTLOKind.TLO_GRAPH * 100 + (int)Types.eAttributeIndex.kHeight:
+                    return new CAttrValueIndex4((uint)convertNamedSize((uint)Module.GraphGetHeight((VMGraph*)item)));
+                case (int)Types.eTLOKind.TLO_GRAPH * 100 + (int)Types.eAttributeIndex.kWidth:
+                    return new CAttrValueIndex4((uint)convertNamedSize((uint)Module.GraphGetWidth((VMGraph*)item)));
+                case (int)Types.eTLOKind.TLO_CHART * 100 + (int)Types.eAttributeIndex.kLength:
+                    return new CAttrValueIndex4(DDS.ChartGetLength((VMChart*)item));
+                case (int)Types.eTLOKind.TLO_CHART * 100 + (int)Types.eAttributeIndex.kCycleTime:
+                    return new CAttrValueIndex4(DDS.ChartGetCycleTime((VMChart*)item));
+                case (int)Types.eTLOKind.TLO_GRAPH * 100 + (int)Types.eAttributeIndex.kCycleTime:
+                    return new CAttrValueIndex4(Module.GraphGetCycleTime((VMGraph*)item));
+                case (int)Types.eTLOKind.TLO_AXIS * 100 + (int)Types.eAttributeIndex.kUnit:
+                    return new CAttrValueString(Text(Module.AxisGetUnit((VMAxis*)item)));
+                case (int)Types.eTLOKind.TLO_AXIS * 100 + (int)Types.eAttributeIndex.kMinValue:
+                    return new CAttrValueDouble(Module.AxisGetMinValue((VMAxis*)item));
+                case (int)Types.eTLOKind.TLO_AXIS * 100 + (int)Types.eAttributeIndex.kMaxValue:
+                    return new CAttrValueDouble(Module.AxisGetMaxValue((VMAxis*)item));
+                case (int)Types.eTLOKind.TLO_AXIS * 100 + (int)Types.eAttributeIndex.kScaling:
+                    return new CAttrValueIndex4((uint)Module.AxisGetScaling((VMAxis*)item));
+                case (int)Types.eTLOKind.TLO_SOURCE * 100 + (int)Types.eAttributeIndex.kLineColor:
+                    return new CAttrValueIndex4((uint)Module.SourceGetLineColor((VMSource*)item));
+                case (int)Types.eTLOKind.TLO_WAVEFORM * 100 + (int)Types.eAttributeIndex.kLineColor:
+                    return new CAttrValueIndex4((uint)Module.WaveFormGetLineColor((VMWaveForm*)item));
+                case (int)Types.eTLOKind.TLO_SOURCE * 100 + (int)Types.eAttributeIndex.kYAxis:
+                    return GetMemberReference((VMBlockItem*)Module.SourceGetYAxis((VMSource*)item, true), enOnOffline, block);
+                case (int)Types.eTLOKind.TLO_WAVEFORM * 100 + (int)Types.eAttributeIndex.kYAxis:
+                    return GetMemberReference((VMBlockItem*)Module.WaveFormGetYAxis((VMWaveForm*)item, true), enOnOffline, block);
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>The points of a waveform: numbers as CAttrValueDouble, variables as references.</summary>
+        private unsafe CAttrValueSingleValueList CreatePoints(DATA_ITEM_LIST* values, Types.eOnOfflineIdx enOnOffline, CFFDeviceBlock block)
+        {
+            CAttrValueSingleValueList points = new CAttrValueSingleValueList();
+            for (int i = 0; values != null && i < values->count; i++)
+            {
+                DATA_ITEM* point = &values->list[i];
+                points.AddItem(point->type == DATA_REFERENCE
+                    ? (Types.IAttributeValueBase)GetMemberReference((VMBlockItem*)Module.BlockGetVariable(block.GetVMBlock(enOnOffline), point->id, 0), enOnOffline, block)
+                    : new CAttrValueDouble(point->value));
+            }
+            return points;
+        }
+
+        /// <summary>DATA_ITEM.type of a point that is a variable.</summary>
+        private const ushort DATA_REFERENCE = 2;
+
+        /// <summary>Adds a member under its DDS name to a member list.</summary>
+        private unsafe void AddNamedMember(CAttrValueNamedMembers members, VMBlockItem* member, Types.eOnOfflineIdx enOnOffline, CFFDeviceBlock block)
+        {
+            CAttrValueReference reference = GetMemberReference(member, enOnOffline, block);
+            if (reference != null)
+            {
+                members.AddItem(Text(DDS.ItemGetName(member)), reference);
+            }
+        }
+
         /// <summary>The entries of an enumeration: each a list of its value, label and help.</summary>
         private unsafe CAttrValueSingleValueList CreateEnumItems(VMVar* variable)
         {
@@ -179,14 +316,29 @@ namespace DeviceDriver
             return items;
         }
 
-        /// <summary>
-        /// Adds a DD member to a menu item collection, creating its TLO in the member's block (the
-        /// menu's, else the first initialized one) when it does not exist yet, or binding the TLO
-        /// of the other side to this side's item.
-        /// </summary>
+        /// <summary>Adds a DD member to a menu item collection (GetMemberReference).</summary>
         private unsafe void AddMemberToCollection(CAttrValueMenuItems collection, VMBlockItem* member, Types.eOnOfflineIdx enOnOffline, Types.eTLOKind kind, Types.eMenuItemQualifier qualifier, CFFDeviceBlock memberBlock = null)
         {
+            CAttrValueReference reference = GetMemberReference(member, enOnOffline, memberBlock);
+            if (reference != null)
+            {
+                collection.AddItem(new CAttrValueReference(reference.GetName(), reference.GetTLOId(),
+                    kind == Types.eTLOKind.TLO_UNKNOWN ? reference.GetKind() : kind), qualifier);
+            }
+        }
+
+        /// <summary>
+        /// A reference to the TLO of a DD member (null for none), created in the member's block
+        /// (the given one, else the first initialized one) when it does not exist yet, or binding
+        /// the TLO of the other side to this side's item.
+        /// </summary>
+        private unsafe CAttrValueReference GetMemberReference(VMBlockItem* member, Types.eOnOfflineIdx enOnOffline, CFFDeviceBlock memberBlock)
+        {
             CTLODataItemOFC memberItem = null;
+            if (member == null)
+            {
+                return null;
+            }
             CFFDeviceBlock block = memberBlock;
             foreach (CFFDeviceBlock blockLoop in _DeviceDriver.GetFFDeviceBlocks())
             {
@@ -204,11 +356,7 @@ namespace DeviceDriver
             {
                 memberItem = block.AddTLODataItemOFC(member, enOnOffline);
             }
-            if (memberItem != null)
-            {
-                collection.AddItem(new CAttrValueReference(memberItem.getTLOName(), memberItem.getTLOId(),
-                    kind == Types.eTLOKind.TLO_UNKNOWN ? memberItem.getTLOKind() : kind), qualifier);
-            }
+            return (memberItem == null) ? null : new CAttrValueReference(memberItem.getTLOName(), memberItem.getTLOId(), memberItem.getTLOKind());
         }
     }
 }

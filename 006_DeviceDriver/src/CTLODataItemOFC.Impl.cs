@@ -80,10 +80,14 @@ namespace DeviceDriver
             return item != null && symbolicNames != null && _StRevSymbolName.Equals(symbolicNames.GetSymbolName(item->ItemId));
         }
 
-        /// <summary>Attributes 0..14 of every kind (Types.eAttributeIndex).</summary>
+        /// <summary>
+        /// Attributes 0..14 of every kind (Types.eAttributeIndex), up to the Y axis (23) for axes,
+        /// sources, waveforms, charts, graphs, grids and images.
+        /// </summary>
         public override short getMaxAttributeIndex()
         {
-            return (short)Types.eAttributeIndex.kErrorInfo;
+            bool isEnhancement = _enTLOKind >= Types.eTLOKind.TLO_AXIS && _enTLOKind <= Types.eTLOKind.TLO_IMAGE;
+            return (short)(isEnhancement ? Types.eAttributeIndex.kYAxis : Types.eAttributeIndex.kErrorInfo);
         }
 
         /// <summary>

@@ -518,6 +518,7 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VECTOR* GridGetVector(VMGrid* grid, int index);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int GridGetVectorCount(VMGrid* grid);
 
@@ -530,24 +531,30 @@ internal partial class Module
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool MethodIsAvailable(VMMethod* method);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMSource* ChartGetSource(VMChart* chart, int index);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int GraphGetHeight(VMGraph* graph);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int GraphGetWidth(VMGraph* graph);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint GraphGetCycleTime(VMGraph* graph);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMAxis* GraphGetXAxis(VMGraph* graph, bool resolve);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMWaveForm* GraphGetWaveForm(VMGraph* graph, int index, bool resolve);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int GraphGetWaveFormCount(VMGraph* graph, bool resolve);
 
@@ -574,9 +581,11 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMBlockItem* ImageGetLink(VMImage* image);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern byte* ImageGetData(VMImage* image);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint ImageGetDataSize(VMImage* image);
 
@@ -587,27 +596,35 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int SourceGetLineType(VMSource* source);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int SourceGetLineColor(VMSource* source);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMAxis* SourceGetYAxis(VMSource* source, bool resolve);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMVar* SourceGetMember(VMSource* source, int index, bool resolve);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int SourceGetMemberCount(VMSource* source, bool resolve);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern sbyte* AxisGetUnit(VMAxis* axis);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int AxisGetScaling(VMAxis* axis);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern double AxisGetMinValue(VMAxis* axis);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern double AxisGetMaxValue(VMAxis* axis);
 
@@ -631,12 +648,15 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int WaveFormGetYValueCount(VMWaveForm* waveForm, bool resolve);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint WaveFormGetType(VMWaveForm* waveForm);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern DATA_ITEM_LIST* WaveFormGetXValues(VMWaveForm* waveForm, DATA_ITEM_LIST* values);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern DATA_ITEM_LIST* WaveFormGetYValues(VMWaveForm* waveForm, DATA_ITEM_LIST* values);
 
@@ -658,6 +678,7 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int WaveFormGetEmphasis(VMWaveForm* waveForm);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int WaveFormGetLineColor(VMWaveForm* waveForm);
 
@@ -668,6 +689,7 @@ internal partial class Module
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe static extern bool WaveFormHasHandling(VMWaveForm* waveForm);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern VMAxis* WaveFormGetYAxis(VMWaveForm* waveForm, bool resolve);
 
@@ -713,6 +735,7 @@ internal partial class Module
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* calloc(uint count, uint size);
 
+    [DllImport("ddsstandin")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int ChartGetSourceCount(VMChart* chart);
 

@@ -263,17 +263,24 @@ namespace SydaTec.DDSDK1Manager
                 case enumSDKStdAttributeObserver.eSDKObserverHandling:
                     return (short)Types.eAttributeIndex.kHandling;
                 case enumSDKStdAttributeObserver.eSDKObserverUnit:
+                case enumSDKStdAttributeObserver.enumSDKStdAttributeObserverCHART_HISTORICAL_INFO:   // 002 CEVariableChart's unit
                     return (short)Types.eAttributeIndex.kUnit;
                 case enumSDKStdAttributeObserver.eSDKObserverValue:
                 case enumSDKStdAttributeObserver.eSDKSALV_ITEMS:    // a menu's items are its value
                 case enumSDKStdAttributeObserver.FLOAT_OBS_VALID_VALUE:
                 case enumSDKStdAttributeObserver.ENUM_VALID_OBS_INDEX:
                 case (enumSDKStdAttributeObserver)enumSDKAsciiAttributeObserver.OBSERVER_VAL_LEGALCHARS:    // 002 CEVariableAscii's value
+                case enumSDKStdAttributeObserver.sdkObsrvMembers:    // the value of charts, graphs and sources ...
+                case enumSDKStdAttributeObserver.eSDKSALV_LIST:
+                case enumSDKStdAttributeObserver.eSDKObserverWaveFormData:    // ... waveforms ...
+                case enumSDKStdAttributeObserver.sdkObsrvVectors:    // ... grids ...
+                case enumSDKStdAttributeObserver.sdkObsrvImageData:    // ... and images
                     return (short)Types.eAttributeIndex.kValue;
                 case enumSDKStdAttributeObserver.eSDKSALV_INVALID_MENU:
                 case enumSDKStdAttributeObserver.eSDKObserverValidity:
                     return (short)Types.eAttributeIndex.kValidity;
                 case enumSDKStdAttributeObserver.eSDKObserverErrorInformation:
+                case enumSDKStdAttributeObserver.enumSDKStdAttributeObserverRESPONSE_CODES:
                     return (short)Types.eAttributeIndex.kErrorInfo;
                 case enumSDKStdAttributeObserver.eSDKObserverDisplayFormat:
                     return (short)Types.eAttributeIndex.kDisplayFormat;
@@ -301,6 +308,25 @@ namespace SydaTec.DDSDK1Manager
                         default:
                             return (short)Types.eAttributeIndex.kRange;
                     }
+                case enumSDKStdAttributeObserver.sdkObsrvHeight:
+                    return (short)Types.eAttributeIndex.kHeight;
+                case enumSDKStdAttributeObserver.sdkObsrvWidth:
+                    return (short)Types.eAttributeIndex.kWidth;
+                case enumSDKStdAttributeObserver.sdkObsrvLength:
+                    return (short)Types.eAttributeIndex.kLength;
+                case enumSDKStdAttributeObserver.sdkObsrvCycleTime:
+                    return (short)Types.eAttributeIndex.kCycleTime;
+                case enumSDKStdAttributeObserver.eSSADOXMIN:
+                    return (short)Types.eAttributeIndex.kMinValue;
+                case enumSDKStdAttributeObserver.eSSADOXMAX:
+                    return (short)Types.eAttributeIndex.kMaxValue;
+                case enumSDKStdAttributeObserver.eSSADSCALING:
+                    return (short)Types.eAttributeIndex.kScaling;
+                case enumSDKStdAttributeObserver.eSDKSALV_LINECOLOR:
+                    return (short)Types.eAttributeIndex.kLineColor;
+                case enumSDKStdAttributeObserver.eSDKSALV_REFERENCE:    // 002 CESource's axis
+                case enumSDKStdAttributeObserver.eSDKObserverYAxis:
+                    return (short)Types.eAttributeIndex.kYAxis;
                 default:
                     return -1;
             }

@@ -11,7 +11,8 @@ namespace SydaTec.DDSDK1Manager
     /// big-endian encodings (UInt32 for a date, UInt64 for date-time, time and duration, Int64
     /// for a time value), handling as enumSDKHandlingFlags, references and lists as
     /// SDKDDObjectReference and SDKSingleValueList, grid vectors and image data as the SDK's
-    /// interfaces, a menu's items as object[n,3] rows (name, qualifier bits, enumSDKDDMenuItemType).
+    /// interfaces, a menu's items as object[n,3] rows (name, qualifier bits, enumSDKDDMenuItemType),
+    /// member lists and grid vectors as arrays.
     /// </summary>
     internal static class SDKValueConverter
     {
@@ -29,6 +30,9 @@ namespace SydaTec.DDSDK1Manager
             public string RawImageData { get; internal set; }
         }
         #endregion
+
+        /// <summary>The SDK's names of the named sizes XX_SMALL .. XX_LARGE (Types.eNamedSize).</summary>
+        private static readonly string[] _astrNamedSizes = { "sdkNSXXSmall", "sdkNSXSmall", "sdkNSSmall", "sdkNSMedium", "sdkNSLarge", "sdkNSXLarge", "sdkNSXXLarge" };
 
         public static object ToSDKValue(Types.IAttributeValueBase oValue, IDeviceDriver pDriver, Types.eOnOfflineIdx enSide)
         {
@@ -60,27 +64,27 @@ namespace SydaTec.DDSDK1Manager
             if (oValue is Types.IAttrValueReferenceList)
             {
                 Types.IAttrValueReferenceList oList = (Types.IAttrValueReferenceList)oValue;
-                SDKSingleValueList oResult = new SDKSingleValueList();
+                object[] aoResult = new object[oList.GetItemCount()];
                 for (ushort i = 0; i < oList.GetItemCount(); i++)
                 {
-                    oResult.Add(new SDKDDObjectReference(oList.GetItemAttribute_Name(i), ToObjectType(oList.GetItemAttribute_Kind(i))));
+                    aoResult[i] = new SDKDDObjectReference(oList.GetItemAttribute_Name(i), ToObjectType(oList.GetItemAttribute_Kind(i)));
                 }
-                return oResult;
+                return aoResult;
             }
             if (oValue is Types.IAttrValueSingleValueList) return ToList((Types.IAttrValueSingleValueList)oValue, pDriver, enSide);
             if (oValue is Types.IAttrValueGridVectors)
             {
                 Types.IAttrValueGridVectors oGrid = (Types.IAttrValueGridVectors)oValue;
-                SDKSingleValueList oResult = new SDKSingleValueList();
+                object[] aoResult = new object[oGrid.GetItemCount()];
                 for (ushort i = 0; i < oGrid.GetItemCount(); i++)
                 {
-                    oResult.Add(new SDKDDGridVector
+                    aoResult[i] = new SDKDDGridVector
                     {
                         _Items = ToList(oGrid.GetVector(i), pDriver, enSide),
                         Description = ToReference(oGrid.GetVectorDescription(i))
-                    });
+                    };
                 }
-                return oResult;
+                return aoResult;
             }
             if (oValue is Types.IAttrValueSingleValueBase)
             {
@@ -104,7 +108,9 @@ namespace SydaTec.DDSDK1Manager
         /// { error number }, enumeration items as object[n,3]
         /// rows (value as UInt64, label, help), the current enumeration entry as { value, label },
         /// a range as its bounds { min1, max1, min2, max2, ... } (none without one) and a string's
-        /// size as the bounds of its length { 0, size }; any other as ToSDKValue gives it.
+        /// size as the bounds of its length { 0, size }, a chart's or waveform's type as the SDK's
+        /// chart or waveform type, a named height or width as the SDK's name of the size, a
+        /// waveform's points as SDKDDWaveFormXYData; any other as ToSDKValue gives it.
         /// </summary>
         public static object ToObservedValue(Types.IAttributeValueBase oValue, enumSDKStdAttributeObserver enObserver, int iAttributeId, IDeviceDriver pDriver, Types.eOnOfflineIdx enSide)
         {
@@ -120,6 +126,26 @@ namespace SydaTec.DDSDK1Manager
                     if (enKind == Types.eTLOKind.TLO_GENERIC_VARIABLE || enKind == Types.eTLOKind.TLO_ENUMERATED_VARIABLE)
                     {
                         return ToVariableType(Convert.ToInt32(ToSDKValue(oValue, pDriver, enSide)), Convert.ToInt32(ToSDKValue(Attribute(pDriver, iTLO, Types.eAttributeIndex.kSize, enSide), pDriver, enSide)));
+                    }
+                    if (enKind == Types.eTLOKind.TLO_CHART || enKind == Types.eTLOKind.TLO_WAVEFORM)
+                    {
+                        // The DDS chart and waveform type codes count from 1 in the order of
+                        // enumSDKDDChartType and enumSDKDDWaveFormType.
+                        return Convert.ToInt32(ToSDKValue(oValue, pDriver, enSide)) - 1;
+                    }
+                    break;
+                case enumSDKStdAttributeObserver.sdkObsrvHeight:
+                case enumSDKStdAttributeObserver.sdkObsrvWidth:
+                    return _astrNamedSizes[Convert.ToInt32(ToSDKValue(oValue, pDriver, enSide))];
+                case enumSDKStdAttributeObserver.eSDKObserverWaveFormData:
+                    Types.IAttrValueSingleValueList oPoints = oValue as Types.IAttrValueSingleValueList;
+                    if (oPoints != null && oPoints.GetItemCount() == 2)
+                    {
+                        return new SDKDDWaveFormXYData
+                        {
+                            XValues = ToList(oPoints.GetItem(0) as Types.IAttrValueSingleValueList, pDriver, enSide),
+                            YValues = ToList(oPoints.GetItem(1) as Types.IAttrValueSingleValueList, pDriver, enSide)
+                        };
                     }
                     break;
                 case enumSDKStdAttributeObserver.eSDKObserverErrorInformation:
@@ -247,6 +273,18 @@ namespace SydaTec.DDSDK1Manager
                     return enumSDKObjectType.sdkOTStaticText;
                 case Types.eTLOKind.TLO_VARIABLE_LIST:
                     return enumSDKObjectType.sdkOTList;
+                case Types.eTLOKind.TLO_SOURCE:
+                    return enumSDKObjectType.sdkOTSource;
+                case Types.eTLOKind.TLO_AXIS:
+                    return enumSDKObjectType.sdkOTAxis;
+                case Types.eTLOKind.TLO_WAVEFORM:
+                    return enumSDKObjectType.sdkOTWaveForm;
+                case Types.eTLOKind.TLO_CHART:
+                    return enumSDKObjectType.sdkOTChart;
+                case Types.eTLOKind.TLO_GRAPH:
+                    return enumSDKObjectType.sdkOTGraph;
+                case Types.eTLOKind.TLO_IMAGE:
+                    return enumSDKObjectType.sdkOTImage;
                 default:
                     return enumSDKObjectType.sdkOTUnknown;
             }

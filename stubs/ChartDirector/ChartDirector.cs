@@ -239,9 +239,12 @@ namespace ChartDirector
             {
                 g.Clear(Color.White);
                 List<string> lstValues;
-                foreach (KeyValuePair<RectangleF, string> oCell in Layout(g, oFont, out lstValues))
+                List<KeyValuePair<RectangleF, string>> lstCells = Layout(g, oFont, out lstValues);
+                for (int i = 0; i < lstCells.Count; i++)
                 {
-                    g.DrawString(oCell.Value, oFont, Brushes.Black, oCell.Key);
+                    // The title is centred at the top, as the renderer places a chart's title.
+                    bool bTitle = i == 0 && m_oTitle != null && !string.IsNullOrEmpty(m_oTitle.sText);
+                    g.DrawString(lstCells[i].Value, oFont, Brushes.Black, lstCells[i].Key, new StringFormat { Alignment = bTitle ? StringAlignment.Center : StringAlignment.Near });
                 }
                 g.DrawString("(unlicensed)", oFont, Brushes.Gray, 4, m_iHeight - _ciLineHeight);
             }
@@ -451,10 +454,16 @@ namespace ChartDirector
     }
 
     /// <summary>
-    /// A picture box that shows a chart image; ImageMap holds the image map of its areas.
+    /// A picture box that shows a chart image at its size; ImageMap holds the image map of its
+    /// areas.
     /// </summary>
     public class WinChartViewer : PictureBox
     {
+        public WinChartViewer()
+        {
+            SizeMode = PictureBoxSizeMode.AutoSize;
+        }
+
         public string ImageMap { get; set; }
     }
 }

@@ -217,7 +217,10 @@ public struct LISTCURSOR { }
 public struct OP_REF { }
 public struct OP_REF_TRAIL { }
 public struct VECTOR { }
-public struct DATA_ITEM_LIST { }
+/// <summary>A point of a waveform: a number (type 1, value) or a variable of the block (type 2, id).</summary>
+public struct DATA_ITEM { public ushort type; public ushort flags; public uint id; public double value; }
+/// <summary>count points at list (native-owned).</summary>
+public unsafe struct DATA_ITEM_LIST { public ushort count; public ushort limit; public DATA_ITEM* list; }
 public struct _s__ThrowInfo { }
 
 namespace std

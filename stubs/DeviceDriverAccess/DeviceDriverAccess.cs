@@ -145,7 +145,17 @@ namespace DeviceDriverAccess.Types
         kEnumItems = 11,
         kValidity = 12,
         kStyle = 13,
-        kErrorInfo = 14
+        kErrorInfo = 14,
+        // Charts, graphs and grids; axes; sources and waveforms.
+        kHeight = 15,
+        kWidth = 16,
+        kLength = 17,
+        kCycleTime = 18,
+        kMinValue = 19,
+        kMaxValue = 20,
+        kScaling = 21,
+        kLineColor = 22,
+        kYAxis = 23
     }
 
     public enum eNamedSize { XX_SMALL, X_SMALL, SMALL, MEDIUM, LARGE, X_LARGE, XX_LARGE }

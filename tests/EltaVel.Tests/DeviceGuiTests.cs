@@ -225,6 +225,42 @@ namespace EltaVel.Tests
         }
 
         [Fact]
+        public void Job12_DiagnosisShowsTheChartWithItsSourcesValueAndEachNewValueAtItsCycle_TheGridsVectorsAndTheImage()
+        {
+            using (CGuiWindow oWindow = new CGuiWindow())
+            {
+                oWindow.Select("Diagnosis");
+                IxmeMex.Controls.CEStripChartCtrl oChart = null;
+                Pump(() => (oChart = All(oWindow.Panel).OfType<IxmeMex.Controls.CEStripChartCtrl>().FirstOrDefault(c => c.Visible)) != null);
+                ChartDirector.WinChartViewer oViewer = oChart.Controls.OfType<ChartDirector.WinChartViewer>().Single();
+                Pump(() => oViewer.ImageMap != null && oViewer.ImageMap.Contains("'   21.5 '"));
+                // The strip chart of the DD (width LARGE, height MEDIUM) samples at its cycle time.
+                Assert.Equal(new[] { "1000", "sdkNSLarge", "sdkNSMedium" }, new[] { ((CEChartStrip)oChart.oData.oParent.oParent).sCycleTime,
+                    ((CEChartStrip)oChart.oData.oParent.oParent).sWidth, ((CEChartStrip)oChart.oData.oParent.oParent).sHeight });
+                Assert.Equal(1000, oChart.stripChartTimer.Interval);
+                Assert.Equal(new System.Drawing.Size(988, 406), oViewer.Size);
+
+                int iValue = oWindow.Driver.GetTLOAttributeId(oWindow.Driver.GetTLOId("PRIMARY_VALUE"), (short)Types.eAttributeIndex.kValue);
+                oWindow.Driver.ValueMenuItemSetValue(iValue, Types.eOnOfflineIdx.OFFLINE, "30.25", null);
+                Pump(() => oViewer.ImageMap.EndsWith("title='   30.25 '>\n"));
+                // The source's axis gives the scale.
+                CEAxis oAxis = (CEAxis)oChart.oData.oParent.oMenuChildCollection[0];
+                Assert.Equal(new[] { "Temperature", "-50", "150", "degC" }, new[] { oAxis.sLabel, oAxis.sMinValue, oAxis.sMaxValue, oAxis.sConstUnit });
+
+                IxmeMex.Controls.CEGridCtrl oGrid = null;
+                Pump(() => (oGrid = All(oWindow.Panel).OfType<IxmeMex.Controls.CEGridCtrl>().FirstOrDefault(c => c.Visible)) != null);
+                System.Data.DataTable oVectors = (System.Data.DataTable)oGrid.Controls.OfType<DataGrid>().Single().DataSource;
+                Assert.Equal("Settings", oGrid.Controls.OfType<Label>().Single().Text);
+                Assert.Equal(new[] { "Damping", "Zero offset", "Mode" }, oVectors.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new object[] { "2", "0", "1" }, oVectors.Rows.Cast<System.Data.DataRow>().Single().ItemArray);
+
+                CPictureBox oImage = All(oWindow.Panel).OfType<CPictureBox>().Single();
+                Assert.Equal(new System.Drawing.Size(16, 16), oImage.Image.Size);
+                Assert.True(oImage.Top >= oGrid.Bottom);
+            }
+        }
+
+        [Fact]
         public void Job13_SettingsFileToolbarAndRefreshTimerActOnTheGui()
         {
             string strLog = @"C:\DTM-GUI-Error.log";

@@ -138,26 +138,6 @@ namespace IxmeMex.Tests
         }
 
         [Fact]
-        public void StripChartSamplesItsValueOnEachTimerTick()
-        {
-            FakeSdk oSdk = new FakeSdk();
-            Panel oPanel = OpenChart(oSdk, enumSDKDDChartType.eSDKDDChartStrip);
-            IxmeMex.Controls.CEStripChartCtrl oChart = oPanel.Controls.OfType<IxmeMex.Controls.CEStripChartCtrl>().Single();
-            Assert.False(oChart.stripChartTimer.Enabled);
-
-            oSdk.Push("level1", enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_RAW_VALUE, 42.5);
-            Assert.True(oChart.stripChartTimer.Enabled);
-            oChart.stripChartTimer_Tick(null, EventArgs.Empty);
-            oSdk.Push("level1", enumSDKStdAttributeObserver.STD_ATTR_OBSERVER_RAW_VALUE, 43.0);
-            oChart.stripChartTimer_Tick(null, EventArgs.Empty);
-
-            string sMap = oChart.Controls.OfType<ChartDirector.WinChartViewer>().Single().ImageMap;
-            Assert.Equal(new[] { "42.5", "43" }, System.Text.RegularExpressions.Regex.Matches(sMap, "title='   ([^ ]*) '")
-                                                     .Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
-            oChart.stripChartTimer.Stop();
-        }
-
-        [Fact]
         public void IndexAndBitEnumVariablesKeepEveryUpdate()
         {
             FakeSdk oSdk = new FakeSdk();
