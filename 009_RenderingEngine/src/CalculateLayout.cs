@@ -686,11 +686,12 @@ namespace RenderingEngine
 					break;
 				case Default.PAGE:
 				case Default.DIALOG:
-                    // Nested in a group or page, a page or dialog takes the variable box size;
-                    // otherwise it fills the client area less padding on each side, for example
-                    // width - 20 and height - 36.
+                    // Nested in a group or page, a page or dialog takes the variable box size, as
+                    // does a dialog in a window (its button); otherwise it fills the client area
+                    // less padding on each side, for example width - 20 and height - 36.
                     if(oRenderObject.oParent.sType==Default.GROUP||
-                       oRenderObject.oParent.sType==Default.PAGE )
+                       oRenderObject.oParent.sType==Default.PAGE ||
+                       (oRenderObject.sType==Default.DIALOG && oRenderObject.oParent.sType==Default.WINDOW))
 					{
 						szRetValue.Width = Default.VARABLEX;
 						szRetValue.Height = Default.VARABLEY;

@@ -91,6 +91,8 @@ namespace ChartDirector
             _dMin = dLow; _dMax = dHigh; _dTick = dTick; _bScaleSet = true;
         }
 
+        internal bool bScaleSet { get { return _bScaleSet; } }
+
         public void setLabelFormat(string strFormat) { sLabelFormat = strFormat; }
 
         public TextBox setLabels(string[] astrText)
@@ -374,6 +376,11 @@ namespace ChartDirector
             Axis oValueAxis = _YAxis;
             lstLines.Add((_bSwapXY ? "x: " : "y: ") + Format(oValueAxis.getMinValue()) + " .. " + Format(oValueAxis.getMaxValue())
                 + (oValueAxis.sTitle != null ? " " + oValueAxis.sTitle : string.Empty));
+            if (_XAxis.bScaleSet && !_bSwapXY)
+            {
+                lstLines.Add("x: " + Format(_XAxis.getMinValue()) + " .. " + Format(_XAxis.getMaxValue())
+                    + (_XAxis.sTitle != null ? " " + _XAxis.sTitle : string.Empty));
+            }
             foreach (Axis oAxis in _lstExtraAxes)
             {
                 lstLines.Add("y: " + Format(oAxis.getMinValue()) + " .. " + Format(oAxis.getMaxValue())
@@ -459,9 +466,17 @@ namespace ChartDirector
     /// </summary>
     public class WinChartViewer : PictureBox
     {
-        public WinChartViewer()
+        public new Image Image
         {
-            SizeMode = PictureBoxSizeMode.AutoSize;
+            get { return base.Image; }
+            set
+            {
+                base.Image = value;
+                if (value != null)
+                {
+                    Size = value.Size;
+                }
+            }
         }
 
         public string ImageMap { get; set; }

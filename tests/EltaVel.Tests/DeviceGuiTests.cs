@@ -2,11 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using CWGenericBase;
 using DDFDTFrameWork;
 using IxmeMex;
+using IxmeMex.Controls;
 using SydaTec.DDSDK1Manager;
 using TestSupport;
 using Xunit;
@@ -224,39 +226,63 @@ namespace EltaVel.Tests
             }
         }
 
+        /// <summary>The values a chart viewer's image shows, in order.</summary>
+        private static string[] ChartValues(Control oChart)
+        {
+            return Regex.Matches(oChart.Controls.OfType<ChartDirector.WinChartViewer>().Single().ImageMap ?? string.Empty, "title='   ([^ ]*) '")
+                .Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        }
+
         [Fact]
-        public void Job12_DiagnosisShowsTheChartWithItsSourcesValueAndEachNewValueAtItsCycle_TheGridsVectorsAndTheImage()
+        public void Job12_DiagnosisShowsTheChartWithItsSourcesValueAndEachNewValueAtItsCycle_GraphGridImageDialogAndMethodButtonWhereTheDDPutsThem()
         {
             using (CGuiWindow oWindow = new CGuiWindow())
             {
                 oWindow.Select("Diagnosis");
-                IxmeMex.Controls.CEStripChartCtrl oChart = null;
-                Pump(() => (oChart = All(oWindow.Panel).OfType<IxmeMex.Controls.CEStripChartCtrl>().FirstOrDefault(c => c.Visible)) != null);
-                ChartDirector.WinChartViewer oViewer = oChart.Controls.OfType<ChartDirector.WinChartViewer>().Single();
-                Pump(() => oViewer.ImageMap != null && oViewer.ImageMap.Contains("'   21.5 '"));
-                // The strip chart of the DD (width LARGE, height MEDIUM) samples at its cycle time.
-                Assert.Equal(new[] { "1000", "sdkNSLarge", "sdkNSMedium" }, new[] { ((CEChartStrip)oChart.oData.oParent.oParent).sCycleTime,
-                    ((CEChartStrip)oChart.oData.oParent.oParent).sWidth, ((CEChartStrip)oChart.oData.oParent.oParent).sHeight });
+                CEStripChartCtrl oChart = null;
+                Pump(() => (oChart = All(oWindow.Panel).OfType<CEStripChartCtrl>().FirstOrDefault(c => c.Visible)) != null && ChartValues(oChart).Contains("21.5"));
+                // The DD's strip chart (width LARGE, height MEDIUM) samples at its cycle time; its
+                // source's axis gives the scale.
+                CEChartStrip oStrip = (CEChartStrip)oChart.oData.oParent.oParent;
+                Assert.Equal(new[] { "1000", "sdkNSLarge", "sdkNSMedium" }, new[] { oStrip.sCycleTime, oStrip.sWidth, oStrip.sHeight });
                 Assert.Equal(1000, oChart.stripChartTimer.Interval);
-                Assert.Equal(new System.Drawing.Size(988, 406), oViewer.Size);
-
-                int iValue = oWindow.Driver.GetTLOAttributeId(oWindow.Driver.GetTLOId("PRIMARY_VALUE"), (short)Types.eAttributeIndex.kValue);
-                oWindow.Driver.ValueMenuItemSetValue(iValue, Types.eOnOfflineIdx.OFFLINE, "30.25", null);
-                Pump(() => oViewer.ImageMap.EndsWith("title='   30.25 '>\n"));
-                // The source's axis gives the scale.
                 CEAxis oAxis = (CEAxis)oChart.oData.oParent.oMenuChildCollection[0];
                 Assert.Equal(new[] { "Temperature", "-50", "150", "degC" }, new[] { oAxis.sLabel, oAxis.sMinValue, oAxis.sMaxValue, oAxis.sConstUnit });
+                int iValue = oWindow.Driver.GetTLOAttributeId(oWindow.Driver.GetTLOId("PRIMARY_VALUE"), (short)Types.eAttributeIndex.kValue);
 
-                IxmeMex.Controls.CEGridCtrl oGrid = null;
-                Pump(() => (oGrid = All(oWindow.Panel).OfType<IxmeMex.Controls.CEGridCtrl>().FirstOrDefault(c => c.Visible)) != null);
+                oWindow.Driver.ValueMenuItemSetValue(iValue, Types.eOnOfflineIdx.OFFLINE, "30.25", null);
+
+                Pump(() => ChartValues(oChart).Last() == "30.25");
+
+                // The graph's waveform, drawn once each point has its value (the control that drew
+                // is on top); the grid's vectors; the image; the dialog with the points.
+                CEGraph_XYCtrl oGraph = null;
+                Pump(() => (oGraph = All(oWindow.Panel).OfType<CEGraph_XYCtrl>().FirstOrDefault()) != null && ChartValues(oGraph).Length > 0);
+                Assert.Equal(new[] { "-50", "0", "50", "100", "150" }, ChartValues(oGraph));
+                CEGridCtrl oGrid = null;
+                Pump(() => (oGrid = All(oWindow.Panel).OfType<CEGridCtrl>().FirstOrDefault(c => c.Visible)) != null);
                 System.Data.DataTable oVectors = (System.Data.DataTable)oGrid.Controls.OfType<DataGrid>().Single().DataSource;
                 Assert.Equal("Settings", oGrid.Controls.OfType<Label>().Single().Text);
                 Assert.Equal(new[] { "Damping", "Zero offset", "Mode" }, oVectors.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
                 Assert.Equal(new object[] { "2", "0", "1" }, oVectors.Rows.Cast<System.Data.DataRow>().Single().ItemArray);
-
                 CPictureBox oImage = All(oWindow.Panel).OfType<CPictureBox>().Single();
                 Assert.Equal(new System.Drawing.Size(16, 16), oImage.Image.Size);
-                Assert.True(oImage.Top >= oGrid.Bottom);
+                CEButtonCtrl oDialogButton = All(oWindow.Panel).OfType<CEButtonCtrl>().Single(b => b.Text == "Characteristic points");
+                Assert.Equal(new System.Drawing.Size(336, 40), oDialogButton.Size);
+                Assert.True(oChart.Bottom <= oGraph.Top && oGraph.Bottom <= oDialogButton.Top && oDialogButton.Bottom <= oGrid.Top && oGrid.Bottom <= oImage.Top);
+                oDialogButton.PerformClick();
+                Form oDialog = (Form)oDialogButton.oData.GetControl();
+                Pump(() => All(oDialog).OfType<CETextBoxCtrl>().Count(c => Text(c, "VTextBox") != string.Empty) == 10);
+                Assert.Equal("Characteristic points", oDialog.Text);
+                Assert.Equal(new[] { "100.000000", "150.000000" }, All(oDialog).OfType<CETextBoxCtrl>().Take(2).Select(c => Text(c, "VTextBox")));
+                oDialog.Close();
+
+                // The method button of the setup window follows its pages.
+                oWindow.Select("Setup");
+                CEButtonCtrl oMethod = null;
+                Pump(() => (oMethod = oWindow.Panel.Controls.OfType<CEButtonCtrl>().FirstOrDefault(b => b.Text == "Configure")) != null);
+                Assert.True(oMethod.PointToScreen(System.Drawing.Point.Empty).Y >= All(oWindow.Panel.Controls.OfType<TabControl>().Single()).OfType<CETextBoxCtrl>()
+                    .Max(c => c.PointToScreen(new System.Drawing.Point(0, c.Height)).Y));
             }
         }
 

@@ -70,8 +70,8 @@ namespace IxmeMex.Controls
 		private double dMinXValue;
 		
 		/// <summary>
-		/// The visible points count comes from the first received value. It sizes visibleYPts as
-		/// count + 1 entries.
+		/// The visible points count is one less than the number of X values. It sizes visibleYPts
+		/// as count + 1 entries.
 		/// </summary>
 		private static int iXAxisVisiblePts = 1;
 		private static int iAllXvalueCount = 0;
@@ -234,6 +234,9 @@ namespace IxmeMex.Controls
 				{
 					chartViewer.Image = this.cXYChart.makeImage();
 					chartViewer.ImageMap = this.cXYChart.getHTMLImageMap("clickable", "", "title='   {value} '");
+					// Every point of a waveform has a graph control at the graph's place; the one
+					// that drew last is shown.
+					this.BringToFront();
 					panButton.Visible = true;
 					areaZoomButton.Visible = true;
 					zoomInButton.Visible = true;
@@ -287,7 +290,8 @@ namespace IxmeMex.Controls
 						graphTitle = oCEData.oParent.oParent.sLabel;
 					}
 
-					// These calls add to the existing cXYChart on every update.
+					// Each update draws the graph anew.
+					cXYChart = new XYChart(CHARTWIDTH, CHARTHEIGHT, LIGHT_SILVER, EDGE_COLOUR, -1);
 					ChartDirector.TextBox oTitle = cXYChart.addTitle(graphTitle, "Arial Bold", 12, WHITE, VELLEDEX_BLUE);
 					oTitle.setHeight(25);
 					LegendBox oLegend = cXYChart.addLegend(50, 30, false, "Arial Bold", 9);
@@ -296,7 +300,7 @@ namespace IxmeMex.Controls
 					//Get no of Visible Points in x-axis
 					if(!bFirstX)
 					{
-						iXAxisVisiblePts = Convert.ToInt32(oCEData.sValue);
+						iXAxisVisiblePts = iAllXvalueCount - 1;
 					}
 					//Get Yaxis Values
 					if(!bFirstY)
@@ -361,38 +365,34 @@ namespace IxmeMex.Controls
 								if(al.Contains(oCEData.sIdentifier) && oCEData.oParent.sLabel == ((Waveform_Data)waveFormData[outCount]).W_label)
 								{
 									((Waveform_Data)waveFormData[outCount]).yPtsIds_Values.AddIfNew(oCEData.sIdentifier, oCEData.sValue);
-									break;
 								}
-								else
+								// A layer is added only after the waveform holds exactly one
+								// value per X position.
+								if(((Waveform_Data)waveFormData[outCount]).yPtsIds_Values.Count == iAllXvalueCount)
 								{
-									// A layer is added only after the waveform holds exactly one
-									// value per X position.
-									if(((Waveform_Data)waveFormData[outCount]).yPtsIds_Values.Count == iAllXvalueCount)
+									//get Yvalues
+									for(int y = 0; y <iAllXvalueCount;y++)
 									{
-										//get Yvalues
-										for(int y = 0; y <iAllXvalueCount;y++)
-										{
-											double dOut = Convert.ToDouble(((Waveform_Data)waveFormData[outCount]).yPtsIds_Values[y]);
-											((Waveform_Data)waveFormData[outCount]).allYPoints[y] = dOut; 
-										}
-										// The first iXAxisVisiblePts + 1 points are copied and
-										// then reversed, so the newest stored value is drawn last.
-										// For example, with 5 visible points, allYPoints[0..5] is
-										// plotted as [5..0].
-										Array.Copy(((Waveform_Data)waveFormData[outCount]).allYPoints, ((Waveform_Data)waveFormData[outCount]).visibleYPts, iXAxisVisiblePts+1);
-										Array.Reverse(((Waveform_Data)waveFormData[outCount]).visibleYPts);
+										double dOut = Convert.ToDouble(((Waveform_Data)waveFormData[outCount]).yPtsIds_Values[y]);
+										((Waveform_Data)waveFormData[outCount]).allYPoints[y] = dOut; 
+									}
+									// The first iXAxisVisiblePts + 1 points are copied and
+									// then reversed, so the newest stored value is drawn last.
+									// For example, with 5 visible points, allYPoints[0..5] is
+									// plotted as [5..0].
+									Array.Copy(((Waveform_Data)waveFormData[outCount]).allYPoints, ((Waveform_Data)waveFormData[outCount]).visibleYPts, iXAxisVisiblePts+1);
+									Array.Reverse(((Waveform_Data)waveFormData[outCount]).visibleYPts);
 
-										//Add current layer
-										LineLayer pltArea = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
-										pltArea.setLineWidth(1);
-										cXYChart.setClipping(1);
-										// Legends go in, and drawing is enabled, only once the
-										// last waveform's layer has been added.
-										if(outCount == waveFormData.Count - 1)
-										{
-											setLegends(cXYChart, oCEData);
-											bAllLayerShown = true;
-										}
+									//Add current layer
+									LineLayer pltArea = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
+									pltArea.setLineWidth(1);
+									cXYChart.setClipping(1);
+									// Legends go in, and drawing is enabled, only once the
+									// last waveform's layer has been added.
+									if(outCount == waveFormData.Count - 1)
+									{
+										setLegends(cXYChart, oCEData);
+										bAllLayerShown = true;
 									}
 								}
 							}
