@@ -45,21 +45,27 @@ namespace DeviceDriver
 
         public void AnyMenuItemEnterScope(int attributeId, Types.eOnOfflineIdx enOnOffline, Types.tChangeScopeCallback pCallback)
         {
-            CTLODataItemOFC dataItem = GetDataItem(attributeId) as CTLODataItemOFC;
-            bool bStarted = dataItem != null && enOnOffline == Types.eOnOfflineIdx.ONLINE && dataItem.PerformInitActions();
+            CTLODataItem dataItem = GetDataItem(attributeId);
+            if (dataItem is CTLODataItemOFC && enOnOffline == Types.eOnOfflineIdx.ONLINE)
+            {
+                ((CTLODataItemOFC)dataItem).PerformInitActions();
+            }
             if (pCallback != null)
             {
-                pCallback(attributeId, enOnOffline, bStarted);
+                pCallback(attributeId, enOnOffline, dataItem != null);
             }
         }
 
         public void AnyMenuItemExitScope(int attributeId, Types.eOnOfflineIdx enOnOffline, Types.tChangeScopeCallback pCallback)
         {
-            CTLODataItemOFC dataItem = GetDataItem(attributeId) as CTLODataItemOFC;
-            bool bStarted = dataItem != null && enOnOffline == Types.eOnOfflineIdx.ONLINE && dataItem.PerformExitActions();
+            CTLODataItem dataItem = GetDataItem(attributeId);
+            if (dataItem is CTLODataItemOFC && enOnOffline == Types.eOnOfflineIdx.ONLINE)
+            {
+                ((CTLODataItemOFC)dataItem).PerformExitActions();
+            }
             if (pCallback != null)
             {
-                pCallback(attributeId, enOnOffline, bStarted);
+                pCallback(attributeId, enOnOffline, dataItem != null);
             }
         }
 

@@ -10,25 +10,35 @@ namespace DeviceDriver
     /// <summary>
     /// The dialogs of a running DD method. Each dialog is shown by setting the method GUI host
     /// values (see <see cref="CMethodUIConstants"/>) that the method GUI module observes; a
-    /// dialog that needs an answer waits until the GUI writes its status value, then reads the
-    /// result values. Return values follow the DDS built-ins: 0 success, -1 aborted.
+    /// dialog that needs an answer waits until the GUI presses its Next or Cancel button, then
+    /// reads the result values. Return values follow the DDS built-ins: 0 success, -1 aborted.
     /// </summary>
     public class CMethodUIProvider
     {
         private const int _ciSuccess = 0;
         private const int _ciAborted = -1;
 
+        /// <summary>Method status values the method GUI reads: running, finished.</summary>
+        private const int _ciMethodStatusRunning = 3;
+        private const int _ciMethodStatusFinished = 8;
+
+        /// <summary>Bits of the visible dialog elements: choice list, edit field, Next button.</summary>
+        private const int _ciElementChoices = 1;
+        private const int _ciElementEditField = 8;
+        private const int _ciElementNext = 16;
+
+        /// <summary>Values of the Next and Cancel buttons: shown (enabled), pressed.</summary>
+        private const int _ciButtonDisplay = 1;
+        private const int _ciButtonPressed = 2;
+
         private CDeviceDriver _DeviceDriver;
         private AutoResetEvent _GuiAnswerEvent = new AutoResetEvent(false);
-        private Types.tObserverCallBack _GuiStatusObserver;
-
-        /// <summary>The GUI status value written when the user cancels.</summary>
-        public static string GuiStatusAbort = "abort";
+        private Types.tObserverCallBack _GuiButtonObserver;
 
         public CMethodUIProvider(CDeviceDriver deviceDriver)
         {
             _DeviceDriver = deviceDriver;
-            _GuiStatusObserver = new Types.tObserverCallBack(OnGuiStatusChange);
+            _GuiButtonObserver = new Types.tObserverCallBack(OnGuiButtonChange);
         }
 
         #region helpers
@@ -47,38 +57,58 @@ namespace DeviceDriver
             return (value == null) ? null : value.GetValueString();
         }
 
-        private void OnGuiStatusChange(Types.IAttributeValueBase value, Types.tAttributeFlags attrFlags, Types.tParamFlags paramFlags, int attributeId, Types.eOnOfflineIdx enOnOffline)
+        private void OnGuiButtonChange(Types.IAttributeValueBase value, Types.tAttributeFlags attrFlags, Types.tParamFlags paramFlags, int attributeId, Types.eOnOfflineIdx enOnOffline)
         {
             _GuiAnswerEvent.Set();
         }
 
-        /// <summary>Shows the prompt with the given elements and waits for the GUI's answer.</summary>
-        private unsafe int ShowAndWait(CFFDeviceBlock block, sbyte* prompt, string strElements)
+        private bool IsPressed(string strButton)
         {
-            short tloId = _DeviceDriver.GetTLOId(CMethodUIConstants._cstrVarName_MethodGUI_GUIStatus);
-            int attributeId = _DeviceDriver.GetTLOAttributeId(tloId, (short)Types.eAttributeIndex.kValue);
+            return _ciButtonPressed.ToString().Equals(GetHostValue(strButton));
+        }
+
+        /// <summary>
+        /// Shows the prompt with the given elements and Next and Cancel enabled, and waits until
+        /// the GUI presses one of them. The host values are single storage: they are observed on
+        /// the offline side, which is no online connection request.
+        /// </summary>
+        private unsafe int ShowAndWait(CFFDeviceBlock block, sbyte* prompt, int elements)
+        {
+            string[] buttons = new string[] { CMethodUIConstants._cstrVarName_MethodGUI_DialogButton1, CMethodUIConstants._cstrVarName_MethodGUI_ButtonBarAbort };
+            int[] attributeIds = new int[buttons.Length];
             Types.tAttributeFlags attrFlags = 0;
             Types.tParamFlags paramFlags = 0;
-            _GuiAnswerEvent.Reset();
-            _DeviceDriver.StartObserve(attributeId, Types.eOnOfflineIdx.ONLINE, _GuiStatusObserver, ref attrFlags, ref paramFlags);
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                SetHostValue(buttons[i], _ciButtonDisplay);
+                attributeIds[i] = _DeviceDriver.GetTLOAttributeId(_DeviceDriver.GetTLOId(buttons[i]), (short)Types.eAttributeIndex.kValue);
+                _DeviceDriver.StartObserve(attributeIds[i], Types.eOnOfflineIdx.OFFLINE, _GuiButtonObserver, ref attrFlags, ref paramFlags);
+            }
             try
             {
                 SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_PromptMessage, prompt == null ? string.Empty : new string(prompt));
-                SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_VisibleDialogElements, strElements);
-                _GuiAnswerEvent.WaitOne();
+                SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_VisibleDialogElements, elements);
+                while (!IsPressed(CMethodUIConstants._cstrVarName_MethodGUI_DialogButton1) && !IsPressed(CMethodUIConstants._cstrVarName_MethodGUI_ButtonBarAbort))
+                {
+                    _GuiAnswerEvent.WaitOne();
+                }
             }
             finally
             {
-                _DeviceDriver.StopObserve(attributeId, Types.eOnOfflineIdx.ONLINE, _GuiStatusObserver);
+                foreach (int attributeId in attributeIds)
+                {
+                    _DeviceDriver.StopObserve(attributeId, Types.eOnOfflineIdx.OFFLINE, _GuiButtonObserver);
+                }
             }
-            bool bAborted = GuiStatusAbort.Equals(GetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_GUIStatus)) || (block != null && block.IsMethodAbortionActive());
+            bool bAborted = IsPressed(CMethodUIConstants._cstrVarName_MethodGUI_ButtonBarAbort) || (block != null && block.IsMethodAbortionActive());
             return bAborted ? _ciAborted : _ciSuccess;
         }
 
+        /// <summary>The prompt alone: no element is shown, so the GUI opens no dialog for it at once.</summary>
         private unsafe int ShowOnly(sbyte* prompt)
         {
             SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_PromptMessage, prompt == null ? string.Empty : new string(prompt));
-            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_VisibleDialogElements, "prompt");
+            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_VisibleDialogElements, 0);
             return _ciSuccess;
         }
 
@@ -88,7 +118,7 @@ namespace DeviceDriver
 
         public unsafe int displayMsgAndAcknowledge(CFFDeviceBlock block, ENV_INFO* env_info, sbyte* buffer)
         {
-            return ShowAndWait(block, buffer, "prompt,next");
+            return ShowAndWait(block, buffer, _ciElementNext);
         }
 
         public unsafe int displayMsgAndReturnImmediately(CFFDeviceBlock block, ENV_INFO* env_info, sbyte* buffer)
@@ -109,10 +139,15 @@ namespace DeviceDriver
             return ShowOnly(prompt);
         }
 
-        /// <summary>Asks for a value; the answer (MethodExec_ValueString) is written into var_value as its type needs.</summary>
+        /// <summary>
+        /// Asks for a value in the edit field of MethodExec_ValueString (named to the GUI as the
+        /// edit field variable); the answer is written into var_value as its type needs.
+        /// </summary>
         public unsafe int UserInputVariableValue(CFFDeviceBlock block, ENV_INFO* env_info, sbyte* buffer, P_REF* pc_p_ref, EVAL_VAR_VALUE* var_value)
         {
-            int result = ShowAndWait(block, buffer, "prompt,edit,next");
+            SetHostValue(CMethodUIConstants._cstrVarName_MethodExec_ValueString, string.Empty);
+            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_EditFieldVarName, CMethodUIConstants._cstrVarName_MethodExec_ValueString);
+            int result = ShowAndWait(block, buffer, _ciElementEditField | _ciElementNext);
             if (result == _ciSuccess)
             {
                 string answer = GetHostValue(CMethodUIConstants._cstrVarName_MethodExec_ValueString) ?? string.Empty;
@@ -125,9 +160,16 @@ namespace DeviceDriver
             return result;
         }
 
+        /// <summary>Offers the choices of the list, separated by ';'; the selection is 1-based.</summary>
         public unsafe int userInputSelectionList(CFFDeviceBlock block, ENV_INFO* env_info, sbyte* buffer, SELECT_LIST* select_list, int* selection)
         {
-            int result = ShowAndWait(block, buffer, "prompt,choices,next");
+            string[] choices = new string[select_list->count];
+            for (int i = 0; i < choices.Length; i++)
+            {
+                choices[i] = new string(select_list->items[i]);
+            }
+            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_Choices, string.Join(";", choices));
+            int result = ShowAndWait(block, buffer, _ciElementChoices | _ciElementNext);
             if (result == _ciSuccess)
             {
                 int choice;
@@ -147,14 +189,14 @@ namespace DeviceDriver
             block.SetMethodAbortionActive(false);
             SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_PDTAG, block.GetBlockTag());
             SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodName, string.Format("0x{0:x}", meth_item_id));
-            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodStatus, "running");
+            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodStatus, _ciMethodStatusRunning);
             return _ciSuccess;
         }
 
         public unsafe int processMethodComplete(CFFDeviceBlock block, ENV_INFO* env_info, uint meth_item_id, int rs)
         {
-            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodStatus, "finished");
-            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_VisibleDialogElements, string.Empty);
+            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodStatus, _ciMethodStatusFinished);
+            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_VisibleDialogElements, 0);
             return _ciSuccess;
         }
 

@@ -188,7 +188,8 @@ public struct VMVarDate { }
 public struct VMVarTime { }
 public struct VMVarDuration { }
 public struct VMVarTimeValue { }
-public struct SELECT_LIST { }
+/// <summary>The choices of a method's selection: count and the text of each choice.</summary>
+public unsafe struct SELECT_LIST { public int count; public sbyte** items; }
 public struct OFC_RoutingInformation { }
 public struct OFC_DDSWrapper { }
 public struct OFC_CommunicationsProvider { }

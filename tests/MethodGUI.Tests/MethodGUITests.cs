@@ -1,12 +1,16 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using GuiTests;
 using MethodGUI;
 using SDKTYPELIBLib;
 using UserInterfaceBase;
+using DDFDTFrameWork;
+using DeviceDriver;
+using SydaTec.DDSDK1Manager;
 using Xunit;
 
 namespace MethodGUI.Tests
@@ -19,6 +23,12 @@ namespace MethodGUI.Tests
         private static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        /// <summary>A text in native memory, as the DD services pass prompts and choices.</summary>
+        private static unsafe sbyte* Native(string strText)
+        {
+            return (sbyte*)Marshal.StringToHGlobalAnsi(strText);
         }
 
         private static void WaitUntil(Func<bool> condition, string what)
@@ -103,6 +113,93 @@ namespace MethodGUI.Tests
             oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.FINISHED);
             WaitUntil(() => !oDialog.Visible, "the dialog to hide");
             oModule.ReleaseModule();
+        }
+
+        /// <summary>
+        /// The real device driver (created behind the licence check as the framework does) and
+        /// the method dialog its SDK manager opens agree on their host values. The DD services
+        /// are not loaded, so no block is registered for the callback dispatcher: a worker thread
+        /// calls the driver's method UI directly, as the dispatcher does for a native callback.
+        /// </summary>
+        [Fact]
+        public unsafe void DriverMethodUI_ShowsEachStep_TakesValueAndChoice_NextGoesOn_CancelAborts()
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            DDFDTFrameWorkMain oDtm = new DDFDTFrameWorkMain();
+            Assert.True(oDtm.CreateInstance(oDtm.GetInformation().DeviceTypes[0]));
+            DDSDKManager oManager = (DDSDKManager)oDtm.Components.GetComponent("SDKManager");
+            SDKAsyncStatus oStatus = new SDKAsyncStatus();
+            oManager.RequestModule("MethodGUI.MethodGUIBO", oStatus);
+            MethodGUIBO oBO = Assert.IsType<MethodGUIBO>(oStatus.Result);
+            global::MethodGUI.MethodGUI oDialog = Field<global::MethodGUI.MethodGUI>(oBO, "_MethodGUI");
+            CMethodUIProvider oProvider = ((CDeviceDriver)oDtm.DeviceDriver).GetMethodUIProvider();
+            Label oPrompt = Field<Label>(oDialog, "labelPromptMessage");
+            ListBox oChoices = Field<ListBox>(oDialog, "listBoxChoices");
+            int iResult = 0;
+            Func<Func<int>, Thread> Step = oCall =>
+            {
+                Thread oThread = new Thread(() => iResult = oCall()) { IsBackground = true };
+                oThread.Start();
+                return oThread;
+            };
+
+            Thread oWorker = Step(() => { ENV_INFO env; return oProvider.displayMsgAndAcknowledge(null, &env, Native("Loop  to manual")); });
+            WaitUntil(() => oDialog.Visible && oPrompt.Text == "Loop to manual" && Field<Button>(oDialog, "buttonMethod").Visible, "the message");
+            Assert.True(oWorker.IsAlive);
+            Field<Button>(oDialog, "buttonMethod").PerformClick();
+            WaitUntil(() => !oWorker.IsAlive, "Next to end the wait");
+            Assert.Equal(0, iResult);
+
+            float fEntered = 0;
+            oWorker = Step(() =>
+            {
+                ENV_INFO env;
+                P_REF pref = new P_REF();
+                EVAL_VAR_VALUE value = new EVAL_VAR_VALUE { type = 4, size = 4 };
+                int iAnswer = oProvider.UserInputVariableValue(null, &env, Native("Trim value"), &pref, &value);
+                fEntered = value.val.f;
+                return iAnswer;
+            });
+            WaitUntil(() => oPrompt.Text == "Trim value", "the input prompt");
+            string strEditVariable = Field<string>(oDialog, "m_strCurrentEditVariable");
+            Assert.Equal("MethodExec_ValueString", strEditVariable);
+            // the value as the edit field of that variable writes it
+            oBO.ExecuteValue(enumSDKAccessType.SDKACCESS_USER, Addon + "MENU", strEditVariable, "42.5");
+            Field<Button>(oDialog, "buttonMethod").PerformClick();
+            WaitUntil(() => !oWorker.IsAlive, "Next after the input");
+            Assert.Equal(0, iResult);
+            Assert.Equal(42.5f, fEntered);
+
+            int iSelection = 0;
+            oWorker = Step(() =>
+            {
+                ENV_INFO env;
+                sbyte** items = stackalloc sbyte*[2];
+                items[0] = Native("Yes");
+                items[1] = Native("No");
+                SELECT_LIST list = new SELECT_LIST { count = 2, items = items };
+                int iChosen;
+                int iAnswer = oProvider.userInputSelectionList(null, &env, Native("Apply?"), &list, &iChosen);
+                iSelection = iChosen;
+                return iAnswer;
+            });
+            WaitUntil(() => oPrompt.Text == "Apply?" && oChoices.Visible && oChoices.Items.Count == 2, "the choices");
+            Assert.Equal(new object[] { "Yes", "No" }, oChoices.Items.Cast<object>().ToArray());
+            oChoices.SelectedIndex = 1;
+            Field<Button>(oDialog, "buttonMethod").PerformClick();
+            WaitUntil(() => !oWorker.IsAlive, "Next after the choice");
+            Assert.Equal(0, iResult);
+            Assert.Equal(2, iSelection);
+
+            oWorker = Step(() => { ENV_INFO env; return oProvider.displayMsgAndAcknowledge(null, &env, Native("Trim now")); });
+            WaitUntil(() => oPrompt.Text == "Trim now", "the last message");
+            Field<Button>(oDialog, "buttonCancel").PerformClick();
+            WaitUntil(() => !oWorker.IsAlive, "Cancel to end the wait");
+            Assert.Equal(-1, iResult);
+
+            oProvider.processMethodComplete(null, null, 0x4000, -1);
+            WaitUntil(() => !oDialog.Visible, "the dialog to close");
+            oManager.DestroyModule((string)oStatus.OwnerData);
         }
     }
 }
