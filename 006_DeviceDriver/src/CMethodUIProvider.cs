@@ -27,6 +27,9 @@ namespace DeviceDriver
         private const int _ciElementEditField = 8;
         private const int _ciElementNext = 16;
 
+        /// <summary>Access mode of the method GUI: its values and choices go to the device.</summary>
+        private const int _ciAccessModeDevice = 1;
+
         /// <summary>Values of the Next and Cancel buttons: shown (enabled), pressed.</summary>
         private const int _ciButtonDisplay = 1;
         private const int _ciButtonPressed = 2;
@@ -140,17 +143,21 @@ namespace DeviceDriver
         }
 
         /// <summary>
-        /// Asks for a value in the edit field of MethodExec_ValueString (named to the GUI as the
-        /// edit field variable); the answer is written into var_value as its type needs.
+        /// Asks for a value of the variable (pc_p_ref) in the GUI's edit field of that variable,
+        /// which writes it to the device; the variable's online value after Next is written into
+        /// var_value as its type needs.
         /// </summary>
         public unsafe int UserInputVariableValue(CFFDeviceBlock block, ENV_INFO* env_info, sbyte* buffer, P_REF* pc_p_ref, EVAL_VAR_VALUE* var_value)
         {
-            SetHostValue(CMethodUIConstants._cstrVarName_MethodExec_ValueString, string.Empty);
-            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_EditFieldVarName, CMethodUIConstants._cstrVarName_MethodExec_ValueString);
+            string strVariable = _DeviceDriver.SymbolicNames.CreateTLOName(block, (int)pc_p_ref->val.Id);
+            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_EditFieldVarName, strVariable);
             int result = ShowAndWait(block, buffer, _ciElementEditField | _ciElementNext);
             if (result == _ciSuccess)
             {
-                string answer = GetHostValue(CMethodUIConstants._cstrVarName_MethodExec_ValueString) ?? string.Empty;
+                CTLODataItem dataItem = _DeviceDriver.GetTLODataItem(_DeviceDriver.GetTLOId(strVariable));
+                Types.tAttributeFlags attrFlags = 0;
+                Types.IAttrValueSingleValueBase value = (dataItem == null) ? null : dataItem.getAttribute((short)Types.eAttributeIndex.kValue, Types.eOnOfflineIdx.ONLINE, ref attrFlags) as Types.IAttrValueSingleValueBase;
+                string answer = (value == null) ? string.Empty : value.GetValueString();
                 if (!CAttrValueConversion.SetEvalVarValue(var_value, answer))
                 {
                     Log.Warn(this, "The entered value does not fit the variable: " + answer);
@@ -189,6 +196,7 @@ namespace DeviceDriver
             block.SetMethodAbortionActive(false);
             SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_PDTAG, block.GetBlockTag());
             SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodName, string.Format("0x{0:x}", meth_item_id));
+            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodAccessMode, _ciAccessModeDevice);
             SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodStatus, _ciMethodStatusRunning);
             return _ciSuccess;
         }

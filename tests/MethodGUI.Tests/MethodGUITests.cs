@@ -1,17 +1,21 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using GuiTests;
 using MethodGUI;
 using SDKTYPELIBLib;
 using UserInterfaceBase;
+using CodeWrights.Communication.FFH1;
 using DDFDTFrameWork;
 using DeviceDriver;
 using SydaTec.DDSDK1Manager;
+using TestSupport;
 using Xunit;
+using Types = DeviceDriverAccess.Types;
 
 namespace MethodGUI.Tests
 {
@@ -23,12 +27,6 @@ namespace MethodGUI.Tests
         private static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
-
-        /// <summary>A text in native memory, as the DD services pass prompts and choices.</summary>
-        private static unsafe sbyte* Native(string strText)
-        {
-            return (sbyte*)Marshal.StringToHGlobalAnsi(strText);
         }
 
         private static void WaitUntil(Func<bool> condition, string what)
@@ -116,90 +114,91 @@ namespace MethodGUI.Tests
         }
 
         /// <summary>
-        /// The real device driver (created behind the licence check as the framework does) and
-        /// the method dialog its SDK manager opens agree on their host values. The DD services
-        /// are not loaded, so no block is registered for the callback dispatcher: a worker thread
-        /// calls the driver's method UI directly, as the dispatcher does for a native callback.
+        /// The VLX-TT100 instance behind the licence check, connected to a simulated device with
+        /// the object dictionary of the shipped DD; an online observer starts the online
+        /// initialisation, as the GUI module does.
+        /// </summary>
+        private static CDeviceDriver ConnectInstance(DDFDTFrameWorkMain oDtm, CWFFH1ObjectDictionary oDevice)
+        {
+            Assert.True(oDtm.CreateInstance(VLXTT100Instance.DeviceTypeInfo(oDtm)));
+            CDeviceDriver oDriver = Assert.IsType<CDeviceDriver>(oDtm.DeviceDriver);
+            Assert.True(oDriver.WaitForOfflineInitialisation(30000));
+            oDriver.SetTLOValue("__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14, Types.eOnOfflineIdx.NONE);
+            oDriver.SetTLOValue("__DDC_ADDONS.0.VFD_TAG", "VFD-1", Types.eOnOfflineIdx.NONE);
+            oDriver.SetTLOValue("__DDC_ADDONS.0.PD_TAG", "TT-100", Types.eOnOfflineIdx.NONE);
+            CWFFH1Bus oBus = new CWFFH1Bus();
+            oBus.AddDevice(new CWFFH1Device(0x14, "TT-100", "0012340001-VLX-0001", "VFD-1") { ObjectDictionary = oDevice });
+            Assert.True(oDtm.SetCommunication(oBus));
+            Assert.True(oDtm.Connect());
+            Types.tAttributeFlags enAttrFlags = 0;
+            Types.tParamFlags enParamFlags = 0;
+            oDriver.StartObserve(oDriver.GetTLOAttributeId(oDriver.GetTLOId("DESCRIPTOR"), (short)Types.eAttributeIndex.kValue), Types.eOnOfflineIdx.ONLINE,
+                delegate { }, ref enAttrFlags, ref enParamFlags);
+            Assert.True(oDriver.WaitForOnlineInitialisation(30000));
+            return oDriver;
+        }
+
+        /// <summary>The method dialog once it is shown with that prompt.</summary>
+        private static global::MethodGUI.MethodGUI ShownDialog(string strPrompt)
+        {
+            global::MethodGUI.MethodGUI oDialog = null;
+            WaitUntil(() => (oDialog = Application.OpenForms.OfType<global::MethodGUI.MethodGUI>().LastOrDefault(f => f.Visible)) != null
+                && Field<Label>(oDialog, "labelPromptMessage").Text == strPrompt, "the dialog with \"" + strPrompt + "\"");
+            return oDialog;
+        }
+
+        /// <summary>
+        /// Job 18: the SDK manager runs the DD method configure_method of the connected instance;
+        /// the driver runs its steps in the DD services with the method dialog the SDK manager
+        /// opens, stores the entered descriptor and the chosen mode in the device and reports the
+        /// end; a run cancelled in the dialog is reported as failed.
         /// </summary>
         [Fact]
-        public unsafe void DriverMethodUI_ShowsEachStep_TakesValueAndChoice_NextGoesOn_CancelAborts()
+        public void SdkManagerRunsADDMethod_TheDialogShowsEachStep_ItsEndAndStatusAreReported()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             DDFDTFrameWorkMain oDtm = new DDFDTFrameWorkMain();
-            Assert.True(oDtm.CreateInstance(oDtm.GetInformation().DeviceTypes[0]));
+            CWFFH1ObjectDictionary oDevice = new CWFFH1ObjectDictionary(Path.Combine(oDtm.DtmDataPath, "DDLibrary", "001234", "0001", "0101.ddt"));
+            CDeviceDriver oDriver = ConnectInstance(oDtm, oDevice);
             DDSDKManager oManager = (DDSDKManager)oDtm.Components.GetComponent("SDKManager");
-            SDKAsyncStatus oStatus = new SDKAsyncStatus();
-            oManager.RequestModule("MethodGUI.MethodGUIBO", oStatus);
-            MethodGUIBO oBO = Assert.IsType<MethodGUIBO>(oStatus.Result);
-            global::MethodGUI.MethodGUI oDialog = Field<global::MethodGUI.MethodGUI>(oBO, "_MethodGUI");
-            CMethodUIProvider oProvider = ((CDeviceDriver)oDtm.DeviceDriver).GetMethodUIProvider();
-            Label oPrompt = Field<Label>(oDialog, "labelPromptMessage");
-            ListBox oChoices = Field<ListBox>(oDialog, "listBoxChoices");
-            int iResult = 0;
-            Func<Func<int>, Thread> Step = oCall =>
+            Func<SDKAsyncStatus> Run = () =>
             {
-                Thread oThread = new Thread(() => iResult = oCall()) { IsBackground = true };
-                oThread.Start();
-                return oThread;
+                SDKAsyncStatus oRun = new SDKAsyncStatus();
+                oManager.ExecuteMenuObject(oManager.GetObjectID(enumSDKAccessType.SDKACCESS_DEVICE, "setup"),
+                    oManager.GetObjectID(enumSDKAccessType.SDKACCESS_DEVICE, "configure_method"), null, oRun);
+                return oRun;
             };
 
-            Thread oWorker = Step(() => { ENV_INFO env; return oProvider.displayMsgAndAcknowledge(null, &env, Native("Loop  to manual")); });
-            WaitUntil(() => oDialog.Visible && oPrompt.Text == "Loop to manual" && Field<Button>(oDialog, "buttonMethod").Visible, "the message");
-            Assert.True(oWorker.IsAlive);
+            SDKAsyncStatus oStatus = Run();
+            global::MethodGUI.MethodGUI oDialog = ShownDialog("This method sets the descriptor and the mode.");
             Field<Button>(oDialog, "buttonMethod").PerformClick();
-            WaitUntil(() => !oWorker.IsAlive, "Next to end the wait");
-            Assert.Equal(0, iResult);
-
-            float fEntered = 0;
-            oWorker = Step(() =>
-            {
-                ENV_INFO env;
-                P_REF pref = new P_REF();
-                EVAL_VAR_VALUE value = new EVAL_VAR_VALUE { type = 4, size = 4 };
-                int iAnswer = oProvider.UserInputVariableValue(null, &env, Native("Trim value"), &pref, &value);
-                fEntered = value.val.f;
-                return iAnswer;
-            });
-            WaitUntil(() => oPrompt.Text == "Trim value", "the input prompt");
+            ShownDialog("Enter the descriptor");
             string strEditVariable = Field<string>(oDialog, "m_strCurrentEditVariable");
-            Assert.Equal("MethodExec_ValueString", strEditVariable);
+            Assert.Equal(oDriver.GetTLOId("DESCRIPTOR"), oDriver.GetTLOId(strEditVariable));
             // the value as the edit field of that variable writes it
-            oBO.ExecuteValue(enumSDKAccessType.SDKACCESS_USER, Addon + "MENU", strEditVariable, "42.5");
+            Field<MethodGUIBO>(oDialog, "_BO").ExecuteValue(enumSDKAccessType.SDKACCESS_DEVICE, Addon + "MENU", strEditVariable, "Tank 2");
             Field<Button>(oDialog, "buttonMethod").PerformClick();
-            WaitUntil(() => !oWorker.IsAlive, "Next after the input");
-            Assert.Equal(0, iResult);
-            Assert.Equal(42.5f, fEntered);
-
-            int iSelection = 0;
-            oWorker = Step(() =>
-            {
-                ENV_INFO env;
-                sbyte** items = stackalloc sbyte*[2];
-                items[0] = Native("Yes");
-                items[1] = Native("No");
-                SELECT_LIST list = new SELECT_LIST { count = 2, items = items };
-                int iChosen;
-                int iAnswer = oProvider.userInputSelectionList(null, &env, Native("Apply?"), &list, &iChosen);
-                iSelection = iChosen;
-                return iAnswer;
-            });
-            WaitUntil(() => oPrompt.Text == "Apply?" && oChoices.Visible && oChoices.Items.Count == 2, "the choices");
-            Assert.Equal(new object[] { "Yes", "No" }, oChoices.Items.Cast<object>().ToArray());
+            ShownDialog("Select the mode");
+            ListBox oChoices = Field<ListBox>(oDialog, "listBoxChoices");
+            Assert.Equal(new object[] { "Auto", "Manual" }, oChoices.Items.Cast<object>().ToArray());
             oChoices.SelectedIndex = 1;
             Field<Button>(oDialog, "buttonMethod").PerformClick();
-            WaitUntil(() => !oWorker.IsAlive, "Next after the choice");
-            Assert.Equal(0, iResult);
-            Assert.Equal(2, iSelection);
-
-            oWorker = Step(() => { ENV_INFO env; return oProvider.displayMsgAndAcknowledge(null, &env, Native("Trim now")); });
-            WaitUntil(() => oPrompt.Text == "Trim now", "the last message");
-            Field<Button>(oDialog, "buttonCancel").PerformClick();
-            WaitUntil(() => !oWorker.IsAlive, "Cancel to end the wait");
-            Assert.Equal(-1, iResult);
-
-            oProvider.processMethodComplete(null, null, 0x4000, -1);
+            WaitUntil(() => oStatus.Status != 0, "the method's end");
+            Assert.Equal(enumSDKAsyncStatus.SDK_ASYNC_OK_ONLINE, oStatus.Status);
             WaitUntil(() => !oDialog.Visible, "the dialog to close");
-            oManager.DestroyModule((string)oStatus.OwnerData);
+            byte[] abValue;
+            oDevice.Read(513, 0, out abValue);
+            Assert.Equal("Tank 2          ", Encoding.ASCII.GetString(abValue));
+            oDevice.Read(511, 0, out abValue);
+            Assert.Equal(new byte[] { 2 }, abValue);
+
+            oStatus = Run();
+            ShownDialog("This method sets the descriptor and the mode.");
+            Field<Button>(oDialog, "buttonCancel").PerformClick();
+            WaitUntil(() => oStatus.Status != 0, "the cancelled method's end");
+            Assert.Equal(enumSDKAsyncStatus.SDK_ASYNC_ERROR, oStatus.Status);
+            Assert.Equal("Method configure_method failed", oStatus.ErrorInformation);
+            WaitUntil(() => !oDialog.Visible, "the dialog to close");
         }
     }
 }
