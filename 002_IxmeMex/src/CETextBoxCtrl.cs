@@ -500,7 +500,7 @@ namespace IxmeMex
                             renderControl = new CRenderControls(ctrlParent.Size);
 
                         // Code added for DCS based system FA 629294
-                        CEWindow root = (oData.oParent.oParent.oParent as CEWindow);
+                        CEWindow root = (oData.oParent.oParent?.oParent as CEWindow);
 
                         // The parent is resized only for a Panel parent whose window has content.
                         // Other parents keep their size for the render call.
@@ -552,11 +552,12 @@ namespace IxmeMex
                     }
 
                     // A value whose parent is itself a variable is shown without its own label and
-                    // is moved into that parent's control.
+                    // is moved into that parent's control, at least as high as its text box.
                     if (oReceivedData.oParent != null && oReceivedData.oParent is CEVariable)
                     {
                         this.isMethodVariable = true;
                         this.VLabel.Visible = false;
+                        this.Height = Math.Max(this.Height, this.VTextBox.Bottom);
                         oData.oParent.GetControl().Controls.Add(this);
                     }
                     // Runs after Unit may have changed, so that the unit column collapses or

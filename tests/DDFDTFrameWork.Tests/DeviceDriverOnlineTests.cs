@@ -45,26 +45,7 @@ namespace DDFDTFrameWork.Tests
         /// <summary>The shipped description of the VLX-TT100 (its .cff beside it).</summary>
         private string DescriptionFile
         {
-            get { return Path.Combine(_Dtm.DtmDataPath, "DDLibrary", "001234", "0001", "0101.ddt"); }
-        }
-
-        /// <summary>
-        /// The step behind the licence check, then the instance connected to a device with the
-        /// object dictionary on a bus of its own.
-        /// </summary>
-        private static CDeviceDriver ConnectInstance(DDFDTFrameWorkMain oDtm, CWFFH1ObjectDictionary oObjectDictionary)
-        {
-            Assert.True(oDtm.CreateInstance(VLXTT100Instance.DeviceTypeInfo(oDtm)));
-            CDeviceDriver oDriver = Assert.IsType<CDeviceDriver>(oDtm.DeviceDriver);
-            Assert.True(oDriver.WaitForOfflineInitialisation(30000));
-            oDriver.SetTLOValue("__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14, Types.eOnOfflineIdx.NONE);
-            oDriver.SetTLOValue("__DDC_ADDONS.0.VFD_TAG", "VFD-1", Types.eOnOfflineIdx.NONE);
-            oDriver.SetTLOValue("__DDC_ADDONS.0.PD_TAG", "TT-100", Types.eOnOfflineIdx.NONE);
-            CWFFH1Bus oBus = new CWFFH1Bus();
-            oBus.AddDevice(new CWFFH1Device(0x14, "TT-100", "0012340001-VLX-0001", "VFD-1") { ObjectDictionary = oObjectDictionary });
-            Assert.True(oDtm.SetCommunication(oBus));
-            Assert.True(oDtm.Connect());
-            return oDriver;
+            get { return VLXTT100Instance.DescriptionFile(_Dtm); }
         }
 
         private static int ValueId(CDeviceDriver oDriver, string strName, Types.eAttributeIndex enIndex = Types.eAttributeIndex.kValue)
@@ -112,8 +93,8 @@ namespace DDFDTFrameWork.Tests
             File.WriteAllText(Path.Combine(strFolder, "0101.ddt"), File.ReadAllText(DescriptionFile).Replace("label=\"Device revision\" value=1", "label=\"Device revision\" value=2"));
             CWFFH1ObjectDictionary oRevision2 = new CWFFH1ObjectDictionary(Path.Combine(strFolder, "0101.ddt"));
             Directory.Delete(strFolder, true);
-            CDeviceDriver oDriver = ConnectInstance(_Dtm, new CWFFH1ObjectDictionary(DescriptionFile));
-            CDeviceDriver oOtherDriver = ConnectInstance(new DDFDTFrameWorkMain(), oRevision2);
+            CDeviceDriver oDriver = VLXTT100Instance.Connect(_Dtm, new CWFFH1ObjectDictionary(DescriptionFile));
+            CDeviceDriver oOtherDriver = VLXTT100Instance.Connect(new DDFDTFrameWorkMain(), oRevision2);
 
             // The first online observer starts the online initialisation.
             ObserveOnline(oDriver, "DAMPING");
@@ -141,7 +122,7 @@ namespace DDFDTFrameWork.Tests
             CWFFH1ObjectDictionary oObjectDictionary = new CWFFH1ObjectDictionary(DescriptionFile);
             // The device's damping (TB_VLX start index 500 + offset 8) is not the DD's default 2.
             oObjectDictionary.Write(508, 0, DeviceBytes(7.5f));
-            CDeviceDriver oDriver = ConnectInstance(_Dtm, oObjectDictionary);
+            CDeviceDriver oDriver = VLXTT100Instance.Connect(_Dtm, oObjectDictionary);
 
             List<object> lstDamping = ObserveOnline(oDriver, "DAMPING");
 
@@ -176,7 +157,7 @@ namespace DDFDTFrameWork.Tests
             CHeldObjectDictionary oObjectDictionary = new CHeldObjectDictionary(DescriptionFile);
             oObjectDictionary.Write(508, 0, DeviceBytes(7.5f));
             oObjectDictionary.Write(513, 0, System.Text.Encoding.ASCII.GetBytes("Tank 9".PadRight(16)));
-            CDeviceDriver oDriver = ConnectInstance(_Dtm, oObjectDictionary);
+            CDeviceDriver oDriver = VLXTT100Instance.Connect(_Dtm, oObjectDictionary);
             // The first online observer (as the GUI module's) starts the online initialisation.
             ObserveOnline(oDriver, "COUNTER");
             Assert.True(oDriver.WaitForOnlineInitialisation(30000));

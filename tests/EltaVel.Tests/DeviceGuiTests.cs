@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Text;
 using System.Windows.Forms;
+using CodeWrights.Communication.FFH1;
 using CWGenericBase;
 using DDFDTFrameWork;
 using IxmeMex;
@@ -30,12 +32,23 @@ namespace EltaVel.Tests
             internal readonly DDFDTFrameWorkMain Dtm = new DDFDTFrameWorkMain();
             internal readonly CWGUIContainer Container = new CWGUIContainer();
             internal readonly Form Window;
+            internal readonly CWFFH1ObjectDictionary Device;
 
             /// <summary>Opens the GUI, the settings file (lines of DTM-GUI-Configuration.xml)
             /// written to the DTM's data folder first when given.</summary>
             internal CGuiWindow(params string[] asSettings)
+                : this(false, asSettings)
             {
-                Assert.True(Dtm.CreateInstance(VLXTT100Instance.DeviceTypeInfo(Dtm)));
+            }
+
+            /// <summary>The same, the instance connected first to a simulated VLX-TT100 (Device)
+            /// when bConnected.</summary>
+            internal CGuiWindow(bool bConnected, params string[] asSettings)
+            {
+                if (bConnected)
+                    VLXTT100Instance.Connect(Dtm, Device = new CWFFH1ObjectDictionary(VLXTT100Instance.DescriptionFile(Dtm)));
+                else
+                    Assert.True(Dtm.CreateInstance(VLXTT100Instance.DeviceTypeInfo(Dtm)));
                 if (asSettings.Length > 0) File.WriteAllLines(SettingsFile, asSettings);
                 Assert.True(Container.Init(Dtm, 2, "EltaVel.CApplicationGUI", "menu = root_menu"));
                 Window = Container.ShowInWindow("Online Parameterize");
@@ -271,6 +284,70 @@ namespace EltaVel.Tests
                 Common.Global.blockedLabels = string.Empty;
                 Common.Global.logEnableSts = Common.Global.writeInvalid = Common.Global.ddMenuOverride = -1;
                 oWindow.Dispose();
+            }
+        }
+
+        /// <summary>The method dialog once it is shown with that prompt.</summary>
+        private static MethodGUI.MethodGUI ShownDialog(string strPrompt)
+        {
+            MethodGUI.MethodGUI oDialog = null;
+            Pump(() => (oDialog = Application.OpenForms.OfType<MethodGUI.MethodGUI>().LastOrDefault(f => f.Visible)) != null
+                && Field<Label>(oDialog, "labelPromptMessage").Text == strPrompt);
+            return oDialog;
+        }
+
+        [Fact]
+        public void Job15_MethodButtonRunsTheMethodInItsDialog_EnteredValueAndChoiceReachTheDevice_CancelAborts()
+        {
+            using (CGuiWindow oWindow = new CGuiWindow(true))
+            {
+                Pump(() => oWindow.Driver.WaitForOnlineInitialisation(0));
+                oWindow.Select("Setup");
+                CEButtonCtrl oConfigure = null;
+                Pump(() => (oConfigure = All(oWindow.Panel).OfType<CEButtonCtrl>().FirstOrDefault(b => b.Text == "Configure")) != null);
+
+                oConfigure.PerformClick();
+                MethodGUI.MethodGUI oDialog = ShownDialog("This method sets the descriptor and the mode.");
+                Button oNext = Field<Button>(oDialog, "buttonMethod");
+                oNext.PerformClick();
+                ShownDialog("Enter the descriptor");
+                CETextBoxCtrl oField = null;
+                Pump(() => (oField = All(oDialog).OfType<CETextBoxCtrl>().FirstOrDefault(c => Text(c, "VLabel") == "Descriptor")) != null && Text(oField, "VTextBox") == "Tank 1");
+                TextBox oBox = (TextBox)oField.Controls.Find("VTextBox", false).Single();
+                Assert.True(oField.Visible && oBox.Bottom <= oField.Height);
+                // Longer than the descriptor's 16 characters: marked, not written.
+                Type(oBox, "Storage tank number 2", '\r');
+                Assert.Equal(System.Drawing.Color.Red, oBox.BackColor);
+                Type(oBox, "Tank 2", '\r');
+                Assert.Equal(System.Drawing.Color.White, oBox.BackColor);
+                oNext.PerformClick();
+                ShownDialog("Select the mode");
+                ListBox oChoices = Field<ListBox>(oDialog, "listBoxChoices");
+                Assert.Equal(new object[] { "Auto", "Manual" }, oChoices.Items.Cast<object>().ToArray());
+                oChoices.SelectedIndex = 1;
+                oNext.PerformClick();
+
+                Pump(() => !oDialog.Visible);
+                byte[] abValue;
+                oWindow.Device.Read(513, 0, out abValue);
+                Assert.Equal("Tank 2          ", Encoding.ASCII.GetString(abValue));
+                oWindow.Device.Read(511, 0, out abValue);
+                Assert.Equal(new byte[] { 2 }, abValue);
+                CEComboBoxCtrl oMode = oWindow.Control<CEComboBoxCtrl>("Mode");
+                Pump(() => Text(oMode, "VComboBox") == "Manual");
+
+                // Cancelled at the choice: the dialog closes, the mode chosen there is not stored.
+                oConfigure.PerformClick();
+                ShownDialog("This method sets the descriptor and the mode.");
+                oNext.PerformClick();
+                ShownDialog("Enter the descriptor");
+                oNext.PerformClick();
+                ShownDialog("Select the mode");
+                oChoices.SelectedIndex = 0;
+                Field<Button>(oDialog, "buttonCancel").PerformClick();
+                Pump(() => !oDialog.Visible);
+                oWindow.Device.Read(511, 0, out abValue);
+                Assert.Equal(new byte[] { 2 }, abValue);
             }
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Reflection;
@@ -113,31 +112,6 @@ namespace MethodGUI.Tests
             oModule.ReleaseModule();
         }
 
-        /// <summary>
-        /// The VLX-TT100 instance behind the licence check, connected to a simulated device with
-        /// the object dictionary of the shipped DD; an online observer starts the online
-        /// initialisation, as the GUI module does.
-        /// </summary>
-        private static CDeviceDriver ConnectInstance(DDFDTFrameWorkMain oDtm, CWFFH1ObjectDictionary oDevice)
-        {
-            Assert.True(oDtm.CreateInstance(VLXTT100Instance.DeviceTypeInfo(oDtm)));
-            CDeviceDriver oDriver = Assert.IsType<CDeviceDriver>(oDtm.DeviceDriver);
-            Assert.True(oDriver.WaitForOfflineInitialisation(30000));
-            oDriver.SetTLOValue("__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14, Types.eOnOfflineIdx.NONE);
-            oDriver.SetTLOValue("__DDC_ADDONS.0.VFD_TAG", "VFD-1", Types.eOnOfflineIdx.NONE);
-            oDriver.SetTLOValue("__DDC_ADDONS.0.PD_TAG", "TT-100", Types.eOnOfflineIdx.NONE);
-            CWFFH1Bus oBus = new CWFFH1Bus();
-            oBus.AddDevice(new CWFFH1Device(0x14, "TT-100", "0012340001-VLX-0001", "VFD-1") { ObjectDictionary = oDevice });
-            Assert.True(oDtm.SetCommunication(oBus));
-            Assert.True(oDtm.Connect());
-            Types.tAttributeFlags enAttrFlags = 0;
-            Types.tParamFlags enParamFlags = 0;
-            oDriver.StartObserve(oDriver.GetTLOAttributeId(oDriver.GetTLOId("DESCRIPTOR"), (short)Types.eAttributeIndex.kValue), Types.eOnOfflineIdx.ONLINE,
-                delegate { }, ref enAttrFlags, ref enParamFlags);
-            Assert.True(oDriver.WaitForOnlineInitialisation(30000));
-            return oDriver;
-        }
-
         /// <summary>The method dialog once it is shown with that prompt.</summary>
         private static global::MethodGUI.MethodGUI ShownDialog(string strPrompt)
         {
@@ -158,8 +132,14 @@ namespace MethodGUI.Tests
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             DDFDTFrameWorkMain oDtm = new DDFDTFrameWorkMain();
-            CWFFH1ObjectDictionary oDevice = new CWFFH1ObjectDictionary(Path.Combine(oDtm.DtmDataPath, "DDLibrary", "001234", "0001", "0101.ddt"));
-            CDeviceDriver oDriver = ConnectInstance(oDtm, oDevice);
+            CWFFH1ObjectDictionary oDevice = new CWFFH1ObjectDictionary(VLXTT100Instance.DescriptionFile(oDtm));
+            CDeviceDriver oDriver = VLXTT100Instance.Connect(oDtm, oDevice);
+            // an online observer starts the online initialisation, as the GUI module does
+            Types.tAttributeFlags enAttrFlags = 0;
+            Types.tParamFlags enParamFlags = 0;
+            oDriver.StartObserve(oDriver.GetTLOAttributeId(oDriver.GetTLOId("DESCRIPTOR"), (short)Types.eAttributeIndex.kValue), Types.eOnOfflineIdx.ONLINE,
+                delegate { }, ref enAttrFlags, ref enParamFlags);
+            Assert.True(oDriver.WaitForOnlineInitialisation(30000));
             DDSDKManager oManager = (DDSDKManager)oDtm.Components.GetComponent("SDKManager");
             Func<SDKAsyncStatus> Run = () =>
             {
@@ -184,7 +164,7 @@ namespace MethodGUI.Tests
             oChoices.SelectedIndex = 1;
             Field<Button>(oDialog, "buttonMethod").PerformClick();
             WaitUntil(() => oStatus.Status != 0, "the method's end");
-            Assert.Equal(enumSDKAsyncStatus.SDK_ASYNC_OK_ONLINE, oStatus.Status);
+            Assert.Equal(enumSDKAsyncStatus.eSDKSAS_COMPLETED, oStatus.Status);
             WaitUntil(() => !oDialog.Visible, "the dialog to close");
             byte[] abValue;
             oDevice.Read(513, 0, out abValue);
