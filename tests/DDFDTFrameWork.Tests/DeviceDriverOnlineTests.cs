@@ -158,8 +158,9 @@ namespace DDFDTFrameWork.Tests
             oObjectDictionary.Write(508, 0, DeviceBytes(7.5f));
             oObjectDictionary.Write(513, 0, System.Text.Encoding.ASCII.GetBytes("Tank 9".PadRight(16)));
             CDeviceDriver oDriver = VLXTT100Instance.Connect(_Dtm, oObjectDictionary);
-            // The first online observer (as the GUI module's) starts the online initialisation.
-            ObserveOnline(oDriver, "COUNTER");
+            // What the first online observer of the GUI asks of the driver (an observer itself
+            // would have its variable refreshed, reads the cancel below counts).
+            oDriver.RequestOnlineConnection(true);
             Assert.True(oDriver.WaitForOnlineInitialisation(30000));
             List<string> lstEnds = new List<string>();
             ManualResetEvent evtEnd = new ManualResetEvent(false);
