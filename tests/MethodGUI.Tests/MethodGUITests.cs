@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -7,7 +8,13 @@ using GuiTests;
 using MethodGUI;
 using SDKTYPELIBLib;
 using UserInterfaceBase;
+using CodeWrights.Communication.FFH1;
+using DDFDTFrameWork;
+using DeviceDriver;
+using SydaTec.DDSDK1Manager;
+using TestSupport;
 using Xunit;
+using Types = DeviceDriverAccess.Types;
 
 namespace MethodGUI.Tests
 {
@@ -103,6 +110,75 @@ namespace MethodGUI.Tests
             oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.FINISHED);
             WaitUntil(() => !oDialog.Visible, "the dialog to hide");
             oModule.ReleaseModule();
+        }
+
+        /// <summary>The method dialog once it is shown with that prompt.</summary>
+        private static global::MethodGUI.MethodGUI ShownDialog(string strPrompt)
+        {
+            global::MethodGUI.MethodGUI oDialog = null;
+            WaitUntil(() => (oDialog = Application.OpenForms.OfType<global::MethodGUI.MethodGUI>().LastOrDefault(f => f.Visible)) != null
+                && Field<Label>(oDialog, "labelPromptMessage").Text == strPrompt, "the dialog with \"" + strPrompt + "\"");
+            return oDialog;
+        }
+
+        /// <summary>
+        /// Job 18: the SDK manager runs the DD method configure_method of the connected instance;
+        /// the driver runs its steps in the DD services with the method dialog the SDK manager
+        /// opens, stores the entered descriptor and the chosen mode in the device and reports the
+        /// end; a run cancelled in the dialog is reported as failed.
+        /// </summary>
+        [Fact]
+        public void SdkManagerRunsADDMethod_TheDialogShowsEachStep_ItsEndAndStatusAreReported()
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            DDFDTFrameWorkMain oDtm = new DDFDTFrameWorkMain();
+            CWFFH1ObjectDictionary oDevice = new CWFFH1ObjectDictionary(VLXTT100Instance.DescriptionFile(oDtm));
+            CDeviceDriver oDriver = VLXTT100Instance.Connect(oDtm, oDevice);
+            // an online observer starts the online initialisation, as the GUI module does
+            Types.tAttributeFlags enAttrFlags = 0;
+            Types.tParamFlags enParamFlags = 0;
+            oDriver.StartObserve(oDriver.GetTLOAttributeId(oDriver.GetTLOId("DESCRIPTOR"), (short)Types.eAttributeIndex.kValue), Types.eOnOfflineIdx.ONLINE,
+                delegate { }, ref enAttrFlags, ref enParamFlags);
+            Assert.True(oDriver.WaitForOnlineInitialisation(30000));
+            DDSDKManager oManager = (DDSDKManager)oDtm.Components.GetComponent("SDKManager");
+            Func<SDKAsyncStatus> Run = () =>
+            {
+                SDKAsyncStatus oRun = new SDKAsyncStatus();
+                oManager.ExecuteMenuObject(oManager.GetObjectID(enumSDKAccessType.SDKACCESS_DEVICE, "setup"),
+                    oManager.GetObjectID(enumSDKAccessType.SDKACCESS_DEVICE, "configure_method"), null, oRun);
+                return oRun;
+            };
+
+            SDKAsyncStatus oStatus = Run();
+            global::MethodGUI.MethodGUI oDialog = ShownDialog("This method sets the descriptor and the mode.");
+            Field<Button>(oDialog, "buttonMethod").PerformClick();
+            ShownDialog("Enter the descriptor");
+            string strEditVariable = Field<string>(oDialog, "m_strCurrentEditVariable");
+            Assert.Equal(oDriver.GetTLOId("DESCRIPTOR"), oDriver.GetTLOId(strEditVariable));
+            // the value as the edit field of that variable writes it
+            Field<MethodGUIBO>(oDialog, "_BO").ExecuteValue(enumSDKAccessType.SDKACCESS_DEVICE, Addon + "MENU", strEditVariable, "Tank 2");
+            Field<Button>(oDialog, "buttonMethod").PerformClick();
+            ShownDialog("Select the mode");
+            ListBox oChoices = Field<ListBox>(oDialog, "listBoxChoices");
+            Assert.Equal(new object[] { "Auto", "Manual" }, oChoices.Items.Cast<object>().ToArray());
+            oChoices.SelectedIndex = 1;
+            Field<Button>(oDialog, "buttonMethod").PerformClick();
+            WaitUntil(() => oStatus.Status != 0, "the method's end");
+            Assert.Equal(enumSDKAsyncStatus.eSDKSAS_COMPLETED, oStatus.Status);
+            WaitUntil(() => !oDialog.Visible, "the dialog to close");
+            byte[] abValue;
+            oDevice.Read(513, 0, out abValue);
+            Assert.Equal("Tank 2          ", Encoding.ASCII.GetString(abValue));
+            oDevice.Read(511, 0, out abValue);
+            Assert.Equal(new byte[] { 2 }, abValue);
+
+            oStatus = Run();
+            ShownDialog("This method sets the descriptor and the mode.");
+            Field<Button>(oDialog, "buttonCancel").PerformClick();
+            WaitUntil(() => oStatus.Status != 0, "the cancelled method's end");
+            Assert.Equal(enumSDKAsyncStatus.SDK_ASYNC_ERROR, oStatus.Status);
+            Assert.Equal("Method configure_method failed", oStatus.ErrorInformation);
+            WaitUntil(() => !oDialog.Visible, "the dialog to close");
         }
     }
 }
