@@ -60,6 +60,15 @@ namespace DeviceDriver
             return (value == null) ? null : value.GetValueString();
         }
 
+        /// <summary>The DD label of the block's method, else its item id ("0x...").</summary>
+        private string MethodLabel(CFFDeviceBlock block, uint meth_item_id)
+        {
+            CTLODataItem method = _DeviceDriver.GetTLODataItem(_DeviceDriver.GetTLOId(_DeviceDriver.SymbolicNames.CreateTLOName(block, (int)meth_item_id)));
+            Types.tAttributeFlags attrFlags = 0;
+            Types.IAttrValueSingleValueBase label = (method == null) ? null : method.getAttribute((short)Types.eAttributeIndex.kLabel, Types.eOnOfflineIdx.ONLINE, ref attrFlags) as Types.IAttrValueSingleValueBase;
+            return (label == null) ? string.Format("0x{0:x}", meth_item_id) : label.GetValueString();
+        }
+
         private void OnGuiButtonChange(Types.IAttributeValueBase value, Types.tAttributeFlags attrFlags, Types.tParamFlags paramFlags, int attributeId, Types.eOnOfflineIdx enOnOffline)
         {
             _GuiAnswerEvent.Set();
@@ -195,7 +204,7 @@ namespace DeviceDriver
         {
             block.SetMethodAbortionActive(false);
             SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_PDTAG, block.GetBlockTag());
-            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodName, string.Format("0x{0:x}", meth_item_id));
+            SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodName, MethodLabel(block, meth_item_id));
             SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodAccessMode, _ciAccessModeDevice);
             SetHostValue(CMethodUIConstants._cstrVarName_MethodGUI_MethodStatus, _ciMethodStatusRunning);
             return _ciSuccess;

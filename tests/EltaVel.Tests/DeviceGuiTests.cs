@@ -370,6 +370,7 @@ namespace EltaVel.Tests
 
                 oConfigure.PerformClick();
                 MethodGUI.MethodGUI oDialog = ShownDialog("This method sets the descriptor and the mode.");
+                Assert.Equal("Configure", oDialog.Text);
                 Button oNext = Field<Button>(oDialog, "buttonMethod");
                 oNext.PerformClick();
                 ShownDialog("Enter the descriptor");
