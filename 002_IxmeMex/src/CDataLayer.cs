@@ -497,7 +497,10 @@ namespace IxmeMex
             {
                 if (eWaveFormType == enumSDKDDWaveFormType.eSDKDDWaveFormXY)
                 {
-                    ReplaceChild(oWaveForm, new CEWaveForm_XY(oWaveForm));
+                    // Built under the graph as the generic waveform was, with no style, as a
+                    // chart's sources are: the graph's one control draws it, so its points stretch
+                    // no layout cell (the one-argument form would lay it out as a graph).
+                    ReplaceChild(oWaveForm, new CEWaveForm_XY(oWaveForm.oParent, oWaveForm.sIdentifier, false));
                 }
             }
             catch (Exception ex)

@@ -283,6 +283,8 @@ namespace EltaVel.Tests
                 CEButtonCtrl oDialogButton = All(oWindow.Panel).OfType<CEButtonCtrl>().Single(b => b.Text == "Characteristic points");
                 Assert.Equal(new System.Drawing.Size(336, 40), oDialogButton.Size);
                 Assert.True(oChart.Bottom <= oGraph.Top && oGraph.Bottom <= oDialogButton.Top && oDialogButton.Bottom <= oGrid.Top && oGrid.Bottom <= oImage.Top);
+                // The button and the grid follow the graph directly: its points take no room.
+                Assert.InRange(oGrid.Top - oGraph.Bottom, oDialogButton.Height, oDialogButton.Height + 60);
                 oDialogButton.PerformClick();
                 Form oDialog = (Form)oDialogButton.oData.GetControl();
                 Pump(() => All(oDialog).OfType<CETextBoxCtrl>().Count(c => Text(c, "VTextBox") != string.Empty) == 10);
