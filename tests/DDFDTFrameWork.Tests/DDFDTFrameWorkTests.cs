@@ -5,7 +5,6 @@ using CodeWrights.BaseDefinitions;
 using CodeWrights.Communication.FFH1;
 using CWGenericBase;
 using DDFDTFrameWork;
-using DeviceDriverAccess;
 using SDKTYPELIBLib;
 using TestSupport;
 using Xunit;
@@ -27,26 +26,29 @@ namespace DDFDTFrameWork.Tests
         }
 
         private readonly DDFDTFrameWorkMain _Dtm = new DDFDTFrameWorkMain();
-        private readonly TestDeviceDriver _Driver = new TestDeviceDriver();
         private readonly CWFFH1Bus _Bus = new CWFFH1Bus();
+        private readonly CWFFH1Device _OtherDevice = new CWFFH1Device(0x15, "PT-7", "0012340001-PT-07", "VFD-1");
         private readonly CWFFH1Device _Device = new CWFFH1Device(0x14, "FT-101", "0012340001-TT-42", "VFD-1");
 
         public DDFDTFrameWorkTests()
         {
-            _Driver.AddTLO("__DDC_ADDONS.0.NODE_ADDRESS", Types.eTLOKind.TLO_GENERIC_VARIABLE, new UInt2Value(0x14));
-            _Driver.AddTLO("__DDC_ADDONS.0.PD_TAG", Types.eTLOKind.TLO_GENERIC_VARIABLE, new StringValue("FT-101"));
-            _Driver.AddTLO("__DDC_ADDONS.0.VFD_TAG", Types.eTLOKind.TLO_GENERIC_VARIABLE, new StringValue("VFD-1   "));
-            _Driver.AddTLO("__DDC_ADDONS.0.DEV_ID", Types.eTLOKind.TLO_GENERIC_VARIABLE, new StringValue(string.Empty));
-            _Bus.AddDevice(new CWFFH1Device(0x15, "PT-7", "0012340001-PT-07", "VFD-1"));
+            _Bus.AddDevice(_OtherDevice);
             _Bus.AddDevice(_Device);
         }
 
-        /// <summary>The step behind the licence check: an instance with the test's driver, attached to the bus.</summary>
-        private void CreateInstanceOnBus()
+        /// <summary>
+        /// The step behind the licence check: an instance with its real driver, given the host
+        /// values the frame (bus address) and the DD library (VFD tag, PD tag) give.
+        /// </summary>
+        private DeviceDriver.CDeviceDriver CreateInstance(ushort nNodeAddress, string strPdTag)
         {
-            DeviceTypeInfo oType = _Dtm.GetInformation().DeviceTypes[0];
-            Assert.True(_Dtm.CreateInstance(oType, _Driver));
-            Assert.True(_Dtm.SetCommunication(_Bus));
+            Assert.True(_Dtm.CreateInstance(VLXTT100Instance.DeviceTypeInfo(_Dtm)));
+            DeviceDriver.CDeviceDriver oDriver = Assert.IsType<DeviceDriver.CDeviceDriver>(_Dtm.DeviceDriver);
+            Assert.True(oDriver.WaitForOfflineInitialisation(30000));
+            oDriver.SetTLOValue("__DDC_ADDONS.0.NODE_ADDRESS", nNodeAddress, Types.eOnOfflineIdx.NONE);
+            oDriver.SetTLOValue("__DDC_ADDONS.0.VFD_TAG", "VFD-1", Types.eOnOfflineIdx.NONE);
+            oDriver.SetTLOValue("__DDC_ADDONS.0.PD_TAG", strPdTag, Types.eOnOfflineIdx.NONE);
+            return oDriver;
         }
 
         [Fact]
@@ -78,25 +80,12 @@ namespace DDFDTFrameWork.Tests
         }
 
         [Fact]
-        public void Connect_FindsTheSimulatedDeviceByNodeAddressAndPdTag()
-        {
-            CreateInstanceOnBus();
-
-            Assert.True(_Dtm.Connect());
-
-            Assert.Equal(FDT_STATE.STATE_ONLINE, _Dtm.CurrentState);
-            Assert.True(_Device.IsConnected);
-            Assert.Equal("0012340001-TT-42", ((StringValue)_Driver.ValueOf("__DDC_ADDONS.0.DEV_ID")).GetValueString());
-            Assert.Equal("FOUNDATION fieldbus H1", ((FFH1BusInformation)_Dtm.GetParameters().BusInformation).ProtocolName);
-        }
-
-        [Fact]
         public void Connect_FailsWithAnErrorMessageWhenNoDeviceAnswersAtTheNodeAddress()
         {
-            _Driver.SetValue(_Driver.GetTLOAttributeId(_Driver.GetTLOId("__DDC_ADDONS.0.NODE_ADDRESS"), 7), new UInt2Value(0x20), Types.eOnOfflineIdx.NONE);
             string strError = null;
             _Dtm.Events.ErrorMessage += s => strError = s;
-            CreateInstanceOnBus();
+            CreateInstance(0x20, "FT-101");
+            Assert.True(_Dtm.SetCommunication(_Bus));
 
             Assert.False(_Dtm.Connect());
 
@@ -105,16 +94,10 @@ namespace DDFDTFrameWork.Tests
         }
 
         [Fact]
-        public void RealDeviceDriver_ServesThePdTagAdoptedOnConnectToAnObserverOfTheGuiModule()
+        public void Connect_FindsTheDeviceAtTheNodeAddress_AdoptsItsPdTagAndDeviceId_TheRealDriverServesThePdTagToAnObserverOfTheGuiModule()
         {
-            Assert.True(_Dtm.CreateInstance(_Dtm.GetInformation().DeviceTypes[0]));
-            IDeviceDriver oDriver = Assert.IsType<DeviceDriver.CDeviceDriver>(_Dtm.DeviceDriver);
-            // The host values the frame (bus address) and the DD library (VFD tag, no PD tag yet) give.
-            Action<string, object> SetHostValue = (strName, oValue) =>
-                oDriver.ValueMenuItemSetValue(oDriver.GetTLOAttributeId(oDriver.GetTLOId(strName), 7), Types.eOnOfflineIdx.NONE, oValue, null);
-            SetHostValue("__DDC_ADDONS.0.NODE_ADDRESS", (ushort)0x14);
-            SetHostValue("__DDC_ADDONS.0.VFD_TAG", "VFD-1");
-            SetHostValue("__DDC_ADDONS.0.PD_TAG", string.Empty);
+            // No PD tag yet.
+            DeviceDriver.CDeviceDriver oDriver = CreateInstance(0x14, string.Empty);
             CWGUIContainer oContainer = new CWGUIContainer();
             Assert.True(oContainer.Init(_Dtm, 2, "EltaVel.CApplicationGUI", "menu = root"));
             ISDKManager oModuleManager = ((UserInterfaceBase.CBaseControl)((CWBASEINTERFACESLib.ISDKModuleProvider)oContainer.Module).GetSDKModuleInterface()).SDKManager;
@@ -126,6 +109,14 @@ namespace DDFDTFrameWork.Tests
             Assert.True(_Dtm.SetCommunication(_Bus));
             Assert.True(_Dtm.Connect());
 
+            Assert.Equal(FDT_STATE.STATE_ONLINE, _Dtm.CurrentState);
+            Assert.True(_Device.IsConnected);
+            Assert.False(_OtherDevice.IsConnected);
+            Types.tAttributeFlags enAttrFlags;
+            Types.tParamFlags enParamFlags;
+            Assert.Equal("0012340001-TT-42", ((Types.IAttrValueSingleValueBase)oDriver.TriggerObserve(oDriver.GetTLOAttributeId(oDriver.GetTLOId("__DDC_ADDONS.0.DEV_ID"), 7),
+                Types.eOnOfflineIdx.ONLINE, out enAttrFlags, out enParamFlags)).GetValueString());
+            Assert.Equal("FOUNDATION fieldbus H1", ((FFH1BusInformation)_Dtm.GetParameters().BusInformation).ProtocolName);
             Assert.True(System.Threading.SpinWait.SpinUntil(() => { System.Windows.Forms.Application.DoEvents(); return oCallback.Values.Count == 2; }, 10000));
             Assert.Equal(new object[] { string.Empty, "FT-101" }, oCallback.Values);
             oContainer.Close();
