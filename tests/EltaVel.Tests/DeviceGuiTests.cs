@@ -359,7 +359,7 @@ namespace EltaVel.Tests
         }
 
         [Fact]
-        public void Job15_MethodButtonRunsTheMethodInItsDialog_EnteredValueAndChoiceReachTheDevice_CancelAborts()
+        public void Job15_MethodButtonRunsTheMethodInItsDialog_EnteredValueAndChoiceReachTheDevice_CancelAborts_EachRunIsAuditedAsOneSequence()
         {
             using (CGuiWindow oWindow = new CGuiWindow(true))
             {
@@ -411,6 +411,12 @@ namespace EltaVel.Tests
                 Pump(() => !oDialog.Visible);
                 oWindow.Device.Read(511, 0, out abValue);
                 Assert.Equal(new byte[] { 2 }, abValue);
+
+                // The SDK manager's audit trail: each run is one sequence from its start to its
+                // end, the value entered during the run inside it.
+                Assert.Equal(new[] { "1 TB_VLX.0x30002\\TB_VLX.0x40001 Start", "1 Tank 1 -> Tank 2",
+                    "1 TB_VLX.0x30002\\TB_VLX.0x40001 End (success)", "2 TB_VLX.0x30002\\TB_VLX.0x40001 Start", "2 TB_VLX.0x30002\\TB_VLX.0x40001 End (error)" },
+                    ((DDSDKManager)oWindow.Dtm.Components.GetComponent("SDKManager")).AuditTrailHelper.Entries.Select(e => e.SequenceId + " " + (e.OldValue == null ? e.Display : e.OldValue + " -> " + e.NewValue)));
             }
         }
     }
