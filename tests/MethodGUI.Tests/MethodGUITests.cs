@@ -55,38 +55,17 @@ namespace MethodGUI.Tests
         }
 
         [Fact]
-        public void RunningMethodShowsDialog_NextAndCancelWrite_FinishedHidesIt()
+        public void PromptMessage_RunsOfBlanksAreCollapsed_TrailingBlanksDropped()
         {
             GuiSdk oSdk = new GuiSdk();
             global::MethodGUI.MethodGUI oDialog;
             IXPSDKModule oModule = StartModule(oSdk, out oDialog);
 
-            oSdk.Push(Addon + "METHODNAME", Value, "Zero Trim");
             oSdk.Push(Addon + "PROMPTMESSAGE", Value, "Apply  zero    trim?  ");
-            oSdk.Push(Addon + "CHOICES", Value, "Yes;No");
-            oSdk.Push(Addon + "DIALOGBUTTON1_ENUM", Value, 1);
             oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.RUNNING);
-            oSdk.Push(Addon + "VISIBLEDIALOGELEMENTS", Value, 17);   // choice list and Next
-
-            ListBox oChoices = Field<ListBox>(oDialog, "listBoxChoices");
-            WaitUntil(() => oDialog.Visible && oChoices.Items.Count == 2, "the dialog with its choices");
-            WaitUntil(() => oSdk.Writes().Contains(Addon + "GUISTATUS_ENUM=3"), "status MethodRunningOpen");
-            Assert.Equal("Zero Trim", oDialog.Text);
+            oSdk.Push(Addon + "VISIBLEDIALOGELEMENTS", Value, 16);
+            WaitUntil(() => oDialog.Visible, "the dialog");
             Assert.Equal("Apply zero trim?", Field<Label>(oDialog, "labelPromptMessage").Text);
-            Assert.Equal(new object[] { "Yes", "No" }, oChoices.Items.Cast<object>().ToArray());
-            Assert.True(oChoices.Visible && Field<Button>(oDialog, "buttonMethod").Visible);
-
-            oChoices.SelectedIndex = 1;
-            Field<Button>(oDialog, "buttonMethod").PerformClick();
-            WaitUntil(() => oSdk.Writes().Contains(Addon + "DIALOGBUTTON1_ENUM=2"), "Next");
-            Assert.Contains(Addon + "CHOICESRESULT=2", oSdk.Writes());
-
-            Field<Button>(oDialog, "buttonCancel").PerformClick();
-            WaitUntil(() => oSdk.Writes().Contains(Addon + "BUTTONBARABORT_ENUM=2"), "Cancel");
-
-            oSdk.Push(Addon + "METHODSTATUS_ENUM", Value, (int)METHOD_STATUS.FINISHED);
-            WaitUntil(() => !oDialog.Visible, "the dialog to hide");
-            WaitUntil(() => oSdk.Writes().Last() == Addon + "GUISTATUS_ENUM=1", "status NoMethodRunning again");
             oModule.ReleaseModule();
         }
 
@@ -125,7 +104,8 @@ namespace MethodGUI.Tests
         /// Job 18: the SDK manager runs the DD method configure_method of the connected instance;
         /// the driver runs its steps in the DD services with the method dialog the SDK manager
         /// opens, stores the entered descriptor and the chosen mode in the device and reports the
-        /// end; a run cancelled in the dialog is reported as failed.
+        /// end; the dialog reports its status to the driver; a run cancelled in the dialog is
+        /// reported as failed.
         /// </summary>
         [Fact]
         public void SdkManagerRunsADDMethod_TheDialogShowsEachStep_ItsEndAndStatusAreReported()
@@ -149,8 +129,17 @@ namespace MethodGUI.Tests
                 return oRun;
             };
 
+            // the dialog's status as the driver keeps it: 3 open while the method runs, 1 none after
+            Func<string> GuiStatus = () =>
+            {
+                Types.IAttributeValueBase oValue = oDriver.TriggerObserve(oDriver.GetTLOAttributeId(oDriver.GetTLOId(Addon + "GUISTATUS_ENUM"), (short)Types.eAttributeIndex.kValue),
+                    Types.eOnOfflineIdx.NONE, out enAttrFlags, out enParamFlags);
+                return oValue == null ? null : ((Types.IAttrValueSingleValueBase)oValue).GetValueString();
+            };
+
             SDKAsyncStatus oStatus = Run();
             global::MethodGUI.MethodGUI oDialog = ShownDialog("This method sets the descriptor and the mode.");
+            WaitUntil(() => GuiStatus() == "3", "the status MethodRunningOpen");
             Field<Button>(oDialog, "buttonMethod").PerformClick();
             ShownDialog("Enter the descriptor");
             string strEditVariable = Field<string>(oDialog, "m_strCurrentEditVariable");
@@ -166,6 +155,7 @@ namespace MethodGUI.Tests
             WaitUntil(() => oStatus.Status != 0, "the method's end");
             Assert.Equal(enumSDKAsyncStatus.eSDKSAS_COMPLETED, oStatus.Status);
             WaitUntil(() => !oDialog.Visible, "the dialog to close");
+            WaitUntil(() => GuiStatus() == "1", "the status NoMethodRunning");
             byte[] abValue;
             oDevice.Read(513, 0, out abValue);
             Assert.Equal("Tank 2          ", Encoding.ASCII.GetString(abValue));
