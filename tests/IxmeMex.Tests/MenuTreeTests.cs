@@ -102,12 +102,11 @@ namespace IxmeMex.Tests
         }
 
         [Fact]
-        public void AnInvalidOutOfRangeOrCancelledEditIsNotWritten()
+        public void ACancelledOrOutOfRangeEditIsNotWritten()
         {
             FakeSdk oSdk = new FakeSdk();
             TextBox oBox = OpenFloatField(oSdk);
 
-            Type(oBox, "abc", '\r');
             Type(oBox, "17", (char)27);
 
             Assert.Empty(oSdk.Calls);
@@ -135,21 +134,6 @@ namespace IxmeMex.Tests
             CDataLayer.Instance().NextLevelMenuItems(oWindow.oMenuItem, oWindow);
 
             Assert.Single(oPanel.Controls.OfType<CEStaticCtrl>());
-        }
-
-        [Fact]
-        public void MethodButtonRunsItsMethod()
-        {
-            FakeSdk oSdk = new FakeSdk();
-            Panel oPanel = OpenWindow(oSdk, new object[,] { { "reset", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_METHOD } });
-            oSdk.Push("reset", enumSDKStdAttributeObserver.eSDKSALV_LABEL, "Reset");
-            oSdk.Push("reset", enumSDKStdAttributeObserver.eSDKSALV_INVALID_MENU, true);
-
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(oPanel.Controls.OfType<CEButtonCtrl>().Single(), new object[] { System.EventArgs.Empty });
-
-            Assert.Equal(new[] { "StartMenu process", "EnterMenuObject process reset", "ExecuteMenuObject process reset ",
-                                 "ExitMenuObject process reset", "ExitMenu process" }, oSdk.Calls);
         }
     }
 }

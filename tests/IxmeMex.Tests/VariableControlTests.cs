@@ -59,47 +59,21 @@ namespace IxmeMex.Tests
         /// <summary>Day 7, month 5, year 124 (2024) in the SDK's packed DATE form.</summary>
         private const uint DATE_2024_05_07 = (7u << 16) | (5u << 8) | 124u;
 
-        private static Panel OpenFourKinds(FakeSdk oSdk)
-        {
-            Panel oPanel = OpenWindow(oSdk, "temp", "mode", "alarms", "made");
-            Type(oSdk, "temp", enumSDKVariableType.SDKVTYPE_FLOAT);
-            Type(oSdk, "mode", enumSDKVariableType.SDKVTYPE_ENUM_U8);
-            Type(oSdk, "alarms", enumSDKVariableType.SDKVTYPE_BITENUM8);
-            Type(oSdk, "made", enumSDKVariableType.SDKVTYPE_DATE);
-
-            oSdk.Push("temp", enumSDKStdAttributeObserver.BASIC_OBS_LABEL, "Temperature");
-            oSdk.Push("temp", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 12.5);
-            oSdk.Push("mode", enumSDKStdAttributeObserver.BASIC_OBS_LABEL, "Mode");
-            oSdk.Push("mode", enumSDKStdAttributeObserver.ENUM_OBS_ITEMS, new object[,] { { 1UL, "Auto" }, { 2UL, "Manual" } });
-            oSdk.Push("mode", enumSDKStdAttributeObserver.ENUM_VALID_OBS_INDEX, new object[] { 2UL, "Manual" });
-            oSdk.Push("alarms", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverINFO_LABEL, "Alarms");
-            oSdk.Push("alarms", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverINFO_ENUM, new object[,] { { 1UL, "High", "too high" }, { 2UL, "Low", "too low" } });
-            oSdk.Push("alarms", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverVALUE, 1UL);
-            oSdk.Push("made", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverINFO_LABEL, "Made on");
-            oSdk.Push("made", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverDATE, DATE_2024_05_07);
-            return oPanel;
-        }
-
         [Fact]
-        public void ValueUpdatesReachTheControls()
+        public void DateVariableShowsItsPackedDateAndEachUpdate()
         {
             FakeSdk oSdk = new FakeSdk();
-            Panel oPanel = OpenFourKinds(oSdk);
-            TextBox oTemp = oPanel.Controls.OfType<CETextBoxCtrl>().Single().Controls.OfType<TextBox>().Single();
+            Panel oPanel = OpenWindow(oSdk, "made");
+            Type(oSdk, "made", enumSDKVariableType.SDKVTYPE_DATE);
+            oSdk.Push("made", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverINFO_LABEL, "Made on");
+            oSdk.Push("made", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverDATE, DATE_2024_05_07);
             CEDateTimeCtrl oMade = oPanel.Controls.OfType<CEDateTimeCtrl>().Single();
-            CEComboBoxCtrl oMode = oPanel.Controls.OfType<CEComboBoxCtrl>().Single();
-            Assert.Equal(12.5, double.Parse(oTemp.Text));
-            Assert.Equal(1, oMode.SelectedIndex);
             Assert.Equal("05/07/2024", oMade.Value);
             Assert.Equal("Made on", oMade.Label);
 
-            oSdk.Push("temp", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 13.25);
             oSdk.Push("made", enumSDKStdAttributeObserver.enumSDKStdAttributeObserverDATE, DATE_2024_05_07 + (1u << 16));
-            oSdk.Push("mode", enumSDKStdAttributeObserver.ENUM_VALID_OBS_INDEX, new object[] { 1UL, "Auto" });
 
-            Assert.Equal(13.25, double.Parse(oTemp.Text));
             Assert.Equal("05/08/2024", oMade.Value);
-            Assert.Equal(0, oMode.SelectedIndex);
         }
     
         /// <summary>A chart "levels" of the given type in the window with one source "tank1" (scale

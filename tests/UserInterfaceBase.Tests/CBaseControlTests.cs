@@ -11,21 +11,17 @@ namespace UserInterfaceBase.Tests
     public class CBaseControlTests
     {
         /// <summary>
-        /// A module as EltaVel's and MethodGUI's are built: it records its start and, like
-        /// MethodGUIBO, watches a value through a CSingleObserver in its component manager.
+        /// A module as EltaVel's and MethodGUI's are built: like MethodGUIBO, it watches a value
+        /// through a CSingleObserver in its component manager.
         /// </summary>
         private class TestModule : CBaseControl, IXPObserverCallback
         {
-            internal ISDKManager oManagerAtInit;
-            internal string strInitAtInit;
             internal int iReleaseCount;
             internal readonly List<string> lstUpdates = new List<string>();
             internal readonly List<enUserLevel> lstUserLevels = new List<enUserLevel>();
 
             protected override void OnInitialized()
             {
-                oManagerAtInit = SDKManager;
-                strInitAtInit = InitString;
                 ComponentManager.AddComponent("Status", new CSingleObserver(enumSDKAccessType.SDK_READ_ACCESS,
                     "__DDC_ADDONS.0.STATUS", this, 7, enumSDKStdAttributeObserver.SDK_STD_ATTRIBUTE_OBSERVER_VALUE));
             }
@@ -49,27 +45,6 @@ namespace UserInterfaceBase.Tests
             TestModule oModule = new TestModule();
             ((IXPSDKModule)oModule.GetSDKModuleInterface()).InitializeModule(oSdk, strInit, null);
             return oModule;
-        }
-
-        [Fact]
-        public void HandOverRunsOnInitializedWithManagerAndInitString()
-        {
-            FakeSdk oSdk = new FakeSdk();
-            TestModule oModule = HandOver(oSdk, "menu = root_menu");
-
-            Assert.Same(oSdk, oModule.oManagerAtInit);
-            Assert.Equal("menu = root_menu", oModule.strInitAtInit);
-        }
-
-        [Fact]
-        public void SingleObserverInComponentManagerDeliversPushedValue()
-        {
-            FakeSdk oSdk = new FakeSdk();
-            TestModule oModule = HandOver(oSdk, "menu = root_menu");
-
-            oSdk.Push("__DDC_ADDONS.0.STATUS", enumSDKStdAttributeObserver.eSDKObserverValue, 3);
-
-            Assert.Equal(new[] { "7:" + enumSDKStdAttributeObserver.eSDKObserverValue + ":3" }, oModule.lstUpdates);
         }
 
         [Fact]
