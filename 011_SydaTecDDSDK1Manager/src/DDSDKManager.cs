@@ -83,6 +83,7 @@ namespace SydaTec.DDSDK1Manager
             {
                 if (pAsyncStatus == null) return;
                 CWFFH1FmsTransaction oTransaction = TransactionOf(pRequest);
+                if (oTransaction != null) oTransaction.NodeAddress = NodeAddress();
                 if (oTransaction == null || _Manager._DTM == null || !_Manager._DTM.RunTransaction(oTransaction) || oTransaction.CommError != COMM_ERROR.IEC_COMM_OK)
                 {
                     pAsyncStatus.ErrorInformation = "No device answered " + (pRequest == null ? "the request" : pRequest.GetType().Name) + " on the communication channel.";
@@ -106,6 +107,17 @@ namespace SydaTec.DDSDK1Manager
                     ((ISDKFFFmsGetOdRequest)pRequest).ReplyData = oTransaction.Data;
                 }
                 pAsyncStatus.Status = enumSDKAsyncStatus.SDK_ASYNC_STATUS_COMPLETED;
+            }
+
+            /// <summary>The bus address of the instance's device (the host value the DTM connects to).</summary>
+            private ushort NodeAddress()
+            {
+                IDeviceDriver pDriver = _Manager.DeviceDriver;
+                Types.tAttributeFlags enAttrFlags;
+                Types.tParamFlags enParamFlags;
+                Types.IAttrValueUnsignedInteger2 oAddress = (pDriver == null) ? null : pDriver.TriggerObserve(pDriver.GetTLOAttributeId(pDriver.GetTLOId("__DDC_ADDONS.0.NODE_ADDRESS"),
+                    (short)Types.eAttributeIndex.kValue), Types.eOnOfflineIdx.NONE, out enAttrFlags, out enParamFlags) as Types.IAttrValueUnsignedInteger2;
+                return (oAddress == null) ? (ushort)0 : oAddress.GetValue();
             }
 
             /// <summary>The FF H1 transaction of an FMS request (null for another request).</summary>

@@ -8,9 +8,7 @@ using DeviceDriverAccess;
 // The tests start an instance behind the licence check with a device type's catalogue entry
 // (DeviceTypeInfo.Derive, tests/DDFDTFrameWork.Tests/VLXTT100Instance.cs).
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DDFDTFrameWork.Tests")]
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DeviceDriver.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("EltaVel.Tests")]
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("IxmeMex.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("MethodGUI.Tests")]
 
 namespace CWGenericBase

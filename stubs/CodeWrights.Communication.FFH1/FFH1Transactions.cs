@@ -160,9 +160,10 @@ namespace CodeWrights.Communication.FFH1
     }
 
     /// <summary>
-    /// An FMS service on the connection an FMS Initiate opened: the connected device answers it
-    /// from its object dictionary. Without such a device the transaction gets no response
-    /// (CommError); a refusal of the device is an error of the access class.
+    /// An FMS service on the connection an FMS Initiate opened to the device at NodeAddress: that
+    /// device answers it from its object dictionary. Without such a connected device the
+    /// transaction gets no response (CommError); a refusal of the device is an error of the access
+    /// class.
     /// </summary>
     public abstract class CWFFH1FmsTransaction : BaseTransactionInfo
     {
@@ -176,6 +177,9 @@ namespace CodeWrights.Communication.FFH1
         public uint Index { get; private set; }
 
         public uint SubIndex { get; private set; }
+
+        /// <summary>The node address of the device whose connection carries the service.</summary>
+        public ushort NodeAddress { get; set; }
 
         /// <summary>The reply of a read or GetOD.</summary>
         public byte[] Data { get; protected set; }
@@ -191,7 +195,7 @@ namespace CodeWrights.Communication.FFH1
         protected override void Execute(object oChannel)
         {
             CWFFH1Bus uBus = oChannel as CWFFH1Bus;
-            CWFFH1Device uDevice = (uBus == null) ? null : uBus.Find(d => d.IsConnected && d.ObjectDictionary != null);
+            CWFFH1Device uDevice = (uBus == null) ? null : uBus.Find(d => d.NodeAddress == NodeAddress && d.IsConnected && d.ObjectDictionary != null);
             if (uDevice == null) return;
             CommError = COMM_ERROR.IEC_COMM_OK;
             ErrorCode = Serve(uDevice.ObjectDictionary);

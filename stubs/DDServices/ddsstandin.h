@@ -2,7 +2,7 @@
  * Stand-in for the native FF DD-services library (the DD interpreter the device driver 006 was
  * linked against; this project does not rebuild it). It reads one plain text device description
  * (<library>/<manufacturer %06X>/<device type %04X>/<devrev %02X><ddrev %02X>.ddt, format in
- * notes/SPEC.md and the header of the shipped 0101.ddt) and keeps, per opened block and side
+ * the header of the shipped 001_DDFDTFrameWork/DDLibrary/001234/0001/0101.ddt) and keeps, per opened block and side
  * (offline/online), its own copy of the block's items and their values.
  *
  * This header is the shared model of the stand-in's files: ddsstandin.c (parser, offline
