@@ -360,7 +360,7 @@ static int parse_flag(const DDS_LINE *line, const char *key, const char *no, con
     return *flag >= 0;
 }
 
-/* enum="value:text|value:text"; the texts are copies (the line keeps its own text). */
+/* enum="value:text[:help]|..."; the texts are copies (the line keeps its own text). */
 static int parse_enums(DDS_DEF *def, const char *text, const char *path)
 {
     while (text != NULL && *text != '\0')
@@ -373,12 +373,19 @@ static int parse_enums(DDS_DEF *def, const char *text, const char *path)
         const char **labels = realloc((void *)def->enumLabels, (def->nenums + 1) * sizeof(char *));
         if (labels != NULL)
             def->enumLabels = labels;
+        const char **helps = realloc((void *)def->enumHelps, (def->nenums + 1) * sizeof(char *));
+        if (helps != NULL)
+            def->enumHelps = helps;
         char value[32];
-        if (values == NULL || labels == NULL || colon == NULL || (size_t)(colon - text) >= sizeof value)
+        if (values == NULL || labels == NULL || helps == NULL || colon == NULL || (size_t)(colon - text) >= sizeof value)
             return fail(path, def->line->lineNo, "expected value:text in enum of", def->name);
         memcpy(value, text, colon - text);
         value[colon - text] = '\0';
-        if (!parse_id(value, &def->enumValues[def->nenums]) || (def->enumLabels[def->nenums] = strndup(colon + 1, n - (colon - text) - 1)) == NULL)
+        const char *help = memchr(colon + 1, ':', n - (colon - text) - 1);
+        def->enumHelps[def->nenums] = NULL;
+        if (!parse_id(value, &def->enumValues[def->nenums])
+            || (def->enumLabels[def->nenums] = strndup(colon + 1, (help != NULL ? help : text + n) - colon - 1)) == NULL
+            || (help != NULL && (def->enumHelps[def->nenums] = strndup(help + 1, text + n - help - 1)) == NULL))
             return fail(path, def->line->lineNo, "bad enumeration value", value);
         def->nenums++;
         text += n + (text[n] == '|');
@@ -457,8 +464,9 @@ static void free_device(DDS_DEVICE *device)
         free(device->defs[i].ids);
         free(device->defs[i].enumValues);
         for (int k = 0; k < device->defs[i].nenums; k++)
-            free((void *)device->defs[i].enumLabels[k]);
+            free((void *)device->defs[i].enumLabels[k]), free((void *)device->defs[i].enumHelps[k]);
         free((void *)device->defs[i].enumLabels);
+        free((void *)device->defs[i].enumHelps);
     }
     for (int i = 0; i < device->nlines; i++)
         free(device->lines[i].pairs);
@@ -877,7 +885,7 @@ unsigned char VarIsValid(DDS_ITEM *var) { return (unsigned char)var->def->valid;
 int VarGetEnumCount(DDS_ITEM *var) { return var->def->nenums; }
 unsigned VarGetEnumValue(DDS_ITEM *var, int index) { return index >= 0 && index < var->def->nenums ? var->def->enumValues[index] : 0; }
 const char *VarGetEnumLabel(DDS_ITEM *var, int index) { return index >= 0 && index < var->def->nenums ? var->def->enumLabels[index] : NULL; }
-const char *VarGetEnumHelp(DDS_ITEM *var, int index) { return NULL; }
+const char *VarGetEnumHelp(DDS_ITEM *var, int index) { return index >= 0 && index < var->def->nenums ? var->def->enumHelps[index] : NULL; }
 
 /* One min/max pair for a number with a min= or max=; a missing bound is the type's own. */
 int VarGetRangeCount(DDS_ITEM *var)

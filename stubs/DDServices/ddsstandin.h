@@ -86,6 +86,7 @@ typedef struct
     int nenums;
     unsigned *enumValues;
     const char **enumLabels;
+    const char **enumHelps;        /* NULL where the entry has no help */
     int hasMin, hasMax;
     double min, max;
     int hasValue, initLen;

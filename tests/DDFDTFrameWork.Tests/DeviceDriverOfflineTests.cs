@@ -48,6 +48,8 @@ namespace DDFDTFrameWork.Tests
             Types.IAttrValueSingleValueList oEnumeration = (Types.IAttrValueSingleValueList)Attribute("MODE", (short)Types.eAttributeIndex.kEnumItems);
             Assert.Equal(new[] { "Auto", "Manual", "Out of service" }, Enumerable.Range(0, oEnumeration.GetItemCount())
                 .Select(i => Text(((Types.IAttrValueSingleValueList)oEnumeration.GetItem((ushort)i)).GetItem(1))));
+            Assert.Equal(new[] { "Set by the process", "Set by the operator", string.Empty }, Enumerable.Range(0, oEnumeration.GetItemCount())
+                .Select(i => Text(((Types.IAttrValueSingleValueList)oEnumeration.GetItem((ushort)i)).GetItem(2))));
             Assert.Equal("PAGE", Text(Attribute("basic_setup", (short)Types.eAttributeIndex.kStyle)));
             CAttrValueMenuItems oRootItems = (CAttrValueMenuItems)Attribute("root", (short)Types.eAttributeIndex.kValue);
             Assert.Equal(new[] { "TB_VLX.0x30005", "TB_VLX.0x30006" }, Enumerable.Range(0, oRootItems.GetItemCount()).Select(i => oRootItems.GetItemAttribute_Name((ushort)i)));
