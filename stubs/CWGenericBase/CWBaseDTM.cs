@@ -171,7 +171,7 @@ namespace CWGenericBase
             return Functions.GetFunctionEntry(iFunctionId) != null;
         }
 
-        /// <summary>The device driver of an instance of the device type (none here).</summary>
+        /// <summary>The device driver of an instance of the device type (none here: no instance).</summary>
         protected virtual IDeviceDriver CreateDeviceDriver(DeviceTypeInfo pDeviceType)
         {
             return null;
@@ -214,11 +214,18 @@ namespace CWGenericBase
 
         /// <summary>
         /// The step behind the licence check with the device driver the framework creates for
-        /// the device type (see CreateDeviceDriver).
+        /// the device type (see CreateDeviceDriver). Without a driver the instance is not created
+        /// and the frame is told why.
         /// </summary>
         public bool CreateInstance(DeviceTypeInfo pDeviceType)
         {
-            return CreateInstance(pDeviceType, CreateDeviceDriver(pDeviceType));
+            IDeviceDriver pDeviceDriver = CreateDeviceDriver(pDeviceType);
+            if (pDeviceDriver == null)
+            {
+                Events.OnErrorMessage("The device driver of '" + pDeviceType.Name + "' could not be initialised: the instance is not created.");
+                return false;
+            }
+            return CreateInstance(pDeviceType, pDeviceDriver);
         }
 
         /// <summary>

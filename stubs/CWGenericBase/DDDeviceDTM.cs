@@ -72,7 +72,7 @@ namespace CWGenericBase
         /// <summary>
         /// The DD interpreter's device driver (found by type name) for the device type, with the
         /// DTM's data folder and the DD library in it; it is initialised (loads the device type's
-        /// DD) before the instance gets it.
+        /// DD) before the instance gets it. A driver whose initialisation fails is none.
         /// </summary>
         protected override IDeviceDriver CreateDeviceDriver(DeviceTypeInfo pDeviceType)
         {
@@ -83,7 +83,11 @@ namespace CWGenericBase
                 return null;
             }
             object oDriver = Activator.CreateInstance(tDriver, pDeviceType.DeviceType, DtmDataPath, Path.Combine(DtmDataPath, _cstrDDLibraryFolder));
-            tDriver.GetMethod("Initialize", Type.EmptyTypes).Invoke(oDriver, null);
+            if (!(bool)tDriver.GetMethod("Initialize", Type.EmptyTypes).Invoke(oDriver, null))
+            {
+                Tracer.Trace(TRACE_MODULE.TRM_CONFIG, TRACE_LEVEL.TRCL_ERROR, "device driver of '" + pDeviceType.Name + "' not initialised");
+                return null;
+            }
             return (IDeviceDriver)oDriver;
         }
 

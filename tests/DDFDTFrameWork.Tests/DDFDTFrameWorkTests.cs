@@ -80,6 +80,19 @@ namespace DDFDTFrameWork.Tests
         }
 
         [Fact]
+        public void InstanceOfTheDtmsOwnEntry_WhoseDriverFailsToInitialise_IsNotCreatedAndTheFrameIsTold()
+        {
+            string strError = null;
+            _Dtm.Events.ErrorMessage += s => strError = s;
+
+            Assert.False(_Dtm.CreateInstance(_Dtm.GetInformation().DeviceTypes[0]));
+
+            Assert.Equal(FDT_STATE.STATE_CREATED, _Dtm.CurrentState);
+            Assert.Null(_Dtm.DeviceDriver);
+            Assert.Contains("could not be initialised", strError);
+        }
+
+        [Fact]
         public void Connect_FailsWithAnErrorMessageWhenNoDeviceAnswersAtTheNodeAddress()
         {
             string strError = null;
