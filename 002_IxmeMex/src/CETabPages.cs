@@ -329,7 +329,10 @@ namespace IxmeMex
                         // diff is chosen so that ypos is always 153, whatever the cursor height.
                         int diff = 153 - dummyPoint.Y;
                         int ypos = dummyPoint.Y + diff; ;
-                        mouse_event(MOUSEEVENTF_LEFTDOWN, dummyPoint.X, ypos, 0, 0);
+                        // Mono's user32 has no mouse_event: the press is skipped, the click
+                        // logic and the layout still run.
+                        try { mouse_event(MOUSEEVENTF_LEFTDOWN, dummyPoint.X, ypos, 0, 0); }
+                        catch (EntryPointNotFoundException) { }
 
                         this.OnClick(sender, e);
                     }

@@ -189,6 +189,20 @@ namespace EltaVel.Tests
                 Assert.Equal(new[] { "Auto", "Manual", "Out of service" }, ((ComboBox)oMode.Controls.Find("VComboBox", false).Single()).Items.Cast<object>().Select(Convert.ToString));
                 Assert.Equal(new[] { "High alarm:True", "Low alarm:True", "Sensor fault:False" }, oAlarms.Controls.OfType<CheckBox>().Select(c => c.Text + ":" + c.Checked));
                 Assert.True(oDamping.Bottom <= oMode.Top && oMode.Bottom <= oAlarms.Top);
+
+                // A tab clicked builds its page: laid out with the left button down (Mono's X11
+                // driver keeps the button state in MouseState).
+                FieldInfo fiMouse = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
+                fiMouse.SetValue(null, MouseButtons.Left);
+                try
+                {
+                    All(oWindow.Panel).OfType<TabControl>().Single().SelectedIndex = 1;
+                    oWindow.Control<CEDateTimeCtrl>("Last calibration");
+                }
+                finally
+                {
+                    fiMouse.SetValue(null, MouseButtons.None);
+                }
             }
         }
 
