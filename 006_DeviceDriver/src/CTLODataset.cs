@@ -167,8 +167,9 @@ namespace DeviceDriver
         #region observation
 
         /// <summary>
-        /// Registers the observer and returns the current value. Observed online values of device
-        /// variables are handed to the dynamic updates to be kept fresh.
+        /// Registers the observer and returns the current value. Observed online values of generic
+        /// variables (the items the dynamic updates time by their last update) are handed to the
+        /// dynamic updates to be kept fresh.
         /// </summary>
         public Types.IAttributeValueBase StartObserve(int attributeId, Types.eOnOfflineIdx enOnOffline, Types.tObserverCallBack pObserver, ref Types.tAttributeFlags attrflags, ref Types.tParamFlags paramflags)
         {
@@ -181,7 +182,7 @@ namespace DeviceDriver
             short attributeIndex = GetAttributesIndexFromAttributeId(attributeId);
             dataItem.AddObserverCallBack(attributeIndex, enOnOffline, pObserver);
             CTLODataItemOFC dataItemOFC = dataItem as CTLODataItemOFC;
-            if (dataItemOFC != null && enOnOffline == Types.eOnOfflineIdx.ONLINE && _DeviceDriver != null && _DeviceDriver.GetDynamicUpdates() != null)
+            if (dataItemOFC != null && dataItemOFC.getTLOKind() == Types.eTLOKind.TLO_GENERIC_VARIABLE && enOnOffline == Types.eOnOfflineIdx.ONLINE && _DeviceDriver != null && _DeviceDriver.GetDynamicUpdates() != null)
             {
                 _DeviceDriver.GetDynamicUpdates().AddObservedDataItem(dataItemOFC);
             }

@@ -40,6 +40,24 @@ namespace DDFDTFrameWork.Tests
             }
         }
 
+        /// <summary>A device whose process sets its temperature (PRIMARY_VALUE, index 507; read-only to FMS Write).</summary>
+        private class CProcessObjectDictionary : CWFFH1ObjectDictionary
+        {
+            public volatile byte[] Temperature;
+
+            public CProcessObjectDictionary(string strDdtFile)
+                : base(strDdtFile)
+            {
+            }
+
+            public override FF_ERROR_CODE Read(uint nIndex, uint nSubIndex, out byte[] abData)
+            {
+                FF_ERROR_CODE enResult = base.Read(nIndex, nSubIndex, out abData);
+                if (nIndex == 507 && Temperature != null) abData = Temperature;
+                return enResult;
+            }
+        }
+
         private readonly DDFDTFrameWorkMain _Dtm = new DDFDTFrameWorkMain();
 
         /// <summary>The shipped description of the VLX-TT100 (its .cff beside it).</summary>
@@ -117,9 +135,9 @@ namespace DDFDTFrameWork.Tests
         }
 
         [Fact]
-        public void OnlineValues_AnObserverGetsTheDevicesValue_AWriteReachesTheDevice_ARefusedWriteCarriesItsResponseCode()
+        public void OnlineValues_AnObserverGetsTheDevicesValue_ADynamicOneIsReReadWhileMenusAreObserved_AWriteReachesTheDevice_ARefusedWriteCarriesItsResponseCode()
         {
-            CWFFH1ObjectDictionary oObjectDictionary = new CWFFH1ObjectDictionary(DescriptionFile);
+            CProcessObjectDictionary oObjectDictionary = new CProcessObjectDictionary(DescriptionFile);
             // The device's damping (TB_VLX start index 500 + offset 8) is not the DD's default 2.
             oObjectDictionary.Write(508, 0, DeviceBytes(7.5f));
             CDeviceDriver oDriver = VLXTT100Instance.Connect(_Dtm, oObjectDictionary);
@@ -129,6 +147,13 @@ namespace DDFDTFrameWork.Tests
             Assert.True(oDriver.WaitForOnlineInitialisation(30000));
             Assert.True(SpinWait.SpinUntil(() => { lock (lstDamping) return lstDamping.Contains(7.5f); }, 10000));
             Assert.Equal(2f, Value(oDriver, "DAMPING", Types.eOnOfflineIdx.OFFLINE));
+
+            // The dynamic temperature is re-read and its new value observed, a window's menu
+            // observed online too (as the GUI observes its menus).
+            ObserveOnline(oDriver, "process_values");
+            List<object> lstTemperature = ObserveOnline(oDriver, "PRIMARY_VALUE");
+            oObjectDictionary.Temperature = DeviceBytes(30.25f);
+            Assert.True(SpinWait.SpinUntil(() => { lock (lstTemperature) return lstTemperature.Contains(30.25f); }, 10000));
 
             // A write reaches the device's object dictionary; the next refresh reads it back.
             Func<string, string, bool> WriteOnline = (strName, strValue) =>
