@@ -304,6 +304,12 @@ namespace EltaVel.Tests
                 Pump(() => All(oDialog).OfType<CETextBoxCtrl>().Count(c => Text(c, "VTextBox") != string.Empty) == 10);
                 Assert.Equal("Characteristic points", oDialog.Text);
                 Assert.Equal(new[] { "100.000000", "150.000000" }, All(oDialog).OfType<CETextBoxCtrl>().Take(2).Select(c => Text(c, "VTextBox")));
+                // A point edited with the panel scrolled: its graph control draws at the graph's place.
+                oWindow.Panel.AutoScrollPosition = new System.Drawing.Point(0, oGraph.Bottom);
+                Assert.True(oGraph.Top < 0);
+                Type((TextBox)All(oDialog).OfType<CETextBoxCtrl>().Single(c => Text(c, "VLabel") == "Temperature 2").Controls.Find("VTextBox", false).Single(), "90", '\r');
+                Pump(() => All(oWindow.Panel).OfType<CEGraph_XYCtrl>().Count(g => ChartValues(g).Length > 0) == 2);
+                Assert.All(All(oWindow.Panel).OfType<CEGraph_XYCtrl>().Where(g => ChartValues(g).Length > 0), g => Assert.Equal(oGraph.Location, g.Location));
                 oDialog.Close();
 
                 // The method button of the setup window follows its pages.

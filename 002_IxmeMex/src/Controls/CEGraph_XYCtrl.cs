@@ -460,7 +460,8 @@ namespace IxmeMex.Controls
 						if(oRenderObject != null)
 						{
 							this.Size = new Size(CHARTWIDTH, CHARTHEIGHT);
-							this.Location = new Point(oRenderObject.Position.X, oRenderObject.Position.Y);
+							Point oScroll = (oParent is ScrollableControl) ? ((ScrollableControl)oParent).AutoScrollPosition : Point.Empty;
+							this.Location = new Point(oRenderObject.Position.X + oScroll.X, oRenderObject.Position.Y + oScroll.Y);
 							oParent.Size = new Size(oRenderObject.oParent.Size.Width, oRenderObject.oParent.Size.Height);
 						}
 						this.ResumeLayout(false);
