@@ -110,7 +110,8 @@ namespace DeviceDriver
 
         /// <summary>
         /// Writes a value given as text into an evaluated value of its type; strings are copied
-        /// into the value's own buffer. False if the text does not fit the type or the buffer.
+        /// into the value's own buffer, dates and times are given as their packed number (as
+        /// GetValueString gives it). False if the text does not fit the type or the buffer.
         /// </summary>
         public static unsafe bool SetEvalVarValue(EVAL_VAR_VALUE* value, string text)
         {
@@ -138,6 +139,16 @@ namespace DeviceDriver
                     double d;
                     if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out d)) return false;
                     value->val.d = d;
+                    return true;
+                case DDS_DATE:
+                case DDS_TIME:
+                case DDS_DATE_AND_TIME:
+                case DDS_DURATION:
+                case DDS_TIME_VALUE:
+                    long packed;
+                    int count = value->type == DDS_DATE ? 3 : value->type == DDS_DATE_AND_TIME ? 7 : value->type == DDS_TIME_VALUE ? 8 : 6;
+                    if (!long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out packed) || (count < 8 && (packed < 0 || packed >> (8 * count) != 0))) return false;
+                    WriteBytes(value, (ulong)packed, count);
                     return true;
                 case DDS_ASCII:
                 case DDS_PACKED_ASCII:

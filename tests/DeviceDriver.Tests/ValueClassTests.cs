@@ -5,7 +5,7 @@ using Types = DeviceDriverAccess.Types;
 
 namespace DeviceDriver.Tests
 {
-    /// <summary>Value classes built from DD-services values give their value back.</summary>
+    /// <summary>Value classes built from DD-services values give their value back; a date or time written as its text gives the same bytes.</summary>
     public unsafe class ValueClassTests
     {
         private static Types.IAttributeValueBase FromBytes(int type, params byte[] bytes)
@@ -17,11 +17,18 @@ namespace DeviceDriver.Tests
             {
                 value.val.ca[i] = bytes[i];
             }
-            return CAttrValueConversion.FromEvalVarValue(&value);
+            Types.IAttributeValueBase result = CAttrValueConversion.FromEvalVarValue(&value);
+            // written back as its text, as the driver writes a value
+            EVAL_VAR_VALUE written = new EVAL_VAR_VALUE();
+            written.type = (ushort)type;
+            Assert.True(CAttrValueConversion.SetEvalVarValue(&written, ((Types.IAttrValueSingleValueBase)result).GetValueString()));
+            Assert.Equal(bytes.Length, written.size);
+            Assert.Equal(CAttrValueConversion.ReadBytes(&value, bytes.Length), CAttrValueConversion.ReadBytes(&written, bytes.Length));
+            return result;
         }
 
         [Fact]
-        public void DatesRoundTripThroughTheirEncodings()
+        public void DatesRoundTripThroughTheirEncodingsAndTheirText()
         {
             // DATE: day 15, month 6, year 124 (2024)
             Types.IParamValueDate date = (Types.IParamValueDate)FromBytes(CAttrValueConversion.DDS_DATE, 15, 6, 124);
@@ -40,6 +47,9 @@ namespace DeviceDriver.Tests
             time.GetValueParts(ref ms, ref days);
             Assert.Equal(1000u, ms);
             Assert.Equal(2, days);
+
+            // DURATION: 1000 ms and 2 days
+            FromBytes(CAttrValueConversion.DDS_DURATION, 0, 0, 0x03, 0xE8, 0, 2);
 
             // TIME_VALUE: 32 units of 1/32 ms = 1 ms
             Types.IParamValueTimeValue timeValue = (Types.IParamValueTimeValue)FromBytes(CAttrValueConversion.DDS_TIME_VALUE, 0, 0, 0, 0, 0, 0, 0, 32);
