@@ -388,6 +388,8 @@ namespace EltaVel.Tests
                 oNext.PerformClick();
                 ShownDialog("Select the mode");
                 ListBox oChoices = Field<ListBox>(oDialog, "listBoxChoices");
+                // shown with the step's elements: only then does Next send the choice
+                Pump(() => oChoices.Visible);
                 Assert.Equal(new object[] { "Auto", "Manual" }, oChoices.Items.Cast<object>().ToArray());
                 oChoices.SelectedIndex = 1;
                 oNext.PerformClick();

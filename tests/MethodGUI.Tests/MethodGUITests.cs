@@ -149,6 +149,8 @@ namespace MethodGUI.Tests
             Field<Button>(oDialog, "buttonMethod").PerformClick();
             ShownDialog("Select the mode");
             ListBox oChoices = Field<ListBox>(oDialog, "listBoxChoices");
+            // shown with the step's elements: only then does Next send the choice
+            WaitUntil(() => oChoices.Visible, "the choices");
             Assert.Equal(new object[] { "Auto", "Manual" }, oChoices.Items.Cast<object>().ToArray());
             oChoices.SelectedIndex = 1;
             Field<Button>(oDialog, "buttonMethod").PerformClick();
