@@ -280,9 +280,10 @@ namespace DeviceDriver
             _FFDeviceInitialisation.Initialize();
         }
 
-        /// <summary>Called by the online initialisation when it has ended.</summary>
+        /// <summary>Called by the online initialisation when it has ended: later reads no longer come from its read cache.</summary>
         public void OnOnlineInitialisationComplete(bool bSuccess)
         {
+            _FFCommunication.iInitProgress = (int)CFFCommunication.enInitProgress.AFTER_INIT;
             _DeviceInitialisationComplete = bSuccess;
             _OnlineInitialisationComplete = bSuccess;
             _OnlineInitialisationCompleteEvent.Set();
@@ -392,10 +393,10 @@ namespace DeviceDriver
             }
         }
 
-        /// <summary>A finished read or write: the variable's flags and value are refreshed.</summary>
+        /// <summary>A finished read or write (online the initial reads too): the variable's flags and value are refreshed.</summary>
         public unsafe void onReadWriteEnds(CFFDeviceBlock block, Types.eOnOfflineIdx enOnOffline, sbyte* varname)
         {
-            CTLODataItemOFC dataItem = CanHandleOfcEvents(enOnOffline) ? GetDataItemOFC(block, (VMBlockItem*)block.GetVariableByDDSName(varname, enOnOffline)) : null;
+            CTLODataItemOFC dataItem = (enOnOffline == Types.eOnOfflineIdx.ONLINE || CanHandleOfcEvents(enOnOffline)) ? GetDataItemOFC(block, (VMBlockItem*)block.GetVariableByDDSName(varname, enOnOffline)) : null;
             if (dataItem != null)
             {
                 dataItem.OnReadComplete(true, enOnOffline);
@@ -404,7 +405,7 @@ namespace DeviceDriver
 
         public unsafe void onReadWriteError(CFFDeviceBlock block, Types.eOnOfflineIdx enOnOffline, sbyte* varname)
         {
-            CTLODataItemOFC dataItem = CanHandleOfcEvents(enOnOffline) ? GetDataItemOFC(block, (VMBlockItem*)block.GetVariableByDDSName(varname, enOnOffline)) : null;
+            CTLODataItemOFC dataItem = (enOnOffline == Types.eOnOfflineIdx.ONLINE || CanHandleOfcEvents(enOnOffline)) ? GetDataItemOFC(block, (VMBlockItem*)block.GetVariableByDDSName(varname, enOnOffline)) : null;
             if (dataItem != null)
             {
                 dataItem.OnReadComplete(false, enOnOffline);

@@ -122,11 +122,14 @@ namespace DDFDTFrameWork.Tests
             CWFFH1ObjectDictionary oObjectDictionary = new CWFFH1ObjectDictionary(DescriptionFile);
             // The device's damping (TB_VLX start index 500 + offset 8) is not the DD's default 2.
             oObjectDictionary.Write(508, 0, DeviceBytes(7.5f));
+            oObjectDictionary.Write(513, 0, System.Text.Encoding.ASCII.GetBytes("Vessel 5".PadRight(16)));
             CDeviceDriver oDriver = VLXTT100Instance.Connect(_Dtm, oObjectDictionary);
 
             List<object> lstDamping = ObserveOnline(oDriver, "DAMPING");
 
             Assert.True(oDriver.WaitForOnlineInitialisation(30000));
+            // The online initialisation's reads give the variables nobody observes their device values.
+            Assert.Equal("Vessel 5", Value(oDriver, "DESCRIPTOR", Types.eOnOfflineIdx.ONLINE));
             Assert.True(SpinWait.SpinUntil(() => { lock (lstDamping) return lstDamping.Contains(7.5f); }, 10000));
             Assert.Equal(2f, Value(oDriver, "DAMPING", Types.eOnOfflineIdx.OFFLINE));
 
