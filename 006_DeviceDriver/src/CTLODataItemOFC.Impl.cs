@@ -134,7 +134,8 @@ namespace DeviceDriver
 
         /// <summary>
         /// Writes a variable value: offline into the data set, online through the DD services to
-        /// the device. Other attributes and kinds are stored like host values.
+        /// the device; a value the device refuses is replaced by the one held before. Other
+        /// attributes and kinds are stored like host values.
         /// </summary>
         public override unsafe void SetValue(short attributeIndex, Types.eOnOfflineIdx enOnOffline, object value, Types.tSetValueCallBack pCallback)
         {
@@ -149,6 +150,9 @@ namespace DeviceDriver
             string text = (singleValue != null) ? singleValue.GetValueString() : Convert.ToString(value, CultureInfo.InvariantCulture);
             EVAL_VAR_VALUE evalValue = new EVAL_VAR_VALUE();
             evalValue.type = (ushort)Module.VarGetType((VMVar*)item);
+            EVAL_VAR_VALUE heldValue = new EVAL_VAR_VALUE();
+            bool changed = false;
+            byte[] heldBytes = enOnOffline == Types.eOnOfflineIdx.ONLINE && Module.VarReadValue((VMVar*)item, &heldValue, &changed, false) ? CAttrValueConversion.GetBytesFromEvalVarValue(&heldValue, heldValue.size) : null;
             sbyte* buffer = stackalloc sbyte[256];
             evalValue.val.s.str = buffer;
             evalValue.size = 256;
@@ -157,6 +161,10 @@ namespace DeviceDriver
             {
                 _pSetValueCallBack = pCallback;
                 success = Module.DDSWrapperWriteValue(_DeviceDriver.GetOFCInterpreter(), (uint)_FFDeviceBlock.GetBlockHandle(enOnOffline), item->ItemId, 0, 0);
+                if (!success && heldBytes != null && CAttrValueConversion.SetEvalVarValueFromBytes(&evalValue, heldBytes))
+                {
+                    Module.VarSetValue((VMVar*)item, &evalValue);
+                }
             }
             if (!success)
             {

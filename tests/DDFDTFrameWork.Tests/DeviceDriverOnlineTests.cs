@@ -148,8 +148,9 @@ namespace DDFDTFrameWork.Tests
             Assert.Equal(4.5f, Value(oDriver, "DAMPING", Types.eOnOfflineIdx.ONLINE));
 
             // The device refuses a write of a read-only parameter: the variable's error information
-            // is the FMS error (access class 5, object access denied 3).
+            // is the FMS error (access class 5, object access denied 3), the value stays the one held before.
             Assert.False(WriteOnline("dynamic_variables[0].DIGITAL_VALUE", "X"));
+            Assert.Equal("0012340001-VLX-0001", ((string)Value(oDriver, "dynamic_variables[0].DIGITAL_VALUE", Types.eOnOfflineIdx.ONLINE)).TrimEnd());
             Assert.Equal(5 << 16 | 3 << 4, ((Types.IAttrValueErrorInfo)oDriver.TriggerObserve(ValueId(oDriver, "dynamic_variables[0].DIGITAL_VALUE", Types.eAttributeIndex.kErrorInfo),
                 Types.eOnOfflineIdx.ONLINE, out Types.tAttributeFlags enAttrFlags, out Types.tParamFlags enParamFlags)).GetErrorNumber());
         }
