@@ -163,7 +163,7 @@ namespace DeviceDriver
 
         public virtual bool PerformDownloadToDevice()
         {
-            if (!HasInitialisationErrors)
+            if (!HasInitialisationErrors && _OnlineInitialisationComplete)
             {
                 if (_UploadDownloadHost != null)
                 {
@@ -175,7 +175,7 @@ namespace DeviceDriver
 
         public virtual bool PerformUploadFromDevice(bool bCopyToOffline)
         {
-            if (!HasInitialisationErrors)
+            if (!HasInitialisationErrors && _OnlineInitialisationComplete)
             {
                 if (_UploadDownloadHost != null)
                 {
@@ -187,7 +187,7 @@ namespace DeviceDriver
 
         public virtual bool PerformUploadFromDevice()
         {
-            if (!HasInitialisationErrors)
+            if (!HasInitialisationErrors && _OnlineInitialisationComplete)
             {
                 if (_UploadDownloadHost != null)
                 {

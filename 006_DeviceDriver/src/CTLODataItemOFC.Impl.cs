@@ -107,17 +107,18 @@ namespace DeviceDriver
             }
         }
 
-        /// <summary>Reads the variable from the device now and updates its value.</summary>
-        public unsafe void ForceVariableValueUpdateFromDevice()
+        /// <summary>Reads the variable from the device now and updates its value; false if it was not read.</summary>
+        public unsafe bool ForceVariableValueUpdateFromDevice()
         {
             if (_pVMBlockItemOnline == null)
             {
-                return;
+                return false;
             }
             EVAL_VAR_VALUE value = new EVAL_VAR_VALUE();
             bool changed = false;
             bool success = Module.VarReadValue((VMVar*)_pVMBlockItemOnline, &value, &changed, true);
             OnReadComplete(success, Types.eOnOfflineIdx.ONLINE);
+            return success;
         }
 
         /// <summary>Reads the variable in the background (thread pool).</summary>
@@ -133,30 +134,32 @@ namespace DeviceDriver
         }
 
         /// <summary>
-        /// Writes a variable value: offline into the data set, online through the DD services to
-        /// the device; a value the device refuses is replaced by the one held before. Other
-        /// attributes and kinds are stored like host values.
+        /// Writes a variable value: offline into the data set, online (once the online
+        /// initialisation has succeeded) through the DD services to the device; a value the device
+        /// refuses is replaced by the one held before. Other attributes and kinds are stored like
+        /// host values.
         /// </summary>
         public override unsafe void SetValue(short attributeIndex, Types.eOnOfflineIdx enOnOffline, object value, Types.tSetValueCallBack pCallback)
         {
             VMBlockItem* item = GetVMBlockItem(enOnOffline);
             bool isVariable = _enTLOKind == Types.eTLOKind.TLO_GENERIC_VARIABLE || _enTLOKind == Types.eTLOKind.TLO_ENUMERATED_VARIABLE;
-            if (attributeIndex != (short)Types.eAttributeIndex.kValue || !isVariable || item == null)
+            if (attributeIndex != (short)Types.eAttributeIndex.kValue || !isVariable)
             {
                 base.SetValue(attributeIndex, enOnOffline, value, pCallback);
                 return;
             }
             Types.IAttrValueSingleValueBase singleValue = value as Types.IAttrValueSingleValueBase;
             string text = (singleValue != null) ? singleValue.GetValueString() : Convert.ToString(value, CultureInfo.InvariantCulture);
+            bool success = item != null && (enOnOffline == Types.eOnOfflineIdx.OFFLINE || _DeviceDriver.IsOnlineInitialisationComplete);
             EVAL_VAR_VALUE evalValue = new EVAL_VAR_VALUE();
-            evalValue.type = (ushort)Module.VarGetType((VMVar*)item);
+            evalValue.type = success ? (ushort)Module.VarGetType((VMVar*)item) : (ushort)0;
             EVAL_VAR_VALUE heldValue = new EVAL_VAR_VALUE();
             bool changed = false;
-            byte[] heldBytes = enOnOffline == Types.eOnOfflineIdx.ONLINE && Module.VarReadValue((VMVar*)item, &heldValue, &changed, false) ? CAttrValueConversion.GetBytesFromEvalVarValue(&heldValue, heldValue.size) : null;
+            byte[] heldBytes = success && enOnOffline == Types.eOnOfflineIdx.ONLINE && Module.VarReadValue((VMVar*)item, &heldValue, &changed, false) ? CAttrValueConversion.GetBytesFromEvalVarValue(&heldValue, heldValue.size) : null;
             sbyte* buffer = stackalloc sbyte[256];
             evalValue.val.s.str = buffer;
             evalValue.size = 256;
-            bool success = CAttrValueConversion.SetEvalVarValue(&evalValue, text) && Module.VarSetValue((VMVar*)item, &evalValue);
+            success = success && CAttrValueConversion.SetEvalVarValue(&evalValue, text) && Module.VarSetValue((VMVar*)item, &evalValue);
             if (success && enOnOffline == Types.eOnOfflineIdx.ONLINE)
             {
                 _pSetValueCallBack = pCallback;

@@ -46,7 +46,10 @@ namespace DeviceDriver
         {
             return Transfer(delegate(CTLODataItemOFC dataItem)
             {
-                dataItem.ForceVariableValueUpdateFromDevice();
+                if (!dataItem.ForceVariableValueUpdateFromDevice())
+                {
+                    return false;
+                }
                 if (bCopyToOffline)
                 {
                     Types.tAttributeFlags flags = 0;
@@ -55,6 +58,7 @@ namespace DeviceDriver
                     dataItem.TriggerObservers((short)Types.eAttributeIndex.kValue, Types.eOnOfflineIdx.OFFLINE, true, true);
                     _DeviceDriver.SetDatasetModified();
                 }
+                return true;
             });
         }
 
@@ -69,10 +73,11 @@ namespace DeviceDriver
                 {
                     dataItem.SetValue((short)Types.eAttributeIndex.kValue, Types.eOnOfflineIdx.ONLINE, value, null);
                 }
+                return true;
             });
         }
 
-        private delegate void TransferAction(CTLODataItemOFC dataItem);
+        private delegate bool TransferAction(CTLODataItemOFC dataItem);
 
         private bool Transfer(TransferAction action)
         {
@@ -90,7 +95,7 @@ namespace DeviceDriver
                     {
                         try
                         {
-                            action(dataItem);
+                            bSuccess &= action(dataItem);
                         }
                         catch (Exception ex)
                         {

@@ -71,6 +71,14 @@ namespace DDFDTFrameWork.Tests
             return abValue;
         }
 
+        /// <summary>An online write as the SDK manager asks for it; true if the driver took the value.</summary>
+        private static bool WriteOnline(CDeviceDriver oDriver, string strName, string strValue)
+        {
+            bool bReconciled = false;
+            oDriver.ValueMenuItemSetValue(ValueId(oDriver, strName), Types.eOnOfflineIdx.ONLINE, strValue, (v, enParams, id, enSide) => bReconciled = (enParams & Types.tParamFlags.RECONCILE) != 0);
+            return bReconciled;
+        }
+
         /// <summary>Observes the online value of a variable, as the GUI module does; the values are collected.</summary>
         private static List<object> ObserveOnline(CDeviceDriver oDriver, string strName)
         {
@@ -114,6 +122,11 @@ namespace DDFDTFrameWork.Tests
             frmMessage.Invoke(new Action(frmMessage.Close));
             Assert.False(oOtherDriver.WaitForOnlineInitialisation(30000));
             Assert.Equal("4", Value(oOtherDriver, "FFIdentCheckResult", Types.eOnOfflineIdx.ONLINE));
+            // The refused device gets no online write, and upload and download fail (the offline value stays).
+            Assert.False(WriteOnline(oOtherDriver, "DAMPING", "6"));
+            Assert.False(oOtherDriver.PerformUploadFromDevice());
+            Assert.False(oOtherDriver.PerformDownloadToDevice());
+            Assert.Equal(2f, Value(oOtherDriver, "DAMPING", Types.eOnOfflineIdx.OFFLINE));
         }
 
         [Fact]
@@ -134,13 +147,7 @@ namespace DDFDTFrameWork.Tests
             Assert.Equal(2f, Value(oDriver, "DAMPING", Types.eOnOfflineIdx.OFFLINE));
 
             // A write reaches the device's object dictionary; the next refresh reads it back.
-            Func<string, string, bool> WriteOnline = (strName, strValue) =>
-            {
-                bool bReconciled = false;
-                oDriver.ValueMenuItemSetValue(ValueId(oDriver, strName), Types.eOnOfflineIdx.ONLINE, strValue, (v, enParams, id, enSide) => bReconciled = (enParams & Types.tParamFlags.RECONCILE) != 0);
-                return bReconciled;
-            };
-            Assert.True(WriteOnline("DAMPING", "4.5"));
+            Assert.True(WriteOnline(oDriver, "DAMPING", "4.5"));
             byte[] abDeviceValue;
             oObjectDictionary.Read(508, 0, out abDeviceValue);
             Assert.Equal(DeviceBytes(4.5f), abDeviceValue);
@@ -149,7 +156,7 @@ namespace DDFDTFrameWork.Tests
 
             // The device refuses a write of a read-only parameter: the variable's error information
             // is the FMS error (access class 5, object access denied 3), the value stays the one held before.
-            Assert.False(WriteOnline("dynamic_variables[0].DIGITAL_VALUE", "X"));
+            Assert.False(WriteOnline(oDriver, "dynamic_variables[0].DIGITAL_VALUE", "X"));
             Assert.Equal("0012340001-VLX-0001", ((string)Value(oDriver, "dynamic_variables[0].DIGITAL_VALUE", Types.eOnOfflineIdx.ONLINE)).TrimEnd());
             Assert.Equal(5 << 16 | 3 << 4, ((Types.IAttrValueErrorInfo)oDriver.TriggerObserve(ValueId(oDriver, "dynamic_variables[0].DIGITAL_VALUE", Types.eAttributeIndex.kErrorInfo),
                 Types.eOnOfflineIdx.ONLINE, out Types.tAttributeFlags enAttrFlags, out Types.tParamFlags enParamFlags)).GetErrorNumber());
