@@ -8,8 +8,9 @@ using CoDIA.Infrastructure.Logging;
 namespace DeviceDriver
 {
     /// <summary>
-    /// Uploads the static device variables from the device into the data set (optionally copying
-    /// them to the offline side) and downloads the offline values to the device.
+    /// Uploads the variables of the DD's upload menu from the device into the data set (optionally
+    /// copying them to the offline side) and downloads the offline values of the download menu's
+    /// variables to the device.
     /// </summary>
     public class CUploadDownloadHost : IUploadDownloadHost
     {
@@ -41,10 +42,10 @@ namespace DeviceDriver
             _CancelRequested = true;
         }
 
-        /// <summary>Reads every static variable from the device; true if all were read.</summary>
+        /// <summary>Reads every variable of the upload menu from the device; true if all were read.</summary>
         public bool Upload(bool bCopyToOffline)
         {
-            return Transfer(delegate(CTLODataItemOFC dataItem)
+            return Transfer(_UploadMenuName, delegate(CTLODataItemOFC dataItem)
             {
                 if (!dataItem.ForceVariableValueUpdateFromDevice())
                 {
@@ -62,24 +63,27 @@ namespace DeviceDriver
             });
         }
 
-        /// <summary>Writes the offline value of every static variable to the device.</summary>
+        /// <summary>Writes the offline value of every variable of the download menu to the device; true if all were written.</summary>
         public bool Download()
         {
-            return Transfer(delegate(CTLODataItemOFC dataItem)
+            return Transfer(_DownloadMenuName, delegate(CTLODataItemOFC dataItem)
             {
+                bool bWritten = false;
                 Types.tAttributeFlags flags = 0;
                 Types.IAttributeValueBase value = dataItem.getAttribute((short)Types.eAttributeIndex.kValue, Types.eOnOfflineIdx.OFFLINE, ref flags);
                 if (value != null)
                 {
-                    dataItem.SetValue((short)Types.eAttributeIndex.kValue, Types.eOnOfflineIdx.ONLINE, value, null);
+                    dataItem.SetValue((short)Types.eAttributeIndex.kValue, Types.eOnOfflineIdx.ONLINE, value,
+                        delegate(Types.IAttributeValueBase written, Types.tParamFlags paramFlags, int attributeId, Types.eOnOfflineIdx enOnOffline) { bWritten = (paramFlags & Types.tParamFlags.RECONCILE) != 0; });
                 }
-                return true;
+                return bWritten;
             });
         }
 
         private delegate bool TransferAction(CTLODataItemOFC dataItem);
 
-        private bool Transfer(TransferAction action)
+        /// <summary>Runs the action on each variable of the menu (of every kind of variable); false if the menu is missing or an action failed.</summary>
+        private bool Transfer(string strMenuName, TransferAction action)
         {
             bool bSuccess = true;
             _IsActive = true;
@@ -87,11 +91,14 @@ namespace DeviceDriver
             try
             {
                 CTLODataset dataset = _DeviceDriver.GetTLODataset();
-                IEnumerator ids = dataset.GetTLOEnumerator();
-                while (ids.MoveNext() && !_CancelRequested)
+                CTLODataItem menu = dataset.GetDataItem(strMenuName);
+                Types.tAttributeFlags flags = 0;
+                CAttrValueMenuItems items = (menu == null) ? null : menu.getAttribute((short)Types.eAttributeIndex.kValue, Types.eOnOfflineIdx.OFFLINE, ref flags) as CAttrValueMenuItems;
+                bSuccess = items != null;
+                for (ushort i = 0; items != null && i < items.GetItemCount() && !_CancelRequested; i++)
                 {
-                    CTLODataItemOFC dataItem = dataset.GetDataItem((short)ids.Current) as CTLODataItemOFC;
-                    if (dataItem != null && dataItem.getTLOKind() == Types.eTLOKind.TLO_GENERIC_VARIABLE && dataItem.IsStatic())
+                    CTLODataItemOFC dataItem = dataset.GetDataItem(items.GetItemAttribute_TLOId(i)) as CTLODataItemOFC;
+                    if (dataItem != null && (dataItem.getTLOKind() == Types.eTLOKind.TLO_GENERIC_VARIABLE || dataItem.getTLOKind() == Types.eTLOKind.TLO_ENUMERATED_VARIABLE))
                     {
                         try
                         {

@@ -71,6 +71,18 @@ namespace DDFDTFrameWork.Tests
             return abValue;
         }
 
+        /// <summary>A device whose object dictionary is built from a copy of the shipped description with one text replaced.</summary>
+        private CWFFH1ObjectDictionary ChangedDevice(string strOld, string strNew)
+        {
+            string strFolder = Path.Combine(Path.GetTempPath(), "vlx-changed-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(strFolder);
+            File.Copy(Path.ChangeExtension(DescriptionFile, ".cff"), Path.Combine(strFolder, "0101.cff"));
+            File.WriteAllText(Path.Combine(strFolder, "0101.ddt"), File.ReadAllText(DescriptionFile).Replace(strOld, strNew));
+            CWFFH1ObjectDictionary oObjectDictionary = new CWFFH1ObjectDictionary(Path.Combine(strFolder, "0101.ddt"));
+            Directory.Delete(strFolder, true);
+            return oObjectDictionary;
+        }
+
         /// <summary>An online write as the SDK manager asks for it; true if the driver took the value.</summary>
         private static bool WriteOnline(CDeviceDriver oDriver, string strName, string strValue)
         {
@@ -95,12 +107,7 @@ namespace DDFDTFrameWork.Tests
         [Fact]
         public void Connect_TheDriverAcceptsTheDevicesIdentity_AndReportsADeviceOfAnotherRevision()
         {
-            string strFolder = Path.Combine(Path.GetTempPath(), "vlx-rev2-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(strFolder);
-            File.Copy(Path.ChangeExtension(DescriptionFile, ".cff"), Path.Combine(strFolder, "0101.cff"));
-            File.WriteAllText(Path.Combine(strFolder, "0101.ddt"), File.ReadAllText(DescriptionFile).Replace("label=\"Device revision\" value=1", "label=\"Device revision\" value=2"));
-            CWFFH1ObjectDictionary oRevision2 = new CWFFH1ObjectDictionary(Path.Combine(strFolder, "0101.ddt"));
-            Directory.Delete(strFolder, true);
+            CWFFH1ObjectDictionary oRevision2 = ChangedDevice("label=\"Device revision\" value=1", "label=\"Device revision\" value=2");
             CDeviceDriver oDriver = VLXTT100Instance.Connect(_Dtm, new CWFFH1ObjectDictionary(DescriptionFile));
             CDeviceDriver oOtherDriver = VLXTT100Instance.Connect(new DDFDTFrameWorkMain(), oRevision2);
 
@@ -163,10 +170,12 @@ namespace DDFDTFrameWork.Tests
         }
 
         [Fact]
-        public void Upload_ReadsTheStaticVariablesIntoTheInstance_DownloadWritesTheOfflineValues_CancelStopsWithoutAnEnd()
+        public void Upload_ReadsTheUploadMenusVariablesIntoTheInstance_DownloadWritesTheDownloadMenusOfflineValues_CancelStopsWithoutAnEnd()
         {
             CHeldObjectDictionary oObjectDictionary = new CHeldObjectDictionary(DescriptionFile);
             oObjectDictionary.Write(508, 0, DeviceBytes(7.5f));
+            oObjectDictionary.Write(511, 0, new byte[] { 3 });
+            oObjectDictionary.Write(512, 0, new byte[] { 5 });
             oObjectDictionary.Write(513, 0, System.Text.Encoding.ASCII.GetBytes("Tank 9".PadRight(16)));
             CDeviceDriver oDriver = VLXTT100Instance.Connect(_Dtm, oObjectDictionary);
             // What the first online observer of the GUI asks of the driver (an observer itself
@@ -182,14 +191,21 @@ namespace DDFDTFrameWork.Tests
             Assert.True(evtEnd.WaitOne(30000));
             Assert.Equal(7.5f, Value(oDriver, "DAMPING", Types.eOnOfflineIdx.OFFLINE));
             Assert.Equal("Tank 9", Value(oDriver, "DESCRIPTOR", Types.eOnOfflineIdx.OFFLINE));
+            Assert.Equal("3", Value(oDriver, "MODE", Types.eOnOfflineIdx.OFFLINE));
+            Assert.Equal("5", Value(oDriver, "ALARM_MASK", Types.eOnOfflineIdx.OFFLINE));
 
+            // The download menu's variables (LAST_CALIBRATION, a date and time, among them) are
+            // written; CHAR_X_1, not in it, keeps the device's value.
             evtEnd.Reset();
+            oObjectDictionary.Write(516, 0, DeviceBytes(999f));
             oDriver.ValueMenuItemSetValue(ValueId(oDriver, "DAMPING"), Types.eOnOfflineIdx.OFFLINE, "3.5", null);
             Assert.True(_Dtm.Download("download-1"));
             Assert.True(evtEnd.WaitOne(30000));
             byte[] abDeviceValue;
             oObjectDictionary.Read(508, 0, out abDeviceValue);
             Assert.Equal(DeviceBytes(3.5f), abDeviceValue);
+            oObjectDictionary.Read(516, 0, out abDeviceValue);
+            Assert.Equal(DeviceBytes(999f), abDeviceValue);
 
             // A cancel while the upload waits for its first read: no further read, no end report.
             oObjectDictionary.Go.Reset();
@@ -202,6 +218,16 @@ namespace DDFDTFrameWork.Tests
             Assert.True(SpinWait.SpinUntil(() => !_Dtm.CancelAction("upload-2"), 30000));
             Assert.Equal(1, oObjectDictionary.Reads);
             lock (lstEnds) Assert.Equal(new[] { "upload-1:True", "download-1:True" }, lstEnds);
+        }
+
+        [Fact]
+        public void Download_AWriteTheDeviceRefuses_EndsWithFailure()
+        {
+            CDeviceDriver oDriver = VLXTT100Instance.Connect(_Dtm, ChangedDevice("rw=RW class=static label=\"Descriptor\"", "rw=RO class=static label=\"Descriptor\""));
+            oDriver.RequestOnlineConnection(true);
+            Assert.True(oDriver.WaitForOnlineInitialisation(30000));
+
+            Assert.False(oDriver.PerformDownloadToDevice());
         }
     }
 }
