@@ -155,7 +155,7 @@ namespace SydaTec.DDSDK1Manager
         private string _strDataPath;
         private string _strProjectPath;
         private Form _frmProgress;
-        /// <summary>A control of the modules' GUI thread (the thread of the first RequestModule).</summary>
+        /// <summary>A control of the GUI thread (the thread the frame creates the DTM and its components on).</summary>
         private Control _ctlGui;
         private int _iGuiThreadId;
         /// <summary>The deliveries to the modules not yet run, in the order they run.</summary>
@@ -169,6 +169,9 @@ namespace SydaTec.DDSDK1Manager
         {
             MaxReconnectCount = 1;
             AuditTrailState = AUDITTRAIL_STATE.AuditTrailEventForReadAndWrite;
+            _ctlGui = new Control();
+            _ctlGui.CreateControl();
+            _iGuiThreadId = Thread.CurrentThread.ManagedThreadId;
         }
 
         #region Properties
@@ -442,12 +445,6 @@ namespace SydaTec.DDSDK1Manager
             string strInitString = (pSDKAsyncObject != null) ? (pSDKAsyncObject.WorkerData as string) ?? string.Empty : string.Empty;
             try
             {
-                if (_ctlGui == null)
-                {
-                    _ctlGui = new Control();
-                    _ctlGui.CreateControl();
-                    _iGuiThreadId = Thread.CurrentThread.ManagedThreadId;
-                }
                 // A module asks for the DD objects at once: they are there once the driver's
                 // offline initialisation (started when the instance was created) has ended.
                 global::DeviceDriver.CDeviceDriver oDriver = DeviceDriver as global::DeviceDriver.CDeviceDriver;
@@ -571,15 +568,9 @@ namespace SydaTec.DDSDK1Manager
 
         /// <summary>Runs a delivery to the modules on their GUI thread after the current call, as
         /// the SDK's observer callbacks come: in the order asked, and what a delivery asks for on
-        /// the GUI thread (the values of the objects it creates) right after it. Directly while no
-        /// module was requested.</summary>
+        /// the GUI thread (the values of the objects it creates) right after it.</summary>
         internal void Dispatch(SendOrPostCallback delDeliver)
         {
-            if (_ctlGui == null)
-            {
-                delDeliver(null);
-                return;
-            }
             lock (_lstDeliveries)
             {
                 if (_lstNested != null && Thread.CurrentThread.ManagedThreadId == _iGuiThreadId)
@@ -872,14 +863,24 @@ namespace SydaTec.DDSDK1Manager
         #endregion
 
         #region ISDKUserInteraction
+        // The windows of these calls are shown on the GUI thread, whatever thread calls them: those
+        // that answer wait for it, the others are posted (the GUI thread may wait for the caller,
+        // as for the driver's offline initialisation), the progress window's in order.
+
         /// <summary>A WinForms message box; the SDK's button codes are WinForms' (OK = 1, ...).</summary>
         public enumSDKMessageBoxButton MessageBox(string moduleID, string bstrText, enumSDKMessageBoxTypes enType, enumSDKMessageBoxButtonGroup enButtons, enumSDKMessageBoxButton enDefault)
         {
+            if (_ctlGui.InvokeRequired) return (enumSDKMessageBoxButton)_ctlGui.Invoke(new Func<enumSDKMessageBoxButton>(() => MessageBox(moduleID, bstrText, enType, enButtons, enDefault)));
             return (enumSDKMessageBoxButton)System.Windows.Forms.MessageBox.Show(bstrText, moduleID, (MessageBoxButtons)enButtons, IconOf(enType));
         }
 
         public void ErrorMessage(string moduleID, string bstrErrorText)
         {
+            if (_ctlGui.InvokeRequired)
+            {
+                _ctlGui.BeginInvoke(new Action<string, string>(ErrorMessage), moduleID, bstrErrorText);
+                return;
+            }
             CLog.AddToErrorLog(bstrErrorText, _cstrModule + "ErrorMessage] : ");
             System.Windows.Forms.MessageBox.Show(bstrErrorText, moduleID, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
@@ -892,6 +893,11 @@ namespace SydaTec.DDSDK1Manager
         /// <summary>Shows (or, with bShow false, closes) a progress window at sValue percent.</summary>
         public void ProgressBar(string moduleID, string bstrTitle, short sValue, bool bShow)
         {
+            if (_ctlGui.InvokeRequired)
+            {
+                Dispatch(delegate { ProgressBar(moduleID, bstrTitle, sValue, bShow); });
+                return;
+            }
             if (!bShow)
             {
                 if (_frmProgress != null) _frmProgress.Close();
@@ -911,6 +917,13 @@ namespace SydaTec.DDSDK1Manager
         /// <summary>A text input dialog; varResult is the text on OK, else the default.</summary>
         public enumSDKMessageBoxButton InputBox(string moduleID, string bstrText, enumSDKMessageBoxTypes enType, enumSDKMessageBoxButtonGroup enButtons, enumSDKMessageBoxButton enDefault, object varDefault, out object varResult)
         {
+            if (_ctlGui.InvokeRequired)
+            {
+                object oResult = null;
+                enumSDKMessageBoxButton enPressed = (enumSDKMessageBoxButton)_ctlGui.Invoke(new Func<enumSDKMessageBoxButton>(() => InputBox(moduleID, bstrText, enType, enButtons, enDefault, varDefault, out oResult)));
+                varResult = oResult;
+                return enPressed;
+            }
             using (Form frmInput = new Form { Text = moduleID, FormBorderStyle = FormBorderStyle.FixedDialog, Size = new System.Drawing.Size(400, 150), StartPosition = FormStartPosition.CenterScreen })
             {
                 TextBox txtValue = new TextBox { Text = Convert.ToString(varDefault), Location = new System.Drawing.Point(10, 40), Width = 360 };

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using CodeWrights.BaseDefinitions;
 using CodeWrights.Communication.FFH1;
 using CWGenericBase;
@@ -77,6 +79,28 @@ namespace DDFDTFrameWork.Tests
 
             Assert.Equal(FDT_STATE.STATE_CREATED, _Dtm.CurrentState);
             Assert.Contains("No licence", strError);
+        }
+
+        /// <summary>
+        /// The SDK manager shows the progress window the driver's initialisation thread asks for
+        /// on the thread that created the DTM (the frame's GUI thread), in the order asked.
+        /// </summary>
+        [Fact]
+        public void ProgressWindowAskedFromAnotherThread_IsShownAndClosedOnTheThreadThatCreatedTheDtm()
+        {
+            ISDKUserInteraction oManager = (ISDKUserInteraction)_Dtm.Components.GetComponent("SDKManager");
+            Action<ThreadStart> AskFromAnotherThread = delAsk => { Thread oThread = new Thread(delAsk); oThread.Start(); oThread.Join(); };
+            Form frmProgress = null;
+
+            AskFromAnotherThread(() => oManager.ProgressBar("DeviceDriver", "Reading the block list", 10, true));
+
+            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return (frmProgress = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Reading the block list")) != null; }, 10000));
+            Assert.False(frmProgress.InvokeRequired);
+            AskFromAnotherThread(() => oManager.ProgressBar("DeviceDriver", "Reading block TB_VLX", 60, true));
+            AskFromAnotherThread(() => oManager.ProgressBar("DeviceDriver", string.Empty, 0, false));
+            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return frmProgress.IsDisposed; }, 10000));
+            Application.DoEvents();
+            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Text.StartsWith("Reading"));
         }
 
         [Fact]

@@ -102,17 +102,19 @@ namespace DDFDTFrameWork.Tests
             Assert.True(oDriver.WaitForOnlineInitialisation(30000));
             Assert.Equal("1", Value(oDriver, "FFIdentCheckResult", Types.eOnOfflineIdx.ONLINE));
             ObserveOnline(oOtherDriver, "DAMPING");
-            // The other device's revision is shown in an error message (closed here as by its user;
-            // the init thread opens and closes its progress window meanwhile), then reported.
-            Form frmMessage = null;
-            Assert.True(SpinWait.SpinUntil(() =>
-            {
-                try { frmMessage = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "DeviceDriver"); }
-                catch (InvalidOperationException) { }
-                return frmMessage != null;
-            }, 30000));
-            frmMessage.Invoke(new Action(frmMessage.Close));
+            // The other device's revision is reported, and shown in an error message on the thread
+            // that created the DTM (closed here as by its user).
             Assert.False(oOtherDriver.WaitForOnlineInitialisation(30000));
+            Form frmMessage = null;
+            System.Windows.Forms.Timer tmrUser = new System.Windows.Forms.Timer { Interval = 100 };
+            tmrUser.Tick += delegate
+            {
+                frmMessage = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "DeviceDriver" && !f.InvokeRequired);
+                if (frmMessage != null) frmMessage.Close();
+            };
+            tmrUser.Start();
+            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return frmMessage != null; }, 30000));
+            tmrUser.Stop();
             Assert.Equal("4", Value(oOtherDriver, "FFIdentCheckResult", Types.eOnOfflineIdx.ONLINE));
         }
 
