@@ -300,8 +300,6 @@ namespace IxmeMex
                             }
                             break;
                         case (int)enumDTEnum.VALIDITY:      //Validity
-                                // The cast throws for any payload that is not object[]; the
-                                // exception is caught and logged below.
                                 oErrorInformation = (object[])oVarNewValue;
                             OnAsyncResult(0, this, true);
                             break;

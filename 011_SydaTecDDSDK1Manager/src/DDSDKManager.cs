@@ -293,6 +293,7 @@ namespace SydaTec.DDSDK1Manager
                     return (short)Types.eAttributeIndex.kValue;
                 case enumSDKStdAttributeObserver.eSDKSALV_INVALID_MENU:
                 case enumSDKStdAttributeObserver.eSDKObserverValidity:
+                case enumSDKStdAttributeObserver.BASIC_OBS_VALIDITY:
                     return (short)Types.eAttributeIndex.kValidity;
                 case enumSDKStdAttributeObserver.eSDKObserverErrorInformation:
                 case enumSDKStdAttributeObserver.enumSDKStdAttributeObserverRESPONSE_CODES:

@@ -103,9 +103,9 @@ namespace SydaTec.DDSDK1Manager
 
         /// <summary>
         /// The value an observer of the kind enObserver reads from the driver attribute it watches
-        /// (DDSDKManager.AttributeIndexOf): validity as bool, a variable's type as
-        /// enumSDKVariableType (from its DDS type code and size), error information as object[]
-        /// { error number }, enumeration items as object[n,3]
+        /// (DDSDKManager.AttributeIndexOf): validity as bool (BASIC_OBS_VALIDITY as object[]
+        /// { validity }), a variable's type as enumSDKVariableType (from its DDS type code and
+        /// size), error information as object[] { error number }, enumeration items as object[n,3]
         /// rows (value as UInt64, label, help), the current enumeration entry as { value, label },
         /// a range as its bounds { min1, max1, min2, max2, ... } (none without one) and a string's
         /// size as the bounds of its length { 0, size }, a chart's or waveform's type as the SDK's
@@ -121,6 +121,8 @@ namespace SydaTec.DDSDK1Manager
                 case enumSDKStdAttributeObserver.eSDKSALV_INVALID_MENU:
                 case enumSDKStdAttributeObserver.eSDKObserverValidity:
                     return Convert.ToUInt32(ToSDKValue(oValue, pDriver, enSide)) != 0;
+                case enumSDKStdAttributeObserver.BASIC_OBS_VALIDITY:
+                    return new object[] { Convert.ToUInt32(ToSDKValue(oValue, pDriver, enSide)) != 0 };
                 case enumSDKStdAttributeObserver.OBSERVER_TYPE:
                     Types.eTLOKind enKind = pDriver.GetTLOKind(iTLO);
                     if (enKind == Types.eTLOKind.TLO_GENERIC_VARIABLE || enKind == Types.eTLOKind.TLO_ENUMERATED_VARIABLE)

@@ -351,10 +351,11 @@ namespace SDKTYPELIBLib
         sdkObsrvValidity = eSDKObserverValidity,
         OBSERVER_VALIDITY = eSDKObserverValidity,
         OBSERVER_DDVALIDITY = eSDKObserverValidity,
-        BASIC_OBS_VALIDITY = eSDKObserverValidity,
         STD_ATTR_OBSERVER_VALIDITY = eSDKObserverValidity,
         eSDKStdAttributeObserver_Validity = eSDKObserverValidity,
         eSSDDCHACCVALID = eSDKObserverValidity,                  // chart
+        // Validity as 002's typed variables (enumeration, float, index, grid) read it: an array.
+        BASIC_OBS_VALIDITY = 48,
 
         eSDKObserverErrorInformation = 17,
         OBSERVER_ERRORLEVEL = 18,
