@@ -763,7 +763,7 @@ namespace SydaTec.DDSDK1Manager
                 }
                 else if (NewValue == null)
                 {
-                    Report(pAsyncStatus, enumSDKAsyncStatus.eSDKSAS_INVALID_INPUT, "No value for " + pElementID.Name);
+                    Report(pAsyncStatus, false, "No value for " + pElementID.Name);
                 }
                 else
                 {

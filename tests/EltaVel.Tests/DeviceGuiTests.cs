@@ -226,7 +226,7 @@ namespace EltaVel.Tests
         }
 
         [Fact]
-        public void ValueTheDriverRefuses_IsReportedAsInvalidInputWithItsMessageAndNotAudited()
+        public void ValueTheDriverRefuses_IsReportedAsInvalidInputWithItsMessageAndNotAudited_ACallWithNoValueFailsAndLeavesNoAuditSequenceOpen()
         {
             using (CGuiWindow oWindow = new CGuiWindow())
             {
@@ -239,7 +239,16 @@ namespace EltaVel.Tests
                 Assert.Equal(SDKTYPELIBLib.enumSDKAsyncStatus.eSDKSAS_INVALID_INPUT, oStatus.Status);
                 Assert.Equal("Value refused for DAMPING", oStatus.ErrorInformation);
                 Assert.Equal("2", oWindow.DriverValue("DAMPING"));
-                Assert.Empty(((DDSDKManager)oWindow.Dtm.Components.GetComponent(CWGUIContainer.SDKManagerComponentName)).AuditTrailHelper.Entries);
+                SDKAuditTrailEventHelper oAudit = ((DDSDKManager)oWindow.Dtm.Components.GetComponent(CWGUIContainer.SDKManagerComponentName)).AuditTrailHelper;
+                Assert.Empty(oAudit.Entries);
+
+                // No value: an error, and the sequence the call opened is closed before the next write.
+                oSdk.DDProcessing.ExecuteMenuObject(oDamping, oDamping, null, oStatus = new SDKAsyncStatus());
+                oSdk.DDProcessing.ExecuteMenuObject(oDamping, oDamping, "7", new SDKAsyncStatus());
+
+                Assert.Equal(new object[] { SDKTYPELIBLib.enumSDKAsyncStatus.SDK_ASYNC_ERROR, "No value for DAMPING" }, new object[] { oStatus.Status, oStatus.ErrorInformation });
+                SDKAuditTrailData oWrite = oAudit.Entries.Last();
+                Assert.Equal(new object[] { 0, "7" }, new object[] { oWrite.SequenceId, oWrite.NewValue });
             }
         }
 
