@@ -189,6 +189,10 @@ namespace EltaVel.Tests
                 Assert.Equal(new[] { "Auto", "Manual", "Out of service" }, ((ComboBox)oMode.Controls.Find("VComboBox", false).Single()).Items.Cast<object>().Select(Convert.ToString));
                 Assert.Equal(new[] { "High alarm:True", "Low alarm:True", "Sensor fault:False" }, oAlarms.Controls.OfType<CheckBox>().Select(c => c.Text + ":" + c.Checked));
                 Assert.True(oDamping.Bottom <= oMode.Top && oMode.Bottom <= oAlarms.Top);
+                // The float and the enumeration read their validity as an array.
+                Pump(() => oMode.oData.oErrorInformation != null && oDamping.oData.oErrorInformation != null);
+                Assert.Equal(new object[] { true }, oMode.oData.oErrorInformation);
+                Assert.Equal(new object[] { true }, oDamping.oData.oErrorInformation);
 
                 // A tab clicked builds its page: laid out with the left button down (Mono's X11
                 // driver keeps the button state in MouseState).
@@ -236,7 +240,7 @@ namespace EltaVel.Tests
         }
 
         [Fact]
-        public void ValueTheDriverRefuses_IsReportedAsInvalidInputWithItsMessageAndNotAudited()
+        public void ValueTheDriverRefuses_IsReportedAsInvalidInputWithItsMessageAndNotAudited_ACallWithNoValueFailsAndLeavesNoAuditSequenceOpen()
         {
             using (CGuiWindow oWindow = new CGuiWindow())
             {
@@ -249,7 +253,16 @@ namespace EltaVel.Tests
                 Assert.Equal(SDKTYPELIBLib.enumSDKAsyncStatus.eSDKSAS_INVALID_INPUT, oStatus.Status);
                 Assert.Equal("Value refused for DAMPING", oStatus.ErrorInformation);
                 Assert.Equal("2", oWindow.DriverValue("DAMPING"));
-                Assert.Empty(((DDSDKManager)oWindow.Dtm.Components.GetComponent(CWGUIContainer.SDKManagerComponentName)).AuditTrailHelper.Entries);
+                SDKAuditTrailEventHelper oAudit = ((DDSDKManager)oWindow.Dtm.Components.GetComponent(CWGUIContainer.SDKManagerComponentName)).AuditTrailHelper;
+                Assert.Empty(oAudit.Entries);
+
+                // No value: an error, and the sequence the call opened is closed before the next write.
+                oSdk.DDProcessing.ExecuteMenuObject(oDamping, oDamping, null, oStatus = new SDKAsyncStatus());
+                oSdk.DDProcessing.ExecuteMenuObject(oDamping, oDamping, "7", new SDKAsyncStatus());
+
+                Assert.Equal(new object[] { SDKTYPELIBLib.enumSDKAsyncStatus.SDK_ASYNC_ERROR, "No value for DAMPING" }, new object[] { oStatus.Status, oStatus.ErrorInformation });
+                SDKAuditTrailData oWrite = oAudit.Entries.Last();
+                Assert.Equal(new object[] { 0, "7" }, new object[] { oWrite.SequenceId, oWrite.NewValue });
             }
         }
 
