@@ -866,7 +866,8 @@ namespace SydaTec.DDSDK1Manager
         #region ISDKUserInteraction
         // The windows of these calls are shown on the GUI thread, whatever thread calls them: those
         // that answer wait for it, the others are posted (the GUI thread may wait for the caller,
-        // as for the driver's offline initialisation), the progress window's in order.
+        // as for the driver's offline initialisation), the progress window's in order; the windows
+        // that answer nothing (error message, progress) don't hold the GUI thread.
 
         /// <summary>A WinForms message box; the SDK's button codes are WinForms' (OK = 1, ...).</summary>
         public enumSDKMessageBoxButton MessageBox(string moduleID, string bstrText, enumSDKMessageBoxTypes enType, enumSDKMessageBoxButtonGroup enButtons, enumSDKMessageBoxButton enDefault)
@@ -883,7 +884,12 @@ namespace SydaTec.DDSDK1Manager
                 return;
             }
             CLog.AddToErrorLog(bstrErrorText, _cstrModule + "ErrorMessage] : ");
-            System.Windows.Forms.MessageBox.Show(bstrErrorText, moduleID, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            Form frmError = new Form { Text = moduleID, FormBorderStyle = FormBorderStyle.FixedDialog, Size = new System.Drawing.Size(400, 150), StartPosition = FormStartPosition.CenterScreen };
+            Button btnOK = new Button { Text = "OK", Location = new System.Drawing.Point(295, 75) };
+            btnOK.Click += delegate { frmError.Close(); };
+            frmError.Controls.AddRange(new Control[] { new Label { Text = bstrErrorText, Location = new System.Drawing.Point(10, 10), Size = new System.Drawing.Size(370, 60) }, btnOK });
+            frmError.AcceptButton = btnOK;
+            frmError.Show();
         }
 
         public bool PrivateDialogEnabled()

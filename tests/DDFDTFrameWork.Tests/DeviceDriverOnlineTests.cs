@@ -136,18 +136,12 @@ namespace DDFDTFrameWork.Tests
             Assert.Equal("1", Value(oDriver, "FFIdentCheckResult", Types.eOnOfflineIdx.ONLINE));
             ObserveOnline(oOtherDriver, "DAMPING");
             // The other device's revision is reported, and shown in an error message on the thread
-            // that created the DTM (closed here as by its user).
+            // that created the DTM, which it doesn't hold (closed here as by its user).
             Assert.False(oOtherDriver.WaitForOnlineInitialisation(30000));
             Form frmMessage = null;
-            System.Windows.Forms.Timer tmrUser = new System.Windows.Forms.Timer { Interval = 100 };
-            tmrUser.Tick += delegate
-            {
-                frmMessage = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "DeviceDriver" && !f.InvokeRequired);
-                if (frmMessage != null) frmMessage.Close();
-            };
-            tmrUser.Start();
-            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return frmMessage != null; }, 30000));
-            tmrUser.Stop();
+            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return (frmMessage = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "DeviceDriver")) != null; }, 30000));
+            Assert.False(frmMessage.InvokeRequired);
+            frmMessage.Close();
             Assert.Equal("4", Value(oOtherDriver, "FFIdentCheckResult", Types.eOnOfflineIdx.ONLINE));
             // The refused device gets no online write, and upload and download fail (the offline value stays).
             Assert.False(WriteOnline(oOtherDriver, "DAMPING", "6"));
