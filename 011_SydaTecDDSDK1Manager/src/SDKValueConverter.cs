@@ -151,6 +151,7 @@ namespace SydaTec.DDSDK1Manager
                     }
                     break;
                 case enumSDKStdAttributeObserver.eSDKObserverErrorInformation:
+                case enumSDKStdAttributeObserver.enumSDKStdAttributeObserverRESPONSE_CODES:
                     return new object[] { ToSDKValue(oValue, pDriver, enSide) };
                 case enumSDKStdAttributeObserver.ENUM_VALID_OBS_INDEX:
                     object oCurrent = ToSDKValue(oValue, pDriver, enSide);

@@ -189,10 +189,12 @@ namespace EltaVel.Tests
                 Assert.Equal(new[] { "Auto", "Manual", "Out of service" }, ((ComboBox)oMode.Controls.Find("VComboBox", false).Single()).Items.Cast<object>().Select(Convert.ToString));
                 Assert.Equal(new[] { "High alarm:True", "Low alarm:True", "Sensor fault:False" }, oAlarms.Controls.OfType<CheckBox>().Select(c => c.Text + ":" + c.Checked));
                 Assert.True(oDamping.Bottom <= oMode.Top && oMode.Bottom <= oAlarms.Top);
-                // The float and the enumeration read their validity as an array.
-                Pump(() => oMode.oData.oErrorInformation != null && oDamping.oData.oErrorInformation != null);
+                // The float and the enumeration read their validity as an array, the bit
+                // enumeration its response codes.
+                Pump(() => oMode.oData.oErrorInformation != null && oDamping.oData.oErrorInformation != null && oAlarms.oData.oErrorInformation != null);
                 Assert.Equal(new object[] { true }, oMode.oData.oErrorInformation);
                 Assert.Equal(new object[] { true }, oDamping.oData.oErrorInformation);
+                Assert.Single(oAlarms.oData.oErrorInformation);
 
                 // A tab clicked builds its page: laid out with the left button down (Mono's X11
                 // driver keeps the button state in MouseState).
