@@ -48,15 +48,5 @@ namespace CodeWrights.Communication.FFH1
             lstSorted.Sort((a, b) => a.NodeAddress.CompareTo(b.NodeAddress));
             return lstSorted;
         }
-
-        /// <summary>The first device of the live list that matches (null if none).</summary>
-        public CWFFH1Device Find(System.Predicate<CWFFH1Device> fnMatch)
-        {
-            foreach (CWFFH1Device uDevice in LiveList())
-            {
-                if (fnMatch(uDevice)) return uDevice;
-            }
-            return null;
-        }
     }
 }

@@ -3,6 +3,7 @@
 // GetOD transactions, their enums, the XML converter and bus information. Transactions are
 // carried out on a CWFFH1Bus.
 using System.Collections.Generic;
+using System.Linq;
 using CodeWrights.Communication;
 
 namespace CodeWrights.Communication.FFH1
@@ -130,7 +131,7 @@ namespace CodeWrights.Communication.FFH1
         protected override void Execute(object oChannel)
         {
             CWFFH1Bus uBus = oChannel as CWFFH1Bus;
-            CWFFH1Device uDevice = (uBus == null) ? null : uBus.Find(d => (NodeAddress != 0 && d.NodeAddress == NodeAddress) ||
+            CWFFH1Device uDevice = (uBus == null) ? null : uBus.LiveList().FirstOrDefault(d => (NodeAddress != 0 && d.NodeAddress == NodeAddress) ||
                 (NodeAddress == 0 && d.PDTag == PDTag));
             if (uDevice == null)
             {
@@ -195,7 +196,7 @@ namespace CodeWrights.Communication.FFH1
         protected override void Execute(object oChannel)
         {
             CWFFH1Bus uBus = oChannel as CWFFH1Bus;
-            CWFFH1Device uDevice = (uBus == null) ? null : uBus.Find(d => d.NodeAddress == NodeAddress && d.IsConnected && d.ObjectDictionary != null);
+            CWFFH1Device uDevice = (uBus == null) ? null : uBus.LiveList().FirstOrDefault(d => d.NodeAddress == NodeAddress && d.IsConnected && d.ObjectDictionary != null);
             if (uDevice == null) return;
             CommError = COMM_ERROR.IEC_COMM_OK;
             ErrorCode = Serve(uDevice.ObjectDictionary);
