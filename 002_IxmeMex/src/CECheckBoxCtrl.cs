@@ -289,9 +289,8 @@ namespace IxmeMex
 					if (GetDDType(objVarBitEnum))
 					{
 						oParentCtrl = oData.oParent.GetControl();
-						// The rebuild sets bRearranged even when the parent control is null, so
-						// the later parent checks can throw and end this update in the catch
-						// blocks.
+						// The rebuild sets bRearranged even when the parent control is null, in
+						// which case the later parent checks are skipped.
 						if(!bDD4CheckBFound)
 						{
 							if(oParentCtrl!=null)
@@ -309,7 +308,7 @@ namespace IxmeMex
 						}
 						// The window ancestry is checked only when the parent control is not a
 						// Panel, going by its type name.
-						if(!oParentCtrl.ToString().StartsWith("System.Windows.Forms.Panel"))
+						if(oParentCtrl!=null && !oParentCtrl.ToString().StartsWith("System.Windows.Forms.Panel"))
 						{
 							if(oData.oParent.oParent.oParent != null && oData.oParent.oParent.oParent is IxmeMex.CEWindow)
 							{
