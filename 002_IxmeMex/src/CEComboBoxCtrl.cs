@@ -351,7 +351,7 @@ namespace IxmeMex
                        
                             // A dd4 window is looked for two or three levels up. Finding one sets
                             // bDD4ComboBFound, which ends further layout passes.
-                            if (!(oParentControl.ToString()).StartsWith("System.Windows.Forms.Panel"))
+                            if (oParentControl != null && !(oParentControl.ToString()).StartsWith("System.Windows.Forms.Panel"))
                             {
                                 if (oData.oParent.oParent.oParent != null && (oData.oParent.oParent.oParent) is CEWindow)
                                 {
