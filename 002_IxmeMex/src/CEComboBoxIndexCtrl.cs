@@ -294,7 +294,7 @@ namespace IxmeMex
                     {
                         if (Global.bMethodRunningStatus)
                         {
-                            if (isMethodVariable)
+                            if (isMethodVariable || ((data.oParent != null) && (data.oParent is CEVariable)))
                             {
                                 ReadOnly= (data.ReadOnly);
                             }
@@ -308,7 +308,7 @@ namespace IxmeMex
                     // The fill runs once, but bRearranged is only set on the layout branch with a
                     // parent control. Screens under the named menus, or with no parent control,
                     // are filled again on each update.
-                    if (!bRearranged)
+                    if (!bRearranged && !this.isEditMode)
                         {
                             Clear();
                             VComboBox.BeginUpdate();
@@ -378,9 +378,9 @@ namespace IxmeMex
                                 this.Location = new Point(0, 0);
                                 ((CEVariable)data.oParent).oControl.Controls.Add(this);
                             }
-                        this.ResumeLayout(false);
                         
                     }
+                    this.ResumeLayout(false);
 
                     this.Show();
                     // Applied again after Show so every update reselects the stored choice, unless
