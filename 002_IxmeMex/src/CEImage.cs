@@ -146,9 +146,8 @@ public class CEImage : CEData {
       imageBytes = Convert.FromBase64String(ioISDKDDImageData.RawImageData);
     }
     if (imageBytes != null) {
-      using (MemoryStream stmBLOBData = new MemoryStream(imageBytes)) {
-        bitImage = Image.FromStream(stmBLOBData);
-      }
+      MemoryStream stmBLOBData = new MemoryStream(imageBytes);
+      bitImage = Image.FromStream(stmBLOBData);
     }
     return bitImage;
   }
