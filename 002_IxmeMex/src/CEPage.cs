@@ -185,7 +185,7 @@ namespace IxmeMex
                     {
                         try
                         {
-                            int iCurrentPageIndex;
+                            int iCurrentPageIndex = oPages.Parent.Controls.IndexOf(oPages);
                             // Removes the page at the same index from every tab control under the
                             // parent and then selects tab 0 in each. An error on one child is
                             // ignored so the loop goes on.
@@ -193,7 +193,6 @@ namespace IxmeMex
                             {
                                 try
                                 {
-                                    iCurrentPageIndex = oPages.Parent.Controls.IndexOf(oPages);
 
                                     this.oParent.GetControl().Controls[i].Controls.RemoveAt(iCurrentPageIndex);
                                      (this.oParent.GetControl().Controls[i] as TabCtrlSingleton).SelectedIndex = 0;//Make Menu Structure page on display
