@@ -172,13 +172,16 @@ namespace IxmeMex
                             // the position: it is widened to 500 and the text is placed 10 pixels
                             // to its right, 247 wide.
                             int iChild = oMenuElement.oParent.oMenuChildCollection.IndexOf(oMenuElement.sKey);
-                            // Throws if the element is among the first two children or the entry
-                            // found there is not a CEGroup; the catch only logs it.
-                            CEData oPrevData = (CEData)oMenuElement.oParent.oMenuChildCollection[iChild - 2];
-                            Control groupCtrl = ((CEGroup)oPrevData).GetControl();
-                            groupCtrl.Size = new System.Drawing.Size(500, groupCtrl.Size.Height);
-                            this.Location = new System.Drawing.Point(groupCtrl.Size.Width + 10, groupCtrl.Location.Y);
-                            this.Size = new System.Drawing.Size(247, this.Size.Height);
+                            // Elements among the first two children are not placed here. Throws if the
+                            // entry found there is not a CEGroup; the catch only logs it.
+                            if (iChild >= 2)
+                            {
+                                CEData oPrevData = (CEData)oMenuElement.oParent.oMenuChildCollection[iChild - 2];
+                                Control groupCtrl = ((CEGroup)oPrevData).GetControl();
+                                groupCtrl.Size = new System.Drawing.Size(500, groupCtrl.Size.Height);
+                                this.Location = new System.Drawing.Point(groupCtrl.Size.Width + 10, groupCtrl.Location.Y);
+                                this.Size = new System.Drawing.Size(247, this.Size.Height);
+                            }
                         }
                     }
                     else if (!this.bRearranged)
