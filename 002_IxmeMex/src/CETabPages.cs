@@ -140,11 +140,13 @@ namespace IxmeMex
         /// <param name="bSuccess"></param>
         public virtual void OnValueReceived(Object oUpdatedObject, Boolean bSuccess)
         {
+            bool bLayoutSuspended = false;
             try
             {
                 if (bSuccess && oUpdatedObject != null)
                 {
                     this.SuspendLayout();
+                    bLayoutSuspended = true;
                     CEPage oMenuElement = (CEPage)oUpdatedObject;
                     if (oMenuElement.sIdentifier != null)
                         this.Name = oMenuElement.sIdentifier;
@@ -163,9 +165,6 @@ namespace IxmeMex
                             this.Location = new System.Drawing.Point(oRenderObject.Position.X, oRenderObject.Position.Y);
                             if (!(oParentControl is CEDialogCtrl))
                                 oParentControl.Size = new System.Drawing.Size(oRenderObject.oParent.Size.Width, oRenderObject.oParent.Size.Height);
-                            // ResumeLayout runs only when a render object is found; otherwise
-                            // layout stays suspended.
-                            this.ResumeLayout(false);
                         }
                         
                     }
@@ -187,6 +186,11 @@ namespace IxmeMex
             {
                 Logger.CLog.AddToErrorLog(exc.ToString(),
                                               "[CETabPages -" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : ");
+            }
+            finally
+            {
+                if (bLayoutSuspended)
+                    this.ResumeLayout(false);
             }
         }
 
