@@ -224,8 +224,8 @@ namespace IxmeMex
                             {
                                 sBinary = ToBinary((Int64)oDateTime);
 
-                                // ToBinary(Int64) emits nothing for negative input and pads to all
-                                // zeros, so this sign bit is never 1 here.
+                                // ToBinary(Int64) emits the two's complement bits, so this sign
+                                // bit is 1 for negative input.
                                 if (Convert.ToInt32(sBinary.Substring(0, 1), 2) == 1)
                                 {
                                     sBinary = sBinary.Remove(0, 1);
@@ -353,12 +353,13 @@ namespace IxmeMex
 			char[] BinaryArray; 
 			string strTemp = string.Empty;
 
-			// A negative value skips this loop, so the result is 64 zeros.
-			while (Decimal > 0)
+			// A negative value is read as its two's complement bit pattern.
+			UInt64 uValue = unchecked((UInt64)Decimal);
+			while (uValue > 0)
 			{
-				BinaryHolder = Decimal % 2;
+				BinaryHolder = (Int64)(uValue % 2);
 				strTemp += BinaryHolder;
-				Decimal /= 2; 
+				uValue /= 2; 
 			}
 
 			strTemp = strTemp.PadRight(64, '0');
