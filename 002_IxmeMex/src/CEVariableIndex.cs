@@ -231,10 +231,20 @@ namespace IxmeMex
                             sValue = Convert.ToString(oVarNewValue).Trim();
                             if (oVarNewValue != null)
                             {
-                                // The raw value itself is used as the selected position. Text that
+                                // The raw value is an item key; the selected position is where that
+                                // key sits in Items, or -1 when absent. Text that
                                 // is not an integer throws before the notification, and the outer
                                 // catch only logs it.
-                                iSelectedIndex = Convert.ToInt32(oVarNewValue.ToString());
+                                ulong lRawKey = Convert.ToUInt64(oVarNewValue.ToString());
+                                iSelectedIndex = -1;
+                                for (int index = 0; index < Items.Count; index++)
+                                {
+                                    if (Convert.ToUInt64(Items.KeyOf(index)) == lRawKey)
+                                    {
+                                        iSelectedIndex = index;
+                                        break;
+                                    }
+                                }
                             }
                             OnAsyncResult(0, this, true);
                             break;

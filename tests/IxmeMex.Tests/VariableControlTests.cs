@@ -128,6 +128,11 @@ namespace IxmeMex.Tests
             Assert.Equal(2, oPanel.Controls.OfType<CEComboBoxIndexCtrl>().Single().SelectedIndex);
             Assert.Equal(new[] { "High", "Low" },
                          oPanel.Controls.OfType<CECheckBoxCtrl>().Single().Controls.OfType<CheckBox>().Select(c => c.Text));
+
+            // Item keys that are not their positions: the value is the key of the item selected.
+            oSdk.Push("step", enumSDKStdAttributeObserver.ENUM_OBS_ITEMS, new object[,] { { 1UL, "A" }, { 2UL, "B" }, { 5UL, "C" } });
+            oSdk.Push("step", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 2);
+            Assert.Equal(1, oPanel.Controls.OfType<CEComboBoxIndexCtrl>().Single().SelectedIndex);
         }
 
         [Fact]
