@@ -244,7 +244,7 @@ namespace IxmeMex
                             {
                                 // With no display format yet, the value is shown as received,
                                 // trimmed.
-                                if (sDisplayFormat == null)
+                                if (string.IsNullOrEmpty(sDisplayFormat))
                                     sValue = System.Convert.ToString(oVarNewValue).Trim();
                                 else if (sDisplayFormat.ToLower().EndsWith("x"))
                                 {
