@@ -493,6 +493,7 @@ namespace IxmeMex
 				for(int i=0; i < oKeyedList.Count; i++)
 				{
 					oCRenderObject = new RenderingEngine.CRenderObject();
+					coChidlCollection = null;
 					// oCEData is not reset on each pass. A non-CEData entry therefore reuses the
 					// previous entry, and only a non-CEData first entry ends the whole loop.
 					if(oKeyedList[i] is IxmeMex.CEData)
