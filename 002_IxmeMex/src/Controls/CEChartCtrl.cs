@@ -69,8 +69,8 @@ namespace IxmeMex.Controls
                 nSourceCount = oEdata.oParent.oParent.oMenuChildCollection.Count;
             }
             // The capacity is one less than the child count, because child 0 is not a band source.
-            // This throws when the count is 0.
-            valueSourceIDList = new ArrayList(nSourceCount - 1);
+            // It is kept at zero or more.
+            valueSourceIDList = new ArrayList(Math.Max(nSourceCount - 1, 0));
             sourceIDColourList = new CKeyedList();
             valueColourListFill = false;
 			InitializeComponent();
@@ -213,6 +213,12 @@ namespace IxmeMex.Controls
                             cParent.Size = new Size(obj.oParent.Size.Width, obj.oParent.Size.Height);
                         }
                         #endregion
+
+                        if (obj == null)
+                        {
+                            this.ResumeLayout(false);
+                            return;
+                        }
 
                         int iWidht = 0;
                         // The dial is a half circle of radius iWidht, plus 65 px for the caption
@@ -384,9 +390,10 @@ namespace IxmeMex.Controls
                         {
                             if (oEdata.sLabel != oEdata.oParent.oParent.sLabel)
                             {
-                                // The static source-to-colour list is filled only until it holds
-                                // one entry per non-primary source. Child 0 is the primary source,
+                                // The static source-to-colour list is rebuilt with one entry per
+                                // non-primary source. Child 0 is the primary source,
                                 // whose colour is the needle's.
+                                sourceIDColourList = new CKeyedList();
                                 if (sourceIDColourList.Count < nSourceCount - 1)
                                 {
                                     for (int i = 1; i < nSourceCount; i++)
@@ -398,9 +405,15 @@ namespace IxmeMex.Controls
                                 }
 
                                 // Each reading is keyed as "value@sourceId". A changed value from
-                                // the same source adds a new entry rather than replacing the old
-                                // one.
+                                // the same source replaces the old entry.
                                 string sValueSourceId = oEdata.sValue.ToString() + "@" + oEdata.oParent.sIdentifier;
+                                for (int r = valueSourceIDList.Count - 1; r >= 0; r--)
+                                {
+                                    if (valueSourceIDList[r].ToString().EndsWith("@" + oEdata.oParent.sIdentifier))
+                                    {
+                                        valueSourceIDList.RemoveAt(r);
+                                    }
+                                }
                                 if (!valueSourceIDList.Contains(sValueSourceId))
                                 {
                                     valueSourceIDList.Add(sValueSourceId);
@@ -441,13 +454,16 @@ namespace IxmeMex.Controls
                                                 if (iTempValue > iNextValue)
                                                 {
                                                     string sTempIDCol = sourceIDColourList.KeyOf(i).ToString() + "@" + sourceIDColourList[i].ToString();
+                                                    object oNextKey = sourceIDColourList.KeyOf(j);
+                                                    object oNextCol = sourceIDColourList[j];
                                                     sourceIDColourList.RemoveAt(i);
-                                                    sourceIDColourList.Insert(i, sourceIDColourList.KeyOf(j), sourceIDColourList[j]);
+                                                    sourceIDColourList.Insert(i, oNextKey, oNextCol);
                                                     sourceIDColourList.RemoveAt(j);
                                                     int index = sTempIDCol.IndexOf("@", 0);
                                                     double iTempDou = System.Convert.ToDouble(sTempIDCol.Substring(0, index));
                                                     int iTempCol = System.Convert.ToInt32(sTempIDCol.Substring(index + 1));
-                                                    sourceIDColourList.Add(iTempDou, iTempCol);
+                                                    sourceIDColourList.Insert(j, iTempDou, iTempCol);
+                                                    iTempValue = iNextValue;
                                                 }
                                             }
                                             catch (Exception ex)
