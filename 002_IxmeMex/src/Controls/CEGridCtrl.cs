@@ -279,7 +279,7 @@ namespace IxmeMex.Controls
 							}
 							// The label is centred over the control: half the control width from
 							// its left edge minus half the label width.
-							int iX = (this.Location.X + this.Size.Width / 2);
+							int iX = (this.Size.Width / 2);
 							int iY = (this.gridLabel.Size.Width / 2);
 							this.gridLabel.Location = new Point(iX - iY, this.gridLabel.Location.Y);
 						}
