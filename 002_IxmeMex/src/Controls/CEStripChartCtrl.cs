@@ -1319,6 +1319,10 @@ namespace IxmeMex.Controls
             // Integer seconds per sample. For example, 600 / 100 gives 6.
             iPlotedpoint = iViewInterval / Count;
             iPlotedPointInOnePointX = plot_Width / Count;
+            if (iPlotedPointInOnePointX == 0)
+            {
+                iPlotedPointInOnePointX = 1;
+            }
             // This is the sample index under the drag's left edge. With a plot width of 645 and
             // Count 100 there are 6 px per sample, so a start 60 px into the plot is sample 10.
             iCurrDataIndex = (pixelChangeX / iPlotedPointInOnePointX);
@@ -1776,9 +1780,9 @@ namespace IxmeMex.Controls
                                     plot_Width = this.Size.Width - 85;
                                 }
                             }
+                            this.Location = new System.Drawing.Point(oRenderObj.Position.X, oRenderObj.Position.Y);
+                            oCon.Size = new System.Drawing.Size(oRenderObj.oParent.Size.Width, oRenderObj.oParent.Size.Height);
                         }
-                        this.Location = new System.Drawing.Point(oRenderObj.Position.X, oRenderObj.Position.Y);
-                        oCon.Size = new System.Drawing.Size(oRenderObj.oParent.Size.Width, oRenderObj.oParent.Size.Height);
                     }
 
                     if (this.oCEData.oParent != null && this.oCEData.oParent is CEVariable)
