@@ -747,6 +747,7 @@ namespace IxmeMex
 			{
 			    CLog.AddToErrorLog(ex.ToString(),"[CEChart - " + MethodInfo.GetCurrentMethod().Name + "] : ");
 			}
+			base.Release();
 		}
 
 		public override void Update(int iObserver, object oVarNewValue)
