@@ -1027,6 +1027,7 @@ namespace IxmeMex
                     this.DestroyHandleAll_static();
                     created.Clear();
                     created_static.Clear();
+                    displayed_static.Clear();
                     this.CreateHandle();
                     this.CreateHandleAll_static();
                     this.CreateAllRegions();
@@ -1718,7 +1719,7 @@ namespace IxmeMex
                 this.SetDelayTime(3, value);
             }
         }
-        [DefaultValue(false), Description("Gets or sets a value indicating if tooltip should be displayed as balloon.")]
+        [DefaultValue(true), Description("Gets or sets a value indicating if tooltip should be displayed as balloon.")]
         public bool IsBalloon
         {
             get { return _bIsBalloon; }
