@@ -83,6 +83,8 @@ namespace EltaVel
         private System.Windows.Forms.Timer MethodStatusTimer;
         public  System.Windows.Forms.Timer refreshTimer;
         public static CKeyedList oMasterNodeCollection = null;
+        private static int liveInstanceCount = 0;
+        private bool isInstanceCounted = false;
 
         private void InitializeComponent()
         {
@@ -436,6 +438,8 @@ namespace EltaVel
             oEltaVel = new CEltaVel(this);
             // Each new instance replaces the shared static list that earlier instances also use.
             oMasterNodeCollection = new CKeyedList();
+            Interlocked.Increment(ref liveInstanceCount);
+            isInstanceCounted = true;
 
         }
 
@@ -449,11 +453,17 @@ namespace EltaVel
                 if (components != null) 
                 {
                     components.Dispose();
-                    // The node list is static and shared by every instance, so disposing one panel
-                    // clears it for all, and a later call to DisplayMenusInTreeView throws on the
-                    // null list.
-                    oMasterNodeCollection.Clear();
-                    oMasterNodeCollection = null;
+                    // The node list is static and shared by every instance, so it is cleared only
+                    // when the last live panel is disposed.
+                    if (isInstanceCounted)
+                    {
+                        isInstanceCounted = false;
+                        if (Interlocked.Decrement(ref liveInstanceCount) == 0)
+                        {
+                            oMasterNodeCollection.Clear();
+                            oMasterNodeCollection = null;
+                        }
+                    }
                 }
             }
             base.Dispose(disposing);
