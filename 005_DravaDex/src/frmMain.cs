@@ -34,8 +34,9 @@ namespace DravaDex
                     // product code.
                     unInstall.StartInfo.Arguments = "/q /x " + productID;
                     unInstall.Start();
-                    // Close releases the handle without waiting for msiexec to finish. The
-                    // ten-second timer gives the pause before the install starts.
+                    // WaitForExit holds until msiexec has finished, and Close then releases the
+                    // handle. The ten-second timer gives the pause before the install starts.
+                    unInstall.WaitForExit();
                     unInstall.Close();
                 }
                 else
@@ -80,7 +81,7 @@ namespace DravaDex
         private void frmMain_Load(object sender, EventArgs e)
         {
 
-            RegistryKey key = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows\\\\CurrentVersion\\\\Uninstall", true);
+            RegistryKey key = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows\\\\CurrentVersion\\\\Uninstall", false);
 
             string[] snames = key.GetSubKeyNames();
 
