@@ -1265,6 +1265,11 @@ namespace DeviceDriver
                     {
                         blockLoop.PostReadWriteQueueEmptyRequest();
                     }
+                    if (_FFDeviceBlocks.Count == 0)
+                    {
+                        _AllBlockReadWriteQueueEmptyEventPending = false;
+                        _AllBlockReadWriteQueueEmptyEvent.Set();
+                    }
                 }
                 finally
                 {
