@@ -299,10 +299,16 @@ namespace DeviceDriver
         // The transaction is registered before being issued, so Stop can break it. After
         // registration the idle event stays reset until it is removed.
         AddTransaction(transactionStatus);
-        _SDKCommServer.AsynchronousTransaction(transactionStatus, fmsRequest);
-        // Blocks until the server completes the transaction or Stop breaks it.
-        transactionStatus.WaitOne();
-        RemoveTransaction(transactionStatus);
+        try
+        {
+          _SDKCommServer.AsynchronousTransaction(transactionStatus, fmsRequest);
+          // Blocks until the server completes the transaction or Stop breaks it.
+          transactionStatus.WaitOne();
+        }
+        finally
+        {
+          RemoveTransaction(transactionStatus);
+        }
 
         // A non-completed status means the transaction was broken, typically by Stop. It is
         // reported as aborted before any protocol error is checked.
@@ -339,9 +345,15 @@ namespace DeviceDriver
         fmsRequest.RequestData  = abRquestData;
 
         AddTransaction(transactionStatus);
-        _SDKCommServer.AsynchronousTransaction(transactionStatus, fmsRequest);
-        transactionStatus.WaitOne();
-        RemoveTransaction(transactionStatus);
+        try
+        {
+          _SDKCommServer.AsynchronousTransaction(transactionStatus, fmsRequest);
+          transactionStatus.WaitOne();
+        }
+        finally
+        {
+          RemoveTransaction(transactionStatus);
+        }
 
         if (transactionStatus.Status != enumSDKAsyncStatus.SDK_ASYNC_STATUS_COMPLETED)
         {

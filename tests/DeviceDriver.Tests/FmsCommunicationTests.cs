@@ -35,5 +35,26 @@ namespace DeviceDriver.Tests
             Assert.Equal(8, ex.GetFmsError().ErrorClass);
             Assert.Null(server.LastRequest);
         }
+
+        /// <summary>A communication server whose call fails, as on a communication error.</summary>
+        private class FailingCommServer : ISDKCommServer
+        {
+            public void AsynchronousTransaction(ISDKAsyncStatus pAsyncStatus, object pRequest)
+            {
+                throw new System.InvalidOperationException("communication error");
+            }
+        }
+
+        [Fact]
+        public void AFailedWriteLeavesTheCommunicationIdle()
+        {
+            CFFCommunication communication = new CFFCommunication(new FailingCommServer(), null);
+            communication.Start();
+
+            Assert.Throws<System.InvalidOperationException>(() => communication.WriteIndex(1005, new byte[] { 1 }));
+            Assert.Throws<System.InvalidOperationException>(() => communication.WriteSubIndex(1005, 2, new byte[] { 1 }));
+
+            Assert.True(System.Threading.Tasks.Task.Run(() => communication.WaitForIdle()).Wait(5000));
+        }
     }
 }
