@@ -121,9 +121,13 @@ namespace DeviceDriver
 					bAnyItems = true;																			
 				}
 			} while (bMoreItems);
-			// Set after the loop even if items were added since the last check; those wait for the
-			// next trigger.
-			_pObserverUpdateQueueEmpty.Set();
+			// Set after the loop only if the queue is still empty; items added since the last check
+			// wait for the next trigger, which sets the event once they are handled.
+			lock(_pPendingObserverUpdates.SyncRoot)
+			{
+				if (_pPendingObserverUpdates.Count == 0)
+					_pObserverUpdateQueueEmpty.Set();
+			}
 			return bAnyItems;
 		}
 	}
