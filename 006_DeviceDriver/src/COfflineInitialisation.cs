@@ -138,6 +138,10 @@ namespace DeviceDriver
 
 
             }
+            catch (Exception ex)
+            {
+                Log.Error(this, "Failed to initialize offline device", ex);
+            }
             finally
             {
                 // Runs even when reading the block infos throws, so the progress bar is always

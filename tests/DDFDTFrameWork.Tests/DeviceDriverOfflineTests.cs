@@ -96,7 +96,7 @@ namespace DDFDTFrameWork.Tests
         }
 
         [Fact]
-        public void DescriptionWithAValueThatDoesNotFitItsVariable_FailsTheDriversInitialisation()
+        public void DescriptionWithAValueThatDoesNotFitItsVariable_FailsTheDriversInitialisation_ACffWithoutBlocksEndsTheOfflineOne()
         {
             string strLibrary = Path.Combine(Path.GetTempPath(), "ddlib-" + Guid.NewGuid().ToString("N"));
             string strFolder = Path.Combine(strLibrary, "00ABCD", "0001");
@@ -125,6 +125,22 @@ namespace DDFDTFrameWork.Tests
                 Assert.False(oDriver.HasInitialisationErrors);
                 Assert.True(oDriver.WaitForOfflineInitialisation(30000));
                 Assert.Equal(200u, ((Types.IAttrValueIndex4)OfflineValue(oDriver, "LEVEL")).GetValue());
+
+                // A CFF without block definitions ends the offline initialisation with no blocks; the
+                // failure is logged in its thread, where it would otherwise end the frame's process.
+                File.WriteAllText(Path.Combine(strFolder, "0101.cff"), "[Device Header]\nManufacturerID = 0x00ABCD\nDeviceType = 0x0001\nDeviceRevision = 0x01\nDDRevision = 0x01\n");
+                StringWriter oTrace = new StringWriter();
+                System.Diagnostics.TextWriterTraceListener oListener = new System.Diagnostics.TextWriterTraceListener(oTrace);
+                System.Diagnostics.Trace.Listeners.Add(oListener);
+                try
+                {
+                    Assert.True(CreateDriver().WaitForOfflineInitialisation(30000));
+                    Assert.Contains("Failed to initialize offline device", oTrace.ToString());
+                }
+                finally
+                {
+                    System.Diagnostics.Trace.Listeners.Remove(oListener);
+                }
             }
             finally
             {
