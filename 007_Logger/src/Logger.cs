@@ -21,7 +21,6 @@ namespace Logger
          }
          catch
          {
-               new Logger.CLog("sErrorFileName");
                _retVal = false;
          }
 
@@ -49,9 +48,9 @@ namespace Logger
                writeDataFile.Close();
                _retVal = true;
          }
-         catch
+         catch (Exception ex)
          {
-               new Logger.CLog("sErrorFileName");
+               CLog.AddToErrorLog(ex.Message, "CFileOperate.writeToFile");
                _retVal = false;
          }
 
@@ -91,7 +90,6 @@ namespace Logger
          }
          catch
          {
-               new Logger.CLog("sErrorFileName");
                _retVal = false;
          }
 
@@ -117,9 +115,9 @@ namespace Logger
                dataRead = sData.Split(System.Convert.ToChar(Keys.Enter));
                _retVal = true;
          }
-         catch
+         catch (Exception ex)
          {
-               new Logger.CLog("sErrorFileName");
+               CLog.AddToErrorLog(ex.Message, "CFileOperate.readFromFile");
                _retVal = false;
          }
          return _retVal;
@@ -134,9 +132,9 @@ namespace Logger
             File.Delete(dataFileName);
             _retVal = true;
          }
-         catch
+         catch (Exception ex)
          {
-               new Logger.CLog("sErrorFileName");
+               CLog.AddToErrorLog(ex.Message, "CFileOperate.deleteFile");
                _retVal = false;
          }
 
