@@ -357,6 +357,8 @@ namespace MethodGUI
         {
             ComponentManager.RemoveComponent("GUISwitchStatus");
             ComponentManager.RemoveComponent("GUISwitchVisibleItems");
+            ComponentManager.RemoveComponent("GUITimerInterval");
+            ComponentManager.RemoveComponent("GUIAccessType");
 
             _MethodGUI.AbortDialog();
 
