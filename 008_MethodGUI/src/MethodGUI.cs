@@ -49,6 +49,7 @@ namespace MethodGUI
         public string     sDeviceTag;
 
         protected Object updateValue = null;
+        private Object m_objMultiChoicesResult = null;
         private string sPromptLabel = String.Empty;
         string methodString = String.Empty;
         private ISDKManager _SDKManager;
@@ -290,7 +291,7 @@ namespace MethodGUI
                 SDKUpdateJob sJob = Job as SDKUpdateJob;
                 if (sJob != null)
                 {
-                    // Kept in a field because okDialog sends it for multi-choice results.
+                    // Kept in a field for use by the cases below.
                     updateValue = sJob.UpdateValue;
                     switch ((METHODGUI)sJob.Variable)
                     {
@@ -439,6 +440,7 @@ namespace MethodGUI
                             break;
 
                         case METHODGUI.GUI_MULTI_CHOICESRESULT:
+                            m_objMultiChoicesResult = updateValue;
                             if (this.buttonMethod.Visible)
                                 buttonMethod.Focus();
                             break;
@@ -533,14 +535,13 @@ namespace MethodGUI
                                              "__DDC_ADDONS.0.__DDC__METHODGUI_CHOICESRESULT",
                                              (listBoxChoices.SelectedIndex + 1));
             }
-            // Bit 32 sends updateValue. That field holds the most recent update of any variable,
-            // so the value sent is whatever arrived last.
+            // Bit 32 sends the last value reported for the multi-choice result variable.
             if ((this._VisibleItems & 32) > 0)
             {
                 this._BO.ExecuteValue(this.m_enCurrentAccessType,
                                       "__DDC_ADDONS.0.__DDC__METHODGUI_MENU",
                                       "__DDC_ADDONS.0.__DDC__METHODGUI_MULTI_CHOICESRESULT",
-                                      updateValue);
+                                      m_objMultiChoicesResult);
             }
             // The button press is always written with user access and the pressed value 2, even
             // when the choice results above used device access.
