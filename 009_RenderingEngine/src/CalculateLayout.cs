@@ -102,10 +102,10 @@ namespace RenderingEngine
 						  CRenderObject oTemp1=(CRenderObject)oRenderObject.oParent.oMenuChildCollection[i-1];
 						  if(oTemp1.sType==Default.COLUMNBREAK)
 						  {
-                              // Requires at least two children before the column break (i - 2 >
-                              // 0), so a column break at index 1 or 2 never triggers the walk
+                              // Requires at least one child before the column break (i - 2 >=
+                              // 0), so a column break at index 0 never triggers the walk
                               // back.
-                              if((i-2)> 0)
+                              if((i-2)>= 0)
                               {
                                 bool bFound =false;
 								int position=0;
