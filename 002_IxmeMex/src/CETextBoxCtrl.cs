@@ -469,7 +469,7 @@ namespace IxmeMex
 
                         // Only a parent that is not a plain Panel, under a window flagged
                         // bDD4Window, marks this as a DD4 text box.
-                        if (!ctrlParent.ToString().StartsWith("System.Windows.Forms.Panel"))
+                        if (ctrlParent != null && !ctrlParent.ToString().StartsWith("System.Windows.Forms.Panel"))
                         {
                             if (oData.oParent.oParent.oParent != null && oData.oParent.oParent.oParent is CEWindow)
                             {
