@@ -294,7 +294,7 @@ namespace DDFDTFrameWork
                             {
                                 foreach (CWFFH1SmIdentifyResponseEntry entry in info.ResponseEntries)
                                 {
-                                    // CR67742: If no node address was sent, any address is accepted from
+                                    // If no node address was sent, any address is accepted from
                                     // identify transaction as predefined PD_Tag !
                                     // Otherwise only a device with defined node address is supported and
                                     // PD_Tag will be replaced by the one read from device

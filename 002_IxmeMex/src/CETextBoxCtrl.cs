@@ -59,7 +59,7 @@ namespace IxmeMex
             this.VToolTipStatic = new ToolTipManager();
             oBaseAsync = new CBaseAsync(this);
 
-            // FA 618158 - Second tick after 5 Seconds
+            // Second tick after 5 Seconds
             this.saveTimer.Interval = 5000;
             this.saveTimer.Tick += new EventHandler(this.saveTimer_Tick);
             isEditMode = false;
@@ -412,7 +412,7 @@ namespace IxmeMex
                         Control ctrlParent = oData.oParent.GetControl();
 
 
-                       // FA 622397-Assign category color to parent panel backcolor property
+                       // Assign category color to parent panel backcolor property
                         if (oData.sIdentifier.Contains("ve-category"))
                         {
                             ctrlParent.BackColor = CTheme.dictActiveTheme[CTRuntime.provider.currentCategory];
@@ -487,7 +487,7 @@ namespace IxmeMex
                         }
 
                     }
-                    else /* FA 613417 */ if (!bRearranged)
+                    else if (!bRearranged)
                     {
                         //Rearrage the textbox according to its LML property
                         Control ctrlParent = oData.oParent.GetControl();
@@ -499,7 +499,7 @@ namespace IxmeMex
                         else
                             renderControl = new CRenderControls(ctrlParent.Size);
 
-                        // Code added for DCS based system FA 629294
+                        // Code added for DCS based system
                         CEWindow root = (oData.oParent.oParent?.oParent as CEWindow);
 
                         // The parent is resized only for a Panel parent whose window has content.
@@ -993,7 +993,7 @@ namespace IxmeMex
                         }
                         break;
 
-                    // FA 566455 : Included enum types enumSDKPassword and enumSDKUnicodeString
+                    // Included enum types enumSDKPassword and enumSDKUnicodeString
                     case SDKTYPELIBLib.enumSDKVariableType.enumSDKPassword:
                     case SDKTYPELIBLib.enumSDKVariableType.enumSDKUnicodeString:
 

@@ -217,7 +217,7 @@ namespace IxmeMex
 						eHandling = (enumSDKHandlingFlags)Enum.ToObject(typeof(enumSDKHandlingFlags), oVarNewValue);
                         // READ_WRITE and WRITE_ONLY make the chart editable. Every other handling
                         // makes it read-only, and the read-only qualifier is not consulted.
-                        if (eHandling == enumSDKHandlingFlags.HANDLING_READ_WRITE || eHandling == enumSDKHandlingFlags.HANDLING_WRITE_ONLY) //CR347 dependible variable strings are READ_WRITE, but we still need to be able to read them
+                        if (eHandling == enumSDKHandlingFlags.HANDLING_READ_WRITE || eHandling == enumSDKHandlingFlags.HANDLING_WRITE_ONLY) //dependible variable strings are READ_WRITE, but we still need to be able to read them
 						{
 							ReadOnly = false;
 						}

@@ -21,7 +21,7 @@ namespace SydaTec.DDSDK1Manager
         private readonly string _strInstanceModuleId;
         private readonly ISDKModule _SDKModule;
         /// <summary>
-        /// Task #43716, <c>SDKManagerProxy4Modules</c> needs Audit Trail information without touching the ISDKManager
+        /// <c>SDKManagerProxy4Modules</c> needs Audit Trail information without touching the ISDKManager
         /// </summary>
         private AUDITTRAIL_STATE _eAuditTrailState;
 

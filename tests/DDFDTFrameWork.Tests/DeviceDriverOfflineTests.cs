@@ -12,7 +12,7 @@ using Types = DeviceDriverAccess.Types;
 
 namespace DDFDTFrameWork.Tests
 {
-    /// <summary>The instance's real device driver with the shipped DD, offline (job 16).</summary>
+    /// <summary>The instance's real device driver with the shipped DD, offline.</summary>
     public class DeviceDriverOfflineTests
     {
         private static object OfflineValue(CDeviceDriver oDriver, string strName)

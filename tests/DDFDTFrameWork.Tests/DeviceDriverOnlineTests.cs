@@ -15,7 +15,7 @@ namespace DDFDTFrameWork.Tests
 {
     /// <summary>
     /// The instance's real device driver online: the DTM connected to a simulated VLX-TT100 whose
-    /// object dictionary is built from the shipped DD (jobs 6, 7 and 17).
+    /// object dictionary is built from the shipped DD.
     /// </summary>
     public class DeviceDriverOnlineTests
     {

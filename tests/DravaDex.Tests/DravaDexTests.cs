@@ -57,7 +57,7 @@ namespace DravaDex.Tests
         #endregion
 
         [Fact]
-        public void Job1_NoKnownPreviousVersion_StartsInstallAndExits()
+        public void NoKnownPreviousVersion_StartsInstallAndExits()
         {
             string sLog;
             string sStore = NewStore(out sLog, "{00000000-0000-0000-0000-000000000000}");
@@ -76,7 +76,7 @@ namespace DravaDex.Tests
         }
 
         [Fact]
-        public void Job2_KnownPreviousVersion_AsksThenUninstallsWaitsAndInstalls_OrExits()
+        public void KnownPreviousVersion_AsksThenUninstallsWaitsAndInstalls_OrExits()
         {
             string sLog;
             string sStore = NewStore(out sLog, PRODUCT);

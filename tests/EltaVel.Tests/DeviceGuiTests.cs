@@ -129,7 +129,7 @@ namespace EltaVel.Tests
         }
 
         [Fact]
-        public void Job9_HeaderShowsTheDeviceTypeAndTheTagAndIdOfTheDD_TreeShowsTheDDsMenus()
+        public void HeaderShowsTheDeviceTypeAndTheTagAndIdOfTheDD_TreeShowsTheDDsMenus()
         {
             using (CGuiWindow oWindow = new CGuiWindow())
             {
@@ -165,7 +165,7 @@ namespace EltaVel.Tests
         }
 
         [Fact]
-        public void Job10_SelectedWindowLaysOutItsGroupsAndPagesWithLabelsValuesUnitsAndEnumerationTexts()
+        public void SelectedWindowLaysOutItsGroupsAndPagesWithLabelsValuesUnitsAndEnumerationTexts()
         {
             using (CGuiWindow oWindow = new CGuiWindow())
             {
@@ -213,7 +213,7 @@ namespace EltaVel.Tests
         }
 
         [Fact]
-        public void Job11_ConfirmedEditIsWrittenToTheDriverWithAnAuditEntry_ARefusedOneIsNot()
+        public void ConfirmedEditIsWrittenToTheDriverWithAnAuditEntry_ARefusedOneIsNot()
         {
             using (CGuiWindow oWindow = new CGuiWindow())
             {
@@ -276,7 +276,7 @@ namespace EltaVel.Tests
         }
 
         [Fact]
-        public void Job12_DiagnosisShowsTheChartWithItsSourcesValueAndEachNewValueAtItsCycle_GraphGridImageDialogAndMethodButtonWhereTheDDPutsThem()
+        public void DiagnosisShowsTheChartWithItsSourcesValueAndEachNewValueAtItsCycle_GraphGridImageDialogAndMethodButtonWhereTheDDPutsThem()
         {
             using (CGuiWindow oWindow = new CGuiWindow())
             {
@@ -337,7 +337,7 @@ namespace EltaVel.Tests
         }
 
         [Fact]
-        public void Job13_SettingsFileToolbarAndRefreshTimerActOnTheGui()
+        public void SettingsFileToolbarAndRefreshTimerActOnTheGui()
         {
             string strLog = @"C:\DTM-GUI-Error.log";
             File.Delete(strLog);
@@ -396,7 +396,7 @@ namespace EltaVel.Tests
         }
 
         [Fact]
-        public void Job15_MethodButtonRunsTheMethodInItsDialog_EnteredValueAndChoiceReachTheDevice_CancelAborts_EachRunIsAuditedAsOneSequence()
+        public void MethodButtonRunsTheMethodInItsDialog_EnteredValueAndChoiceReachTheDevice_CancelAborts_EachRunIsAuditedAsOneSequence()
         {
             using (CGuiWindow oWindow = new CGuiWindow(true))
             {

@@ -101,7 +101,7 @@ namespace MethodGUI.Tests
         }
 
         /// <summary>
-        /// Job 18: the SDK manager runs the DD method configure_method of the connected instance;
+        /// The SDK manager runs the DD method configure_method of the connected instance;
         /// the driver runs its steps in the DD services with the method dialog the SDK manager
         /// opens, stores the entered descriptor and the chosen mode in the device and reports the
         /// end; the dialog reports its status to the driver; a run cancelled in the dialog is
