@@ -425,15 +425,15 @@ namespace IxmeMex
             try
             {
                 ToolTipInfo toolTip = this.GetToolTip(ctl);
-                bool flag = !toolTip.IsEmpty;
-                bool flag2 = ((ctl.IsHandleCreated &&
+                bool bHasTip = !toolTip.IsEmpty;
+                bool bHandlesCreated = ((ctl.IsHandleCreated &&
                     (this.TopLevelControl != null)) &&
                     this.TopLevelControl.IsHandleCreated);
                 if (!this.created.ContainsKey(ctl))
                 {
-                    if (flag)
+                    if (bHasTip)
                     {
-                        if (flag2 && !base.DesignMode)
+                        if (bHandlesCreated && !base.DesignMode)
                         {
                             if (((int)(IntPtr)SendMessage(new HandleRef(this, this.Handle),
                                 ToolTipManager.TTM_ADDTOOL, 0, this.GetTOOLINFO(ctl, toolTip.Text))) == 0)
@@ -470,15 +470,15 @@ namespace IxmeMex
             try
             {
                 ToolTipInfo toolTip = this.GetStaticToolTip(ctl);
-                bool flag = !toolTip.IsEmpty;
-                bool flag2 = ((ctl.IsHandleCreated &&
+                bool bHasTip = !toolTip.IsEmpty;
+                bool bHandlesCreated = ((ctl.IsHandleCreated &&
                     (this.TopLevelControl != null)) &&
                     this.TopLevelControl.IsHandleCreated);
                 if (!this.created_static.ContainsKey(ctl))
                 {
-                    if (flag)
+                    if (bHasTip)
                     {
-                        if (flag2 && !base.DesignMode)
+                        if (bHandlesCreated && !base.DesignMode)
                         {
                             if (((int)(IntPtr)SendMessage(new HandleRef(this,
                                 this.GetHandle_static(ctl)),
@@ -558,11 +558,11 @@ namespace IxmeMex
         {
             try
             {
-                bool flag = (((ctl.IsHandleCreated && this.GetHandleCreated()) &&
+                bool bHandlesCreated = (((ctl.IsHandleCreated && this.GetHandleCreated()) &&
                     (this.topLevelControl != null)) && this.topLevelControl.IsHandleCreated);
                 if (this.created.ContainsKey(ctl))
                 {
-                    if (flag && !base.DesignMode)
+                    if (bHandlesCreated && !base.DesignMode)
                     {
                         ctl.MouseEnter -= new EventHandler(this.MouseEnter);
                         SendMessage(new HandleRef(this, this.Handle),
@@ -586,13 +586,13 @@ namespace IxmeMex
             try
             {
                 this.Hide_static(ctl);
-                bool flag = (((ctl.IsHandleCreated &&
+                bool bHandlesCreated = (((ctl.IsHandleCreated &&
                     this.GetHandleCreated_static(ctl)) &&
                     (this.topLevelControl != null)) &&
                     this.topLevelControl.IsHandleCreated);
                 if (this.created_static.ContainsKey(ctl))
                 {
-                    if (flag && !base.DesignMode)
+                    if (bHandlesCreated && !base.DesignMode)
                     {
                         SendMessage(new HandleRef(this, this.GetHandle_static(ctl)),
                             ToolTipManager.TTM_DELTOOL, 0, this.GetMinTOOLINFO(ctl));
@@ -948,14 +948,14 @@ namespace IxmeMex
             {
                 Control control = (Control)sender;
                 ToolTipInfo toolTip = this.GetToolTip(control);
-                bool flag = this.tools.ContainsKey(control);
-                bool flag2 = toolTip.IsEmpty;
-                bool flag3 = ((control.IsHandleCreated &&
+                bool bTracked = this.tools.ContainsKey(control);
+                bool bEmptyTip = toolTip.IsEmpty;
+                bool bHandlesCreated = ((control.IsHandleCreated &&
                     (this.TopLevelControl != null)) &&
                     this.TopLevelControl.IsHandleCreated);
-                if (flag && !flag2)
+                if (bTracked && !bEmptyTip)
                 {
-                    if (flag3 && !base.DesignMode)
+                    if (bHandlesCreated && !base.DesignMode)
                     {
                         this.SetToolTipCaption(toolTip);
                     }
@@ -1144,21 +1144,21 @@ namespace IxmeMex
                 {
                     throw new ArgumentNullException("control");
                 }
-                bool flag = this.tools_static.ContainsKey(control);
-                bool flag2 = toolTipInfo.IsEmpty;
-                // flag means the control was already tracked, and flag2 means the new info is
+                bool bTracked = this.tools_static.ContainsKey(control);
+                bool bEmptyTip = toolTipInfo.IsEmpty;
+                // bTracked means the control was already tracked, and bEmptyTip means the new info is
                 // empty.
-                if (flag && flag2)
+                if (bTracked && bEmptyTip)
                 {
                     this.tools_static.Remove(control);
                     this.tools_static_pos.Remove(control);
                 }
-                else if (!flag2)
+                else if (!bEmptyTip)
                 {
                     this.tools_static[control] = toolTipInfo;
                     this.tools_static_pos[control] = toolTipPosition;
                 }
-                if ((!flag2 && !flag))
+                if ((!bEmptyTip && !bTracked))
                 {
                     control.HandleCreated += new EventHandler(this.HandleCreated_static);
                     control.HandleDestroyed += new EventHandler(this.HandleDestroyed_static);
@@ -1169,10 +1169,10 @@ namespace IxmeMex
                 }
                 else
                 {
-                    bool flag3 = ((control.IsHandleCreated &&
+                    bool bHandlesCreated = ((control.IsHandleCreated &&
                         (this.TopLevelControl != null)) &&
                         this.TopLevelControl.IsHandleCreated);
-                    if ((flag && !flag2) && (flag3 && !base.DesignMode))
+                    if ((bTracked && !bEmptyTip) && (bHandlesCreated && !base.DesignMode))
                     {
                         this.SetToolTipCaption_static(control, toolTipInfo);
                         if (((int)(IntPtr)SendMessage(new HandleRef(this, this.GetHandle_static(control)),
@@ -1184,9 +1184,9 @@ namespace IxmeMex
                         }
                         this.AdjustPosition_static(control);
                     }
-                    else if (flag2)
+                    else if (bEmptyTip)
                     {
-                        if (flag && !base.DesignMode)
+                        if (bTracked && !base.DesignMode)
                         {
                             control.HandleCreated -= new EventHandler(this.HandleCreated_static);
                             control.HandleDestroyed -= new EventHandler(this.HandleDestroyed_static);
@@ -1215,17 +1215,17 @@ namespace IxmeMex
                 {
                     throw new ArgumentNullException("control");
                 }
-                bool flag = this.tools.ContainsKey(control);
-                bool flag2 = toolTipInfo.IsEmpty;
-                if (flag && flag2)
+                bool bTracked = this.tools.ContainsKey(control);
+                bool bEmptyTip = toolTipInfo.IsEmpty;
+                if (bTracked && bEmptyTip)
                 {
                     this.tools.Remove(control);
                 }
-                else if (!flag2)
+                else if (!bEmptyTip)
                 {
                     this.tools[control] = toolTipInfo;
                 }
-                if ((!flag2 && !flag))
+                if ((!bEmptyTip && !bTracked))
                 {
                     control.HandleCreated += new EventHandler(this.HandleCreated);
                     control.HandleDestroyed += new EventHandler(this.HandleDestroyed);
@@ -1236,10 +1236,10 @@ namespace IxmeMex
                 }
                 else
                 {
-                    bool flag3 = ((control.IsHandleCreated &&
+                    bool bHandlesCreated = ((control.IsHandleCreated &&
                         (this.TopLevelControl != null)) &&
                         this.TopLevelControl.IsHandleCreated);
-                    if ((flag && !flag2) && (flag3 && !base.DesignMode))
+                    if ((bTracked && !bEmptyTip) && (bHandlesCreated && !base.DesignMode))
                     {
                         this.SetToolTipCaption(toolTipInfo);
                         if (((int)(IntPtr)SendMessage(new HandleRef(this, this.Handle),
@@ -1250,9 +1250,9 @@ namespace IxmeMex
                                 ("Failed to add tooltip to the control: " + control.Name);
                         }
                     }
-                    else if (flag2)
+                    else if (bEmptyTip)
                     {
-                        if (flag && !base.DesignMode)
+                        if (bTracked && !base.DesignMode)
                         {
                             control.HandleCreated -= new EventHandler(this.HandleCreated);
                             control.HandleDestroyed -= new EventHandler(this.HandleDestroyed);
@@ -1485,19 +1485,19 @@ namespace IxmeMex
         private IntPtr GetWindowFromPoint(Point screenCoords, ref bool success)
         {
             Control topLevelControl = this.TopLevelControl;
-            IntPtr intPtr = System.IntPtr.Zero;
+            IntPtr hParent = System.IntPtr.Zero;
 
             if (topLevelControl != null)
             {
-                intPtr = topLevelControl.Handle;
+                hParent = topLevelControl.Handle;
             }
 
-            IntPtr zero = IntPtr.Zero;
-            bool flag = false;
+            IntPtr hFound = IntPtr.Zero;
+            bool bDone = false;
 
             // Each pass either ends the loop or moves one level deeper, so the loop ends once the
             // point lands on the current parent itself or on empty space.
-            while (!flag)
+            while (!bDone)
             {
                 Point position = screenCoords;
                 if (topLevelControl != null)
@@ -1507,69 +1507,69 @@ namespace IxmeMex
                     position = topLevelControl.PointToClient(screenCoords);
                 }
 
-                IntPtr intPtr2 =
+                IntPtr hChild =
                     ToolTipManager.ChildWindowFromPointEx
-                    (new HandleRef(null, intPtr), position.X, position.Y, 1);
+                    (new HandleRef(null, hParent), position.X, position.Y, 1);
 
                 // When the search returns the parent it was asked about, no child lies under the
                 // point and that parent is the answer.
-                if (intPtr2 == intPtr)
+                if (hChild == hParent)
                 {
-                    zero = intPtr2;
-                    flag = true;
+                    hFound = hChild;
+                    bDone = true;
                 }
-                else if (intPtr2 == IntPtr.Zero)
+                else if (hChild == IntPtr.Zero)
                 {
-                    flag = true;
+                    bDone = true;
                 }
                 else
                 {
                     // Handles with no managed wrapper are resolved through FromChildHandle, and
                     // the search stops there because it cannot go deeper through managed parents.
-                    topLevelControl = Control.FromHandle(intPtr2);
+                    topLevelControl = Control.FromHandle(hChild);
                     if (topLevelControl == null)
                     {
-                        topLevelControl = Control.FromChildHandle(intPtr2);
+                        topLevelControl = Control.FromChildHandle(hChild);
                         if (topLevelControl != null)
                         {
-                            zero = topLevelControl.Handle;
+                            hFound = topLevelControl.Handle;
                         }
 
-                        flag = true;
+                        bDone = true;
                     }
                     else
                     {
-                        intPtr = topLevelControl.Handle;
+                        hParent = topLevelControl.Handle;
                     }
                 }
             }
 
-            if (zero != IntPtr.Zero)
+            if (hFound != IntPtr.Zero)
             {
-                Control control2 = Control.FromHandle(zero);
-                if (control2 == null)
+                Control oFound = Control.FromHandle(hFound);
+                if (oFound == null)
                 {
                     //If it is unmanaged window, return handle.
-                    return zero;
+                    return hFound;
                 }
 
-                Control control3 = control2;
+                Control oAncestor = oFound;
                 // This climbs until it reaches a hidden control or runs past the root. It is
                 // non-null afterwards only if something in the chain is hidden.
-                while ((control3 != null) && control3.Visible)
+                while ((oAncestor != null) && oAncestor.Visible)
                 {
-                    control3 = control3.Parent;
+                    oAncestor = oAncestor.Parent;
                 }
 
-                if (control3 != null)
+                if (oAncestor != null)
                 {
-                    zero = IntPtr.Zero;
+                    hFound = IntPtr.Zero;
                 }
 
                 success = true;
             }
 
-            return zero;
+            return hFound;
         }
         /// <summary>
         /// Only message 0x410 is intercepted. Everything else goes to the native default procedure,

@@ -127,7 +127,7 @@ namespace DeviceDriver
         /// </summary>
         public virtual int GetErrorNumber()
         {
-            int num = 0;
+            int iErrorNumber = 0;
             // With no recorded communication exception the number stays 0, which callers can read
             // as no error.
             if (this._ffCommunicationException != null)
@@ -137,16 +137,16 @@ namespace DeviceDriver
                     // Shifts bind tighter than OR, and addition binds tighter than shift, so the
                     // class is shifted by 12 + 4 = 16 bits. Fields wider than their width would
                     // overlap the next field up.
-                    num = _ffCommunicationException.GetFmsError().ErrorClass << CAttrValueErrorInfo._iErrorCodeWidth + CAttrValueErrorInfo._iAdditionalErrorWidth | _ffCommunicationException.GetFmsError().ErrorCode << CAttrValueErrorInfo._iAdditionalErrorWidth | _ffCommunicationException.GetFmsError().ErrorAdditionalCode;
+                    iErrorNumber = _ffCommunicationException.GetFmsError().ErrorClass << CAttrValueErrorInfo._iErrorCodeWidth + CAttrValueErrorInfo._iAdditionalErrorWidth | _ffCommunicationException.GetFmsError().ErrorCode << CAttrValueErrorInfo._iAdditionalErrorWidth | _ffCommunicationException.GetFmsError().ErrorAdditionalCode;
                 }
                 else
                 {
                     // Without an FMS error, only the class field is set, to 8 (8 << 16 = 0x80000).
                     // In _strErrorClasses, index 8 is "SYSTEM" when the index starts at 0.
-                    num = 8 << CAttrValueErrorInfo._iErrorCodeWidth + CAttrValueErrorInfo._iAdditionalErrorWidth;
+                    iErrorNumber = 8 << CAttrValueErrorInfo._iErrorCodeWidth + CAttrValueErrorInfo._iAdditionalErrorWidth;
                 }
             }
-            return num;
+            return iErrorNumber;
         }
     }
 }
