@@ -257,7 +257,7 @@ namespace IxmeMex
                     oData = null;
                 }
                 // Checks for null before unhooking, so a second call does no harm.
-                if ((object)oBaseAsync != null)
+                if (oBaseAsync != null)
                 {
                     oBaseAsync._EventOnAsyncResult -= new CBaseAsync.delOnAsyncResult(OnValueReceived);
                     oBaseAsync = null;

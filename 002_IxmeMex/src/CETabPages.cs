@@ -450,7 +450,7 @@ namespace IxmeMex
                     oData.Release();
                     oData = null;
                 }
-                if ((object)oBaseAsync != null)
+                if (oBaseAsync != null)
                 {
                     oBaseAsync._EventOnAsyncResult -= new CBaseAsync.delOnAsyncResult(OnValueReceived);
                     oBaseAsync = null;

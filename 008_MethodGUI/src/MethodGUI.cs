@@ -572,12 +572,12 @@ namespace MethodGUI
         {
             // Updates are queued rather than applied here; ExecuteCall applies them from the job
             // manager.
-            _JobManager.QueueJob(new SDKUpdateJob(iVariable, enObserver, (Object)newValue, 0, "UpdateJob", _JobExecuter));
+            _JobManager.QueueJob(new SDKUpdateJob(iVariable, enObserver, newValue, 0, "UpdateJob", _JobExecuter));
         }
 
         void IXPLabelModuleObserverCallback.OnUpdate(int iVariable, enumLabelModuleObserverType enObserver, System.Object newValue)
         {
-            _JobManager.QueueJob(new SDKUpdateJob(iVariable, enObserver, (Object)newValue, 0, "UpdateJob", _JobExecuter));
+            _JobManager.QueueJob(new SDKUpdateJob(iVariable, enObserver, newValue, 0, "UpdateJob", _JobExecuter));
         }
 
         #endregion

@@ -518,7 +518,7 @@ namespace IxmeMex.Controls
                          // The image is rendered only after the scale, pointer, text and zones
                          // have all been added; anything added after this point would not appear.
                          chartViewer.Image = angMeter.makeImage();
-                        if ((object)oEdata.oParent != null && oEdata.oParent is CEVariable)
+                        if (oEdata.oParent != null && oEdata.oParent is CEVariable)
                         {
                             ((CEVariable)oEdata.oParent).oControl.Controls.Add(this);
                         }

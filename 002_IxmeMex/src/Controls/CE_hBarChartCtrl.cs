@@ -168,8 +168,8 @@ namespace IxmeMex.Controls
                         double nMaxValue/*YAXIS*/ = 0.0;
                         double nMinValue/*YAXIS*/ = 0.0;
 
-                        nMaxValue = Convert.ToDouble(((CEAxis)(object)oData.oParent.oMenuChildCollection[0]).sMaxValue);
-                        nMinValue = Convert.ToDouble(((CEAxis)(object)oData.oParent.oMenuChildCollection[0]).sMinValue);
+                        nMaxValue = Convert.ToDouble(((CEAxis)oData.oParent.oMenuChildCollection[0]).sMaxValue);
+                        nMinValue = Convert.ToDouble(((CEAxis)oData.oParent.oMenuChildCollection[0]).sMinValue);
                         // Rounding through a two-decimal string trims the limits, e.g. 12.3456
                         // becomes 12.35.
                         nMaxValue = double.Parse(nMaxValue.ToString("#0.00"));
@@ -179,7 +179,7 @@ namespace IxmeMex.Controls
                         // of 10.
                         cXYChart.yAxis().setLinearScale(nMinValue, nMaxValue, (nMaxValue - nMinValue) / 10);
 
-                        string sLabel = ((CEAxis)(object)oData.oParent.oMenuChildCollection[0]).sLabel;
+                        string sLabel = ((CEAxis)oData.oParent.oMenuChildCollection[0]).sLabel;
                         cXYChart.yAxis().setTitle(sLabel);
 
                         int nIndex=0;
@@ -199,12 +199,12 @@ namespace IxmeMex.Controls
                         {
                            
                             data.SetValue(Convert.ToDouble(dataValues[i]),i);
-                            string colourValue = ((CESource)(object)oData.oParent.oParent.oMenuChildCollection[i]).sLineColor;
+                            string colourValue = ((CESource)oData.oParent.oParent.oMenuChildCollection[i]).sLineColor;
                             // The line colour is stored as a decimal integer string, and
                             // Convert.ToInt32 throws if it is not one.
                             int Colour = Convert.ToInt32(colourValue);
                             colourArray.SetValue(Colour,i);
-                            string sSourceLabel = ((CESource)(object)oData.oParent.oParent.oMenuChildCollection[i]).sLabel;
+                            string sSourceLabel = ((CESource)oData.oParent.oParent.oMenuChildCollection[i]).sLabel;
                             xLabels.SetValue(sSourceLabel, i);
                             
                         }

@@ -158,7 +158,7 @@ namespace IxmeMex.Controls
                             // The width steps in multiples of 247, e.g. Small is 2 × 247 = 494 and
                             // Large is 4 × 247 = 988. The two largest and two smallest names share
                             // a width.
-                            switch (((CEChart_vBar)(object)oData.oParent.oParent).sWidth)
+                            switch (((CEChart_vBar)oData.oParent.oParent).sWidth)
                             {
                                 case "sdkNSXXLarge":
                                 case "sdkNSXLarge":
@@ -182,7 +182,7 @@ namespace IxmeMex.Controls
                             }
                             // Each height name has its own value, from 120 for XXSmall up to 520
                             // for XXLarge.
-                            switch (((CEChart_vBar)(object)oData.oParent.oParent).sHeight)
+                            switch (((CEChart_vBar)oData.oParent.oParent).sHeight)
                             {
                                 case "sdkNSXXLarge":
                                     iHeight = 520;
@@ -257,8 +257,8 @@ namespace IxmeMex.Controls
                         double nMaxValue/*YAXIS*/ = 0.0;
                         double nMinValue/*YAXIS*/ = 0.0;
 
-                        nMaxValue = Convert.ToDouble(((CEAxis)(object)oData.oParent.oMenuChildCollection[0]).sMaxValue);
-                        nMinValue = Convert.ToDouble(((CEAxis)(object)oData.oParent.oMenuChildCollection[0]).sMinValue);
+                        nMaxValue = Convert.ToDouble(((CEAxis)oData.oParent.oMenuChildCollection[0]).sMaxValue);
+                        nMinValue = Convert.ToDouble(((CEAxis)oData.oParent.oMenuChildCollection[0]).sMinValue);
                         // Rounding through a two-decimal string trims the limits, e.g. 12.3456
                         // becomes 12.35.
                         nMaxValue = double.Parse(nMaxValue.ToString("#0.00"));
@@ -269,7 +269,7 @@ namespace IxmeMex.Controls
                         string sTitleLabel = "";
                         // The axis title comes from the first axis of the first source, not from
                         // this data item's own axis.
-                        sTitleLabel = ((CEAxis)(object)((CESource)(object)oData.oParent.oParent.oMenuChildCollection[0]).oMenuChildCollection[0]).sLabel;
+                        sTitleLabel = ((CEAxis)((CESource)oData.oParent.oParent.oMenuChildCollection[0]).oMenuChildCollection[0]).sLabel;
                         // An empty label or the "No Label Available" placeholder falls back to the
                         // axis unit as the title.
                         if ((sTitleLabel != "") && ((sTitleLabel != "No Label Available")))
@@ -278,7 +278,7 @@ namespace IxmeMex.Controls
                         }
                         else
                         {
-                            sTitleLabel = ((CEAxis)(object)((CESource)(object)oData.oParent.oParent.oMenuChildCollection[0]).oMenuChildCollection[0]).sConstUnit;
+                            sTitleLabel = ((CEAxis)((CESource)oData.oParent.oParent.oMenuChildCollection[0]).oMenuChildCollection[0]).sConstUnit;
                             cXYChart.yAxis().setTitle(sTitleLabel);
                         }
 
@@ -299,12 +299,12 @@ namespace IxmeMex.Controls
                         {
 
                             data.SetValue(Convert.ToDouble(dataValues[i]), i);
-                            string colourValue = ((CESource)(object)oData.oParent.oParent.oMenuChildCollection[i]).sLineColor;
+                            string colourValue = ((CESource)oData.oParent.oParent.oMenuChildCollection[i]).sLineColor;
                             // The line colour is stored as a decimal integer string, and
                             // Convert.ToInt32 throws if it is not one.
                             int Colour = Convert.ToInt32(colourValue);
                             colourArray.SetValue(Colour, i);
-                            string sSourceLabel = ((CESource)(object)oData.oParent.oParent.oMenuChildCollection[i]).sLabel;
+                            string sSourceLabel = ((CESource)oData.oParent.oParent.oMenuChildCollection[i]).sLabel;
                             xLabels.SetValue(sSourceLabel, i);
                         }
                         // Add a bar layer using the given data and colours, and draw the
