@@ -44,18 +44,18 @@ namespace IxmeMex
             // keeps its slot unused.
             if (sLabel == "" || sLabel == null)
             {
-                this.SetObserver(ref ioSDKObservers[0], ref iObserverHandle[0], (enumSDKStdAttributeObserver)enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Label);
+                this.SetObserver(ref ioSDKObservers[0], ref iObserverHandle[0], enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Label);
             }
             if (sHelp == "" || sHelp == null)
             {
-                this.SetObserver(ref ioSDKObservers[1], ref iObserverHandle[1], (enumSDKStdAttributeObserver)enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Help);
+                this.SetObserver(ref ioSDKObservers[1], ref iObserverHandle[1], enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Help);
             }
-            this.SetObserver(ref ioSDKObservers[2], ref iObserverHandle[2], (enumSDKStdAttributeObserver)enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Print2);
-            this.SetObserver(ref ioSDKObservers[3], ref iObserverHandle[3], (enumSDKStdAttributeObserver)enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Print1);
-            this.SetObserver(ref ioSDKObservers[4], ref iObserverHandle[4], (enumSDKStdAttributeObserver)enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Print3);
-            this.SetObserver(ref ioSDKObservers[5], ref iObserverHandle[5], (enumSDKStdAttributeObserver)enumSDKStdAttributeObserver.eSDKStdAttributeObserver_ObservateObjectExt);
-            this.SetObserver(ref ioSDKObservers[6], ref iObserverHandle[6], (enumSDKStdAttributeObserver)enumSDKStdAttributeObserver.eSDKStdAttributeObserver_ContainsList);
-            this.SetObserver(ref ioSDKObservers[7], ref iObserverHandle[7], (enumSDKStdAttributeObserver)enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Validity);
+            this.SetObserver(ref ioSDKObservers[2], ref iObserverHandle[2], enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Print2);
+            this.SetObserver(ref ioSDKObservers[3], ref iObserverHandle[3], enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Print1);
+            this.SetObserver(ref ioSDKObservers[4], ref iObserverHandle[4], enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Print3);
+            this.SetObserver(ref ioSDKObservers[5], ref iObserverHandle[5], enumSDKStdAttributeObserver.eSDKStdAttributeObserver_ObservateObjectExt);
+            this.SetObserver(ref ioSDKObservers[6], ref iObserverHandle[6], enumSDKStdAttributeObserver.eSDKStdAttributeObserver_ContainsList);
+            this.SetObserver(ref ioSDKObservers[7], ref iObserverHandle[7], enumSDKStdAttributeObserver.eSDKStdAttributeObserver_Validity);
         }
         /// <summary>
         /// Maps each subscribed attribute to the code that Update switches on; unknown attributes

@@ -46,7 +46,7 @@ namespace IxmeMex
 
 
 		public override System.Windows.Forms.Control GetControl()
-		{ return (System.Windows.Forms.Control) oCE_hBarChartCtrl; }
+		{ return oCE_hBarChartCtrl; }
 
 
 		/// <summary>
@@ -116,8 +116,8 @@ namespace IxmeMex
 
 					oCE_hBarChartCtrl = null;
 			}
-			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariable_hBarChart - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			catch(Exception ex)
+			{	Logger.CLog.AddToErrorLog(ex.ToString(), "[CEVariable_hBarChart - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 
 			base.Release();
 		}
@@ -170,8 +170,8 @@ namespace IxmeMex
 					}
 			}
 			
-			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariable_hBarChart - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			catch(Exception ex)
+			{	Logger.CLog.AddToErrorLog(ex.ToString(), "[CEVariable_hBarChart - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 		}
 
 		#endregion Public Function

@@ -47,7 +47,7 @@ namespace IxmeMex
 
 
 		public override System.Windows.Forms.Control GetControl()
-		{ return (System.Windows.Forms.Control) oCE_vBarChartCtrl; }
+		{ return oCE_vBarChartCtrl; }
 
 
 		/// <summary>
@@ -117,8 +117,8 @@ namespace IxmeMex
 
 					oCE_vBarChartCtrl = null;
 			}
-			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariable_vBarChart - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			catch(Exception ex)
+			{	Logger.CLog.AddToErrorLog(ex.ToString(), "[CEVariable_vBarChart - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 
 			base.Release();
 		}
@@ -165,8 +165,8 @@ namespace IxmeMex
 					}
 			}
 			
-			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariable_vBarChart - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			catch(Exception ex)
+			{	Logger.CLog.AddToErrorLog(ex.ToString(), "[CEVariable_vBarChart - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 		}
 
 		#endregion Public Function

@@ -139,7 +139,7 @@ namespace IxmeMex
 				// A fresh layout engine is created for every call, so no layout state carries over
 				// from a previous screen.
 				this.ioIRenderingEngine = new RenderingEngine.CalculateLayout();
-				((RenderingEngine.CLayout)oCRenderObjectParent).Size = new Size(this.szDisplayArea.Width,this.szDisplayArea.Height);
+				oCRenderObjectParent.Size = new Size(this.szDisplayArea.Width,this.szDisplayArea.Height);
 				oLocalTempRenderObjHolder = this.ioIRenderingEngine.RenderDataObjects(oCRenderObjectParent);
 				
 				if(oLocalTempRenderObjHolder == null)
@@ -236,7 +236,7 @@ namespace IxmeMex
 				if(oCRenderObject!=null)
 				{
 					this.ioIRenderingEngine = new RenderingEngine.CalculateLayout();
-					((RenderingEngine.CLayout)oCRenderObject).Size = new Size(this.szDisplayArea.Width,this.szDisplayArea.Height);
+					oCRenderObject.Size = new Size(this.szDisplayArea.Width,this.szDisplayArea.Height);
 					oLocTempRenderObjHolder = this.ioIRenderingEngine.RenderDataObjects(oCRenderObject);
 				}
 			}
@@ -358,7 +358,7 @@ namespace IxmeMex
 							{
 								oCRenderObject.sIdentifier = oDataMenuSelected.sIdentifier;
 								oCRenderObject.sType = "VBITENUM";
-								((RenderingEngine.CLayout)oCRenderObject).Size = new System.Drawing.Size(207, ((CEVariableBitEnum)oDataMenuSelected).Items.Count*40);
+								oCRenderObject.Size = new System.Drawing.Size(RenderingEngine.Default.VBITENUM3CX, ((CEVariableBitEnum)oDataMenuSelected).Items.Count*40);
 								break;
 							}
 							case SDKTYPELIBLib.enumSDKVariableType.SDKVTYPE_DATE:
@@ -404,7 +404,7 @@ namespace IxmeMex
 							if(((CEImage)oDataMenuSelected).ioISDKDDImageData != null)
 							{
 								
-								((RenderingEngine.CLayout)oCRenderObject).Size =new System.Drawing.Size(((CEImage)oDataMenuSelected).GetImage().Width,
+								oCRenderObject.Size =new System.Drawing.Size(((CEImage)oDataMenuSelected).GetImage().Width,
 									((CEImage)oDataMenuSelected).GetImage().Height);
 							}
 							break;
@@ -668,17 +668,17 @@ namespace IxmeMex
 											// 120.
 											if(oCEData.sLabel != string.Empty)
 											{
-												((RenderingEngine.CLayout)oCRenderObject).Size = new System.Drawing.Size(207, ((CEVariableBitEnum)oCEData).Items.Count*40+40);
+												oCRenderObject.Size = new System.Drawing.Size(RenderingEngine.Default.VBITENUM3CX, ((CEVariableBitEnum)oCEData).Items.Count*40+40);
 											}
 											else
 											{
-												((RenderingEngine.CLayout)oCRenderObject).Size = new System.Drawing.Size(207, ((CEVariableBitEnum)oCEData).Items.Count*40);
+												oCRenderObject.Size = new System.Drawing.Size(RenderingEngine.Default.VBITENUM3CX, ((CEVariableBitEnum)oCEData).Items.Count*40);
 											}
 
 										// If the BIT ENUM is empty. Send an empty boX
 										if(((CEVariableBitEnum)oCEData).Items.Count == 0)
 										{
-											((RenderingEngine.CLayout)oCRenderObject).Size = new System.Drawing.Size(207, 40);
+											oCRenderObject.Size = new System.Drawing.Size(RenderingEngine.Default.VBITENUM3CX, 40);
 										}
 									}
 									break;
@@ -730,7 +730,6 @@ namespace IxmeMex
 							}
 							break;
 						case enumMenuType.IMAGE:
-							oLocalCEImage = null;
 							oLocalCEImage = (CEImage)oCEData;
 							if(!oLocalCEImage.bValidity)
 							{
@@ -745,11 +744,11 @@ namespace IxmeMex
 
 							if(oLocalCEImage.ioISDKDDImageData != null)
 							{
-								((RenderingEngine.CLayout)oCRenderObject).Size = new Size(oLocalCEImage.GetImage().Width,oLocalCEImage.GetImage().Height);
+								oCRenderObject.Size = new Size(oLocalCEImage.GetImage().Width,oLocalCEImage.GetImage().Height);
 							}
 							else
 							{
-								((RenderingEngine.CLayout)oCRenderObject).Size = new Size(336,40);
+								oCRenderObject.Size = new Size(336,40);
 							}
 							break;
 						// Chart, graph, grid and method nodes are added whatever their bValidity.
@@ -769,19 +768,19 @@ namespace IxmeMex
 								case "IxmeMex.CEChart":
 								case "IxmeMex.CEChartGauge":
 									oCRenderObject.sSubType = "CHARTGAUGE";
-									((RenderingEngine.CLayout)oCRenderObject).Size = new Size(247,200);
+									oCRenderObject.Size = new Size(RenderingEngine.Default.CHARTGAUGEX, RenderingEngine.Default.CHARTGAUGEY);
 									break;
 								case "IxmeMex.CEChartStrip":
 									oCRenderObject.sSubType = "CHARTSTRIP";
-									((RenderingEngine.CLayout)oCRenderObject).Size = new Size(770,430);
+									oCRenderObject.Size = new Size(RenderingEngine.Default.CHARTSTRIPX, RenderingEngine.Default.CHARTSTRIPY);
 									break;
 								case "IxmeMex.CEChart_vBar":
 									oCRenderObject.sSubType = "CHART_V_BAR";
-									((RenderingEngine.CLayout)oCRenderObject).Size = new Size(770,360);
+									oCRenderObject.Size = new Size(RenderingEngine.Default.CHART_VBARX,360);
 									break;
 								case "IxmeMex.CEChart_hBar":
 									oCRenderObject.sSubType = "CHART_H_BAR";
-									((RenderingEngine.CLayout)oCRenderObject).Size = new Size(770,430);
+									oCRenderObject.Size = new Size(RenderingEngine.Default.CHART_HBARX, RenderingEngine.Default.CHART_HBARY);
 									break;
 							}
 							break;
@@ -792,7 +791,7 @@ namespace IxmeMex
 							}
 							oCRenderObject.sIdentifier = oCEData.sIdentifier;
 							oCRenderObject.sType = "GRAPH";
-							((RenderingEngine.CLayout)oCRenderObject).Size = new Size(770,430);
+							oCRenderObject.Size = new Size(RenderingEngine.Default.GRAPHX, RenderingEngine.Default.GRAPHY);
 							break;
 						case enumMenuType.GRID:
 							if(oCEData.oMenuChildCollection!=null) 
@@ -801,7 +800,7 @@ namespace IxmeMex
 							}
 							oCRenderObject.sIdentifier = oCEData.sIdentifier;
 							oCRenderObject.sType = "GRID";
-							((RenderingEngine.CLayout)oCRenderObject).Size = new Size(770,430);
+							oCRenderObject.Size = new Size(770,430);
 							break;
 						case enumMenuType.METHOD:
 							if(oCEData.oMenuChildCollection!=null) 
@@ -812,7 +811,6 @@ namespace IxmeMex
 							oCRenderObject.sType = "METHOD";
 							break;
 						case enumMenuType.STATICTXT:
-							localCEStaticText = null;
 							localRenderStaticObject = new RenderingEngine.CRenderStaticObject();
 							localCEStaticText = (CEStaticText)oCEData;
 							if(localCEStaticText.oMenuChildCollection!=null)

@@ -176,21 +176,21 @@ namespace IxmeMex
                 {
                     ToolTipInfo oToolTipInfo = (ToolTipInfo)value;
                     ArrayList oArguments = new ArrayList();
-                    ArrayList oProperties = new ArrayList();
+                    ArrayList oParameterTypes = new ArrayList();
                     // The argument list grows as a chain: text, then caption, then icon. A later
                     // part is added only when every part before it is set, and the constructor is
                     // looked up by the matching type list.
                     if (oToolTipInfo.Text != String.Empty) 
                     {
-                        oProperties.Add(typeof(string));
+                        oParameterTypes.Add(typeof(string));
                         oArguments.Add(oToolTipInfo.Text);
                         if (oToolTipInfo.Caption != String.Empty) 
                         {
-                            oProperties.Add(typeof(string));
+                            oParameterTypes.Add(typeof(string));
                             oArguments.Add(oToolTipInfo.Caption);
                             if (oToolTipInfo.IconKind != ToolTipIconKind.None) 
                             {
-                                oProperties.Add(typeof(ToolTipIconKind));
+                                oParameterTypes.Add(typeof(ToolTipIconKind));
                                 oArguments.Add(oToolTipInfo.IconKind);
                             }
                         }
@@ -198,11 +198,11 @@ namespace IxmeMex
                     else 
                     {
                         // Empty text uses the one-string constructor with an empty argument.
-                        oProperties.Add(typeof(string));
+                        oParameterTypes.Add(typeof(string));
                         oArguments.Add(String.Empty);
                     }
                     return new InstanceDescriptor(
-                        typeof(ToolTipInfo).GetConstructor((Type[])oProperties.ToArray(typeof(Type))),
+                        typeof(ToolTipInfo).GetConstructor((Type[])oParameterTypes.ToArray(typeof(Type))),
                         oArguments.ToArray(typeof(object)));
                 }
             }
@@ -407,8 +407,7 @@ namespace IxmeMex
 
 		public virtual System.Windows.Forms.Control GetControl()
 		{
-			Control oControl = null;
-			return oControl;
+			return null;
 		}
 
 		public virtual void SetParameters()

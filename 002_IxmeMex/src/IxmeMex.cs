@@ -192,7 +192,7 @@ namespace IxmeMex
     {
         public bool bEmphasis;
         public string sLineColor;
-        private ISDKDDLineType sLineType;
+        private ISDKDDLineType ioLineType;
         public string sYAxis;
         public SDKSingleValueList xValueList = null;
         public SDKSingleValueList yValueList = null;
@@ -358,7 +358,7 @@ namespace IxmeMex
                             sLineColor = Convert.ToString(oVarNewValue);
                             break;
                         case 4:
-                            sLineType = (ISDKDDLineType)oVarNewValue;
+                            ioLineType = (ISDKDDLineType)oVarNewValue;
                             break;
                         case 5:
                             // Key points arrive as an array of object references, and each one is

@@ -203,47 +203,47 @@ namespace IxmeMex.Controls
                     {
                         System.Windows.Forms.Control cParent = this.oData.oParent.oParent.oParent.GetControl();
                         CRenderControls oCRControl = new CRenderControls(cParent.Size);
-                        CRenderObject obj = oCRControl.InitCreateControls(oData.oParent.oParent);
+                        CRenderObject oRenderObject = oCRControl.InitCreateControls(oData.oParent.oParent);
 
                         #region ChartSetting
 
-                        if (obj != null)
+                        if (oRenderObject != null)
                         {
-                            this.Location = new Point(obj.Position.X, obj.Position.Y);
-                            cParent.Size = new Size(obj.oParent.Size.Width, obj.oParent.Size.Height);
+                            this.Location = new Point(oRenderObject.Position.X, oRenderObject.Position.Y);
+                            cParent.Size = new Size(oRenderObject.oParent.Size.Width, oRenderObject.oParent.Size.Height);
                         }
                         #endregion
 
-                        if (obj == null)
+                        if (oRenderObject == null)
                         {
                             this.ResumeLayout(false);
                             return;
                         }
 
-                        int iWidht = 0;
-                        // The dial is a half circle of radius iWidht, plus 65 px for the caption
+                        int iRadius = 0;
+                        // The dial is a half circle of radius iRadius, plus 65 px for the caption
                         // and value text. If the height cannot hold half the width plus 65, the
                         // radius comes from the height; otherwise the height is shrunk to fit. For
                         // example, 300x150 gives a radius of 85 and a width of 200, and 200x300
                         // gives a radius of 90 and a height of 155.
-                        if ((obj.Size.Height - (obj.Size.Width / 2)) < 65)
+                        if ((oRenderObject.Size.Height - (oRenderObject.Size.Width / 2)) < 65)
                         {
-                            iWidht = obj.Size.Height - 65;
+                            iRadius = oRenderObject.Size.Height - 65;
                             // The width becomes twice the radius plus 30 px of side margin.
-                            obj.Size = new Size((iWidht * 2 + 30), obj.Size.Height);
+                            oRenderObject.Size = new Size((iRadius * 2 + 30), oRenderObject.Size.Height);
                            
                         }
                         else
                         {
-                            iWidht = (obj.Size.Width / 2) - 10;
-                            obj.Size = new Size(obj.Size.Width, iWidht + 65);
+                            iRadius = (oRenderObject.Size.Width / 2) - 10;
+                            oRenderObject.Size = new Size(oRenderObject.Size.Width, iRadius + 65);
                         }
-                        this.Size = new Size(obj.Size.Width, obj.Size.Height);
+                        this.Size = new Size(oRenderObject.Size.Width, oRenderObject.Size.Height);
 
                         angMeter = new ChartDirector.AngularMeter(this.Size.Width, this.Size.Height, 0xffffff, 0x000000, 1);
                         // The meter centre sits 40 px above the bottom edge, and the sweep runs
                         // from -90 to 90 degrees, so the dial is the upper half circle.
-                        angMeter.setMeter(this.Size.Width / 2, this.Size.Height - 40, iWidht, -90, 90);
+                        angMeter.setMeter(this.Size.Width / 2, this.Size.Height - 40, iRadius, -90, 90);
                         angMeter.setLabelStyle("Arial", 8);
                         bRearranged = true;
                         // These defaults hold only when no CEAxis child is found. dTicks is always
@@ -435,23 +435,23 @@ namespace IxmeMex.Controls
                                         {
                                             if (SourceId == sourceIDColourList.KeyOf(k).ToString())
                                             {
-                                                double iValue = System.Convert.ToDouble(valueSourceIDList[j].ToString().Substring(0, index));
+                                                double dSourceValue = System.Convert.ToDouble(valueSourceIDList[j].ToString().Substring(0, index));
                                                 int iCol = System.Convert.ToInt32(sourceIDColourList[k].ToString());
                                                 sourceIDColourList.RemoveAt(k);
-                                                sourceIDColourList.Insert(k,iValue,iCol);
+                                                sourceIDColourList.Insert(k,dSourceValue,iCol);
                                                 break;
                                             }
                                         }
                                     }
                                     for (int i = 0; i < sourceIDColourList.Count - 1; i++)
                                     {
-                                        double iTempValue = System.Convert.ToDouble(sourceIDColourList.KeyOf(i));
+                                        double dCurrentValue = System.Convert.ToDouble(sourceIDColourList.KeyOf(i));
                                         for (int j = i + 1; j < sourceIDColourList.Count; j++)
                                         {
-                                            double iNextValue = System.Convert.ToDouble(sourceIDColourList.KeyOf(j));
+                                            double dNextValue = System.Convert.ToDouble(sourceIDColourList.KeyOf(j));
                                             try
                                             {
-                                                if (iTempValue > iNextValue)
+                                                if (dCurrentValue > dNextValue)
                                                 {
                                                     string sTempIDCol = sourceIDColourList.KeyOf(i).ToString() + "@" + sourceIDColourList[i].ToString();
                                                     object oNextKey = sourceIDColourList.KeyOf(j);
@@ -460,10 +460,10 @@ namespace IxmeMex.Controls
                                                     sourceIDColourList.Insert(i, oNextKey, oNextCol);
                                                     sourceIDColourList.RemoveAt(j);
                                                     int index = sTempIDCol.IndexOf("@", 0);
-                                                    double iTempDou = System.Convert.ToDouble(sTempIDCol.Substring(0, index));
+                                                    double dSwapValue = System.Convert.ToDouble(sTempIDCol.Substring(0, index));
                                                     int iTempCol = System.Convert.ToInt32(sTempIDCol.Substring(index + 1));
-                                                    sourceIDColourList.Insert(j, iTempDou, iTempCol);
-                                                    iTempValue = iNextValue;
+                                                    sourceIDColourList.Insert(j, dSwapValue, iTempCol);
+                                                    dCurrentValue = dNextValue;
                                                 }
                                             }
                                             catch (Exception ex)

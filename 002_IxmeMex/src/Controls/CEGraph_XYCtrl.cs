@@ -156,10 +156,10 @@ namespace IxmeMex.Controls
 			{
 				for(int n = 0;n<oCEGraph.oMenuChildCollection.Count;n++)
 				{
-					CEData oData = ((CEData)oCEGraph.oMenuChildCollection[n]);
-					if(oData.GetType().ToString() == "IxmeMex.CEWaveForm_XY")
+					CEData oChildData = ((CEData)oCEGraph.oMenuChildCollection[n]);
+					if(oChildData.GetType().ToString() == "IxmeMex.CEWaveForm_XY")
 					{
-						oCEAxis = (CEAxis)oData.oMenuChildCollection[0];
+						oCEAxis = (CEAxis)oChildData.oMenuChildCollection[0];
 					}
 					break;
 				}
@@ -178,12 +178,12 @@ namespace IxmeMex.Controls
 			cXYChart.yAxis().setLinearScale(dCurrentMin, dCurrentMax, (dCurrentMax-dCurrentMin)/10.0);
 			string strLabel = string.Empty;
 			double dChartLabelDiff = (dCurrentMax-dCurrentMin)/10;
-			int Index = dChartLabelDiff.ToString().IndexOf(".", 0);
-			string sRemString = dChartLabelDiff.ToString().Substring(Index + 1);
-			int iIndex = sRemString.IndexOf("E", 0);
-			if(iIndex == -1)
+			int iDotIndex = dChartLabelDiff.ToString().IndexOf(".", 0);
+			string sRemString = dChartLabelDiff.ToString().Substring(iDotIndex + 1);
+			int iExpIndex = sRemString.IndexOf("E", 0);
+			if(iExpIndex == -1)
 			{
-				if(Index != -1)
+				if(iDotIndex != -1)
 				{
 					// Prefixes of the fractional digits grow one digit at a time until one parses
 					// as non-zero. That length is the decimal count.
@@ -357,12 +357,12 @@ namespace IxmeMex.Controls
 						{
 							for(int outCount = 0; outCount<waveFormData.Count;outCount++)
 							{
-								ArrayList al = ((Waveform_Data)waveFormData[outCount]).yPointsIds;
+								ArrayList alYPointsIds = ((Waveform_Data)waveFormData[outCount]).yPointsIds;
 								// A value is stored against a waveform only if its identifier is
 								// one of that waveform's Y points and its parent label matches the
 								// waveform label. AddIfNew keeps the first value for each
 								// identifier.
-								if(al.Contains(oCEData.sIdentifier) && oCEData.oParent.sLabel == ((Waveform_Data)waveFormData[outCount]).W_label)
+								if(alYPointsIds.Contains(oCEData.sIdentifier) && oCEData.oParent.sLabel == ((Waveform_Data)waveFormData[outCount]).W_label)
 								{
 									((Waveform_Data)waveFormData[outCount]).yPtsIds_Values.AddIfNew(oCEData.sIdentifier, oCEData.sValue);
 								}
@@ -384,8 +384,8 @@ namespace IxmeMex.Controls
 									Array.Reverse(((Waveform_Data)waveFormData[outCount]).visibleYPts);
 
 									//Add current layer
-									LineLayer pltArea = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
-									pltArea.setLineWidth(1);
+									LineLayer oLineLayer = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
+									oLineLayer.setLineWidth(1);
 									cXYChart.setClipping(1);
 									// Legends go in, and drawing is enabled, only once the
 									// last waveform's layer has been added.
@@ -587,8 +587,8 @@ namespace IxmeMex.Controls
 					setXAxis(dMinXValue, dMaxXValue, cXYChart);
 					for(int outCount = 0; outCount<waveFormData.Count;outCount++)
 					{
-						LineLayer pltArea = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
-						pltArea.setLineWidth(1);
+						LineLayer oLineLayer = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
+						oLineLayer.setLineWidth(1);
 					}
 					cXYChart.setClipping(1);
 					CreateGraphImage(chartViewer, cXYChart);
@@ -660,8 +660,8 @@ namespace IxmeMex.Controls
 					setXAxis(dMinXValue, dMaxXValue, cXYChart);
 					for(int outCount = 0; outCount<waveFormData.Count;outCount++)
 					{
-						LineLayer pltArea = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
-						pltArea.setLineWidth(1);
+						LineLayer oLineLayer = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
+						oLineLayer.setLineWidth(1);
 					}
 					cXYChart.setClipping(1);
 					CreateGraphImage(chartViewer, cXYChart);
@@ -723,8 +723,8 @@ namespace IxmeMex.Controls
 					setXAxis(dMinXValue, dMaxXValue, cXYChart);
 					for(int outCount = 0; outCount<waveFormData.Count;outCount++)
 					{
-						LineLayer pltArea = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
-						pltArea.setLineWidth(1);
+						LineLayer oLineLayer = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
+						oLineLayer.setLineWidth(1);
 					}
 					cXYChart.setClipping(1);
 					CreateGraphImage(chartViewer, cXYChart);
@@ -855,8 +855,8 @@ namespace IxmeMex.Controls
 				setXAxis(dMinXValue, dMaxXValue, cXYChart);
 				for(int outCount = 0; outCount<waveFormData.Count;outCount++)
 				{
-					LineLayer pltArea = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
-					pltArea.setLineWidth(1);
+					LineLayer oLineLayer = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
+					oLineLayer.setLineWidth(1);
 				}
 				cXYChart.setClipping(1);
 				CreateGraphImage(chartViewer, cXYChart);
@@ -1006,8 +1006,8 @@ namespace IxmeMex.Controls
 						setXAxis(dMinXValue, dMaxXValue, cXYChart);
 						for(int outCount = 0; outCount<waveFormData.Count;outCount++)
 						{
-							LineLayer pltArea = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
-							pltArea.setLineWidth(1);
+							LineLayer oLineLayer = cXYChart.addLineLayer(((Waveform_Data)waveFormData[outCount]).visibleYPts, colorArray[outCount]);
+							oLineLayer.setLineWidth(1);
 						}
 						cXYChart.setClipping(1);
 						CreateGraphImage(chartViewer, cXYChart);

@@ -138,15 +138,15 @@ namespace IxmeMex.Controls
 					// example a row "0","0","0" becomes " "," "," ".
 					for (int Row = 0; Row < dtGridData.Rows.Count; Row++)
 					{
-						bool flag = true;
+						bool bAllZero = true;
 						for (int Column = 0; Column < dtGridData.Columns.Count; Column++)
 						{
 							if (dtGridData.Rows[Row][Column].ToString() != "0")
 							{
-								flag = false;
+								bAllZero = false;
 							}
 						}
-						if (flag)
+						if (bAllZero)
 						{
 							for (int Column = 0; Column < dtGridData.Columns.Count; Column++)
 							{
@@ -194,32 +194,32 @@ namespace IxmeMex.Controls
 									// The width is split evenly across columns, for example 1450 /
 									// 5 columns gives 290 per column; with zero columns this
 									// division throws and the catch below only logs it.
-									dataGrid1.PreferredColumnWidth = (int)nWidth / dtGridData.Columns.Count;
+									dataGrid1.PreferredColumnWidth = nWidth / dtGridData.Columns.Count;
 									break;
 								case "sdkNSXLarge":
 									nWidth = 1450;
-									dataGrid1.PreferredColumnWidth = (int)nWidth / dtGridData.Columns.Count;
+									dataGrid1.PreferredColumnWidth = nWidth / dtGridData.Columns.Count;
 									break;
 								case "sdkNSLarge":
 									nWidth = 1080;
-									dataGrid1.PreferredColumnWidth = (int)nWidth / dtGridData.Columns.Count;
+									dataGrid1.PreferredColumnWidth = nWidth / dtGridData.Columns.Count;
 									break;
 								case "sdkNSMedium":
 									nWidth = 710;
-									dataGrid1.PreferredColumnWidth = (int)nWidth / dtGridData.Columns.Count;
+									dataGrid1.PreferredColumnWidth = nWidth / dtGridData.Columns.Count;
 									break;
 								case "sdkNSSmall":
 									nWidth = 350;
-									dataGrid1.PreferredColumnWidth = (int)nWidth / dtGridData.Columns.Count;
+									dataGrid1.PreferredColumnWidth = nWidth / dtGridData.Columns.Count;
 									break;
 								case "sdkNSXSmall":
 								case "sdkNSXXSmall":
 									nWidth = 350;
-									dataGrid1.PreferredColumnWidth = (int)nWidth / dtGridData.Columns.Count;
+									dataGrid1.PreferredColumnWidth = nWidth / dtGridData.Columns.Count;
 									break;
 								default:
 									// Resize DataGrid Column Width proportionately to fit.
-									nWidth = (int)oLabelCreated.Size.Width - 10;
+									nWidth = oLabelCreated.Size.Width - 10;
 									dataGrid1.PreferredColumnWidth = CEGridCtrl.gridColWidth;
 									break;
 							}
@@ -279,9 +279,9 @@ namespace IxmeMex.Controls
 							}
 							// The label is centred over the control: half the control width from
 							// its left edge minus half the label width.
-							int iX = (this.Size.Width / 2);
-							int iY = (this.gridLabel.Size.Width / 2);
-							this.gridLabel.Location = new Point(iX - iY, this.gridLabel.Location.Y);
+							int iHalfCtrlWidth = (this.Size.Width / 2);
+							int iHalfLabelWidth = (this.gridLabel.Size.Width / 2);
+							this.gridLabel.Location = new Point(iHalfCtrlWidth - iHalfLabelWidth, this.gridLabel.Location.Y);
 						}
 						if (oVariable.oParent.oParent != null)
 						{

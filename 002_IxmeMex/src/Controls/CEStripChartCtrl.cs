@@ -138,22 +138,22 @@ namespace IxmeMex.Controls
         public int Width4Small(CEData oCEData)
         {
             // Zero is returned unless the grandparent is a strip chart container.
-            int w = 0;
+            int iWidth = 0;
             if (oCEData.oParent.oParent is CEChartStrip)
             {
                 int iColumnbreakCount = 0;
                 bool browbreak = false;
                 for (int i = 0; i < oCEData.oParent.oParent.oParent.oMenuChildCollection.Count; i++)
                 {
-                    CEData d = (CEData)oCEData.oParent.oParent.oParent.oMenuChildCollection[i];
-                    if (d.sValue == "COLUMNBREAK")
+                    CEData oSibling = (CEData)oCEData.oParent.oParent.oParent.oMenuChildCollection[i];
+                    if (oSibling.sValue == "COLUMNBREAK")
                     {
                         iColumnbreakCount++;
                     }
 
                     // A row break only counts after at least two column breaks. Either case
                     // selects the 260 px width, and 390 px is used otherwise.
-                    if (d.sValue == "ROWBREAK" && iColumnbreakCount >= 2)
+                    if (oSibling.sValue == "ROWBREAK" && iColumnbreakCount >= 2)
                     {
                         browbreak = true;
                         break;
@@ -161,18 +161,18 @@ namespace IxmeMex.Controls
                 }
                 if (browbreak)
                 {
-                    w = 260;
+                    iWidth = 260;
                 }
                 else if (iColumnbreakCount >= 2)
                 {
-                    w = 260;
+                    iWidth = 260;
                 }
                 else
                 {
-                    w = 390;
+                    iWidth = 390;
                 }
             }
-            return w;
+            return iWidth;
         }
         /// <summary>
         /// Shifts the time labels.
@@ -180,21 +180,20 @@ namespace IxmeMex.Controls
         /// <returns>returns.</returns>
         public string[] NewXValue()
         {
-            string[] value = new String[iViewInterval + 1];
+            string[] sTimeArray = new String[iViewInterval + 1];
             // The label at the old label step becomes the new first label. The rest follow one
             // second apart, up to iViewInterval + 1 labels.
-            System.Array.Copy(TimeArray, iLabelStep, value, 0, 1);
+            System.Array.Copy(TimeArray, iLabelStep, sTimeArray, 0, 1);
             System.TimeSpan oneSecond = new System.TimeSpan(0, 0, 1);
-            System.DateTime st = System.Convert.ToDateTime(value[0].ToString());
+            System.DateTime st = System.Convert.ToDateTime(sTimeArray[0].ToString());
 
             for (int i = 1; i < iViewInterval + 1; i++)
             {
                 st = st.Add(oneSecond);
-                value[i] = st.ToString("HH:mm:ss");
+                sTimeArray[i] = st.ToString("HH:mm:ss");
             }
-            int length = TimeArray.Length;
-            System.Array.Clear(TimeArray, 0, length);
-            System.Array.Copy(value, 0, TimeArray, 0, iViewInterval + 1);
+            System.Array.Clear(TimeArray, 0, TimeArray.Length);
+            System.Array.Copy(sTimeArray, 0, TimeArray, 0, iViewInterval + 1);
             return TimeArray;
         }
 
@@ -209,14 +208,14 @@ namespace IxmeMex.Controls
 
             // There are 601 labels for 0..600 seconds. The loop overwrites value[0], so the first
             // label is TempMin plus one second.
-            string[] value = new String[601];
-            value[0] = TempMin;
+            string[] sTimeArray = new String[601];
+            sTimeArray[0] = TempMin;
             for (int i = 0; i < 601; i++)
             {
                 st = st.Add(oneSecond);
-                value[i] = st.ToString("HH:mm:ss");
+                sTimeArray[i] = st.ToString("HH:mm:ss");
             }
-            return value;
+            return sTimeArray;
         }
 
         /// <summary>
@@ -231,8 +230,7 @@ namespace IxmeMex.Controls
             if (Common.Global.currentStatus == SDKTYPELIBLib.enumSDKConnectionState.SDK_CONNECTED.ToString())
             {
                 TempMin = System.DateTime.Now.ToString("HH:mm:ss");
-                int length = TimeArray.Length;
-                System.Array.Clear(TimeArray, 0, length);
+                System.Array.Clear(TimeArray, 0, TimeArray.Length);
                 TimeArray = XValue();
                 TwentySectimerCount = 0;
                 timerCount = 0;
@@ -264,16 +262,15 @@ namespace IxmeMex.Controls
             // gap of 10 then gives one decimal place.
             int indexOfDotAfter = dMaxMinGap.ToString().IndexOf(".", 0);
             String decimalPointSubString = dMaxMinGap.ToString().Substring(indexOfDotAfter + 1);
-            string s = "#0.";
-            String compareValue = "";
+            string sRoundFormat = "#0.";
+            String sLabelFormat = "";
             for (int i = 1; i <= decimalPointSubString.Length; i++)
             {
-                String s1 = decimalPointSubString.Substring(0, i);
-                s += "0";
-                if (System.Convert.ToDouble(s1) != 0.0)
+                String sDigits = decimalPointSubString.Substring(0, i);
+                sRoundFormat += "0";
+                if (System.Convert.ToDouble(sDigits) != 0.0)
                 {
-                    int i1 = (i);
-                    compareValue = "{value|" + i1 + "}";
+                    sLabelFormat = "{value|" + i + "}";
                     break;
                 }
             }
@@ -281,18 +278,18 @@ namespace IxmeMex.Controls
             // shared range with several sources on one axis.
             if (nSourceCount == 1)
             {
-                dMax = double.Parse(dMax.ToString(s));
-                dMin = double.Parse(dMin.ToString(s));
+                dMax = double.Parse(dMax.ToString(sRoundFormat));
+                dMin = double.Parse(dMin.ToString(sRoundFormat));
             }
             else
             {
                 if ((nSourceCount != 1) && (bflagYAxis))
                 {
-                    dMaxMulti = double.Parse(dMaxMulti.ToString(s));
-                    dMinMulti = double.Parse(dMinMulti.ToString(s));
+                    dMaxMulti = double.Parse(dMaxMulti.ToString(sRoundFormat));
+                    dMinMulti = double.Parse(dMinMulti.ToString(sRoundFormat));
                 }
             }
-            this.cXYChart.yAxis().setLabelFormat(compareValue);
+            this.cXYChart.yAxis().setLabelFormat(sLabelFormat);
         }
         /// <summary>
         /// Updates the Chart
@@ -308,8 +305,8 @@ namespace IxmeMex.Controls
                     sTitle = (oCEData.oParent.oParent).sLabel;
                 }
 
-                ChartDirector.TextBox textbox = this.cXYChart.addTitle(sTitle, "Arial Bold", 12.0, WHITE, VELLEDEX_BLUE);
-                textbox.setHeight(25);
+                ChartDirector.TextBox oTitle = this.cXYChart.addTitle(sTitle, "Arial Bold", 12.0, WHITE, VELLEDEX_BLUE);
+                oTitle.setHeight(25);
 
                 ///If max and min are equal as there is only one point 
                 this.Count++;
@@ -383,7 +380,7 @@ namespace IxmeMex.Controls
                 }
                 else ///For multi Line Chart
                 {
-                    int n = 0;
+                    int iAxisOffset = 0;
                     int nTwip = 0;
                     if (this.bflagYAxis)
                     {
@@ -420,9 +417,9 @@ namespace IxmeMex.Controls
                         this.cXYChart.setPlotArea(this.plot_START_X, PLOT_START_Y, this.plot_Width, this.Size.Height - 100, WHITE, -1, -1, GRID_LINE_COLOUR);
                         for (int i = 0; i < this.nSourceCount; i++)
                         {
-                            LegendBox lb = this.cXYChart.addLegend(nTwip, 20, false, "ARIAL_BOLD_FONT", 7.5);
-                            lb.addKey(nTwip, this.legendLabel[i], this.colourArray[i]);
-                            lb.setBackground(LIGHT_SILVER, LIGHT_SILVER);
+                            LegendBox oLegend = this.cXYChart.addLegend(nTwip, 20, false, "ARIAL_BOLD_FONT", 7.5);
+                            oLegend.addKey(nTwip, this.legendLabel[i], this.colourArray[i]);
+                            oLegend.setBackground(LIGHT_SILVER, LIGHT_SILVER);
                             int ilabellength = this.legendLabel[i].Length;
                             nTwip += ilabellength;
 
@@ -430,7 +427,7 @@ namespace IxmeMex.Controls
                     }
                     else
                     {
-                        Axis a = null;
+                        Axis oAxis = null;
                         // Each source gets a 60 px wide axis on the left. For example, 3 sources
                         // give a margin of 180 px and extra axes at offsets 60 and 120.
                         this.plot_START_X = this.nSourceCount * 60;
@@ -469,30 +466,30 @@ namespace IxmeMex.Controls
                             this.MultiYMaxValues.CopyTo(this.MultiYMaxValBkUp, 0);
                         }
                         //Left Y axis
-                        a = this.cXYChart.yAxis();
-                        a.setLinearScale(this.MultiYMinValues[0], this.MultiYMaxValues[0], (this.MultiYMaxValues[0] - this.MultiYMinValues[0]) / 10);
-                        ChartDirector.TextBox textLabel = a.setTitle(this.MultiYUnits[0], "Arial");
+                        oAxis = this.cXYChart.yAxis();
+                        oAxis.setLinearScale(this.MultiYMinValues[0], this.MultiYMaxValues[0], (this.MultiYMaxValues[0] - this.MultiYMinValues[0]) / 10);
+                        ChartDirector.TextBox textLabel = oAxis.setTitle(this.MultiYUnits[0], "Arial");
                         textLabel.setAlignment(Chart.TopLeft2);
-                        this.LeftYAxis.SetValue(a, 0);
+                        this.LeftYAxis.SetValue(oAxis, 0);
 
                         //Rest of the Y axes 
                         for (int i = 1; i < nSourceCount; i++)
                         {
-                            n = n + 60;//Y Axis width 
-                            a = cXYChart.addAxis(Chart.Left, n);
-                            a.setLinearScale(this.MultiYMinValues[i], this.MultiYMaxValues[i], (this.MultiYMaxValues[i] - this.MultiYMinValues[i]) / 10);
-                            textLabel = a.setTitle(this.MultiYUnits[i], "Arial");
+                            iAxisOffset = iAxisOffset + 60;//Y Axis width 
+                            oAxis = cXYChart.addAxis(Chart.Left, iAxisOffset);
+                            oAxis.setLinearScale(this.MultiYMinValues[i], this.MultiYMaxValues[i], (this.MultiYMaxValues[i] - this.MultiYMinValues[i]) / 10);
+                            textLabel = oAxis.setTitle(this.MultiYUnits[i], "Arial");
                             textLabel.setAlignment(Chart.TopLeft2);
-                            this.LeftYAxis.SetValue(a, i);
+                            this.LeftYAxis.SetValue(oAxis, i);
                         }
                         this.cXYChart.setPlotArea(this.plot_START_X, PLOT_START_Y, this.plot_Width, this.Size.Height - 115, WHITE, -1, -1, GRID_LINE_COLOUR);
                         for (int i = 0; i < this.nSourceCount; i++)
                         {
-                            LegendBox lb = this.cXYChart.addLegend(nTwip, 20, false, "ARIAL_BOLD_FONT", 7.5);
+                            LegendBox oLegend = this.cXYChart.addLegend(nTwip, 20, false, "ARIAL_BOLD_FONT", 7.5);
 
-                            lb.addKey(nTwip, this.legendLabel[i], this.colourArray[i]);
+                            oLegend.addKey(nTwip, this.legendLabel[i], this.colourArray[i]);
 
-                            lb.setBackground(LIGHT_SILVER, LIGHT_SILVER);
+                            oLegend.setBackground(LIGHT_SILVER, LIGHT_SILVER);
                             int ilabellength = this.legendLabel[i].Length;
                             nTwip += ilabellength;
                         }
@@ -579,8 +576,7 @@ namespace IxmeMex.Controls
                             {
                                 System.Array.Copy(data, iLabelStep, Newtempdata, 0, this.Count + 1);
                             }
-                            int length = this.data.Length;
-                            System.Array.Clear(this.data, 0, length);
+                            System.Array.Clear(this.data, 0, this.data.Length);
                             System.Array.Copy(Newtempdata, 0, this.data, 0, this.Count + 1);
                         }
                         catch (System.Exception)
@@ -604,8 +600,7 @@ namespace IxmeMex.Controls
                                         System.Array.Copy(((CEStripData)(AllSources[i])).data, iLabelStep, ((CEStripData)(AllSources[i])).Newtempdata, 0, this.Count + 1);
                                     }
 
-                                    int length = ((CEStripData)(AllSources[i])).data.Length;
-                                    System.Array.Clear(((CEStripData)(AllSources[i])).data, 0, length);
+                                    System.Array.Clear(((CEStripData)(AllSources[i])).data, 0, ((CEStripData)(AllSources[i])).data.Length);
                                     System.Array.Copy(((CEStripData)(AllSources[i])).Newtempdata, 0, ((CEStripData)(AllSources[i])).data, 0, this.Count + 1);
                                     // Only the series for the current source is shifted per call.
                                     break;
@@ -788,7 +783,7 @@ namespace IxmeMex.Controls
                 this.zoomOutButton.SuspendLayout();
                 this.resetButton.SuspendLayout();
                 int iPlotesInOnePoint = 0;
-                double iPlotedpoint = 0;
+                double dPlotedPoint = 0;
                 System.DateTime lblStartTime;
                 System.TimeSpan In1Second = new System.TimeSpan(0, 0, 0, 1);
                 lblStartTime = System.Convert.ToDateTime(this.cXYChart.xAxis().getLabel(0));
@@ -796,13 +791,13 @@ namespace IxmeMex.Controls
                 // Fifteen percent of the visible seconds is taken off the span. With 600 seconds
                 // and Count 100, (600 - 90) / 100 = 5.1. That is cut to 5 seconds per sample, so
                 // the new view is 500 seconds.
-                double iChangesPoint = iViewInterval * 0.3 / 2;
-                iPlotedpoint = (double)(iViewInterval - iChangesPoint) / (Count);
+                double dChangesPoint = iViewInterval * ZOOM_IN_OUT_PERCENT / 2;
+                dPlotedPoint = (iViewInterval - dChangesPoint) / (Count);
                 // The span only shrinks while each sample still gets at least one second.
                 // Otherwise the view interval stays as it is.
-                if ((int)iPlotedpoint >= 1)
+                if ((int)dPlotedPoint >= 1)
                 {
-                    iPlotesInOnePoint = System.Convert.ToInt32(iPlotedpoint);
+                    iPlotesInOnePoint = System.Convert.ToInt32(dPlotedPoint);
                     // This is half the change in span, in seconds, and it may be negative. For
                     // example, (500 - 600) / 2 gives -50, which moves the start label 50 seconds
                     // earlier.
@@ -825,8 +820,7 @@ namespace IxmeMex.Controls
                 }
                 // iViewInterval / 10 is an integer division done before the rounding, so the label
                 // step is the whole tenth of the span. For example, 500 gives 50 and 505 gives 50.
-                double d1 = System.Math.Round(System.Convert.ToDouble(iViewInterval / 10), 0);
-                iLabelStep = System.Convert.ToInt32(d1);
+                iLabelStep = System.Convert.ToInt32(System.Math.Round(System.Convert.ToDouble(iViewInterval / 10), 0));
                 // The layer start moves right by one label step, and the end follows it by Count
                 // samples.
                 iLayerStart += iLabelStep;
@@ -953,22 +947,22 @@ namespace IxmeMex.Controls
                 this.zoomInButton.SuspendLayout();
                 this.resetButton.SuspendLayout();
                 int iPlotesInOnePoint = 0;
-                double iPlotedpoint = 0;
+                double dPlotedPoint = 0;
                 System.DateTime lblStartTime = System.Convert.ToDateTime(this.cXYChart.xAxis().getLabel(0));
                 System.DateTime lblEndTime = System.Convert.ToDateTime(this.cXYChart.xAxis().getLabel(System.Convert.ToDouble(iViewInterval)));
                 ////up to 30% xlabel changing 
-                double iChangesPoint = iViewInterval * 0.3 / 2;
+                double dChangesPoint = iViewInterval * ZOOM_IN_OUT_PERCENT / 2;
                 // Zoom out adds 15% of the span and rounds the seconds per sample up. With 600
                 // seconds and Count 100, 6.9 becomes 7.9. Convert.ToInt32 then rounds that to 8,
                 // giving 800 seconds.
-                iPlotedpoint = (double)(iViewInterval + iChangesPoint) / (Count);
+                dPlotedPoint = (iViewInterval + dChangesPoint) / (Count);
                 // An exact whole number is left as it is. For example, 6.0 stays 6 seconds per
                 // sample.
-                if (iPlotedpoint != (long)iPlotedpoint)
+                if (dPlotedPoint != (long)dPlotedPoint)
                 {
-                    iPlotedpoint += 1;
+                    dPlotedPoint += 1;
                 }
-                iPlotesInOnePoint = System.Convert.ToInt32(iPlotedpoint);
+                iPlotesInOnePoint = System.Convert.ToInt32(dPlotedPoint);
                 System.TimeSpan In1Second = new System.TimeSpan(0, 0, 0, 1);
                 // Half of the added seconds is taken from the start label. With a span of 800
                 // against the old 600, the start moves 100 seconds earlier.
@@ -977,8 +971,7 @@ namespace IxmeMex.Controls
                 lblStartTime = lblStartTime - durationIncreaseTime;
                 System.DateTime lblstartTimeAdd = lblStartTime + timeIncrease;
                 iViewInterval = iPlotesInOnePoint * Count;
-                double d1 = System.Math.Round(System.Convert.ToDouble(iViewInterval / 10), 0);
-                iLabelStep = System.Convert.ToInt32(d1);
+                iLabelStep = System.Convert.ToInt32(System.Math.Round(System.Convert.ToDouble(iViewInterval / 10), 0));
                 iLayerStart += iLabelStep;
                 iLayerEnd = iLayerStart + Count;
                 string[] sTimeArray = new String[iViewInterval + 1];
@@ -1093,9 +1086,8 @@ namespace IxmeMex.Controls
                 this.chartViewer.MouseDown -= new System.Windows.Forms.MouseEventHandler(this.chartViewer_MouseDown_Scroll);
                 iViewInterval = this.iFirstViewInterval;
                 iLayerStart = 0;
-                iLabelStep = 60;
-                int length = this.TimeArray.Length;
-                System.Array.Clear(this.TimeArray, 0, length);
+                iLabelStep = ONE_MIN_TIME;
+                System.Array.Clear(this.TimeArray, 0, this.TimeArray.Length);
                 iLayerEnd = iLayerStart + Count;
                 System.TimeSpan In1Second = new System.TimeSpan(0, 0, 0, 1);
                 string[] sTimeArray = new String[iViewInterval + 1];
@@ -1218,7 +1210,7 @@ namespace IxmeMex.Controls
             pixelChange = (startY - PLOT_START_Y);
             // This is the distance from the release point up from the plot bottom. It is converted
             // to tenths the same way and raises the minimum.
-            pixelChangeAbsolute = (((int)(PLOT_START_Y + (this.Size.Height - 100) - endY)));
+            pixelChangeAbsolute = (PLOT_START_Y + (this.Size.Height - 100) - endY);
 
             dMinOld = this.dMin;
             dMaxOld = this.dMax;
@@ -1302,9 +1294,9 @@ namespace IxmeMex.Controls
             }
 
             int iPlotesInOnePoint = 0;
-            double iPlotedpoint = 0;
+            double dPlotedPoint = 0;
 
-            int pixelChangeX1;
+            int iDragWidth;
             int pixelChangeX;
             int iPlotedPointInOnePointX;
             int iCurrDataIndex;
@@ -1312,12 +1304,12 @@ namespace IxmeMex.Controls
             System.DateTime lblStartTime;
             System.TimeSpan In1Second = new System.TimeSpan(0, 0, 0, 1);
             System.TimeSpan durationIncreaseTime;
-            pixelChangeX1 = _rec.Width;
+            iDragWidth = _rec.Width;
             pixelChangeX = (startX - plot_START_X);
             lblStartTime = System.Convert.ToDateTime(this.cXYChart.xAxis().getLabel(0));
             System.DateTime lblEndTime = System.Convert.ToDateTime(this.cXYChart.xAxis().getLabel(System.Convert.ToDouble(iViewInterval)));
             // Integer seconds per sample. For example, 600 / 100 gives 6.
-            iPlotedpoint = iViewInterval / Count;
+            dPlotedPoint = iViewInterval / Count;
             iPlotedPointInOnePointX = plot_Width / Count;
             if (iPlotedPointInOnePointX == 0)
             {
@@ -1329,11 +1321,11 @@ namespace IxmeMex.Controls
             // The time span only narrows when the dragged width covers at least Count seconds'
             // worth of samples. The new span is the covered sample count plus one, times the
             // seconds per sample.
-            if (iPlotedpoint * (int)(pixelChangeX1 / iPlotedPointInOnePointX) >= Count)
+            if (dPlotedPoint * (int)(iDragWidth / iPlotedPointInOnePointX) >= Count)
             {
-                durationIncreaseTime = new System.TimeSpan(0, 0, 0, (int)(iPlotedpoint * iCurrDataIndex));
+                durationIncreaseTime = new System.TimeSpan(0, 0, 0, (int)(dPlotedPoint * iCurrDataIndex));
                 lblStartTime = lblStartTime + durationIncreaseTime;
-                iViewInterval = (int)(iPlotedpoint * ((int)(pixelChangeX1 / iPlotedPointInOnePointX) + 1));
+                iViewInterval = (int)(dPlotedPoint * ((int)(iDragWidth / iPlotedPointInOnePointX) + 1));
                 iPlotesInOnePoint = iViewInterval / Count;
                 System.TimeSpan timeIncrease = new System.TimeSpan(0, 0, 0, 1 * iLabelStep * Count);
                 System.DateTime lblEndTimeNew = lblStartTime + timeIncrease;
@@ -1343,22 +1335,21 @@ namespace IxmeMex.Controls
             {
                 iPlotesInOnePoint = 1;
             }
-            string[] timeArray = new String[iViewInterval + 1];
-            timeArray[0] = lblStartTime.ToString("HH:mm:ss");
+            string[] sTimeArray = new String[iViewInterval + 1];
+            sTimeArray[0] = lblStartTime.ToString("HH:mm:ss");
             for (int i = 1; i < iViewInterval + 1; i++)
             {
                 lblStartTime = lblStartTime.Add(In1Second);
-                timeArray[i] = lblStartTime.ToString("HH:mm:ss");
+                sTimeArray[i] = lblStartTime.ToString("HH:mm:ss");
             }
             // Labels and the label step are replaced only when the new start label differs from
             // the current first label.
             string sTempMin = this.TimeArray[0];
-            bool temp1 = sTempMin.Equals(timeArray[0]);
-            if (!temp1)
+            bool bSameStart = sTempMin.Equals(sTimeArray[0]);
+            if (!bSameStart)
             {
-                TimeArray = timeArray;
-                double d1 = System.Math.Round(System.Convert.ToDouble(iViewInterval / 10), 0);
-                iLabelStep = System.Convert.ToInt32(d1);
+                TimeArray = sTimeArray;
+                iLabelStep = System.Convert.ToInt32(System.Math.Round(System.Convert.ToDouble(iViewInterval / 10), 0));
                 iLayerStart += iLabelStep;
             }
             // Clearing the rectangle stops the paint handler from drawing the dashed box again.
@@ -1600,39 +1591,38 @@ namespace IxmeMex.Controls
                         if (this.Count == -1)
                         {
                             double dValue = System.Convert.ToDouble(oCEData.sValue);
-                            CEStripData testing = new CEStripData();
-                            testing.dLayerVal = dValue;
-                            testing.scurrentIdentifier = oCEData.sIdentifier;
+                            CEStripData oStripData = new CEStripData();
+                            oStripData.dLayerVal = dValue;
+                            oStripData.scurrentIdentifier = oCEData.sIdentifier;
                             for (int i = 0; i < this.nSourceCount; i++)
                             {
                                 if (this.oCEData.oParent.sIdentifier == ((CESource)this.oCEData.oParent.oParent.oMenuChildCollection[i]).sIdentifier)
                                 {
-                                    string s = ((CESource)this.oCEData.oParent.oParent.oMenuChildCollection[i]).sLineColor;
+                                    string sLineColour = ((CESource)this.oCEData.oParent.oParent.oMenuChildCollection[i]).sLineColor;
                                     // A colour too large for an int leaves the layer colour at its
                                     // default.
-                                    if (System.Convert.ToInt64(s) > System.Int32.MaxValue)
+                                    if (System.Convert.ToInt64(sLineColour) > System.Int32.MaxValue)
                                     {
                                         break;
                                     }
-                                    int IColour = System.Convert.ToInt32(s);
-                                    testing.iLayerColour = IColour;
+                                    oStripData.iLayerColour = System.Convert.ToInt32(sLineColour);
                                     break;
                                 }
                             }
-                            zeroCountValues.Add(this.oCEData.sIdentifier, testing);
+                            zeroCountValues.Add(this.oCEData.sIdentifier, oStripData);
                         }
                     }
                     // The sources share one axis when any later source has the same axis
                     // identifier as the first, or has no axis as its first child.
                     if (this.nSourceCount > 1)
                     {
-                        string YAxisCheckOne = ((CEAxis)((CESource)this.oCEData.oParent.oParent.oMenuChildCollection[0]).oMenuChildCollection[0]).sIdentifier;
+                        string sFirstAxisId = ((CEAxis)((CESource)this.oCEData.oParent.oParent.oMenuChildCollection[0]).oMenuChildCollection[0]).sIdentifier;
                         for (int i = 1; i < this.nSourceCount; i++)
                         {
                             if (((CESource)(this.oCEData.oParent.oParent.oMenuChildCollection[i])).oMenuChildCollection[0] is CEAxis)
                             {
-                                string YAxisChecknext = ((CEAxis)((CESource)this.oCEData.oParent.oParent.oMenuChildCollection[i]).oMenuChildCollection[0]).sIdentifier;
-                                if (YAxisCheckOne == YAxisChecknext)
+                                string sNextAxisId = ((CEAxis)((CESource)this.oCEData.oParent.oParent.oMenuChildCollection[i]).oMenuChildCollection[0]).sIdentifier;
+                                if (sFirstAxisId == sNextAxisId)
                                 {
                                     this.bflagYAxis = true;
                                 }

@@ -138,7 +138,7 @@ namespace IxmeMex.Controls
                 if (bSuccess)
                 {
                     this.SuspendLayout();
-                    CEData oData = (CEData)oUpdatedObject;
+                    CEData oUpdatedData = (CEData)oUpdatedObject;
 
                     // Sizing runs before the chart is created, because the chart takes its
                     // dimensions from this.Size.
@@ -158,7 +158,7 @@ namespace IxmeMex.Controls
                             // The width steps in multiples of 247, e.g. Small is 2 × 247 = 494 and
                             // Large is 4 × 247 = 988. The two largest and two smallest names share
                             // a width.
-                            switch (((CEChart_vBar)oData.oParent.oParent).sWidth)
+                            switch (((CEChart_vBar)oUpdatedData.oParent.oParent).sWidth)
                             {
                                 case "sdkNSXXLarge":
                                 case "sdkNSXLarge":
@@ -182,7 +182,7 @@ namespace IxmeMex.Controls
                             }
                             // Each height name has its own value, from 120 for XXSmall up to 520
                             // for XXLarge.
-                            switch (((CEChart_vBar)oData.oParent.oParent).sHeight)
+                            switch (((CEChart_vBar)oUpdatedData.oParent.oParent).sHeight)
                             {
                                 case "sdkNSXXLarge":
                                     iHeight = 520;
@@ -223,9 +223,9 @@ namespace IxmeMex.Controls
                     cXYChart = new XYChart(this.Size.Width, this.Size.Height, LIGHT_SILVER, EDGE_COLOUR, -1);
                     string sLegendName = string.Empty;
 
-                    if (oData.oParent.oParent != null)
+                    if (oUpdatedData.oParent.oParent != null)
                     {
-                        sLegendName = oData.oParent.oParent.sLabel;
+                        sLegendName = oUpdatedData.oParent.oParent.sLabel;
                     }
 
                     //Add a title to the chart
@@ -246,30 +246,30 @@ namespace IxmeMex.Controls
 
                     // Only the first value for each source identifier is added here; later values
                     // for a known source are handled by the replace step below.
-                    if (!dataValues.Contains(oData.oParent.sIdentifier))
+                    if (!dataValues.Contains(oUpdatedData.oParent.sIdentifier))
                     {
-                        dataValues.Add(oData.oParent.sIdentifier, oData.sValue);
+                        dataValues.Add(oUpdatedData.oParent.sIdentifier, oUpdatedData.sValue);
                     }
                     // Until every source has reported, the image holds only the title, legend and
                     // empty plot area.
                     if (dataValues.Count == nSourceCount)
                     {
-                        double nMaxValue/*YAXIS*/ = 0.0;
-                        double nMinValue/*YAXIS*/ = 0.0;
+                        double dMaxValue/*YAXIS*/ = 0.0;
+                        double dMinValue/*YAXIS*/ = 0.0;
 
-                        nMaxValue = Convert.ToDouble(((CEAxis)oData.oParent.oMenuChildCollection[0]).sMaxValue);
-                        nMinValue = Convert.ToDouble(((CEAxis)oData.oParent.oMenuChildCollection[0]).sMinValue);
+                        dMaxValue = Convert.ToDouble(((CEAxis)oUpdatedData.oParent.oMenuChildCollection[0]).sMaxValue);
+                        dMinValue = Convert.ToDouble(((CEAxis)oUpdatedData.oParent.oMenuChildCollection[0]).sMinValue);
                         // Rounding through a two-decimal string trims the limits, e.g. 12.3456
                         // becomes 12.35.
-                        nMaxValue = double.Parse(nMaxValue.ToString("#0.00"));
-                        nMinValue = double.Parse(nMinValue.ToString("#0.00"));
+                        dMaxValue = double.Parse(dMaxValue.ToString("#0.00"));
+                        dMinValue = double.Parse(dMinValue.ToString("#0.00"));
                         // The tick step is a tenth of the range, e.g. min 0 and max 100 give steps
                         // of 10.
-                        cXYChart.yAxis().setLinearScale(nMinValue, nMaxValue, (nMaxValue - nMinValue) / 10);
+                        cXYChart.yAxis().setLinearScale(dMinValue, dMaxValue, (dMaxValue - dMinValue) / 10);
                         string sTitleLabel = "";
                         // The axis title comes from the first axis of the first source, not from
                         // this data item's own axis.
-                        sTitleLabel = ((CEAxis)((CESource)oData.oParent.oParent.oMenuChildCollection[0]).oMenuChildCollection[0]).sLabel;
+                        sTitleLabel = ((CEAxis)((CESource)oUpdatedData.oParent.oParent.oMenuChildCollection[0]).oMenuChildCollection[0]).sLabel;
                         // An empty label or the "No Label Available" placeholder falls back to the
                         // axis unit as the title.
                         if ((sTitleLabel != "") && ((sTitleLabel != "No Label Available")))
@@ -278,18 +278,18 @@ namespace IxmeMex.Controls
                         }
                         else
                         {
-                            sTitleLabel = ((CEAxis)((CESource)oData.oParent.oParent.oMenuChildCollection[0]).oMenuChildCollection[0]).sConstUnit;
+                            sTitleLabel = ((CEAxis)((CESource)oUpdatedData.oParent.oParent.oMenuChildCollection[0]).oMenuChildCollection[0]).sConstUnit;
                             cXYChart.yAxis().setTitle(sTitleLabel);
                         }
 
 
                         // The new value is put back at the same index, so the list order keeps
                         // matching the source collection order used below.
-                        if (!Equals(dataValues.GetValue(oData.oParent.sIdentifier), oData.sValue))
+                        if (!Equals(dataValues.GetValue(oUpdatedData.oParent.sIdentifier), oUpdatedData.sValue))
                         {
-                            int nIndex = dataValues.IndexOf(oData.oParent.sIdentifier);
+                            int nIndex = dataValues.IndexOf(oUpdatedData.oParent.sIdentifier);
                             dataValues.RemoveAt(nIndex);
-                            dataValues.Insert(nIndex, oData.oParent.sIdentifier, oData.sValue);
+                            dataValues.Insert(nIndex, oUpdatedData.oParent.sIdentifier, oUpdatedData.sValue);
                         }
 
 
@@ -299,12 +299,12 @@ namespace IxmeMex.Controls
                         {
 
                             data.SetValue(Convert.ToDouble(dataValues[i]), i);
-                            string colourValue = ((CESource)oData.oParent.oParent.oMenuChildCollection[i]).sLineColor;
+                            string colourValue = ((CESource)oUpdatedData.oParent.oParent.oMenuChildCollection[i]).sLineColor;
                             // The line colour is stored as a decimal integer string, and
                             // Convert.ToInt32 throws if it is not one.
-                            int Colour = Convert.ToInt32(colourValue);
-                            colourArray.SetValue(Colour, i);
-                            string sSourceLabel = ((CESource)oData.oParent.oParent.oMenuChildCollection[i]).sLabel;
+                            int iColour = Convert.ToInt32(colourValue);
+                            colourArray.SetValue(iColour, i);
+                            string sSourceLabel = ((CESource)oUpdatedData.oParent.oParent.oMenuChildCollection[i]).sLabel;
                             xLabels.SetValue(sSourceLabel, i);
                         }
                         // Add a bar layer using the given data and colours, and draw the
