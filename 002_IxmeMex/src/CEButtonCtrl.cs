@@ -127,10 +127,10 @@ namespace IxmeMex
 			{
 				if (!this.IsDisposed)
 				{
-					ArrayList Controls=new ArrayList(base.Controls);
+					ArrayList oControlList=new ArrayList(base.Controls);
 					if(components!=null)
-					Controls.AddRange(components.Components);
-					foreach( Control oCHild in Controls)
+					oControlList.AddRange(components.Components);
+					foreach( Control oCHild in oControlList)
 					{
 						oCHild.Dispose();
 					}
@@ -158,7 +158,7 @@ namespace IxmeMex
 		{
 			// Character 27 is Escape; pressing it closes the help tooltip at once instead of
 			// waiting for the timer.
-			if (e.KeyChar == Convert.ToChar( 27 ) )
+			if (e.KeyChar == (char)Keys.Escape )
 			{
 				this.ToolTipTimer.Stop ();
 				this.VToolTipStatic.Dispose();

@@ -273,9 +273,9 @@ namespace IxmeMex
 						// Example: "5" gives binary "101", so the boxes with masks 1 and 4 are
 						// checked.
 						Value=Convert.ToUInt32(oData.sValue);
-						string tmpSTR = Convert.ToString(Convert.ToUInt32(oData.sValue),2);
+						string sBinaryValue = Convert.ToString(Convert.ToUInt32(oData.sValue),2);
 						sbValue = new StringBuilder();
-						sbValue.Append(tmpSTR);
+						sbValue.Append(sBinaryValue);
 
 						this.Name=objVarBitEnum.sIdentifier;
 						if(objVarBitEnum.sHelp!=null)
@@ -386,7 +386,7 @@ namespace IxmeMex
 							this.VCheckBox[iCtrlCnt].Text=(string)objVarBitEnum.Items[iCtrlCnt];
 							// A box is checked when its item key, taken as a bit mask, shares any
 							// bit with the value.
-							if((System.Convert.ToUInt32(this.Value) & System.Convert.ToUInt32(objVarBitEnum.Items.KeyOf(iCtrlCnt))) != 0)
+							if((this.Value & System.Convert.ToUInt32(objVarBitEnum.Items.KeyOf(iCtrlCnt))) != 0)
 							{//AND Operation
 								this.VCheckBox[iCtrlCnt].Checked=true;
 								this.VCheckBox[iCtrlCnt].IsChecked = true;
@@ -429,7 +429,7 @@ namespace IxmeMex
 						// reused, so the item count must not change between updates.
 						for(int iCntCheckBox = 0; iCntCheckBox<this.iNoOfCheckBoxes; iCntCheckBox++)
 						{
-							if((System.Convert.ToUInt32(this.Value) & System.Convert.ToUInt32(objVarBitEnum.Items.KeyOf(iCntCheckBox))) != 0)
+							if((this.Value & System.Convert.ToUInt32(objVarBitEnum.Items.KeyOf(iCntCheckBox))) != 0)
 							{//AND Operation
 								this.VCheckBox[iCntCheckBox].Checked=true;
 								this.VCheckBox[iCntCheckBox].IsChecked = true;
@@ -506,10 +506,10 @@ namespace IxmeMex
 				{
 					// The child list is copied before disposing, since disposing a child removes
 					// it from the live Controls collection.
-					ArrayList Controls=new ArrayList(base.Controls);
+					ArrayList oControlList=new ArrayList(base.Controls);
 					if(components!=null)
-					Controls.AddRange(components.Components);
-					foreach( Control oCHild in Controls)
+					oControlList.AddRange(components.Components);
+					foreach( Control oCHild in oControlList)
 					{
 						try
 					{

@@ -252,7 +252,7 @@ namespace IxmeMex
         /// </summary>
         public bool GetDDType(CEData objCEData)
         {
-            bool bSavedFlag = false;
+            bool bIsDD3 = false;
 
             try
             {
@@ -261,15 +261,15 @@ namespace IxmeMex
                     objCEData = objCEData.oParent;
                     if (objCEData.sLabel.ToLower() == "overview" || objCEData.sLabel.ToLower() == "configure" || objCEData.sLabel.ToLower() == "service tools")
                     {
-                        bSavedFlag = true;
+                        bIsDD3 = true;
                     }
                 }
-                return (bSavedFlag);
+                return (bIsDD3);
 
             }
             catch (Exception)
             {
-                return (bSavedFlag);
+                return (bIsDD3);
             }
         }
 
@@ -295,14 +295,14 @@ namespace IxmeMex
                     /*Set the Size of the frame based on the class objects' position*/
                     this.SuspendLayout();
                    
-					CEVariableEnums data = (CEVariableEnums)oUpdatedObject;
+					CEVariableEnums oEnumVariable = (CEVariableEnums)oUpdatedObject;
                     
-					Label = data.sLabel;
-				    Name = data.sIdentifier;
+					Label = oEnumVariable.sLabel;
+				    Name = oEnumVariable.sIdentifier;
                     
-                    if (data.sHelp != null)
+                    if (oEnumVariable.sHelp != null)
 					{                        
-						ToolTip=data.sHelp;
+						ToolTip=oEnumVariable.sHelp;
 					}
                     #region ------ Check for read only variable/window ------
                     // While the user is editing, read-only state is left alone. While a method
@@ -314,18 +314,18 @@ namespace IxmeMex
                         {
                             if (isMethodVariable)
                             {
-                                ReadOnly = (data.ReadOnly);
+                                ReadOnly = (oEnumVariable.ReadOnly);
                             }
                         }
                         else
-                        { ReadOnly = (data.ReadOnly); }
+                        { ReadOnly = (oEnumVariable.ReadOnly); }
                     }
                     #endregion
 
                     // Under the named menus the layout is worked out again on each update until a
                     // dd4 window is found. Other screens are laid out only once, before
                     // bRearranged is set.
-                    if (GetDDType(data))
+                    if (GetDDType(oEnumVariable))
                     {
 
                         oParentControl = oData.oParent.GetControl();
@@ -334,7 +334,7 @@ namespace IxmeMex
                             if ((oParentControl != null))
                             {
                                 renderCont = new CRenderControls(oParentControl.Size);
-                                oLayout = (RenderingEngine.CLayout)renderCont.InitCreateControls(oData);
+                                oLayout = renderCont.InitCreateControls(oData);
 
                                 if (oLayout != null)
                                 {
@@ -342,7 +342,7 @@ namespace IxmeMex
                                     this.Location = new Point(oLayout.Position.X, oLayout.Position.Y);
                                     // The parent is resized to its layout container so it grows to
                                     // hold this control's computed position.
-                                    oParentControl.Size = new Size(((RenderingEngine.CLayout)oLayout.oParent).Size.Width, ((RenderingEngine.CLayout)oLayout.oParent).Size.Height);
+                                    oParentControl.Size = new Size(oLayout.oParent.Size.Width, oLayout.oParent.Size.Height);
 
 
                                 }
@@ -379,13 +379,13 @@ namespace IxmeMex
                             if ((oParentControl1 != null))
                             {
                                 renderCont1 = new CRenderControls(oParentControl1.Size);
-                                oLayout1 = (RenderingEngine.CLayout)renderCont1.InitCreateControls(oData);
+                                oLayout1 = renderCont1.InitCreateControls(oData);
 
                                 if (oLayout1 != null)
                                 {
                                     this.Size = new Size(oLayout1.Size.Width, oLayout1.Size.Height);
                                     this.Location = new Point(oLayout1.Position.X, oLayout1.Position.Y);
-                                    oParentControl1.Size = new Size(((RenderingEngine.CLayout)oLayout1.oParent).Size.Width, ((RenderingEngine.CLayout)oLayout1.oParent).Size.Height);
+                                    oParentControl1.Size = new Size(oLayout1.oParent.Size.Width, oLayout1.oParent.Size.Height);
 
 
                                 }
@@ -403,21 +403,21 @@ namespace IxmeMex
                         VComboBox.BeginUpdate();
                         // Parse out each value
 
-                        for (int iCount = 0; iCount < data.Items.Count; iCount++)
+                        for (int iCount = 0; iCount < oEnumVariable.Items.Count; iCount++)
                         {
-                            this.Add(data.Items[iCount]);
+                            this.Add(oEnumVariable.Items[iCount]);
                         }
                         VComboBox.EndUpdate();
 
                         #region ------ Check for read only variable/window ------
                                      
                         // Do not update the SelectIndex value if comboBox is in editable state
-                        if ((data.Items.Count > 0) && !this.isEditMode)
+                        if ((oEnumVariable.Items.Count > 0) && !this.isEditMode)
                         {
                             // Value holds the key for the selected position, not the index itself.
                             // An index of -1 means nothing is selected, and Value is left
                             // unchanged.
-                            this.SelectedIndex = data.iSelectedIndex;
+                            this.SelectedIndex = oEnumVariable.iSelectedIndex;
                             if (SelectedIndex > -1)
                             {
                                 this.Value = ((CEVariableEnums)this.oData).Findkey(SelectedIndex);
@@ -429,12 +429,12 @@ namespace IxmeMex
                         // A variable whose parent is a CEVariable is shown inside a method dialog.
                         // The label is hidden, the control sits at the top-left corner, and the
                         // control is moved into the dialog's container.
-                        if ((data.oParent != null) && (data.oParent is CEVariable))
+                        if ((oEnumVariable.oParent != null) && (oEnumVariable.oParent is CEVariable))
                         {
                             isMethodVariable = true;
                             this.VLabel.Visible = false;
                             this.Location = new Point(0, 0);
-                            ((CEVariable)data.oParent).oControl.Controls.Add(this);
+                            ((CEVariable)oEnumVariable.oParent).oControl.Controls.Add(this);
                         }
 
                         this.ResumeLayout(false);
@@ -443,15 +443,15 @@ namespace IxmeMex
                         bRearranged = true;
                     }
 
-                    if (data.oParent is CEGroup)
+                    if (oEnumVariable.oParent is CEGroup)
                     {
-                        int i = data.oParent.oMenuChildCollection.IndexOf(data.sIdentifier);
+                        int iIndex = oEnumVariable.oParent.oMenuChildCollection.IndexOf(oEnumVariable.sIdentifier);
                         // Static content is refreshed when the last child of the group reports,
                         // and at most once per control thanks to bVisited. An identifier not in
                         // the collection gives -1, which never matches.
-                        if (i == data.oParent.oMenuChildCollection.Count - 1 && !bVisited)
+                        if (iIndex == oEnumVariable.oParent.oMenuChildCollection.Count - 1 && !bVisited)
                         {
-                        CDataLayer.RefreshStaticCtrl(data);
+                        CDataLayer.RefreshStaticCtrl(oEnumVariable);
                             bVisited = true;
                         }
                     }
@@ -459,9 +459,9 @@ namespace IxmeMex
                     this.Show();
                     // The selection is applied again after Show, because the earlier assignment
                     // only runs on the first fill.
-                    if (data.Items.Count > 0 && !this.isEditMode)
+                    if (oEnumVariable.Items.Count > 0 && !this.isEditMode)
                     {
-                        this.SelectedIndex = data.iSelectedIndex;                      
+                        this.SelectedIndex = oEnumVariable.iSelectedIndex;                      
                         if (SelectedIndex > -1)
                         {
                             this.Value = ((CEVariableEnums)this.oData).Findkey(SelectedIndex);
@@ -589,11 +589,11 @@ namespace IxmeMex
                     }
 
 
-                    foreach (object obj in oObjectCollection)
+                    foreach (object oChild in oObjectCollection)
                     {
                         try
                         {
-                            ((Control)obj).Dispose();
+                            ((Control)oChild).Dispose();
                         }
                         catch (Exception ex)
                         {

@@ -227,7 +227,7 @@ namespace IxmeMex
         /// </summary>
         public bool GetDDType(CEData objCEData)
         {
-            bool bSavedFlag = false;
+            bool bIsDD3 = false;
 
             try
             {
@@ -236,15 +236,15 @@ namespace IxmeMex
                     objCEData = objCEData.oParent;
                     if (objCEData.sLabel.ToLower() == "overview" || objCEData.sLabel.ToLower() == "configure" || objCEData.sLabel.ToLower() == "service tools")
                     {
-                        bSavedFlag = true;
+                        bIsDD3 = true;
                     }
                 }
-                return (bSavedFlag);
+                return (bIsDD3);
 
             }
             catch (Exception)
             {
-                return (bSavedFlag);
+                return (bIsDD3);
             }
         }
 
@@ -270,7 +270,7 @@ namespace IxmeMex
                     /*Set the Size of the frame based on the class objects' position*/
                     this.SuspendLayout();
                    
-					CEVariableIndex data = (CEVariableIndex)oUpdatedObject;
+					CEVariableIndex oIndexVariable = (CEVariableIndex)oUpdatedObject;
 
                     // Once the connection state is STARTED, the static tooltip is disposed on each
                     // update.
@@ -279,13 +279,13 @@ namespace IxmeMex
                         VToolTipStatic.Dispose();
                     }
            
-					Label = data.sLabel;
+					Label = oIndexVariable.sLabel;
                    
-				    Name = data.sIdentifier;
+				    Name = oIndexVariable.sIdentifier;
                     
-                    if (data.sHelp != null)
+                    if (oIndexVariable.sHelp != null)
 					{
-                        ToolTip = data.sHelp;
+                        ToolTip = oIndexVariable.sHelp;
 					}
                     #region ------ Check for read only variable/window ------
                     // While the user is editing, read-only state is kept. While a method runs,
@@ -294,12 +294,12 @@ namespace IxmeMex
                     {
                         if (Global.bMethodRunningStatus)
                         {
-                            if (isMethodVariable || ((data.oParent != null) && (data.oParent is CEVariable)))
+                            if (isMethodVariable || ((oIndexVariable.oParent != null) && (oIndexVariable.oParent is CEVariable)))
                             {
-                                ReadOnly= (data.ReadOnly);
+                                ReadOnly= (oIndexVariable.ReadOnly);
                             }
                         }
-                        else { ReadOnly = (data.ReadOnly); }
+                        else { ReadOnly = (oIndexVariable.ReadOnly); }
                     }
                     #endregion
 
@@ -314,16 +314,16 @@ namespace IxmeMex
                             VComboBox.BeginUpdate();
 
                             // Parse out each value
-                            for (int iCount = 0; iCount < data.Items.Count; iCount++)
+                            for (int iCount = 0; iCount < oIndexVariable.Items.Count; iCount++)
                             {
-                                this.Add(data.Items[iCount]);
+                                this.Add(oIndexVariable.Items[iCount]);
                             }
                             VComboBox.EndUpdate();
  #region ------ Check for read only variable/window ------
 
-                            if ((data.Items.Count > 0) && !this.isEditMode)
+                            if ((oIndexVariable.Items.Count > 0) && !this.isEditMode)
                             {
-                                this.SelectedIndex = data.iSelectedIndex;                              
+                                this.SelectedIndex = oIndexVariable.iSelectedIndex;                              
                                 if (SelectedIndex > -1)
                                 {
                                     // Value holds the key for the selected index and is left
@@ -333,21 +333,21 @@ namespace IxmeMex
                             }
                             #endregion
 
-                            if (GetDDType(data))
+                            if (GetDDType(oIndexVariable))
                             {
                                 oParentControl = oData.oParent.GetControl();
 
                                 if ((oParentControl != null))
                                 {
                                     renderCont = new CRenderControls(oParentControl.Size);
-                                    oLayout = (RenderingEngine.CLayout)renderCont.InitCreateControls(oData);
+                                    oLayout = renderCont.InitCreateControls(oData);
                                     if (oLayout != null)
                                     {
                                         this.Size = new Size(oLayout.Size.Width, oLayout.Size.Height);
                                         this.Location = new Point(oLayout.Position.X, oLayout.Position.Y);
                                         // The parent is resized to its layout container so it can
                                         // hold this control's position.
-                                        oParentControl.Size = new Size(((RenderingEngine.CLayout)oLayout.oParent).Size.Width, ((RenderingEngine.CLayout)oLayout.oParent).Size.Height);
+                                        oParentControl.Size = new Size(oLayout.oParent.Size.Width, oLayout.oParent.Size.Height);
                                     }
                                 }
                             }
@@ -357,12 +357,12 @@ namespace IxmeMex
                                 if ((oParentControl1 != null))
                                 {
                                     renderCont1 = new CRenderControls(oParentControl1.Size);
-                                    oLayout1 = (RenderingEngine.CLayout)renderCont1.InitCreateControls(oData);
+                                    oLayout1 = renderCont1.InitCreateControls(oData);
                                     if (oLayout1 != null)
                                     {
                                         this.Size = new Size(oLayout1.Size.Width, oLayout1.Size.Height);
                                         this.Location = new Point(oLayout1.Position.X, oLayout1.Position.Y);
-                                        oParentControl1.Size = new Size(((RenderingEngine.CLayout)oLayout1.oParent).Size.Width, ((RenderingEngine.CLayout)oLayout1.oParent).Size.Height);
+                                        oParentControl1.Size = new Size(oLayout1.oParent.Size.Width, oLayout1.oParent.Size.Height);
                                     }
                                     bRearranged = true;
                                 }
@@ -371,12 +371,12 @@ namespace IxmeMex
 
                             // Inside a method dialog the label is hidden, and the control is
                             // placed at the corner of the dialog's container.
-                            if ((data.oParent != null) && (data.oParent is CEVariable))
+                            if ((oIndexVariable.oParent != null) && (oIndexVariable.oParent is CEVariable))
                             {
                                 isMethodVariable = true;
                                 this.VLabel.Visible = false;
                                 this.Location = new Point(0, 0);
-                                ((CEVariable)data.oParent).oControl.Controls.Add(this);
+                                ((CEVariable)oIndexVariable.oParent).oControl.Controls.Add(this);
                             }
                         
                     }
@@ -385,9 +385,9 @@ namespace IxmeMex
                     this.Show();
                     // Applied again after Show so every update reselects the stored choice, unless
                     // the user is editing.
-                    if (data.Items.Count > 0 && !this.isEditMode)
+                    if (oIndexVariable.Items.Count > 0 && !this.isEditMode)
                     {
-                        this.SelectedIndex = data.iSelectedIndex;                        
+                        this.SelectedIndex = oIndexVariable.iSelectedIndex;                        
                         if (SelectedIndex > -1)
                         {
                             this.Value = ((CEVariableIndex)this.oData).Findkey(SelectedIndex);
@@ -511,11 +511,11 @@ namespace IxmeMex
                     }
 
 
-                    foreach (object obj in oObjectCollection)
+                    foreach (object oChild in oObjectCollection)
                     {
                         try
                         {
-                            ((Control)obj).Dispose();
+                            ((Control)oChild).Dispose();
                         }
                         catch (Exception ex)
                         {

@@ -189,7 +189,7 @@ namespace IxmeMex
                     // can also grow or shrink the parent, which is why the parent is resized as
                     // well.
                     CRenderControls oRenderControl = new CRenderControls(oParentCtrl.Size);
-                    CRenderObject oRender = (CRenderObject)oRenderControl.InitCreateControls(oData);
+                    CRenderObject oRender = oRenderControl.InitCreateControls(oData);
 
                     if (oRender != null)
                     {
@@ -649,7 +649,7 @@ namespace IxmeMex
                     if (oParentCtrl != null)
                     {                        
                         CRenderControls oRenderControl = new CRenderControls(oParentCtrl.Size);
-                        CRenderObject oRender = (CRenderObject)oRenderControl.InitCreateControls(oData);
+                        CRenderObject oRender = oRenderControl.InitCreateControls(oData);
                         if (oRender != null)
                         {
                             this.Size = new Size(oRender.Size.Width, oRender.Size.Height);
@@ -726,7 +726,7 @@ namespace IxmeMex
                 this.SuspendLayout();
                 Control parent = oData.oParent.GetControl();
                 CRenderControls oRenderControl = new CRenderControls(parent.Size);
-                CRenderObject oRender = (CRenderObject)oRenderControl.InitCreateControls(oData);
+                CRenderObject oRender = oRenderControl.InitCreateControls(oData);
                 //Groups with columns are not resized here, to reduce parameter window flickering
                 CEGroup thisGroup = (CEGroup)((CEGroupCtrl)sender).oData;
                 // Groups that contain columns keep their size here, so the parameter window
@@ -750,14 +750,14 @@ namespace IxmeMex
                         {
                             for (int i = index + 1; i < count; i++)
                             {
-                                CEData dataCtrl = (CEData)oData.oParent.oMenuChildCollection[i];
+                                CEData oSiblingData = (CEData)oData.oParent.oMenuChildCollection[i];
                                 // Separators have no control of their own to move, so they are
                                 // skipped.
-                                if (dataCtrl.eStyle != enumMenuType.SEPERATOR)
+                                if (oSiblingData.eStyle != enumMenuType.SEPERATOR)
                                 {
-                                    Control ctrl = dataCtrl.GetControl();
+                                    Control oSiblingCtrl = oSiblingData.GetControl();
                                     System.Drawing.Point pt = ((CRenderObject)oRender.oParent.oMenuChildCollection[i]).Position;
-                                    ctrl.Location = pt;
+                                    oSiblingCtrl.Location = pt;
                                 }
                             }
                         }
@@ -1003,9 +1003,9 @@ namespace IxmeMex
 
         }
 
-        public static implicit operator CPictureBox(BaseAux c)
+        public static implicit operator CPictureBox(BaseAux oBaseAux)
         {
-            return c.oPictureBox;
+            return oBaseAux.oPictureBox;
         }
 
     }

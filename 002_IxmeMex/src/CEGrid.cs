@@ -170,9 +170,9 @@ Update(int iObserver, Object oVarNewValue) {
       case 4:
         // Convert the objects to Grid Vectors
         this.oMenuItem = (Array)oVarNewValue;
-        for (int count = 0; count < (oMenuItem.GetLength(0)); count++) {
+        for (int iVector = 0; iVector < (oMenuItem.GetLength(0)); iVector++) {
           this.oGridVector =
-              (ISDKDDGridVector)(oMenuItem.GetValue(count));
+              (ISDKDDGridVector)(oMenuItem.GetValue(iVector));
           // Find number of rows in each grid vector
           int iNumRows = oGridVector.Count;
           // Columns and rows are built once, when the column count differs from the number of
@@ -216,9 +216,9 @@ Update(int iObserver, Object oVarNewValue) {
                 sTextName = sTextName.Remove(0, "__DDC_STATICTEXT_".Length);
               }
               this.dsAllDataTables.Tables["Grid_Data"]
-                  .Rows[rowLoop][count] = sTextName;
+                  .Rows[rowLoop][iVector] = sTextName;
               this.dsAllDataTables.Tables["dataHandling"]
-                  .Rows[rowLoop][count] = "readable";
+                  .Rows[rowLoop][iVector] = "readable";
             }
             // Every item, static or not, is passed on to the data layer with this grid as its
             // parent.

@@ -140,16 +140,16 @@ public class CEImage : CEData {
   /// that are not an image make Image.FromStream throw.
   /// </summary>
   public Image GetImage() {
-    Image bitImage = null;
+    Image oImage = null;
     Byte[] imageBytes = null;
     if (ioISDKDDImageData != null) {
       imageBytes = Convert.FromBase64String(ioISDKDDImageData.RawImageData);
     }
     if (imageBytes != null) {
       MemoryStream stmBLOBData = new MemoryStream(imageBytes);
-      bitImage = Image.FromStream(stmBLOBData);
+      oImage = Image.FromStream(stmBLOBData);
     }
-    return bitImage;
+    return oImage;
   }
   public override void Update(int iObserver, Object oVarNewValue) {
     try {

@@ -152,9 +152,9 @@ namespace IxmeMex
         {
             try
             {
-                if (e.KeyChar == '\r')
+                if (e.KeyChar == (char)Keys.Enter)
                 {
-                    UInt64 Index = 0;
+                    UInt64 ulNewValue = 0;
 
                     for (int iCount = 0; iCount < VListBox.Items.Count; iCount++)
                     {
@@ -163,14 +163,14 @@ namespace IxmeMex
                             // The written value is the sum of the keys of the selected items; with
                             // keys 1, 4 and 8 and the first two selected it is 5, assuming each
                             // key is a distinct bit.
-                            Index += Convert.ToUInt64(((CEVariableBitEnum)oData).Items.KeyOf(iCount));
+                            ulNewValue += Convert.ToUInt64(((CEVariableBitEnum)oData).Items.KeyOf(iCount));
                         }
                     }
 
                     // The base writer is initialised just before each write, using the device
                     // manager held by the data object.
                     this.Initialize("VelledexControls", 0, string.Empty, oData.ioISDKManager);
-                    base.WriteValue(oData.eAccess, sParentIdentifier, oData.sIdentifier, Index);
+                    base.WriteValue(oData.eAccess, sParentIdentifier, oData.sIdentifier, ulNewValue);
                     VToolTipStatic.Dispose();
                     VListBox.BackColor = Color.White;
                     // Once saved, leaving the list or pressing Escape no longer resets the colour
@@ -183,14 +183,14 @@ namespace IxmeMex
                     // since then are dropped.
                     if (isSaved == false)
                     {
-                        CEVariableBitEnum scratchpad = ((CEVariableBitEnum)oData);
+                        CEVariableBitEnum oVariable = ((CEVariableBitEnum)oData);
 
                         for (int iCount = 0; iCount < VListBox.Items.Count; iCount++)
                         {
                             // Value and the keys are narrowed to 32 bits here; values above that
                             // range throw OverflowException, which reaches the outer catch and is
                             // only logged.
-                            if ((Convert.ToUInt32(Value) & ((Convert.ToUInt32(scratchpad.Items.KeyOf(iCount)))))!= 0x00)
+                            if ((Convert.ToUInt32(Value) & ((Convert.ToUInt32(oVariable.Items.KeyOf(iCount)))))!= 0x00)
                             {
                                 VListBox.SetSelected(iCount,true);
                             }
@@ -253,15 +253,15 @@ namespace IxmeMex
 					}
 
 					// Render Control
-					Control oTabPage = oData.oParent.GetControl();
-					CRenderControls oControl = new CRenderControls(oTabPage.Size);
-					CRenderObject oLabelCreated = oControl.InitCreateControls(oData);
-					if (oLabelCreated != null)
+					Control oParentCtrl = oData.oParent.GetControl();
+					CRenderControls oRenderControl = new CRenderControls(oParentCtrl.Size);
+					CRenderObject oLayout = oRenderControl.InitCreateControls(oData);
+					if (oLayout != null)
 					{
 						Location = new Point(0, 0);
 						// The parent page is resized to the control's size plus a margin of 50 by
 						// 10.
-						oTabPage.Size = new Size(Width + 50, Height + 10);
+						oParentCtrl.Size = new Size(Width + 50, Height + 10);
 					}
 					bRearranged = true;
 
@@ -385,10 +385,10 @@ namespace IxmeMex
 			this.Name = oData.sIdentifier;
 			this.Size = new System.Drawing.Size(392, 108);
 			this.Leave+= new EventHandler(OnLeave);
-			Control myParent = this.oData.oParent.GetControl();
-			if (myParent != null)
+			Control oParentCtrl = this.oData.oParent.GetControl();
+			if (oParentCtrl != null)
 			{
-				myParent.Controls.Add(this);
+				oParentCtrl.Controls.Add(this);
 			}
 			this.ResumeLayout(false);
 		}

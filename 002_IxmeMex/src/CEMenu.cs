@@ -303,8 +303,8 @@ namespace IxmeMex
                             // is enough to pass the whole array on to NextLevelMenuItems.
                             for (int iCount = 0; iCount < oMenuItem.GetLength(0); iCount++)
                             {
-                                enumSDKDDMenuItemType bItemType = (enumSDKDDMenuItemType)Enum.ToObject(typeof(enumSDKDDMenuItemType), oMenuItem.GetValue(iCount, 2));
-                                if (bItemType == enumSDKDDMenuItemType.eSDKDDMI_MENU)
+                                enumSDKDDMenuItemType eItemType = (enumSDKDDMenuItemType)Enum.ToObject(typeof(enumSDKDDMenuItemType), oMenuItem.GetValue(iCount, 2));
+                                if (eItemType == enumSDKDDMenuItemType.eSDKDDMI_MENU)
                                 {
                                     isTreeSubmenu = true;
                                     break;

@@ -219,7 +219,7 @@ namespace IxmeMex
                             CAsyncStatus oAsyncStatus = new CAsyncStatus(0,null);
                             oAsyncStatus.StatusChanged += new EventHandler(OnStatusEnterMenuChanged);
                             oAsyncStatus.OwnerData = asyncStatus.OwnerData;
-                            ioISDKManager.DDProcessing.EnterMenuObject(ioObjectMenuID, ioObjectElementID, (ISDKAsyncStatus)oAsyncStatus);
+                            ioISDKManager.DDProcessing.EnterMenuObject(ioObjectMenuID, ioObjectElementID, oAsyncStatus);
                             break;
                     }
                 }
@@ -246,7 +246,7 @@ namespace IxmeMex
                         oAsyncStatus.OwnerData = asyncStatus.OwnerData;
                        
                         ioISDKManager.DDProcessing.ExecuteMenuObject(ioObjectMenuID,
-                               ioObjectElementID, null, (ISDKAsyncStatus)oAsyncStatus);
+                               ioObjectElementID, null, oAsyncStatus);
                         break;
                 }
             }
@@ -283,7 +283,7 @@ namespace IxmeMex
                         CAsyncStatus oAsyncStatus = new CAsyncStatus(0,null);
                         oAsyncStatus.StatusChanged += new EventHandler(OnStatusExitMenu);
                         oAsyncStatus.OwnerData = asyncStatus.OwnerData;
-                        ioISDKManager.DDProcessing.ExitMenuObject(ioObjectMenuID, ioObjectElementID, (ISDKAsyncStatus)oAsyncStatus);
+                        ioISDKManager.DDProcessing.ExitMenuObject(ioObjectMenuID, ioObjectElementID, oAsyncStatus);
                         break;
                 }
             }

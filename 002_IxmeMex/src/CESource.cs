@@ -23,7 +23,7 @@ namespace IxmeMex
 
         public bool bEmphasis;
         public string sLineColor;
-        private ISDKDDLineType sLineType;
+        private ISDKDDLineType ioLineType;
         public string sYAxis;
 
         #endregion
@@ -240,7 +240,7 @@ namespace IxmeMex
                         case 4:
                             // A direct cast; a value of any other type throws and is logged by the
                             // catch below.
-                            sLineType = (ISDKDDLineType)oVarNewValue;
+                            ioLineType = (ISDKDDLineType)oVarNewValue;
                             break;
                         case 5:
                             oMenuItem = (Array)oVarNewValue;

@@ -22,9 +22,9 @@ namespace IxmeMex
 
         internal CEStaticAux() { }
 
-        public static implicit operator CEStaticCtrl(CEStaticAux c)
+        public static implicit operator CEStaticCtrl(CEStaticAux oStaticAux)
         {
-            return c.oStaticCtrl;
+            return oStaticAux.oStaticCtrl;
         }
     }
 
@@ -243,10 +243,10 @@ namespace IxmeMex
             {
                 if (!IsDisposed)
                 {
-                    ArrayList ControlArrayList = new ArrayList(this.Controls);
+                    ArrayList oControlList = new ArrayList(this.Controls);
                     if (this.components != null)
-                        ControlArrayList.AddRange(this.components.Components);
-                    foreach (Control oControl in ControlArrayList)
+                        oControlList.AddRange(this.components.Components);
+                    foreach (Control oControl in oControlList)
                     {
                         oControl.Dispose();
                     }

@@ -50,7 +50,7 @@ namespace IxmeMex
 		}
 
 		public override System.Windows.Forms.Control GetControl()
-		{ return (System.Windows.Forms.Control) oStaticCtrl; }
+		{ return oStaticCtrl; }
 
 		
 		/// <summary>
@@ -89,8 +89,8 @@ namespace IxmeMex
 
 		
 			}
-			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEStaticText - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			catch(Exception ex)
+			{	Logger.CLog.AddToErrorLog(ex.ToString(), "[CEStaticText - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 
 			base.Release();
 		}
@@ -116,8 +116,8 @@ namespace IxmeMex
 					}
 				}
 			}
-			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEStaticText - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			catch(Exception ex)
+			{	Logger.CLog.AddToErrorLog(ex.ToString(), "[CEStaticText - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 		}
 	}
 }

@@ -324,18 +324,18 @@ namespace IxmeMex
                 {
                     this.AutoScrollPosition = new Point(0,0);
                    
-                    Point dummyPoint = new Point(0, 0);
+                    Point ptCursor = new Point(0, 0);
                     // A left button held on another page is treated as a tab switch: a press is
                     // sent at screen height 153 and the click logic runs from here.
                     if(Control.MouseButtons == MouseButtons.Left && Common.Global.activePageName != string.Empty && Common.Global.activePageName != this.oData.sLabel)
                     {
-                        dummyPoint = Cursor.Position;
+                        ptCursor = Cursor.Position;
                         // diff is chosen so that ypos is always 153, whatever the cursor height.
-                        int diff = 153 - dummyPoint.Y;
-                        int ypos = dummyPoint.Y + diff; ;
+                        int diff = 153 - ptCursor.Y;
+                        int ypos = ptCursor.Y + diff; ;
                         // Mono's user32 has no mouse_event: the press is skipped, the click
                         // logic and the layout still run.
-                        try { mouse_event(MOUSEEVENTF_LEFTDOWN, dummyPoint.X, ypos, 0, 0); }
+                        try { mouse_event(MOUSEEVENTF_LEFTDOWN, ptCursor.X, ypos, 0, 0); }
                         catch (EntryPointNotFoundException) { }
 
                         this.OnClick(sender, e);
@@ -359,7 +359,7 @@ namespace IxmeMex
                                 {
                                     if (!oChartType.Contains(oCheckObject.sType))
                                     {
-                                        oChartType.Add(oCheckObject.sType.ToString());
+                                        oChartType.Add(oCheckObject.sType);
                                     }
                                 }
                             }
@@ -390,7 +390,7 @@ namespace IxmeMex
                                     continue;
                                 else if ((oCtrlRenderObject.sType == "VFLOATS") && (oChartType.Contains("GROUP")))
                                 {
-                                    oControl.Location = new System.Drawing.Point((oCtrlRenderObject as RenderingEngine.CLayout).Position.X, (oCtrlRenderObject as RenderingEngine.CLayout).Position.Y);
+                                    oControl.Location = new System.Drawing.Point(oCtrlRenderObject.Position.X, oCtrlRenderObject.Position.Y);
                                 }
                                 else if ((oCtrlRenderObject.sType == "IMAGE") && (oChartType.Contains("CHART")))
                                     continue;
@@ -428,10 +428,10 @@ namespace IxmeMex
             {
                 if (!IsDisposed)
                 {
-                    ArrayList ControlArrayList = new ArrayList(this.Controls);
+                    ArrayList oControlList = new ArrayList(this.Controls);
                     if (this.components != null)
-                        ControlArrayList.AddRange(this.components.Components);
-                    foreach (object oItem in ControlArrayList)
+                        oControlList.AddRange(this.components.Components);
+                    foreach (object oItem in oControlList)
                     {
                         try
                         {

@@ -275,7 +275,7 @@ namespace IxmeMex
             // Password Character Should be displayed
             if (oData.eType == SDKTYPELIBLib.enumSDKVariableType.enumSDKPassword)
             {
-                VTextBox.PasswordChar = Convert.ToChar("*");
+                VTextBox.PasswordChar = '*';
             }
 
             this.BackColor = SystemColors.Control;
@@ -329,22 +329,22 @@ namespace IxmeMex
         public bool GetDDType(CEData objCEData)
         {
            
-            bool isHelpback = false;
+            bool bIsDD3 = false;
             try
             {
                 while (objCEData.sIdentifier != "root_menu")
                 {
                     objCEData = objCEData.oParent;
                     if (objCEData.sLabel.ToLower() == "overview" || objCEData.sLabel.ToLower() == "configure" || objCEData.sLabel.ToLower() == "service tools")
-                        isHelpback = true;
+                        bIsDD3 = true;
                 }
             }
             catch (Exception)
             {
                 
-                return isHelpback;
+                return bIsDD3;
             }
-            return isHelpback; 
+            return bIsDD3; 
         }
 
         /// <summary>
@@ -440,7 +440,7 @@ namespace IxmeMex
                                     if (!this.oData.oParent.oParent.oParent.oParent.oParent.oParent.oParent.oParent.sIdentifier.Equals("veRootMenu"))
                                         splitterDistance = Convert.ToInt32(this.oData.oParent.oParent.oParent.oParent.oParent.oParent.oParent.GetControl().Width * (CDataLayer.maxWidth / 100.0F));
                                     else
-                                        splitterDistance = Convert.ToInt32(((SplitContainer)((CEGroup)this.oData.oParent.oParent.oParent.oParent.oParent.oParent).oParent.oParent.oParent.GetControl()).Panel1.Width);
+                                        splitterDistance = ((SplitContainer)((CEGroup)this.oData.oParent.oParent.oParent.oParent.oParent.oParent).oParent.oParent.oParent.GetControl()).Panel1.Width;
                                 }
                             }
 
@@ -452,16 +452,16 @@ namespace IxmeMex
                             else
                                 renderControl = new CRenderControls(ctrlParent.Size);
 
-                            RenderingEngine.CRenderObject cRenderObject = renderControl.InitCreateControls(KolConvertDPI(oData, this), splitterDistance);
+                            RenderingEngine.CRenderObject oRenderObject = renderControl.InitCreateControls(KolConvertDPI(oData, this), splitterDistance);
 
-                            if (cRenderObject != null)
+                            if (oRenderObject != null)
                             {
-                                this.Size = new Size((int)cRenderObject.Size.Width, (int)cRenderObject.Size.Height);
-                                this.Location = new Point((int)cRenderObject.Position.X, (int)cRenderObject.Position.Y);
+                                this.Size = new Size(oRenderObject.Size.Width, oRenderObject.Size.Height);
+                                this.Location = new Point(oRenderObject.Position.X, oRenderObject.Position.Y);
 
                                 if (ctrlParent != null)
                                 {
-                                    ctrlParent.Size = new Size((int)cRenderObject.oParent.Size.Width, (int)cRenderObject.oParent.Size.Height);
+                                    ctrlParent.Size = new Size(oRenderObject.oParent.Size.Width, oRenderObject.oParent.Size.Height);
                                 }
                             }
                         }
@@ -500,22 +500,22 @@ namespace IxmeMex
                             renderControl = new CRenderControls(ctrlParent.Size);
 
                         // Code added for DCS based system
-                        CEWindow root = (oData.oParent.oParent?.oParent as CEWindow);
+                        CEWindow oWindow = (oData.oParent.oParent?.oParent as CEWindow);
 
                         // The parent is resized only for a Panel parent whose window has content.
                         // Other parents keep their size for the render call.
-                        if (ctrlParent.ToString().StartsWith("System.Windows.Forms.Panel") && root?.oWindObject != null && root.oWindObject.oContent != null) 
+                        if (ctrlParent.ToString().StartsWith("System.Windows.Forms.Panel") && oWindow?.oWindObject != null && oWindow.oWindObject.oContent != null) 
                         {
-                            renderControl.menutype = root.oWindObject.oContent.eMenuType;
+                            renderControl.menutype = oWindow.oWindObject.oContent.eMenuType;
                             // The width is a percentage of the device width. For example,
                             // dDeviceWidth 1000 with maxWidth 30 gives 300 while dRatio is below
                             // 100; otherwise maxWidth plus minWidth is used.
-                            float RtDataWidth = (((CEWindow)root.oParent).dDeviceWidth) * (CRenderControls.dRatio < 100 ? CDataLayer.maxWidth : (CDataLayer.maxWidth + CDataLayer.minWidth)) / 100;
+                            float RtDataWidth = (((CEWindow)oWindow.oParent).dDeviceWidth) * (CRenderControls.dRatio < 100 ? CDataLayer.maxWidth : (CDataLayer.maxWidth + CDataLayer.minWidth)) / 100;
                             // Converts a percentage to a fraction. For example, 50 becomes 0.5.
-                            float windRelativeWidth = (((CEWindow)root.oParent).dWinRelativeWidth) / 100;
-                            if (root.oWindObject.bSplitView)
+                            float windRelativeWidth = (((CEWindow)oWindow.oParent).dWinRelativeWidth) / 100;
+                            if (oWindow.oWindObject.bSplitView)
                             {
-                                if (!root.oWindObject.bUseSplitter)
+                                if (!oWindow.oWindObject.bUseSplitter)
                                 {
                                     ctrlParent.Size = new Size((int)(Math.Min(RtDataWidth, ctrlParent.Size.Width)), ctrlParent.Size.Height);
                                 }
@@ -524,24 +524,24 @@ namespace IxmeMex
                                     // The parent width leaves room for the splitter. The control's
                                     // maximum width does not subtract it, and both heights are
                                     // capped by the content height.
-                                    ctrlParent.Size = new Size((int)((windRelativeWidth * root.oWindObject.dWinRelativeWidth) - root.splitter.Width), (int)(Math.Min(root.oWindObject.dContentHeight, ctrlParent.Size.Height)));
-                                    this.MaximumSize = new Size((int)((windRelativeWidth * root.oWindObject.dWinRelativeWidth)), (int)(Math.Min(root.oWindObject.dContentHeight, ctrlParent.Size.Height)));
+                                    ctrlParent.Size = new Size((int)((windRelativeWidth * oWindow.oWindObject.dWinRelativeWidth) - oWindow.splitter.Width), (int)(Math.Min(oWindow.oWindObject.dContentHeight, ctrlParent.Size.Height)));
+                                    this.MaximumSize = new Size((int)((windRelativeWidth * oWindow.oWindObject.dWinRelativeWidth)), (int)(Math.Min(oWindow.oWindObject.dContentHeight, ctrlParent.Size.Height)));
                                 }
                             }
                             else
-                                    ctrlParent.Size = new Size((int)windRelativeWidth - 20, (int)(Math.Min(root.oWindObject.dContentHeight, ctrlParent.Size.Height)));
+                                    ctrlParent.Size = new Size((int)windRelativeWidth - 20, (int)(Math.Min(oWindow.oWindObject.dContentHeight, ctrlParent.Size.Height)));
                         }
 
                         
-                        RenderingEngine.CRenderObject cRenderObject = renderControl.InitCreateControls(KolConvertDPI(oData, this), ctrlParent.Size.Width);
-                        if (cRenderObject != null)
+                        RenderingEngine.CRenderObject oRenderObject = renderControl.InitCreateControls(KolConvertDPI(oData, this), ctrlParent.Size.Width);
+                        if (oRenderObject != null)
                         {
-                            this.Size = new Size((int)cRenderObject.Size.Width, (int) cRenderObject.Size.Height);
-                            this.Location = new Point((int)cRenderObject.Position.X, (int)cRenderObject.Position.Y);
+                            this.Size = new Size(oRenderObject.Size.Width, oRenderObject.Size.Height);
+                            this.Location = new Point(oRenderObject.Position.X, oRenderObject.Position.Y);
 
                             if (ctrlParent != null)
                             {
-                                ctrlParent.Size = new Size((int)cRenderObject.oParent.Size.Width, (int)cRenderObject.oParent.Size.Height);
+                                ctrlParent.Size = new Size(oRenderObject.oParent.Size.Width, oRenderObject.oParent.Size.Height);
                             }
                         }
 
@@ -589,17 +589,17 @@ namespace IxmeMex
 
 
             }
-            catch (OverflowException eNew)
+            catch (OverflowException ex)
             {
-                CLog.AddToErrorLog(eNew.ToString(), "[CETextBoxCtrl -" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(ex.ToString(), "[CETextBoxCtrl -" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : ");
             }
-            catch (ArgumentException eNew)
+            catch (ArgumentException ex)
             {
-                CLog.AddToErrorLog(eNew.ToString(), "[CETextBoxCtrl -" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(ex.ToString(), "[CETextBoxCtrl -" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : ");
             }
-            catch (Exception eNew)
+            catch (Exception ex)
             {
-                CLog.AddToErrorLog(eNew.ToString(), "[CETextBoxCtrl -" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : ");
+                CLog.AddToErrorLog(ex.ToString(), "[CETextBoxCtrl -" + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : ");
             }
         }
 
@@ -1030,7 +1030,7 @@ namespace IxmeMex
                             isValid = true;
                         break;
 
-                    // FA-589110 to include all enum types
+                    // to include all enum types
                     case SDKTYPELIBLib.enumSDKVariableType.enumSDKAccessRights:
                     case SDKTYPELIBLib.enumSDKVariableType.enumSDKAddress160:
                     case SDKTYPELIBLib.enumSDKVariableType.enumSDKAnsiString:

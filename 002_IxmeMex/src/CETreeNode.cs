@@ -95,8 +95,7 @@ namespace IxmeMex
             // elsewhere stays in the list.
             if (FirstNode != null)
             {
-                TreeNode node1 = FirstNode;
-                if (node1.Text == "Please wait...")
+                if (FirstNode.Text == "Please wait...")
                 {
                     Nodes.Remove(FirstNode);
                 }
@@ -143,17 +142,17 @@ namespace IxmeMex
                 {
                     if (oUpdatedObject != null)
                     {
-                        var oData = (CEData)oUpdatedObject;
+                        var oReceivedData = (CEData)oUpdatedObject;
                         // Tag is replaced, but the oData field keeps the object from construction,
                         // so Release still frees the original one.
-                        Tag = oData;
-                        if (oData.sLabel != null)
+                        Tag = oReceivedData;
+                        if (oReceivedData.sLabel != null)
                         {
-                            Text = oData.sLabel;
+                            Text = oReceivedData.sLabel;
                         }
                         else
                         {
-                            Text = oData.sIdentifier;
+                            Text = oReceivedData.sIdentifier;
                         }
                     }
                 }

@@ -95,26 +95,26 @@ namespace IxmeMex
             // lost.
             add
             {
-                ItemSelectEventHandler ItemSelectEventHandler1 = afterNodeSelectHandler;
-                ItemSelectEventHandler ItemSelectEventHandler2;
+                ItemSelectEventHandler oCurrentHandler = afterNodeSelectHandler;
+                ItemSelectEventHandler oExpectedHandler;
                 do
                 {
-                    ItemSelectEventHandler2 = ItemSelectEventHandler1;
-                    ItemSelectEventHandler1 = System.Threading.Interlocked.CompareExchange(ref afterNodeSelectHandler, (ItemSelectEventHandler)
-                                                                                                   System.Delegate.Combine(ItemSelectEventHandler2, value), ItemSelectEventHandler1);
-                } while (ItemSelectEventHandler1 != ItemSelectEventHandler2);
+                    oExpectedHandler = oCurrentHandler;
+                    oCurrentHandler = System.Threading.Interlocked.CompareExchange(ref afterNodeSelectHandler, (ItemSelectEventHandler)
+                                                                                                   System.Delegate.Combine(oExpectedHandler, value), oCurrentHandler);
+                } while (oCurrentHandler != oExpectedHandler);
             }
             // Same compare-and-retry loop as add, using Delegate.Remove.
             remove
             {
-                ItemSelectEventHandler ItemSelectEventHandler1 = afterNodeSelectHandler;
-                ItemSelectEventHandler ItemSelectEventHandler2;
+                ItemSelectEventHandler oCurrentHandler = afterNodeSelectHandler;
+                ItemSelectEventHandler oExpectedHandler;
                 do
                 {
-                    ItemSelectEventHandler2 = ItemSelectEventHandler1;
-                    ItemSelectEventHandler1 = System.Threading.Interlocked.CompareExchange(ref afterNodeSelectHandler, (ItemSelectEventHandler)
-                                                                                                   System.Delegate.Remove(ItemSelectEventHandler2, value), ItemSelectEventHandler1);
-                } while (ItemSelectEventHandler1 != ItemSelectEventHandler2);
+                    oExpectedHandler = oCurrentHandler;
+                    oCurrentHandler = System.Threading.Interlocked.CompareExchange(ref afterNodeSelectHandler, (ItemSelectEventHandler)
+                                                                                                   System.Delegate.Remove(oExpectedHandler, value), oCurrentHandler);
+                } while (oCurrentHandler != oExpectedHandler);
             }
         }
 
@@ -241,8 +241,7 @@ namespace IxmeMex
         /// </summary>
         private void ClearBackColor()
         {
-            TreeNodeCollection nods = Nodes;
-            foreach (TreeNode tn in nods)
+            foreach (TreeNode tn in Nodes)
             {
                 tn.BackColor = Color.White;
                 ClearRecursive(tn);
@@ -277,41 +276,41 @@ namespace IxmeMex
 
                 ClearBackColor();
 
-                CEData oCATFData = null;
+                CEData oSelectedData = null;
                 var oEventArgs = new ItemSelectEventArgs();
-                TreeNode SelectedNode = null;
+                TreeNode tnSelected = null;
                 if (e != null)
                 {
                     BeginUpdate();
-                    SelectedNode = e.Node;
-                    SelectedNode.BackColor = Color.Silver;
-                    tnSelectedNode = SelectedNode;
-                    oCATFData = SelectedNode.Tag as CEData;
+                    tnSelected = e.Node;
+                    tnSelected.BackColor = Color.Silver;
+                    tnSelectedNode = tnSelected;
+                    oSelectedData = tnSelected.Tag as CEData;
                     // The children are cleared so the next data for this node fills them again;
                     // AddChilds then sees an empty list.
-                    SelectedNode.Nodes.Clear();
+                    tnSelected.Nodes.Clear();
                     EndUpdate();
                 }
-                // With a null e, SelectedNode stays null and this cast throws; the catch logs it
+                // With a null e, tnSelected stays null and this cast throws; the catch logs it
                 // and no event is raised.
                 if (isAuto)
                 {
-                    oEventArgs.oData = (CEData)SelectedNode.Tag;
+                    oEventArgs.oData = (CEData)tnSelected.Tag;
                     oEventArgs.oData.oMenuChildCollection.Clear();
                 }
                 else
                 {
-                    if (oCATFData != null)
+                    if (oSelectedData != null)
                     {
-                        oEventArgs.oData = oCATFData;
-                        oCATFData.oMenuChildCollection.Clear();
-                        if (oCATFData is CEWindow && (oCATFData as CEWindow).oTreeNode != null)
+                        oEventArgs.oData = oSelectedData;
+                        oSelectedData.oMenuChildCollection.Clear();
+                        if (oSelectedData is CEWindow && (oSelectedData as CEWindow).oTreeNode != null)
                         {
-                            (oCATFData as CEWindow).oTreeNode.Release();
+                            (oSelectedData as CEWindow).oTreeNode.Release();
                         }
-                        else if (oCATFData is CEMenu && (oCATFData as CEMenu).oTreeNode != null)
+                        else if (oSelectedData is CEMenu && (oSelectedData as CEMenu).oTreeNode != null)
                         {
-                            (oCATFData as CEMenu).oTreeNode.Release();
+                            (oSelectedData as CEMenu).oTreeNode.Release();
                         }
                     }
                 }

@@ -163,8 +163,8 @@ namespace IxmeMex
                 oControl = null;
 
 			}
-			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariable - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			catch(Exception ex)
+			{	Logger.CLog.AddToErrorLog(ex.ToString(), "[CEVariable - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 		}
 
 		public override void Update(int iObserver, object oVarNewValue)
@@ -191,8 +191,8 @@ namespace IxmeMex
 				}
 			 }
 			}
-			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariable - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			catch(Exception ex)
+			{	Logger.CLog.AddToErrorLog(ex.ToString(), "[CEVariable - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 		}
 
 		#endregion Public Function

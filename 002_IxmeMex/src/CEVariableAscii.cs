@@ -16,7 +16,7 @@ namespace IxmeMex
         protected CETextBoxCtrl oTextBoxCtrl = null;
 
         // to hold a reference to the CEVariable data object
-        private CEData oCEData = null;
+        private CEData oParentVariable = null;
 
         private System.Text.Encoding iso_8859_1 = System.Text.Encoding.GetEncoding("iso-8859-1");
         private System.Text.Encoding utf_8 = System.Text.Encoding.UTF8;
@@ -27,7 +27,7 @@ namespace IxmeMex
 		/// </summary>
 		public CEVariableAscii(CEData oDataParent)
 		{
-            oCEData = oDataParent;
+            oParentVariable = oDataParent;
 			sIdentifier = oDataParent.sIdentifier ;
 			eAccess = oDataParent.eAccess ;
 			ioISDKManager = oDataParent.ioISDKManager ;
@@ -50,7 +50,7 @@ namespace IxmeMex
 	
     
 		public override System.Windows.Forms.Control GetControl()
-		{ return (System.Windows.Forms.Control) oTextBoxCtrl; }
+		{ return oTextBoxCtrl; }
 
 
 		/// <summary>
@@ -122,8 +122,8 @@ namespace IxmeMex
 
                 oTextBoxCtrl = null;
 			}
-			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariableAscii - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			catch(Exception ex)
+			{	Logger.CLog.AddToErrorLog(ex.ToString(), "[CEVariableAscii - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 
 			base.Release();
 		}
@@ -175,7 +175,7 @@ namespace IxmeMex
 						
 						case 4	:
 							// for fetching fresh qualifier information
-							ReadOnlyQualifier = ((CEVariable) oCEData).ReadOnlyQualifier;
+							ReadOnlyQualifier = ((CEVariable) oParentVariable).ReadOnlyQualifier;
 
 							// The read-only qualifier was refreshed from the parent first, so the
 							// check below sees the current flag. READ makes the box read-only,
@@ -234,8 +234,8 @@ namespace IxmeMex
 					}
 				}
 			}
-			catch(Exception est)
-			{	Logger.CLog.AddToErrorLog(est.ToString(), "[CEVariableAscii - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
+			catch(Exception ex)
+			{	Logger.CLog.AddToErrorLog(ex.ToString(), "[CEVariableAscii - " + System.Reflection.MethodBase.GetCurrentMethod().Name + "] : " );}
 		}
 
 		#endregion Public Function	

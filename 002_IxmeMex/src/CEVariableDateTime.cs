@@ -229,12 +229,12 @@ namespace IxmeMex
                                 if (Convert.ToInt32(sBinary.Substring(0, 1), 2) == 1)
                                 {
                                     sBinary = sBinary.Remove(0, 1);
-                                    char[] charcArray = sBinary.ToCharArray();
+                                    char[] acBits = sBinary.ToCharArray();
                                     string strBinary = string.Empty;
 
-                                    for (int Index = 0; Index < charcArray.Length; ++Index)
+                                    for (int Index = 0; Index < acBits.Length; ++Index)
                                     {
-                                        if (charcArray[Index] == '1')
+                                        if (acBits[Index] == '1')
                                         {
                                             strBinary = strBinary + "0";
                                         }
@@ -265,11 +265,11 @@ namespace IxmeMex
                                 CLog.AddToErrorLog(e.ToString(), "[CEVariableDateTime - " + MethodBase.GetCurrentMethod().Name + "] : ");
                             }
 
-                            int Hour = oTempDate.Hour;
-                            int Minute = oTempDate.Minute;
-                            int Second = oTempDate.Second;
+                            int iHour = oTempDate.Hour;
+                            int iMin = oTempDate.Minute;
+                            int iSec = oTempDate.Second;
 
-                            sDateTime = Convert.ToString((long)(((long)Hour * 60 + Minute) * 60 + Second));
+                            sDateTime = Convert.ToString(((long)iHour * 60 + iMin) * 60 + iSec);
 							break;
                         }
 

@@ -292,11 +292,11 @@ namespace IxmeMex
                                 // Both range bounds are collected into a local list that is
                                 // dropped at the end of the block; neither Ranges nor any field is
                                 // updated.
-                                ArrayList ultemp = new ArrayList();
+                                ArrayList alRangeBounds = new ArrayList();
                                 if (((Array)(oVarNewValue)).GetValue(0) != null)
-                                    ultemp.Add(((Array)(oVarNewValue)).GetValue(0));
+                                    alRangeBounds.Add(((Array)(oVarNewValue)).GetValue(0));
                                 if (((Array)(oVarNewValue)).GetValue(1) != null)
-                                    ultemp.Add(((Array)(oVarNewValue)).GetValue(1));
+                                    alRangeBounds.Add(((Array)(oVarNewValue)).GetValue(1));
                             }
                             break;
                         case (int)enumDTEnum.VALIDITY:      //Validity

@@ -167,9 +167,9 @@ namespace IxmeMex
             {
                 if (oVarNewValue != null)
                 {
-                    string[] TmpNoofchars = null;
-                    Array o;
-                    char[] TmpSpecifier;
+                    string[] sFormatParts = null;
+                    Array oRangeArray;
+                    char[] cSeparators;
                     switch (iObserver)
                     {
                         case (int)enumDTFloat.HELP:                 //Help(String) 
@@ -237,20 +237,20 @@ namespace IxmeMex
                                 catch (Exception) { }
                             break;
                             case (int)enumDTFloat.RANGE:                    //Range
-                                 o = (Array)(oVarNewValue);
+                                 oRangeArray = (Array)(oVarNewValue);
                                  try
                                  {
                                      // Two elements give one min/max pair. More than two expect a
                                      // second pair at positions 2 and 3; a length of exactly 3
                                      // throws and is swallowed, leaving the first pair set.
-                                     if (o.Length >= 2)
+                                     if (oRangeArray.Length >= 2)
                                      {
-                                         sMinValue1 = o.GetValue(0).ToString();
-                                         sMaxValue1 = o.GetValue(1).ToString();
-                                         if (o.Length > 2)
+                                         sMinValue1 = oRangeArray.GetValue(0).ToString();
+                                         sMaxValue1 = oRangeArray.GetValue(1).ToString();
+                                         if (oRangeArray.Length > 2)
                                          {
-                                             sMinValue2 = o.GetValue(2).ToString();
-                                             sMaxValue2 = o.GetValue(3).ToString();
+                                             sMinValue2 = oRangeArray.GetValue(2).ToString();
+                                             sMaxValue2 = oRangeArray.GetValue(3).ToString();
                                          }
                                      }
                                  }
@@ -285,12 +285,12 @@ namespace IxmeMex
                                 if (oVarNewValue.ToString().ToLower().EndsWith("f"))
                                 {
                                     string s = (oVarNewValue.ToString().ToLower().Replace("f", ""));
-                                    TmpSpecifier = new char[] { '.' };
-                                    TmpNoofchars = s.Split(TmpSpecifier);
-                                    if (TmpNoofchars.Length == 2)
+                                    cSeparators = new char[] { '.' };
+                                    sFormatParts = s.Split(cSeparators);
+                                    if (sFormatParts.Length == 2)
                                     {
                                         sDisplayFormat = "0.";
-                                        sDisplayFormat = sDisplayFormat.PadRight(sDisplayFormat.Length + Convert.ToInt16(TmpNoofchars[1]), '0');
+                                        sDisplayFormat = sDisplayFormat.PadRight(sDisplayFormat.Length + Convert.ToInt16(sFormatParts[1]), '0');
                                     }
                                     else
                                     {
@@ -300,12 +300,12 @@ namespace IxmeMex
                                 else if (oVarNewValue.ToString().ToLower().EndsWith("e"))
                                 {
                                     string s = (oVarNewValue.ToString().ToLower().Replace("e", ""));
-                                    TmpSpecifier = new char[] { '.' };
-                                    TmpNoofchars = s.Split(TmpSpecifier);
-                                    if (TmpNoofchars.Length == 2)
+                                    cSeparators = new char[] { '.' };
+                                    sFormatParts = s.Split(cSeparators);
+                                    if (sFormatParts.Length == 2)
                                     {
                                         sDisplayFormat = "0.";
-                                        sDisplayFormat = sDisplayFormat.PadRight(sDisplayFormat.Length + Convert.ToInt16(TmpNoofchars[1]), '0') + "E+000";
+                                        sDisplayFormat = sDisplayFormat.PadRight(sDisplayFormat.Length + Convert.ToInt16(sFormatParts[1]), '0') + "E+000";
                                     }
                                     else
                                     {
@@ -324,12 +324,12 @@ namespace IxmeMex
                                 if (oVarNewValue.ToString().ToLower().EndsWith("f"))
                                 {
                                     string s = (oVarNewValue.ToString().ToLower().Replace("f", ""));
-                                    TmpSpecifier = new char[] { '.' };
-                                    TmpNoofchars= s.Split(TmpSpecifier);
-                                    if(TmpNoofchars.Length==2)
+                                    cSeparators = new char[] { '.' };
+                                    sFormatParts= s.Split(cSeparators);
+                                    if(sFormatParts.Length==2)
                                     {
                                         sEditFormat = "0.";
-                                        sEditFormat =sEditFormat .PadRight(sEditFormat .Length + Convert.ToInt16(TmpNoofchars[1]), '0');
+                                        sEditFormat =sEditFormat .PadRight(sEditFormat .Length + Convert.ToInt16(sFormatParts[1]), '0');
                                     }
                                     else
                                     {
@@ -339,12 +339,12 @@ namespace IxmeMex
                                 else if (oVarNewValue.ToString().ToLower().EndsWith("e"))
                                 {
                                     string s = (oVarNewValue.ToString().ToLower().Replace("e", ""));
-                                    TmpSpecifier = new char[] { '.' };
-                                    TmpNoofchars = s.Split(TmpSpecifier);
-                                    if (TmpNoofchars.Length == 2)
+                                    cSeparators = new char[] { '.' };
+                                    sFormatParts = s.Split(cSeparators);
+                                    if (sFormatParts.Length == 2)
                                     {
                                         sEditFormat = "0.";
-                                        sEditFormat = sEditFormat.PadRight(sEditFormat.Length + Convert.ToInt16(TmpNoofchars[1]), '0') + "E+000";
+                                        sEditFormat = sEditFormat.PadRight(sEditFormat.Length + Convert.ToInt16(sFormatParts[1]), '0') + "E+000";
                                     }
                                     else
                                     {

@@ -269,11 +269,11 @@ namespace IxmeMex
                             {
                                 // Both bounds are collected into a local list that is discarded;
                                 // Ranges is never filled.
-                                ArrayList ultemp = new ArrayList();
+                                ArrayList alRangeBounds = new ArrayList();
                                 if (((Array)(oVarNewValue)).GetValue(0) != null)
-                                    ultemp.Add(((Array)(oVarNewValue)).GetValue(0));
+                                    alRangeBounds.Add(((Array)(oVarNewValue)).GetValue(0));
                                 if (((Array)(oVarNewValue)).GetValue(1) != null)
-                                    ultemp.Add(((Array)(oVarNewValue)).GetValue(1));
+                                    alRangeBounds.Add(((Array)(oVarNewValue)).GetValue(1));
                             }
                             break;
                         case (int)enumDTIndex.VALIDITY:      //Validity

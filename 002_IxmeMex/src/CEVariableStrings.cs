@@ -236,7 +236,6 @@ namespace IxmeMex
                             {
 					            if(oVarNewValue != null)
 					            {
-						            ArrayList oInfoArrayList = new ArrayList();
 						            Array ioInfoArray = (Array)oVarNewValue;
 						            // Entry 1 of the items array is taken as the maximum string
 						            // length. An array with fewer than two entries throws and is
@@ -293,14 +292,14 @@ namespace IxmeMex
                                         // Every "s" is removed, not just the last one. For
                                         // example, "10.5s" becomes "10.5".
                                         string sCount = oVarNewValue.ToString().ToLower().Replace("s", "");
-                                        string[] sArray = sCount.Split('.');
-                                        if (sArray.Length == 2)
+                                        string[] sFormatParts = sCount.Split('.');
+                                        if (sFormatParts.Length == 2)
                                         {
                                             sEditFormat = string.Empty;
                                             // The edit format becomes as many zeros as the digits
                                             // after the dot. For example, "10.5s" gives "00000". A
                                             // non-numeric part throws and is logged.
-                                            sEditFormat = sEditFormat.PadRight(sEditFormat.Length + Convert.ToInt16(sArray[1]), '0');
+                                            sEditFormat = sEditFormat.PadRight(sEditFormat.Length + Convert.ToInt16(sFormatParts[1]), '0');
                                         }
                                         else
                                         {

@@ -115,7 +115,7 @@ namespace IxmeMex
         /// </summary>
         private void OnKeyPress(Object sender, KeyPressEventArgs e)
         {
-            if ((int)e.KeyChar == (int)(char)Keys.Escape)
+            if (e.KeyChar == (char)Keys.Escape)
             {
                 this.ToolTipTimer.Stop();
                 VToolTipStatic.Dispose();
@@ -278,10 +278,10 @@ namespace IxmeMex
             {
                 if (!IsDisposed)
                 {
-                    ArrayList ControlArrayList = new ArrayList(this.Controls);
+                    ArrayList oControlList = new ArrayList(this.Controls);
                     if (this.components != null)
-                        ControlArrayList.AddRange(this.components.Components);
-                    foreach (object oItem in ControlArrayList)
+                        oControlList.AddRange(this.components.Components);
+                    foreach (object oItem in oControlList)
                     {
                         try
                         {

@@ -39,8 +39,8 @@ namespace IxmeMex
                 {
                     // Works on a copy, because releasing a child can change the Controls
                     // collection during the loop.
-                    ArrayList ControlArrayList = new ArrayList(this.Controls);
-                    foreach (object oItem in ControlArrayList)
+                    ArrayList oControlList = new ArrayList(this.Controls);
+                    foreach (object oItem in oControlList)
                     {
                         try
                         {
