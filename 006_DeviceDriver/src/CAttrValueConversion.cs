@@ -38,7 +38,7 @@ namespace DeviceDriver
         public static unsafe ulong ReadBytes(EVAL_VAR_VALUE* value, int count)
         {
             ulong result = 0;
-            int n = Math.Min(Math.Min(count, (int)value->size == 0 ? count : (int)value->size), 8);
+            int n = Math.Min(Math.Min(count, value->size == 0 ? count : (int)value->size), 8);
             for (int i = 0; i < n; i++)
             {
                 result = (result << 8) | value->val.ca[i];

@@ -24,8 +24,7 @@ namespace DeviceDriver
 
         public virtual String GetValueString()
         {
-            uint32 dateValue = _Date.ToUInt32();
-            return dateValue.ToString();
+            return _Date.ToUInt32().ToString();
         }
 
         public virtual DateTime GetDateValue()
@@ -62,8 +61,7 @@ namespace DeviceDriver
         {
             // EddDate takes its arguments in year, month, day order, the reverse of this method's
             // parameters.
-            EddDate date = new EddDate(byYearSince1900, byMonth, byDayOfMonth); 
-            this._Date = date;                               
+            this._Date = new EddDate(byYearSince1900, byMonth, byDayOfMonth); 
         }
     }
 }

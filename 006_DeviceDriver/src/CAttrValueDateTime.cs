@@ -31,13 +31,12 @@ namespace DeviceDriver
 
         public virtual String GetValueString()
         {
-            ulong dataTimeValue = _DateTime.ToUInt64();
-            return dataTimeValue.ToString();
+            return _DateTime.ToUInt64().ToString();
         }
 
         public virtual DateTime GetDateAndTimeValue()
         {
-            return (DateTime)(_DateTime.Value);
+            return _DateTime.Value;
         }
 
         public virtual Byte[] GetValueBytes()
@@ -94,10 +93,9 @@ namespace DeviceDriver
         {
             // The milliseconds are split back into seconds and the rest. Example: 12345 gives 12 s
             // and 345 ms.
-            EddDateTime dateTime = new EddDateTime(yearSince1900, month, dayOfMonth,
+            this._DateTime = new EddDateTime(yearSince1900, month, dayOfMonth,
                 hour , minute , (uint8)(millisec / 1000), millisec % 1000);
                 
-            this._DateTime = dateTime;
             this._DaylightSavingTime = dst;
         }
     }

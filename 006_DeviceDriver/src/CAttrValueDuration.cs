@@ -30,8 +30,7 @@ namespace DeviceDriver
 
         public virtual String GetValueString()
         {
-            ulong durationValue = _Duration.ToUInt64();
-            return durationValue.ToString();
+            return _Duration.ToUInt64().ToString();
         }
 
         /// <summary>
@@ -71,8 +70,7 @@ namespace DeviceDriver
         public virtual void SetValueParts(uint32 numberOfMillisecondsSinceMidnight, uint16 numberOfDays)
         {
             // Milliseconds above int.MaxValue turn negative when cast.
-            EddDuration duration = new EddDuration(numberOfDays, (int) numberOfMillisecondsSinceMidnight);
-            this._Duration = duration;
+            this._Duration = new EddDuration(numberOfDays, (int) numberOfMillisecondsSinceMidnight);
         }
     }
 }

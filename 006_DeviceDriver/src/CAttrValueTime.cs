@@ -30,13 +30,12 @@ namespace DeviceDriver
 
         public virtual String GetValueString()
         {
-            ulong timeValue = _Time.ToUInt64();
-            return timeValue.ToString();
+            return _Time.ToUInt64().ToString();
         }
 
         public virtual DateTime GetTimeValue()
         {
-            return (DateTime)(_Time.Value);
+            return _Time.Value;
         }
 
         /// <summary>
@@ -71,8 +70,7 @@ namespace DeviceDriver
         /// </summary>
         public virtual void SetValueParts(uint32 msSinceMidnight, uint16 numOfDaysSince1stJan84)
         {
-            EddTime time = new EddTime(numOfDaysSince1stJan84, (int)msSinceMidnight);
-            this._Time = time;
+            this._Time = new EddTime(numOfDaysSince1stJan84, (int)msSinceMidnight);
         }
     }
 }

@@ -18,12 +18,10 @@ namespace DeviceDriver
 
         public virtual TimeSpan GetTimeSpanValue()
         {
-            TimeSpan ts = new TimeSpan(0);
             // Turns the value into TimeSpan ticks of 100 ns: ticks = value * 312.5, since value /
             // 2 * 625 is used. Integer division drops an odd last unit, so a value of 3 gives 625
             // ticks, not 937.5.
-            ts = new TimeSpan(_TimeValue.Value / 2 * 625);
-            return ts;
+            return new TimeSpan(_TimeValue.Value / 2 * 625);
         }
 
         public virtual ValueType GetValueAnyType()

@@ -93,14 +93,12 @@ namespace DeviceDriver
                 String cffFilePath = this.GetCFFFilePath(dtInfo);
                 if (cffFilePath == null)
                 {
-                    VfdTag = null;
-                    return VfdTag;
+                    return null;
                 }
                 infoFile = this.OpenFileStream(cffFilePath);
                 if (infoFile == null)
                 {
-                    VfdTag = null;
-                    return VfdTag;
+                    return null;
                 }
                 VfdTag = ReadVfdTagFromCff(infoFile);
             }
@@ -167,7 +165,7 @@ namespace DeviceDriver
                 }
             }
 
-            return deviceTypes as IEnumerable;
+            return deviceTypes;
         }
 
         /// <summary>
@@ -187,14 +185,12 @@ namespace DeviceDriver
                 String cffFilePath = this.GetCFFFilePath(dtInfo);
                 if (cffFilePath == null)
                 {
-                    blockInfos = null;
-                    return blockInfos;
+                    return null;
                 }
                 infoFile = this.OpenFileStream(cffFilePath);
                 if (infoFile == null)
                 {
-                    blockInfos = null;
-                    return blockInfos;
+                    return null;
                 }
                 blockInfos = this.ReadBlockInfosFromCff(infoFile);
                 if (null == blockInfos)
@@ -253,7 +249,7 @@ namespace DeviceDriver
                 }
             }
 
-            return info as IDeviceType;
+            return info;
         }
 
         /// <summary>

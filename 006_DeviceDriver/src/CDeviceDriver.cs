@@ -84,8 +84,7 @@ namespace DeviceDriver
         {
             get
             {
-                DateTime _result = _DeviceTypeInformation.CompileDate;
-                return _result;
+                return _DeviceTypeInformation.CompileDate;
             }
         }
 
@@ -645,7 +644,7 @@ namespace DeviceDriver
                         instanceCount++;
                     }
                 }
-                *count = (uint)instanceCount;
+                *count = instanceCount;
             }
             finally
             {
@@ -780,7 +779,7 @@ namespace DeviceDriver
                 VMList* vmList = Module.BlockGetList(vmOnlineBlock, list_id);
                 if (vmList != null)
                 {
-                    *count = (uint)Module.ListCountElements(vmList);
+                    *count = Module.ListCountElements(vmList);
                     ffError = 0;
                 }
             }
@@ -988,8 +987,8 @@ namespace DeviceDriver
             {
                 Log.Info(GetType().Name + ".ShowProgressBar", string.Format("{0} ({1},{2})", label, value, show));
 
-                ISDKUserInteraction asdkuia = _SDKManager as ISDKUserInteraction;
-                if (asdkuia != null)
+                ISDKUserInteraction userInteraction = _SDKManager as ISDKUserInteraction;
+                if (userInteraction != null)
                 {
                     //keep track of the sampling time and update, filter rapid updates
                     bool bUpdate = _LastProgressValue != value;
@@ -1002,7 +1001,7 @@ namespace DeviceDriver
                     }
                     if (bUpdate)
                     {
-                        asdkuia.ProgressBar(_strModuleId, label, value, show);
+                        userInteraction.ProgressBar(_strModuleId, label, value, show);
                         _LastProgressUpdateTime = DateTime.Now;
                         _LastProgressValue = value;
                     }
@@ -1144,8 +1143,8 @@ namespace DeviceDriver
         /// </summary>
         public void AuditTrailVariableEvent(string strVarKey, string strMenuKey, string strFromValue, string strToValue)
         {
-            ISDKAuditTrail asdkaudit = _SDKManager as ISDKAuditTrail;
-            if (asdkaudit != null)
+            ISDKAuditTrail auditTrail = _SDKManager as ISDKAuditTrail;
+            if (auditTrail != null)
             {
                 if (GetTLOId(strVarKey) == 0)
                 {
@@ -1153,15 +1152,15 @@ namespace DeviceDriver
                 }
                 else
                 {
-                    asdkaudit.AuditTrailVariableEvent(this, strVarKey, strMenuKey, strVarKey, strFromValue, strToValue);
+                    auditTrail.AuditTrailVariableEvent(this, strVarKey, strMenuKey, strVarKey, strFromValue, strToValue);
                 }
             }
         }
 
         public void AuditTrailFunctionEvent(string srtFuncKey, string strMenuKey, string strDisplay)
         {
-            ISDKAuditTrail asdkaudit = _SDKManager as ISDKAuditTrail;
-            if (asdkaudit != null)
+            ISDKAuditTrail auditTrail = _SDKManager as ISDKAuditTrail;
+            if (auditTrail != null)
             {
                 if (GetTLOId(srtFuncKey) == 0)
                 {
@@ -1169,7 +1168,7 @@ namespace DeviceDriver
                 }
                 else
                 {
-                    asdkaudit.AuditTrailFunctionEvent(this, srtFuncKey, strMenuKey, strDisplay);
+                    auditTrail.AuditTrailFunctionEvent(this, srtFuncKey, strMenuKey, strDisplay);
                 }
             }
         }

@@ -102,7 +102,7 @@ namespace DeviceDriver
                     // Equality uses reference identity of both data items and ignores the refresh
                     // time, so two entries for the same pair count as one key whatever their
                     // times.
-                    return ((bool)Object.ReferenceEquals(this.AffectedDataItem, (obj as CSpecializedRefreshTime).AffectedDataItem)) && ((bool)Object.ReferenceEquals(this.CausingDataItem, (obj as CSpecializedRefreshTime).CausingDataItem));
+                    return Object.ReferenceEquals(this.AffectedDataItem, (obj as CSpecializedRefreshTime).AffectedDataItem) && Object.ReferenceEquals(this.CausingDataItem, (obj as CSpecializedRefreshTime).CausingDataItem);
                 }
                 else
                 {
@@ -116,20 +116,20 @@ namespace DeviceDriver
             public override int GetHashCode()
             {
 
-                int afhc = 0;
-                int cahc = 0;
+                int affectedHashCode = 0;
+                int causingHashCode = 0;
                 if (_AffectedDataItem != null)
                 {
-                    afhc = _AffectedDataItem.GetHashCode();
+                    affectedHashCode = _AffectedDataItem.GetHashCode();
                 }
                 if (_CausingDataItem != null)
                 {
-                    cahc = _CausingDataItem.GetHashCode();
+                    causingHashCode = _CausingDataItem.GetHashCode();
                 }
 
                 // XOR of both hashes matches Equals; a null item contributes 0, and swapping
                 // affected and causing items gives the same hash.
-                return cahc ^ afhc;
+                return causingHashCode ^ affectedHashCode;
             }
         } // CSpecializedRefreshTime
 
@@ -258,12 +258,12 @@ namespace DeviceDriver
             /// <returns> Returns true, if the block consists of params which are currently being observed </returns>
             public bool BlockHasObservedParameters(uint blockIdx)
             {
-                infoData bti;
+                infoData infoItem;
                 bool bRet = false;
 
                 // get the block as observer item                                
-                bti = GetInfoItemByBlockIdx(blockIdx);
-                if (bti != null && bti._ObservedParametersCount > 0)
+                infoItem = GetInfoItemByBlockIdx(blockIdx);
+                if (infoItem != null && infoItem._ObservedParametersCount > 0)
                 {
                     bRet = true;
                 }
@@ -397,10 +397,10 @@ namespace DeviceDriver
             // static refresh is enabled.
             if (_bUseTriggeredStaticRefresh && _DeviceDriver.IsOnlineInitialisationComplete)
             {
-                int val;
-                CTLODataset tlod = _DeviceDriver.GetTLODataset();
-                short tloId = (short)CTLODataset.GetTLOIdFromAttributeId(AttributeIdx);
-                CTLODataItemOFC dataItem = tlod.GetDataItem(tloId) as CTLODataItemOFC;
+                int stRevValue;
+                CTLODataset dataset = _DeviceDriver.GetTLODataset();
+                short tloId = CTLODataset.GetTLOIdFromAttributeId(AttributeIdx);
+                CTLODataItemOFC dataItem = dataset.GetDataItem(tloId) as CTLODataItemOFC;
                 VMBlock* vmBlock;
                 int blockIdx;
 
@@ -411,13 +411,13 @@ namespace DeviceDriver
                 CStRevObserverInfo.infoData currentBlock = _StRevObserverInfo.GetInfoItemByBlockIdx((uint)blockIdx);
 
                 uint oldVal = currentBlock._stRevValue;
-                val = (value as CAttrValueUnsignedInt2).GetValue();
+                stRevValue = (value as CAttrValueUnsignedInt2).GetValue();
 
                 // only action if there is a change in the StRev
-                if (oldVal != val)
+                if (oldVal != stRevValue)
                 {
                     // store last observed value
-                    currentBlock._stRevValue = (uint)val;
+                    currentBlock._stRevValue = (uint)stRevValue;
                     dataItem.GetFFDeviceBlock().RefreshAllStaticParameters();
                 }
             }
@@ -468,7 +468,7 @@ namespace DeviceDriver
         {
             Types.tObserverCallBack callback;
             // Attribute 7 of the block TLO is the one observed as the static revision counter.
-            int attrId = _DeviceDriver.GetTLOAttributeId((short)tloId, (short)7);
+            int attrId = _DeviceDriver.GetTLOAttributeId((short)tloId, (short)Types.eAttributeIndex.kValue);
             Types.tAttributeFlags attributeFlags;
             Types.tParamFlags paramFlags = Types.tParamFlags.eParam_Uninitialized;
             attributeFlags = Types.tAttributeFlags.eAttrFlag_NoCheck;
@@ -484,7 +484,7 @@ namespace DeviceDriver
         private void StopObserveStRev(UInt16 tloId)
         {
             Types.tObserverCallBack callback;
-            int attrId = _DeviceDriver.GetTLOAttributeId((short)tloId, (short)7);
+            int attrId = _DeviceDriver.GetTLOAttributeId((short)tloId, (short)Types.eAttributeIndex.kValue);
             // A new delegate for the same method and target compares equal to the one registered,
             // so it can be used to unregister.
             callback = new Types.tObserverCallBack(this.OnStRevValueChanged);
@@ -506,8 +506,7 @@ namespace DeviceDriver
                 DateTime lastUpTime = dataItem.GetLastUpdateTime();
                 // For example a last update at 10:00:00 with a 2 second dynamic time gives
                 // 10:00:02.
-                DateTime dynUpdateTime = lastUpTime + _DynamicRefreshTime;
-                nextUpTime = dynUpdateTime;
+                nextUpTime = lastUpTime + _DynamicRefreshTime;
             }// if static
             else
             {
@@ -515,10 +514,10 @@ namespace DeviceDriver
                 if (_bUseTriggeredStaticRefresh)
                 {
                     // is never refreshed, do it ASAP to get stRev
-                    DateTime lut = dataItem.GetLastUpdateTime();
+                    DateTime lastUpTime = dataItem.GetLastUpdateTime();
                     // A static item never read has MinValue as its last update; it is read at once
                     // so the revision counter becomes known.
-                    if (lut == DateTime.MinValue)
+                    if (lastUpTime == DateTime.MinValue)
                     {
                         dataItem.RefreshFromDevice();
                     }
@@ -530,8 +529,7 @@ namespace DeviceDriver
                 {
                     // timed refresh
                     DateTime lastUpTime = dataItem.GetLastUpdateTime();
-                    DateTime statUpdateTime = lastUpTime + _StaticRefreshTime;
-                    nextUpTime = statUpdateTime;
+                    nextUpTime = lastUpTime + _StaticRefreshTime;
                 }
             }
             // now test if there is a minimal refresh time to fulfill
@@ -542,12 +540,11 @@ namespace DeviceDriver
                 TimeSpan minimalRefreshTimeSpan = minimalrefreshInfo.RefreshTime;
                 DateTime lastUpTime = dataItem.GetLastUpdateTime();
                 DateTime minimalRefreshDateTime = lastUpTime + minimalRefreshTimeSpan;
-                DateTime specRefreshTime = minimalRefreshDateTime;
                 // A specialised refresh time can only bring the next update forward, never delay
                 // it.
-                if (specRefreshTime < nextUpTime)
+                if (minimalRefreshDateTime < nextUpTime)
                 {
-                    nextUpTime = specRefreshTime;
+                    nextUpTime = minimalRefreshDateTime;
                 }
             }
 
@@ -670,7 +667,7 @@ namespace DeviceDriver
             CTLODataItemOFC nextTLOToUpdate = null;
             // Only items due before MaxValue can be picked, so null is returned when the set is
             // empty or every item waits on a trigger.
-            DateTime currentUT = DateTime.MaxValue;
+            DateTime earliestUpTime = DateTime.MaxValue;
             if (iterator.MoveNext())
             {
                 do
@@ -679,10 +676,10 @@ namespace DeviceDriver
                     nextUpTime = GetNextUpdateTime(currentDataItem);
                     // On equal times the item met first in hashtable order is kept, which is not a
                     // stable order.
-                    if (nextUpTime < currentUT)
+                    if (nextUpTime < earliestUpTime)
                     {
                         nextTLOToUpdate = currentDataItem;
-                        currentUT = nextUpTime;
+                        earliestUpTime = nextUpTime;
                     }
                 }
                 while (iterator.MoveNext());

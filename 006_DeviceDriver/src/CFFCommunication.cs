@@ -75,7 +75,7 @@ namespace DeviceDriver
         // its backing store.
         _synReadItemsCache              = Hashtable.Synchronized(_htReadItemsCache);
         bReadCacheEnabled               = true;
-        _iInitProgress                  = 0;
+        _iInitProgress                  = (int)enInitProgress.BEFORE_INIT;
       }
 
     public void Start()
@@ -153,7 +153,7 @@ namespace DeviceDriver
 
 		// The cache is used only during init phases 1 to 3 (INIT1..INIT3). Before or after init,
 		// and in UNKNOWN_STATE, every read goes to the device.
-		if(bReadCacheEnabled && _iInitProgress > 0 && _iInitProgress < 4)
+		if(bReadCacheEnabled && _iInitProgress > (int)enInitProgress.BEFORE_INIT && _iInitProgress < (int)enInitProgress.AFTER_INIT)
 			{
 		        // An index read uses subindex 0 in the key, so it shares a cache slot with
 		        // ReadSubIndex(index, 0).
@@ -215,17 +215,17 @@ namespace DeviceDriver
       {
         byte[]  abReplyData;
         object oKey;
-        string s = "ReadSubIndex";
+        string logLabel = "ReadSubIndex";
 
  		// Same cache rule as ReadIndex. Phases 1 to 3 only, keyed by (index, subIndex).
- 		if(bReadCacheEnabled && _iInitProgress > 0 && _iInitProgress < 4)
+ 		if(bReadCacheEnabled && _iInitProgress > (int)enInitProgress.BEFORE_INIT && _iInitProgress < (int)enInitProgress.AFTER_INIT)
         {
 		        oKey = Get64bitKey(index , subIndex);
 
 				if(_synReadItemsCache.Contains(oKey)){
 					// "DOUBLE" in the log marks a request answered from the cache because it was
 					// already read during init.
-					s = "DOUBLE";
+					logLabel = "DOUBLE";
 					abReplyData = (byte[])_synReadItemsCache[oKey];
 				}
 				else{
@@ -239,12 +239,12 @@ namespace DeviceDriver
 			            _synReadItemsCache.Add(oKey , abReplyData);
 					}
 				}
-	            Log.Alert(this, strInitProgress + _logSeparator + s  + _logSeparator + "Index" + _logSeparator + Convert.ToString(index) + _logSeparator + "subIndex" + _logSeparator + Convert.ToString(subIndex));
+	            Log.Alert(this, strInitProgress + _logSeparator + logLabel  + _logSeparator + "Index" + _logSeparator + Convert.ToString(index) + _logSeparator + "subIndex" + _logSeparator + Convert.ToString(subIndex));
 			}
 		else
 			{
 				abReplyData = ReadSubIndex(index, subIndex);
-	            Log.Alert(this, strInitProgress + _logSeparator + s  + _logSeparator + "Index" + _logSeparator + Convert.ToString(index) + _logSeparator + "subIndex" + _logSeparator + Convert.ToString(subIndex));
+	            Log.Alert(this, strInitProgress + _logSeparator + logLabel  + _logSeparator + "Index" + _logSeparator + Convert.ToString(index) + _logSeparator + "subIndex" + _logSeparator + Convert.ToString(subIndex));
 
 			}
         Fill_OFC_DeviceValue(pReplyValue, abReplyData);
@@ -370,16 +370,16 @@ namespace DeviceDriver
       {
         object oKey;
         byte[]  abReplyData;
-        string s = "ReadCompoundIndex";
+        string logLabel = "ReadCompoundIndex";
 
 		// A compound read caches the whole index's raw bytes under (index, 0), the same key
 		// ReadIndex uses.
-		if(bReadCacheEnabled && _iInitProgress > 0 && _iInitProgress < 4)
+		if(bReadCacheEnabled && _iInitProgress > (int)enInitProgress.BEFORE_INIT && _iInitProgress < (int)enInitProgress.AFTER_INIT)
         {
 		    oKey = Get64bitKey(index, 0);
 
 			if(_synReadItemsCache.Contains(oKey)){
-				s = "DOUBLE";
+				logLabel = "DOUBLE";
 				abReplyData = (byte[])_synReadItemsCache[oKey];
 			}
 			else{
@@ -393,11 +393,11 @@ namespace DeviceDriver
 			            _synReadItemsCache.Add(oKey , abReplyData);
 					}
 			}
-	        Log.Alert(this, strInitProgress + _logSeparator + s + _logSeparator + "Index" + _logSeparator  + Convert.ToString(index) + _logSeparator + "numMembers" + _logSeparator + Convert.ToString(numMembers) );
+	        Log.Alert(this, strInitProgress + _logSeparator + logLabel + _logSeparator + "Index" + _logSeparator  + Convert.ToString(index) + _logSeparator + "numMembers" + _logSeparator + Convert.ToString(numMembers) );
 		}
 		else{
 		  	abReplyData = ReadIndex(index);
-	        Log.Alert(this, strInitProgress + _logSeparator + s + _logSeparator + "Index" + _logSeparator  + Convert.ToString(index) + _logSeparator + "numMembers" + _logSeparator + Convert.ToString(numMembers) );
+	        Log.Alert(this, strInitProgress + _logSeparator + logLabel + _logSeparator + "Index" + _logSeparator  + Convert.ToString(index) + _logSeparator + "numMembers" + _logSeparator + Convert.ToString(numMembers) );
 		}
  
         // The raw reply is split into numMembers values. abReplyData may come from the cache.
@@ -445,23 +445,23 @@ namespace DeviceDriver
 
     public unsafe void  WriteCompoundIndex(UInt32 index, OFC_DeviceValue *pRequestValues, int numMembers)
       {
-        UInt32                   indices;
-        UInt32                   startValues;
+        UInt32                   membersToCopy;
+        UInt32                   membersToSize;
         OFC_DeviceValue          *pValues;
         byte[]                   abData;
-        OFC_DeviceValue          *pMmbrValues = (OFC_DeviceValue *)pRequestValues;
+        OFC_DeviceValue          *pMmbrValues = pRequestValues;
         Int32                    nBytes       = 0;
 
         // First pass: the declared DataLength of each member is summed to size the buffer. The
         // do/while runs only when numMembers > 0, since the unsigned counter would wrap at zero.
         if (numMembers > 0)
         {
-          startValues = (UInt32)numMembers;
+          membersToSize = (UInt32)numMembers;
           do
           {
             nBytes += pMmbrValues->DataLength;
             pMmbrValues = (OFC_DeviceValue *)((byte *)pMmbrValues + sizeof(OFC_DeviceValue));
-          } while (--startValues > 0);
+          } while (--membersToSize > 0);
         }
 
         // The copy loop below writes extracted lengths into this DataLength-sized buffer, so each
@@ -473,7 +473,7 @@ namespace DeviceDriver
         if (numMembers > 0)
         {
           pValues = pRequestValues;
-          indices = (UInt32)numMembers;
+          membersToCopy = (UInt32)numMembers;
           do
           {
 						// Extract data From the OFC_DeviceValue
@@ -495,7 +495,7 @@ namespace DeviceDriver
 
 						// Move to the next OFC_DeviceValue
             pValues = (OFC_DeviceValue *)((byte *)pValues + sizeof(OFC_DeviceValue));
-          } while (--indices > 0);
+          } while (--membersToCopy > 0);
         }
 
         // All members go to the device as one write of the concatenated bytes.
@@ -549,19 +549,19 @@ namespace DeviceDriver
     /// <summary>
     /// Mirrors the bit order of a byte. For example, 0x01 becomes 0x80 and 0x03 becomes 0xC0.
     /// </summary>
-    private Byte SwapBits(Byte _byte)
+    private Byte SwapBits(Byte value)
       {
-        Byte     b = 0;
+        Byte     swapped = 0;
 
         for (int i = 0; i < 8; ++i)
         {
-          if ((Byte)((1 << i) & _byte) != 0)
+          if ((Byte)((1 << i) & value) != 0)
           {
-            b |= (Byte)(0x80 >> i);
+            swapped |= (Byte)(0x80 >> i);
           }
         }
 
-        return b;
+        return swapped;
       }
 
 		#endregion // implementation methods
@@ -601,12 +601,12 @@ namespace DeviceDriver
         /// </summary>
         private object Get64bitKey(UInt32 msb, UInt32 lsb)
         {
-		    ulong ull = msb;
-		    ull *= 0x100000000;
-		    ull += lsb;
+		    ulong key = msb;
+		    key *= 0x100000000;
+		    key += lsb;
 		    // Boxed ulong. Hashtable compares boxed values by value, so equal pairs find the same
 		    // entry.
-		    return ull;
+		    return key;
         }
 
     #endregion // implementation ----------------------------------------- CFFCommunication ----

@@ -298,7 +298,7 @@ namespace DeviceDriver
       // DDSName and WAO_DDS_Alias attributes. We'll register these
       // aliases if they exist. 
       sbyte* pDDSAlias = pVMBlockItem->GetAlias();
-      string evenNewerTloName = null;
+      string additionalTloName = null;
 
       // Check to see if this TLO already exists by using the
       // Native TLO Name.
@@ -310,14 +310,14 @@ namespace DeviceDriver
         // try again using the Alias TLO Name (the DDSName if available)
         if (null != pDDSAlias)
         {
-          evenNewerTloName = new string(pDDSAlias);
-          nTLOId = _DeviceDriver.GetTLOId(evenNewerTloName);
+          additionalTloName = new string(pDDSAlias);
+          nTLOId = _DeviceDriver.GetTLOId(additionalTloName);
           if (0 != nTLOId)
           {
             // If we are successful (i.e. the alias name was found)
             // then the native name is registered as additional name
             // of the existing TLO.
-            evenNewerTloName = tloName;
+            additionalTloName = tloName;
           }
         }
       }
@@ -339,9 +339,9 @@ namespace DeviceDriver
 
       // The Infrastructure assembly now has the ability to add a TLO and
       // name it with both its native name and its alias name, if one exists.
-      if (null != evenNewerTloName)
+      if (null != additionalTloName)
       {
-        _DeviceDriver.GetTLODataset().AddDataItemAlias(pTLODataItem, evenNewerTloName);
+        _DeviceDriver.GetTLODataset().AddDataItemAlias(pTLODataItem, additionalTloName);
       }
       // Initialize the TLO
       if (pTLODataItem.Initialize(this,

@@ -88,16 +88,12 @@ namespace DeviceDriver
             StringBuilder deviceInfo = new StringBuilder();
             deviceInfo.AppendFormat("Initializing offline device '{0}' (", _DeviceDriver.DeviceName);
             deviceInfo.AppendFormat("manufacturer '{0}' ", _DeviceDriver.VendorName);
-            uint manufacturerId = _DeviceDriver.ManufacturerId;
             // The manufacturer id is printed as six hex digits and the device type as four, zero
             // padded.
-            deviceInfo.AppendFormat("id {0:X6}, ", manufacturerId);
-            uint deviceType = _DeviceDriver.DeviceTypeId;
-            deviceInfo.AppendFormat("device type {0:X4}, ", deviceType);
-            uint deviceRev = _DeviceDriver.DeviceRevisionId;
-            deviceInfo.AppendFormat("device revision {0}, ", deviceRev);
-            uint ddRev = _DeviceDriver.DDRevisionId;
-            deviceInfo.AppendFormat("dd revision {0})", ddRev);
+            deviceInfo.AppendFormat("id {0:X6}, ", _DeviceDriver.ManufacturerId);
+            deviceInfo.AppendFormat("device type {0:X4}, ", _DeviceDriver.DeviceTypeId);
+            deviceInfo.AppendFormat("device revision {0}, ", _DeviceDriver.DeviceRevisionId);
+            deviceInfo.AppendFormat("dd revision {0})", _DeviceDriver.DDRevisionId);
             Log.Info(this, deviceInfo);
 
             try
@@ -128,10 +124,10 @@ namespace DeviceDriver
                     }
                     catch (Exception ex)
                     {
-                        String strerrorMessage2 = String.Format("Failed to initialize offline block: {0}",
+                        String errorMessage = String.Format("Failed to initialize offline block: {0}",
                             currentBlockInfo.Tag);
-                        Log.Error(this, strerrorMessage2, ex);
-                        _DeviceDriver.ShowErrorMessage(strerrorMessage2);
+                        Log.Error(this, errorMessage, ex);
+                        _DeviceDriver.ShowErrorMessage(errorMessage);
                     }
                     sharedPercent++;
                 }

@@ -43,13 +43,13 @@ namespace DeviceDriver
         {
             lock (_htResponseCodeStrings)
             {
-                object text = _htResponseCodeStrings[responseCode];
-                if (text == null)
+                object unmanagedText = _htResponseCodeStrings[responseCode];
+                if (unmanagedText == null)
                 {
-                    text = Marshal.StringToHGlobalAnsi(GetResponseCodeText(responseCode));
-                    _htResponseCodeStrings[responseCode] = text;
+                    unmanagedText = Marshal.StringToHGlobalAnsi(GetResponseCodeText(responseCode));
+                    _htResponseCodeStrings[responseCode] = unmanagedText;
                 }
-                return (sbyte*)((IntPtr)text).ToPointer();
+                return (sbyte*)((IntPtr)unmanagedText).ToPointer();
             }
         }
     }

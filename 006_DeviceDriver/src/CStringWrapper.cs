@@ -13,9 +13,7 @@ namespace DeviceDriver
 
         public CStringWrapper(string str)
         {
-            IntPtr unmanagedStringPtr = Marshal.StringToHGlobalAnsi(str);
-
-            chars = (sbyte*)unmanagedStringPtr.ToPointer();
+            chars = (sbyte*)Marshal.StringToHGlobalAnsi(str).ToPointer();
         }
 
         public sbyte* c_str()

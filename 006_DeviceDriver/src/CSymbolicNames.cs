@@ -96,16 +96,16 @@ namespace DeviceDriver
             string key = CreateSymbolicNamesCacheKey(deviceDriver);
             lock (_SymbolicNamesCache.SyncRoot)
             {
-                CSymbolicNames retVal = _SymbolicNamesCache[key] as CSymbolicNames;
-                if (retVal == null)
+                CSymbolicNames symbolicNames = _SymbolicNamesCache[key] as CSymbolicNames;
+                if (symbolicNames == null)
                 {
                     throw new InvalidOperationException("CSymbolicNames::UnregisterDeviceTypeInstance: Failed to find symbolic manes.");
                 }
 
-                retVal._InstanceCount--;
+                symbolicNames._InstanceCount--;
                 // The last unregister unloads the native device type and drops the cache entry, so
                 // the next register reloads the symbols.
-                if (retVal._InstanceCount == 0)
+                if (symbolicNames._InstanceCount == 0)
                 {
                     COFCInterpreterNative.UnloadDeviceType(deviceDriver.GetOFCInterpreter(), deviceDriver.ManufacturerId, deviceDriver.DeviceTypeId, deviceDriver.DeviceRevisionId, deviceDriver.DDRevisionId);
                     _SymbolicNamesCache.Remove(key);
@@ -115,22 +115,18 @@ namespace DeviceDriver
 
         private static string CreateSymbolicNamesCacheKey(CDeviceDriver deviceDriver)
         {
-            StringBuilder str = new StringBuilder();
+            StringBuilder keyBuilder = new StringBuilder();
 
-            uint manufacturerID = deviceDriver.ManufacturerId;
             // Fixed-width hex fields: 6 digits for the manufacturer, 4 for the device, 2 and 2 for
             // the revisions. For example, 0x1A2B, 0x0C, 1, 3 gives 001a2b000c0103. Values wider
             // than their field widen the string and could make two different combinations produce
             // the same key.
-            str.AppendFormat("{0:x6}", manufacturerID);
-            uint deviceID = deviceDriver.DeviceTypeId;
-            str.AppendFormat("{0:x4}", deviceID);
-            uint deviceRevision = deviceDriver.DeviceRevisionId;
-            str.AppendFormat("{0:x2}", deviceRevision);
-            uint ddRevision = deviceDriver.DDRevisionId;
-            str.AppendFormat("{0:x2}", ddRevision);
+            keyBuilder.AppendFormat("{0:x6}", deviceDriver.ManufacturerId);
+            keyBuilder.AppendFormat("{0:x4}", deviceDriver.DeviceTypeId);
+            keyBuilder.AppendFormat("{0:x2}", deviceDriver.DeviceRevisionId);
+            keyBuilder.AppendFormat("{0:x2}", deviceDriver.DDRevisionId);
 
-            return str.ToString();
+            return keyBuilder.ToString();
         }
 
         /// <summary>

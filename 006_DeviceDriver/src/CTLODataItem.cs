@@ -116,7 +116,7 @@ namespace DeviceDriver
             {
                 return (int)Types.eOnOfflineIdx.ONLINE;
             }
-            return (enOnOffline == Types.eOnOfflineIdx.OFFLINE) ? 1 : 0;
+            return (enOnOffline == Types.eOnOfflineIdx.OFFLINE) ? (int)Types.eOnOfflineIdx.OFFLINE : (int)Types.eOnOfflineIdx.ONLINE;
         }
 
         protected CAttributeSlot GetSlot(short attributeIndex, bool bCreate)

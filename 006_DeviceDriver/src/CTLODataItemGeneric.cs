@@ -44,22 +44,22 @@ namespace DeviceDriver
 		/// </summary>
 		public void TriggerAllObservers()
 		{
-			System.Collections.ArrayList _attList = getAttributeList(Types.eOnOfflineIdx.ONLINE);
-			System.Collections.IEnumerator _enumerator = _attList.GetEnumerator();
+			System.Collections.ArrayList attributeList = getAttributeList(Types.eOnOfflineIdx.ONLINE);
+			System.Collections.IEnumerator enumerator = attributeList.GetEnumerator();
 			// An empty attribute list leaves the loop body unrun, so no observer is triggered.
-			if(_enumerator.MoveNext()) // if more data available...
+			if(enumerator.MoveNext()) // if more data available...
 			{
 				do
 				{
-					Int16 _adID = System.Convert.ToInt16(_enumerator.Current);
+					Int16 attributeIndex = System.Convert.ToInt16(enumerator.Current);
 					TriggerObservers(
-						_adID,
+						attributeIndex,
 						Types.eOnOfflineIdx.ONLINE,
 						true
 						,
 						false
 						);
-				} while(_enumerator.MoveNext());
+				} while(enumerator.MoveNext());
 			}
 		}
 

@@ -102,10 +102,9 @@ namespace DeviceDriver
             {
                 // Only the value attribute (index 7) of a generic variable stamps the last update
                 // time, and only when the caller asks for it.
-                if (updateLastUpdateTime  &&  _enTLOKind == Types.eTLOKind.TLO_GENERIC_VARIABLE && attributeIndex == 7)
+                if (updateLastUpdateTime  &&  _enTLOKind == Types.eTLOKind.TLO_GENERIC_VARIABLE && attributeIndex == (short)Types.eAttributeIndex.kValue)
                 {
-                    DateTime preUpdateTime = DateTime.Now;
-                    _LastUpdateTime = preUpdateTime;
+                    _LastUpdateTime = DateTime.Now;
                 }
 
             // Refresh of dictionary update active variables
@@ -183,9 +182,9 @@ namespace DeviceDriver
             Types.tAttributeFlags attrFlags = 0;
             // Attribute 14 carries the communication error state; it is rebuilt and broadcast,
             // with the last trigger argument false unlike a normal update.
-            attrValue = _DeviceDriver.GetTLOAttributeFactoryOFC().createAttribute(this, 14, enOnOffline, ref attrFlags);
-            setAttribute(attrValue, 14, enOnOffline, attrFlags);
-            TriggerObservers(14, enOnOffline, true, false);
+            attrValue = _DeviceDriver.GetTLOAttributeFactoryOFC().createAttribute(this, (short)Types.eAttributeIndex.kErrorInfo, enOnOffline, ref attrFlags);
+            setAttribute(attrValue, (short)Types.eAttributeIndex.kErrorInfo, enOnOffline, attrFlags);
+            TriggerObservers((short)Types.eAttributeIndex.kErrorInfo, enOnOffline, true, false);
         }
 
         public bool IsUsedByMethodGUI
@@ -247,8 +246,8 @@ namespace DeviceDriver
             else
             {
                 // indicate false value...
-                updateParamFlags(0x8000, 0x40);
-                TriggerObservers(7, enOnOffline, true, true);
+                updateParamFlags((int)Types.tParamFlags.kInvalidValue, 0x40);
+                TriggerObservers((short)Types.eAttributeIndex.kValue, enOnOffline, true, true);
             }
         }
 
@@ -266,11 +265,11 @@ namespace DeviceDriver
                 // Resetting to MinValue makes the value look as if it was never read.
                 _LastUpdateTime = DateTime.MinValue;
 
-                updateParamFlags(0x881, 0x8000);
+                updateParamFlags(0x881, (int)Types.tParamFlags.kInvalidValue);
 
                 // Only generic variables are affected; other kinds leave flags and timestamp
                 // untouched.
-                TriggerObservers(7, Types.eOnOfflineIdx.ONLINE, false, true);
+                TriggerObservers((short)Types.eAttributeIndex.kValue, Types.eOnOfflineIdx.ONLINE, false, true);
             }
         }
 

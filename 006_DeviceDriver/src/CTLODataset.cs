@@ -152,8 +152,8 @@ namespace DeviceDriver
             }
             foreach (CTLODataItem dataItem in items)
             {
-                dataItem.TriggerObservers(0, Types.eOnOfflineIdx.ONLINE, true, true);
-                dataItem.TriggerObservers(0, Types.eOnOfflineIdx.OFFLINE, true, true);
+                dataItem.TriggerObservers((short)Types.eAttributeIndex.kLabel, Types.eOnOfflineIdx.ONLINE, true, true);
+                dataItem.TriggerObservers((short)Types.eAttributeIndex.kLabel, Types.eOnOfflineIdx.OFFLINE, true, true);
             }
         }
 

@@ -30,9 +30,7 @@ namespace DeviceDriver
         /// </summary>
         public unsafe string GetLibraryFileName(sbyte *path)
         {
-            string foundLibraryFile = "";
-            foundLibraryFile = GetLibraryFileName(new string(path));
-            return foundLibraryFile;
+            return GetLibraryFileName(new string(path));
         }
         public string GetLibraryFile(int number)
         {

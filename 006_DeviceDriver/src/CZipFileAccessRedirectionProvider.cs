@@ -257,11 +257,11 @@ namespace DeviceDriver
                             *ignoreFail = true;
                         }
                     }
-                    catch (Exception hx)
+                    catch (Exception ex)
                     {
                         // Any failure after the entry is found returns a null context with
                         // ignoreFail left false, so it is reported as a real failure.
-                        Log.Error(this, string.Format(@"fopenRedirection: failed to extract the file: {0}. Possible the zip-file '{1}' password is wrong.", path, zipFilePath), hx);
+                        Log.Error(this, string.Format(@"fopenRedirection: failed to extract the file: {0}. Possible the zip-file '{1}' password is wrong.", path, zipFilePath), ex);
                     }
                     finally
                     {
@@ -522,12 +522,12 @@ namespace DeviceDriver
         /// </remarks>
         public unsafe uint freadRedirection(void* buffer, uint size, uint count, _iobuf* stream)
         {
-            uint cnt = 0;
+            uint itemCount = 0;
 
             if (stream != null)
             {
                 // The native stream's _file field carries the read context id assigned at open.
-                CZipFileReadContext readContext = this._ReadContexts[(int)stream->_file] as CZipFileReadContext;
+                CZipFileReadContext readContext = this._ReadContexts[stream->_file] as CZipFileReadContext;
 
                 if (readContext != null && readContext.Stream != null)
                 {
@@ -554,7 +554,7 @@ namespace DeviceDriver
                             itemSize++;
                             if (itemSize == size)
                             {
-                                cnt++;
+                                itemCount++;
                                 itemSize = 0;
                             }
                         }
@@ -566,7 +566,7 @@ namespace DeviceDriver
                 }
             }
 
-            return cnt;
+            return itemCount;
         }
 
         /// <summary>

@@ -12,13 +12,13 @@ using System.Security;
 internal partial class Module
 {
     /// <summary>Cached communications provider delegator.</summary>
-    private static unsafe CCommunicationsProviderDelegator* jw;
+    private static unsafe CCommunicationsProviderDelegator* _CommunicationsProviderDelegator;
 
     /// <summary>Cached method UI provider delegator.</summary>
-    private static unsafe CMethodUIProviderDelegator* jx;
+    private static unsafe CMethodUIProviderDelegator* _MethodUIProviderDelegator;
 
     /// <summary>Cached DDS built-in delegator.</summary>
-    private static unsafe CDDSBuiltinDelegator* kb;
+    private static unsafe CDDSBuiltinDelegator* _DDSBuiltinDelegator;
 
     /// <summary>
     /// The Module statics the DD services call back, in the order of DDS_CALLBACKS

@@ -765,7 +765,7 @@ internal partial class Module
     /// </summary>
     public unsafe static CCommunicationsProviderDelegator* GetCommunicationsProviderDelegator()
     {
-        if (jw == null)
+        if (_CommunicationsProviderDelegator == null)
         {
             // Eight bytes are allocated. The managed handle is kept in the second 32-bit word, at
             // offset 4, which the callbacks below read.
@@ -791,9 +791,9 @@ internal partial class Module
                 }
             }
             // The cache is written only after construction succeeded.
-            jw = delegator;
+            _CommunicationsProviderDelegator = delegator;
         }
-        return jw;
+        return _CommunicationsProviderDelegator;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -957,7 +957,7 @@ internal partial class Module
     /// </summary>
     public unsafe static CMethodUIProviderDelegator* GetMethodUIProviderDelegator()
     {
-        if (jx == null)
+        if (_MethodUIProviderDelegator == null)
         {
             var memory = (CMethodUIProviderDelegator*)@new(8u);
             bool constructed = false;
@@ -976,9 +976,9 @@ internal partial class Module
                     delete((void*)memory);
                 }
             }
-            jx = delegator;
+            _MethodUIProviderDelegator = delegator;
         }
-        return jx;
+        return _MethodUIProviderDelegator;
     }
 
     /// <summary>
@@ -1242,7 +1242,7 @@ internal partial class Module
     /// </summary>
     public unsafe static CDDSBuiltinDelegator* GetDDSBuiltinDelegator()
     {
-        if (kb == null)
+        if (_DDSBuiltinDelegator == null)
         {
             // The size must match the single int written by ConstructDDSBuiltinDelegator.
             var memory = (CDDSBuiltinDelegator*)@new(4u);
@@ -1262,9 +1262,9 @@ internal partial class Module
                     delete((void*)memory);
                 }
             }
-            kb = delegator;
+            _DDSBuiltinDelegator = delegator;
         }
-        return kb;
+        return _DDSBuiltinDelegator;
     }
 
     public unsafe static int idtm_get_block_instance_by_index(ENV_INFO* env_info, uint objectIndex, uint* instance)
