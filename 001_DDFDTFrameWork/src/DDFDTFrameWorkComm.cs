@@ -25,7 +25,7 @@ namespace DDFDTFrameWork
         {
             // This DTM uses no addresses. However, the CWBaseDeviceComm base
             //    expects a bus address, so we just hand over a number, here
-            BusAddress = (Int64)0L;
+            BusAddress = 0L;
         }
 
         #endregion
@@ -92,7 +92,7 @@ namespace DDFDTFrameWork
         {
             IDeviceDriver pDeviceDriver = (IDeviceDriver)GetDeviceDriver();
             short aTLOId = pDeviceDriver.GetTLOId("__DDC_ADDONS.0.NODE_ADDRESS");
-            int nAttrID = pDeviceDriver.GetTLOAttributeId(aTLOId, (short)7);
+            int nAttrID = pDeviceDriver.GetTLOAttributeId(aTLOId, (short)Types.eAttributeIndex.kValue);
 
             Types.tAttributeFlags pAttributeFlags;
             Types.tParamFlags pParamFlags;
@@ -101,9 +101,9 @@ namespace DDFDTFrameWork
             Types.IAttributeValueBase value = ((ISimpleObserve)GetDeviceDriver()).TriggerObserve(nAttrID, Types.eOnOfflineIdx.NONE, out pAttributeFlags, out pParamFlags);
 
             Types.IAttrValueUnsignedInteger2 val = (Types.IAttrValueUnsignedInteger2)value;
-            UInt16 strNodeAddress = val.GetValue();
+            UInt16 nNodeAddress = val.GetValue();
 
-            TValidation.Enqueue(new CWFFH1SmIdentifyTransaction((ushort)0, strNodeAddress, (ushort)0));
+            TValidation.Enqueue(new CWFFH1SmIdentifyTransaction((ushort)0, nNodeAddress, (ushort)0));
 
             return true;
         }
@@ -119,8 +119,7 @@ namespace DDFDTFrameWork
             ref TransactionQueue TUpload,
             ref CodeWrights.Communication.ITransactionCallback TCallback)
         {
-            object syncObject = this._UploadDownloadSyncObject;
-            lock (syncObject)
+            lock (_UploadDownloadSyncObject)
             {
                 // The flag is set before the work is queued, so a cancel that arrives before the
                 // thread starts still sees an active operation.
@@ -140,8 +139,7 @@ namespace DDFDTFrameWork
             // outside the lock so that a cancel can get in.
             bool bResult = container.GetDeviceDriver().PerformUploadFromDevice();
 
-            object syncObject = container.CommModule._UploadDownloadSyncObject;
-            lock (syncObject)
+            lock (container.CommModule._UploadDownloadSyncObject)
             {
                 // A cancelled run sends no finish event, because the host has already been told by
                 // the cancel path.
@@ -168,8 +166,7 @@ namespace DDFDTFrameWork
             ref TransactionQueue TDownload,
             ref CodeWrights.Communication.ITransactionCallback TCallback)
         {
-            object syncObject = this._UploadDownloadSyncObject;
-            lock (syncObject)
+            lock (_UploadDownloadSyncObject)
             {
                 _UploadDownloadActive = true;
             }
@@ -184,8 +181,7 @@ namespace DDFDTFrameWork
 
             bool bResult = container.GetDeviceDriver().PerformDownloadToDevice();
 
-            object syncObject = container.CommModule._UploadDownloadSyncObject;
-            lock (syncObject)
+            lock (container.CommModule._UploadDownloadSyncObject)
             {
                 // A cancelled download sends no OnDownloadFinished event.
                 if (!container.CommModule._UploadDownloadCancelled)
@@ -223,8 +219,7 @@ namespace DDFDTFrameWork
             bool bCancelDone = base.HandleIDtmOnlineParameter_CancelAction(invokeId);
             if (!bCancelDone)
             {
-                object syncObject = this._UploadDownloadSyncObject;
-                lock (syncObject)
+                lock (_UploadDownloadSyncObject)
                 {
                     // The method returns false when no transfer is running, so the host knows
                     // nothing was cancelled.
@@ -263,7 +258,7 @@ namespace DDFDTFrameWork
                         string strDevID = string.Empty;
 
                         short aTLOId = GetDeviceDriver().GetTLOId("__DDC_ADDONS.0.PD_TAG");
-                        int nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)7);
+                        int nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)Types.eAttributeIndex.kValue);
 
                         Types.tAttributeFlags pAttributeFlags;
                         Types.tParamFlags pParamFlags;
@@ -309,7 +304,7 @@ namespace DDFDTFrameWork
                                         // strPDTag is already replaced and is still used for
                                         // Initiate.
                                         if (aTLOId <= 0) break;
-                                        nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)7);
+                                        nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)Types.eAttributeIndex.kValue);
                                         if (nAttrID <= 0) break;
 
                                         // The event is created before the set call, so a callback
@@ -334,7 +329,7 @@ namespace DDFDTFrameWork
                                     aTLOId = GetDeviceDriver().GetTLOId("__DDC_ADDONS.0.PD_TAG");
                                     if (aTLOId > 0)
                                     {
-                                        nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)7);
+                                        nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)Types.eAttributeIndex.kValue);
                                         if (nAttrID > 0)
                                         {
                                             _SetSignal = new AutoResetEvent(false);
@@ -351,7 +346,7 @@ namespace DDFDTFrameWork
                             aTLOId = GetDeviceDriver().GetTLOId("__DDC_ADDONS.0.DEV_ID");
                             if (aTLOId > 0)
                             {
-                                nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)7);
+                                nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)Types.eAttributeIndex.kValue);
                                 if (nAttrID > 0)
                                     ((IControlManagement)GetDeviceDriver()).ValueMenuItemSetValue(nAttrID, Types.eOnOfflineIdx.ONLINE, strDevID, new Types.tSetValueCallBack(SetValueCallback));
                             }
@@ -396,7 +391,7 @@ namespace DDFDTFrameWork
             string strVfdId;
 
             short aTLOId = GetDeviceDriver().GetTLOId("__DDC_ADDONS.0.VFD_TAG");
-            int nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)7);
+            int nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)Types.eAttributeIndex.kValue);
 
             Types.tAttributeFlags pAttributeFlags;
             Types.tParamFlags pParamFlags;
@@ -413,15 +408,15 @@ namespace DDFDTFrameWork
             // The node address is read again, not cached, so Initiate always uses the current DD
             // value.
             aTLOId = GetDeviceDriver().GetTLOId("__DDC_ADDONS.0.NODE_ADDRESS");
-            nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)7);
+            nAttrID = GetDeviceDriver().GetTLOAttributeId(aTLOId, (short)Types.eAttributeIndex.kValue);
 
-            Types.IAttributeValueBase value1 = ((ISimpleObserve)GetDeviceDriver()).TriggerObserve(nAttrID, Types.eOnOfflineIdx.NONE, out pAttributeFlags, out pParamFlags);
+            Types.IAttributeValueBase oNodeAddressAttr = ((ISimpleObserve)GetDeviceDriver()).TriggerObserve(nAttrID, Types.eOnOfflineIdx.NONE, out pAttributeFlags, out pParamFlags);
 
-            Types.IAttrValueUnsignedInteger2 val1 = (Types.IAttrValueUnsignedInteger2)value1;
+            Types.IAttrValueUnsignedInteger2 oNodeAddressValue = (Types.IAttrValueUnsignedInteger2)oNodeAddressAttr;
 
-            UInt16 strNodeAddress = val1.GetValue();
+            UInt16 nNodeAddress = oNodeAddressValue.GetValue();
 
-            return new CWFFH1FmsInitiateTransaction(FF_CONNECT_OPTION.FF_CO_UNDEFINED, strPDTag, (ushort)0, strNodeAddress, (ushort)0, strVfdId);
+            return new CWFFH1FmsInitiateTransaction(FF_CONNECT_OPTION.FF_CO_UNDEFINED, strPDTag, (ushort)0, nNodeAddress, (ushort)0, strVfdId);
         }
 
         /// <summary>
@@ -567,8 +562,7 @@ namespace DDFDTFrameWork
         /// </summary>
         public DeviceDriverAccess.IDeviceDriver GetDeviceDriver()
         {
-            DeviceDriverAccess.IDeviceDriver pDeviceDriver = DDFDTFrameWorkComm.GetDeviceDriver(DtmModule);
-            return pDeviceDriver;
+            return DDFDTFrameWorkComm.GetDeviceDriver(DtmModule);
         }
 
         public readonly DDFDTFrameWorkComm CommModule;

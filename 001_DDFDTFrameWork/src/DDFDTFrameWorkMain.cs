@@ -170,7 +170,7 @@ namespace DDFDTFrameWork
 				short iTLO = this.DeviceDriver.GetTLOId(_cstrHostLocaleVarName);
 				if (iTLO != 0)
 				{
-					int iTLOAttr = this.DeviceDriver.GetTLOAttributeId(iTLO, (short)7);
+					int iTLOAttr = this.DeviceDriver.GetTLOAttributeId(iTLO, (short)eAttributeIndex.kValue);
 					if (iTLOAttr != 0)
 					{
 						this.DeviceDriver.ValueMenuItemSetValue(iTLOAttr, 
@@ -211,7 +211,7 @@ namespace DDFDTFrameWork
 		/// </summary>
 		protected string RegistryKeyParameterRead(string ParameterName) 
 		{
-			string lRetVal = null;
+			string strRetVal = null;
 			string subPath = _cstrRegistryKeyParameterRootPath + "\\" + 
 				this._Comm.XMLConverter.SDKProtocolName + "\\" + 
 				DTM_PROGID + @"\" + this.DeviceDriver.SubDeviceType;
@@ -222,9 +222,9 @@ namespace DDFDTFrameWork
 			{ 
 				try 
 				{
-					lRetVal = (string)actualKey.GetValue(ParameterName.ToUpper());
+					strRetVal = (string)actualKey.GetValue(ParameterName.ToUpper());
 					Tracer.Trace((TRACE_MODULE)TRACE_SELECTION.TRC_CONFIG, 
-						TRACE_LEVEL.TRCL_ERROR, "+-> Windows Registry Key found: '" + ParameterName + "' = '" + lRetVal + "'");
+						TRACE_LEVEL.TRCL_ERROR, "+-> Windows Registry Key found: '" + ParameterName + "' = '" + strRetVal + "'");
 				}
 				catch
 				{
@@ -232,7 +232,7 @@ namespace DDFDTFrameWork
 						"+-> reading value from Windows Registry Key '" + ParameterName + "' failed !!");
 				}
 			};
-			return lRetVal;
+			return strRetVal;
 		}
 
 		/// <summary>

@@ -489,13 +489,11 @@ namespace EltaVel
             try
             {
                 //Change color to Green  (light blue) when using HART protocol
-                System.Drawing.Image image;
                 // Only HART swaps the device image; other protocols keep the image from the
                 // designer resources.
                 if (Common.Global.currentProtocol == "HART")
                 {
-                    image = imageList_Protocol.Images[1];
-                    pbDevice.Image = image;
+                    pbDevice.Image = imageList_Protocol.Images[1];
                 }
 
                 //Declare locals

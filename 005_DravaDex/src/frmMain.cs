@@ -87,30 +87,30 @@ namespace DravaDex
 
             // Each subkey is checked against the known product codes. Several matches show several
             // prompts, and proceed keeps the last answer.
-            foreach (string Prefix in snames)
+            foreach (string productCode in snames)
             {
 
-                switch (Prefix)
+                switch (productCode)
                 {
                     case "{6149BB6B-C6D1-499E-A962-53A3420897A6}":
                         {
-                            Un_Install_Previous("Velledex iDTM-FOUNDATION fieldbus", "2.00.73.03", Prefix);
+                            Un_Install_Previous("Velledex iDTM-FOUNDATION fieldbus", "2.00.73.03", productCode);
                             break;
                         }
 
                     case "{C5E4A490-47A4-4F6E-AEA3-623129C054E7}":
                         {
-                            Un_Install_Previous("Velledex Process Management FF Device DTM", "1.1.32", Prefix);
+                            Un_Install_Previous("Velledex Process Management FF Device DTM", "1.1.32", productCode);
                             break;
                         }
                     case "{30ED3B59-ED3B-4C2C-B19D-6F466E870251}":
                         {
-                            Un_Install_Previous("Velledex Process Management FF Device DTM", "1.1.32.2", Prefix); 
+                            Un_Install_Previous("Velledex Process Management FF Device DTM", "1.1.32.2", productCode); 
                             break;
                         }
                     case "{F2E642CE-9984-403E-93DD-6B8AEC1A1029}":
                         {
-                            Un_Install_Previous("Velledex Process Management FF Device DTM", "1.1.32.5", Prefix); 
+                            Un_Install_Previous("Velledex Process Management FF Device DTM", "1.1.32.5", productCode); 
                             break;
                         }
                   

@@ -13,23 +13,23 @@ namespace Logger
     
       public static bool IsFileExists(ref string dataFileName)
       {
-            bool _retVal = false;
+            bool bRetVal = false;
 
          try
          {
-               _retVal = File.Exists(dataFileName);
+               bRetVal = File.Exists(dataFileName);
          }
          catch
          {
-               _retVal = false;
+               bRetVal = false;
          }
 
-         return _retVal;
+         return bRetVal;
       }
 
 
       public  bool writeToFile(string dataFileName,string[] dataToWrite) {
-         bool _retVal = false;
+         bool bRetVal = false;
          int iIndex = -1;
          try
          {
@@ -46,20 +46,20 @@ namespace Logger
                }
 
                writeDataFile.Close();
-               _retVal = true;
+               bRetVal = true;
          }
          catch (Exception ex)
          {
                CLog.AddToErrorLog(ex.Message, "CFileOperate.writeToFile");
-               _retVal = false;
+               bRetVal = false;
          }
 
-         return _retVal;
+         return bRetVal;
       }
 
       public static bool appendToFile(ref string dataFileName,string[] dataToWrite)
       {
-         bool _retVal = false;
+         bool bRetVal = false;
          int iIndex = -1;
          try
          {
@@ -86,18 +86,18 @@ namespace Logger
             }
 
             writeDataFile.Close();
-            _retVal = true;
+            bRetVal = true;
          }
          catch
          {
-               _retVal = false;
+               bRetVal = false;
          }
 
-         return _retVal;
+         return bRetVal;
       }
 
       public bool readFromFile(string dataFileName, out string[] dataRead) {
-         bool _retVal = false;
+         bool bRetVal = false;
 
          StreamReader readDataFile = null;
          // dataRead is null whenever the method returns false.
@@ -113,32 +113,32 @@ namespace Logger
                // were stripped above, so CRLF text yields one element per line, plus a trailing
                // empty element when the file ends with a newline.
                dataRead = sData.Split(System.Convert.ToChar(Keys.Enter));
-               _retVal = true;
+               bRetVal = true;
          }
          catch (Exception ex)
          {
                CLog.AddToErrorLog(ex.Message, "CFileOperate.readFromFile");
-               _retVal = false;
+               bRetVal = false;
          }
-         return _retVal;
+         return bRetVal;
       }
 
       public bool deleteFile(string dataFileName)
       {
-         bool _retVal = false;
+         bool bRetVal = false;
          try
          {
             // File.Delete does not throw when the file is absent, so this also returns true then.
             File.Delete(dataFileName);
-            _retVal = true;
+            bRetVal = true;
          }
          catch (Exception ex)
          {
                CLog.AddToErrorLog(ex.Message, "CFileOperate.deleteFile");
-               _retVal = false;
+               bRetVal = false;
          }
 
-         return _retVal;
+         return bRetVal;
       }
    }
 

@@ -137,16 +137,16 @@ namespace MethodGUI
                 if (components != null)
                     collControls.AddRange(components.Components);
 
-                foreach (object obj in collControls)
+                foreach (object oControl in collControls)
                 {
                     try
                     {
                         // Only objects implementing IRelease are released and disposed. A failure
                         // is logged and the loop goes on with the rest.
-                        if (obj is IRelease)
+                        if (oControl is IRelease)
                         {
-                            ((IRelease)obj).Release();
-                            ((Control)obj).Dispose();
+                            ((IRelease)oControl).Release();
+                            ((Control)oControl).Dispose();
                         }
                     }
                     catch (Exception ex)
@@ -288,15 +288,15 @@ namespace MethodGUI
         {
             try
             {
-                SDKUpdateJob sJob = Job as SDKUpdateJob;
-                if (sJob != null)
+                SDKUpdateJob oUpdateJob = Job as SDKUpdateJob;
+                if (oUpdateJob != null)
                 {
                     // Kept in a field for use by the cases below.
-                    updateValue = sJob.UpdateValue;
-                    switch ((METHODGUI)sJob.Variable)
+                    updateValue = oUpdateJob.UpdateValue;
+                    switch ((METHODGUI)oUpdateJob.Variable)
                     {
                         case METHODGUI.GUI_CAPTION:
-                            sDeviceTag = Convert.ToString(sJob.UpdateValue);
+                            sDeviceTag = Convert.ToString(oUpdateJob.UpdateValue);
                             break;
 
                         case METHODGUI.GUI_METHOD_NAME:
@@ -363,8 +363,8 @@ namespace MethodGUI
                             // The value is rendered in base 2, so a length of 7 with a leading "1"
                             // means 64 to 127, i.e. bit 64 set. For example, 80 gives "1010000"
                             // and builds the menu, while 16 gives "10000" and does not.
-                            string s = Convert.ToString(Convert.ToInt32(updateValue), 2);
-                            if (s.Length == 7 && s.StartsWith("1"))
+                            string strVisibleBits = Convert.ToString(Convert.ToInt32(updateValue), 2);
+                            if (strVisibleBits.Length == 7 && strVisibleBits.StartsWith("1"))
                             {
                                 // methodString holds whatever GUI_CHOICES last stored, so the
                                 // choices update must arrive before this one for the menu to have
@@ -381,7 +381,7 @@ namespace MethodGUI
                                 {
                                     string strTempMenu = strMenu.Substring(0, pos);
                                     strMenu = strMenu.Substring(pos + 1);
-                                    Global.optionLabels.Add(strTempMenu.ToString());
+                                    Global.optionLabels.Add(strTempMenu);
                                 }
                                 CEMenu MenuListItems = new CEMenu(this._SDKManager, strMenu, this.m_enCurrentAccessType, false);
 
@@ -394,7 +394,7 @@ namespace MethodGUI
                         case METHODGUI.GUI_CHOICES:
                             string strChoices = updateValue as string;
                             methodString = strChoices;
-                            int pos1 = 0;
+                            int iChoicePos = 0;
                             int count = -1;
 
                             listBoxChoices.Items.Clear();
@@ -403,10 +403,10 @@ namespace MethodGUI
                                 // "Yes;No" adds "Yes" as an item, and the remainder "No" is
                                 // handled below. Each piece split off raises count by one, so
                                 // count ends as the number of pieces minus one.
-                                while ((pos1 = strChoices.IndexOf(';')) > 0)
+                                while ((iChoicePos = strChoices.IndexOf(';')) > 0)
                                 {
-                                    string strTemp = strChoices.Substring(0, pos1);
-                                    strChoices = strChoices.Substring(pos1 + 1);
+                                    string strTemp = strChoices.Substring(0, iChoicePos);
+                                    strChoices = strChoices.Substring(iChoicePos + 1);
                                     listBoxChoices.Items.Add(strTemp);
                                     count++;
                                 }

@@ -161,17 +161,17 @@ namespace MethodGUI
         /// </summary>
         private bool ExecuteCall(clsAsyncJob Job, bool bSynchronous)
         {
-            SDKUpdateJob Executor = Job as SDKUpdateJob;
+            SDKUpdateJob oUpdateJob = Job as SDKUpdateJob;
 
-            if (Executor != null)
+            if (oUpdateJob != null)
             {
-                switch (Executor.Variable)
+                switch (oUpdateJob.Variable)
                 {
                     case (int)OBSERVERS.VISIBLE_ITEMS:
                         {
                             // Any nonzero value shows the dialog at once without waiting for the
                             // timer. Convert.ToUInt16 throws for values below 0 or above 65535.
-                            if ((Convert.ToUInt16(Executor.UpdateValue) != 0) &&
+                            if ((Convert.ToUInt16(oUpdateJob.UpdateValue) != 0) &&
                                 (((ISDKUserInteraction)SDKManager).PrivateDialogEnabled()))
                             {
                                 // While a menu is displayed the form is not shown, but the status
@@ -189,7 +189,7 @@ namespace MethodGUI
 
                     case (int)OBSERVERS.STATUS:
                         // Status values not listed here, such as INACTIVE, change nothing.
-                        switch (Convert.ToInt32(Executor.UpdateValue))
+                        switch (Convert.ToInt32(oUpdateJob.UpdateValue))
                         {
                             case (int)METHOD_STATUS.BEGIN_METHOD_SEQUENCE:
                                 m_iSequenceCount++;
@@ -253,13 +253,13 @@ namespace MethodGUI
                         break;
 
                     case (int)OBSERVERS.TIMER_INTERVAL:
-                        OnTimerInterval(Convert.ToInt32(Executor.UpdateValue));
+                        OnTimerInterval(Convert.ToInt32(oUpdateJob.UpdateValue));
                         break;
 
                     case (int)OBSERVERS.ACCESS_TYPE:
                         // Any nonzero value means write access. Convert.ToByte throws outside 0 to
                         // 255.
-                        if (Convert.ToByte(Executor.UpdateValue) != 0)
+                        if (Convert.ToByte(oUpdateJob.UpdateValue) != 0)
                             m_enCurrentAccessType = enumSDKAccessType.SDK_WRITE_ACCESS;
                         else
                             m_enCurrentAccessType = enumSDKAccessType.SDK_READ_ACCESS;

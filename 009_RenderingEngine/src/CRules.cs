@@ -160,9 +160,7 @@ namespace RenderingEngine
 
             // This reads oParent without a null check, so calling the method with an object that
             // has no parent throws.
-            string siblingType = oRenderObject.oParent.sType;
-
-            switch (siblingType)
+            switch (oRenderObject.oParent.sType)
             {
                 case "PAGE":
                 case "WINDOW":
@@ -305,9 +303,7 @@ namespace RenderingEngine
                         // NoOfRowsTillChild computes.
                         Default.enumColumnType enumColumnType = (Default.enumColumnType)Enum.ToObject(typeof(Default.enumColumnType), MaxColumnsInRow2(oInnerChild, iTillRow));
 
-                        string childType = oInnerChild.sType;
-
-                        switch (childType)
+                        switch (oInnerChild.sType)
                         {
                             case "PAGE":
                                 {
@@ -642,7 +638,7 @@ namespace RenderingEngine
                                                     oInnerChild.Size = new Size((int)Default.enumContentWidth.SINGLECOLUMNGROUP, oInnerChild.Size.Height);
                                                 }
                                                 else
-                                                    oInnerChild.Size = new Size(336, oInnerChild.Size.Height);
+                                                    oInnerChild.Size = new Size(Default.VARABLEX, oInnerChild.Size.Height);
                                                 break;
                                             }
                                         case Default.enumColumnType.COLUMN2:
@@ -667,7 +663,7 @@ namespace RenderingEngine
                                                     oInnerChild.Size = new Size((int)Default.enumContentWidth.SINGLECOLUMNGROUP, oInnerChild.Size.Height);
                                                 }
                                                 else
-                                                    oInnerChild.Size = new Size(336, oInnerChild.Size.Height);
+                                                    oInnerChild.Size = new Size(Default.VBITENUMX, oInnerChild.Size.Height);
                                                 break;
                                             }
                                         case Default.enumColumnType.COLUMN2:
@@ -710,8 +706,8 @@ namespace RenderingEngine
             {
                 if (oRenderObject.oParent != null && oRenderObject.oParent.oParent != null)
                 {
-                    int iColumns1 = MaxColumnsInRow(oRenderObject.oParent.oParent, NoOfRowsTillChild(oRenderObject.oParent));
-                    enumColLayout = (Default.enumColumnType)Enum.ToObject(typeof(Default.enumColumnType), iColumns1);
+                    int iParentColumns = MaxColumnsInRow(oRenderObject.oParent.oParent, NoOfRowsTillChild(oRenderObject.oParent));
+                    enumColLayout = (Default.enumColumnType)Enum.ToObject(typeof(Default.enumColumnType), iParentColumns);
                 }
                 else
                 {
@@ -723,9 +719,7 @@ namespace RenderingEngine
                 int iColumns = MaxColumnsInRow(oRenderObject, NoOfRowsTillChild(oRenderObject));
                 Default.enumColumnType enumColumnType = (Default.enumColumnType)Enum.ToObject(typeof(Default.enumColumnType), iColumns);
 
-                string parentType = oRenderObject.oParent.sType;
-
-                switch (parentType)
+                switch (oRenderObject.oParent.sType)
                 {
                     case "PAGE":
                     case "WINDOW":
@@ -736,7 +730,7 @@ namespace RenderingEngine
                     case "GRID":
                     case "METHOD":
                         {
-                            iWidth = (int)oRenderObject.oParent.Size.Width;
+                            iWidth = oRenderObject.oParent.Size.Width;
                             break;
                         }
                     case "GROUP":
@@ -870,9 +864,7 @@ namespace RenderingEngine
                 ReCalculateChildsWidth(oRenderObject.oParent, iRows);
                 int iColumn = CurrentColumnNumber(oRenderObject, iRows);
 
-                string siblingType = oRenderObject.sType;
-
-                switch (siblingType)
+                switch (oRenderObject.sType)
                 {
                     case "PAGE":
                     case "WINDOW":
@@ -1250,14 +1242,14 @@ namespace RenderingEngine
             System.Drawing.Font font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
             // The width argument makes MeasureString wrap the text at iWidth, so a longer text
             // grows in height while its width stays within iWidth.
-            SizeF rectF1 = newGraphics.MeasureString(sStaticText, font, iWidth);
+            SizeF szfText = newGraphics.MeasureString(sStaticText, font, iWidth);
 
-            if (rectF1.Height < 40.00)
-                rectF1.Height = 40.00f;
+            if (szfText.Height < 40.00)
+                szfText.Height = 40.00f;
 
             // MeasureString never returns less than 40 pixels of height here, so even a one-line
             // label takes the same 40-pixel slot used for empty static text.
-            return Size.Round(rectF1);
+            return Size.Round(szfText);
         }
         #endregion
 

@@ -92,15 +92,15 @@ namespace RenderingEngine
 				//belonging to the same parent
 				for (int i=0;i<oRenderObject.oParent.oMenuChildCollection.Count;i++)
 				{
-					 CRenderObject oTemp=(CRenderObject)oRenderObject.oParent.oMenuChildCollection[i];
-					 if(oRenderObject.sIdentifier == oTemp.sIdentifier)
+					 CRenderObject oChild=(CRenderObject)oRenderObject.oParent.oMenuChildCollection[i];
+					 if(oRenderObject.sIdentifier == oChild.sIdentifier)
 					 {
 					 
                       // The first child has no previous sibling, so there is nothing to check.
                       if(i!=0)
 					  {
-						  CRenderObject oTemp1=(CRenderObject)oRenderObject.oParent.oMenuChildCollection[i-1];
-						  if(oTemp1.sType==Default.COLUMNBREAK)
+						  CRenderObject oPrevSibling=(CRenderObject)oRenderObject.oParent.oMenuChildCollection[i-1];
+						  if(oPrevSibling.sType==Default.COLUMNBREAK)
 						  {
                               // Requires at least one child before the column break (i - 2 >=
                               // 0), so a column break at index 0 never triggers the walk
@@ -131,11 +131,11 @@ namespace RenderingEngine
 											cTempChild.sType == Default.CHART && cTempChild.sSubType==Default.CHARTSTRIP)
 										{
 											// Width OF CHART 
-											int nWidthOfCurrentChart = 770;
+											int nWidthOfCurrentChart = Default.CHARTSTRIPX;
                                            
 											//if the X position of subsequent chart + its width is 
 											//less than not less than subsequent sibling chart X Pos
-											if(oTemp.Position.X <(cTempChild.Position.X + nWidthOfCurrentChart))
+											if(oChild.Position.X <(cTempChild.Position.X + nWidthOfCurrentChart))
 											{
 												// Remember the first strip chart found walking back
 												// that shares this Y and overlaps horizontally; the
@@ -156,23 +156,23 @@ namespace RenderingEngine
 											{
 												for(int g = position ;g<i;g++)
 												{
-													 CRenderObject oTemp4=(CRenderObject)oRenderObject.oParent.oMenuChildCollection[g];
+													 CRenderObject oStripChild=(CRenderObject)oRenderObject.oParent.oMenuChildCollection[g];
                                             
                            
-													if(pRetValue.Y== oTemp4.Position.Y && oTemp4.sType==Default.CHART && oTemp4.sSubType==Default.CHARTSTRIP)
+													if(pRetValue.Y== oStripChild.Position.Y && oStripChild.sType==Default.CHART && oStripChild.sSubType==Default.CHARTSTRIP)
 													{
 														            // Width OF CHART 
                                  
-												                    int nWidthOfCurrentChart = 770;
+												                    int nWidthOfCurrentChart = Default.CHARTSTRIPX;
                                            
                                                     
 											                                    //if the X position of subsequent chart + its width is 
 											                                    //less than not less than subsequent sibling chart X Pos
                                                     
-											                                    if(oTemp.Position.X <(oTemp4.Position.X + nWidthOfCurrentChart))
+											                                    if(oChild.Position.X <(oStripChild.Position.X + nWidthOfCurrentChart))
 											                                    {
 												                    
-                                                    pRetValue = new Point(oRenderObject.Position.X,oTemp4.Size.Height+oTemp4.Position.Y+ 8);
+                                                    pRetValue = new Point(oRenderObject.Position.X,oStripChild.Size.Height+oStripChild.Position.Y+ Default.RPADDING);
                                                     
 											                                    }
                              
@@ -575,7 +575,7 @@ namespace RenderingEngine
 		{
 			// The fallback is (HPADDING, VPADDING), i.e. (10, 18); it is returned for unlisted
 			// types and after a logged exception.
-			Point pRetValue = new Point(10,18);
+			Point pRetValue = new Point(Default.HPADDING, Default.VPADDING);
 			try{
 
 				switch(oRenderObject.sType)
@@ -606,13 +606,13 @@ namespace RenderingEngine
 						int iSiblings= CRules.CalculateSiblingsPosX(oRenderObject, iRows);
 
 						// Example: siblings ending at X 207 put this object at 207 + 10 = 217.
-						pRetValue.X = iSiblings + 10;
+						pRetValue.X = iSiblings + Default.HPADDING;
 
 						// With false, only the rows above this object are counted, giving its Y
 						// offset rather than the full parent height.
 						int iHeight = CalculateParentHeight(oRenderObject,iRows, false);
 
-						pRetValue.Y = iHeight + 18;
+						pRetValue.Y = iHeight + Default.VPADDING;
 						break;
 					default:
 						break;

@@ -84,8 +84,7 @@ namespace RenderingEngine
         public const int CHARTGAUGEX            = 247;
         public const int CHARTGAUGEY            = 200;
         /// <summary>
-        /// Strip width matches the 770 used for the overlap test in CalculateLayout; change them
-        /// together.
+        /// Strip width, also used for the overlap test in CalculateLayout.
         /// </summary>
         public const int CHARTSTRIPX            = 770;
         public const int CHARTSTRIPY            = 430;

@@ -379,8 +379,8 @@ namespace SydaTec.DDSDK1Manager
                         // Example: menu "M1" and element "F1" give the start text "M1\F1 Start".
                         // The wrapper later writes the matching "M1\F1 End (success)" or "M1\F1
                         // End (error)" to close the sequence.
-                        string strCheckMe = sdkDDObjectIDMenu.Name + "\\" + sdkDDObjectIDVar.Name + " Start";
-                        SDKAuditTrailData auditTrailData = new SDKAuditTrailData(sdkDDObjectIDVar.Name, sdkDDObjectIDMenu.Name, strCheckMe);
+                        string strStartText = sdkDDObjectIDMenu.Name + "\\" + sdkDDObjectIDVar.Name + " Start";
+                        SDKAuditTrailData auditTrailData = new SDKAuditTrailData(sdkDDObjectIDVar.Name, sdkDDObjectIDMenu.Name, strStartText);
                         this._DDDKManager.AuditTrailHelper.AddAndStartSequence(auditTrailData);
                     }
 
@@ -745,7 +745,7 @@ namespace SydaTec.DDSDK1Manager
                     }
 
                     // if status is success or success OFF then add item to list
-                    string _strKeyEnd;
+                    string strDisplay;
                     switch (value)
                     {
                         // Both success values, offline and online, count as a completed write or
@@ -760,8 +760,8 @@ namespace SydaTec.DDSDK1Manager
                                 {
                                     // Example: menu "M1" and variable "V1" give the key "M1\V1".
                                     // This entry carries both the old and the new value text.
-                                    _strKeyEnd = _strMenuKey + "\\" + _strKey;
-                                    SDKAuditTrailData varTrailValue = new SDKAuditTrailData(_strKey, _strMenuKey, _strKeyEnd, _strOldValue, _strNewValue);
+                                    strDisplay = _strMenuKey + "\\" + _strKey;
+                                    SDKAuditTrailData varTrailValue = new SDKAuditTrailData(_strKey, _strMenuKey, strDisplay, _strOldValue, _strNewValue);
                                     this._AuditTrailHelper.Add(varTrailValue);
                                 }
                                 #endregion
@@ -769,8 +769,8 @@ namespace SydaTec.DDSDK1Manager
                                 #region function euthynch
                                 if (this.IsFunction && this._AuditTrailHelper != null)
                                 {
-                                    _strKeyEnd = _strMenuKey + "\\" + this._strKey + " End (success)";
-                                    SDKAuditTrailData funcTrail = new SDKAuditTrailData(this._strKey, this._strMenuKey, _strKeyEnd);
+                                    strDisplay = _strMenuKey + "\\" + this._strKey + " End (success)";
+                                    SDKAuditTrailData funcTrail = new SDKAuditTrailData(this._strKey, this._strMenuKey, strDisplay);
                                     // This closes the sequence opened with AddAndStartSequence in
                                     // ExecuteMenuObject. If the status is set to success more than
                                     // once, the end entry is added again each time.
@@ -787,8 +787,8 @@ namespace SydaTec.DDSDK1Manager
                                 // gets a closing entry so its sequence ends.
                                 if (this.IsFunction && this._AuditTrailHelper != null)
                                 {
-                                    _strKeyEnd = _strMenuKey + "\\" + this._strKey + " End (error)";
-                                    SDKAuditTrailData funcTrail = new SDKAuditTrailData(this._strKey, this._strMenuKey, _strKeyEnd);
+                                    strDisplay = _strMenuKey + "\\" + this._strKey + " End (error)";
+                                    SDKAuditTrailData funcTrail = new SDKAuditTrailData(this._strKey, this._strMenuKey, strDisplay);
                                     this._AuditTrailHelper.AddAndEndSequence(funcTrail);
                                 }
                                 #endregion

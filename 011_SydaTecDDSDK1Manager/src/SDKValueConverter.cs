@@ -96,7 +96,7 @@ namespace SydaTec.DDSDK1Manager
                     return oSingle.GetValueString();
                 }
                 object oAny = oSingle.GetValueAnyType();
-                return oAny ?? (object)oSingle.GetValueString();
+                return oAny ?? oSingle.GetValueString();
             }
             return null;
         }
