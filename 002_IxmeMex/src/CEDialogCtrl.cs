@@ -376,10 +376,8 @@ namespace IxmeMex
             byte[] fileBytes = Convert.FromBase64String(Global.IconBase64);
             if (fileBytes != null)
             {
-                using (MemoryStream stream = new MemoryStream(fileBytes))
-                {
-                    img = Image.FromStream(stream);
-                }
+                MemoryStream stream = new MemoryStream(fileBytes);
+                img = Image.FromStream(stream);
             }
             this.Icon = Icon.FromHandle(((Bitmap)img).GetHicon());
            

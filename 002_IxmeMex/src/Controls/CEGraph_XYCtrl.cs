@@ -487,10 +487,8 @@ namespace IxmeMex.Controls
 			Byte[] ImageBytes = System.Convert.FromBase64String(ImageData);			
 			if(ImageBytes!=null)
 			{
-				using (MemoryStream ms = new MemoryStream(ImageBytes))
-				{
-					oImage = System.Drawing.Image.FromStream(ms);
-				}
+				MemoryStream ms = new MemoryStream(ImageBytes);
+				oImage = System.Drawing.Image.FromStream(ms);
 			}
 			return oImage;
 		}

@@ -63,10 +63,8 @@ namespace IxmeMex.Controls
             byte[] RetData = System.Convert.FromBase64String(ImageData);
             if (RetData != null)
             {
-                using (System.IO.MemoryStream ms = new System.IO.MemoryStream(RetData))
-                {
-                    RetImage = System.Drawing.Image.FromStream(ms);
-                }
+                System.IO.MemoryStream ms = new System.IO.MemoryStream(RetData);
+                RetImage = System.Drawing.Image.FromStream(ms);
             }
             return RetImage;
         }
