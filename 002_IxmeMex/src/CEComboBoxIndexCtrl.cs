@@ -307,7 +307,7 @@ namespace IxmeMex
                    
                     // The fill runs once, but bRearranged is only set on the layout branch with a
                     // parent control. Screens under the named menus, or with no parent control,
-                    // are filled again on each update.
+                    // are filled again on each update, except while the user is editing.
                     if (!bRearranged && !this.isEditMode)
                         {
                             Clear();
