@@ -47,8 +47,7 @@ namespace IxmeMex
             oFormAux = new CEFormAux();
             oFormAux.oDialogCtrl = this;
             // The async helper is created and attached to the data before InitializeComponent
-            // runs. InitializeComponent shows the form, and results may then be raised to
-            // OnValueReceived.
+            // runs. Once the form is shown, results may be raised to OnValueReceived.
             oBaseAsync = new CBaseAsync(this);                       
             oData = oEdata;
             oData.oBaseAsync = oBaseAsync;
@@ -62,9 +61,8 @@ namespace IxmeMex
             // To indicate whether or not this dialog is got arranged.
                bRearranged = false;
 
-               // InitializeComponent calls Show or ShowDialog. With a modal dialog, ShowDialog
-               // blocks, so the title and timestamp code below runs only after the dialog has
-               // closed.
+               // InitializeComponent shows a modeless dialog. A modal one is shown at the end, after
+               // its title and timestamp are set, as ShowDialog blocks until it is closed.
                InitializeComponent();
                // Only the first dialog opened while a method menu is being displayed takes the
                // menu title. Setting isMenuDisplayOpened marks the menu as already shown, so later
@@ -83,6 +81,8 @@ namespace IxmeMex
                }
                else
                    lblTimeStamp.Visible = false;
+               if (bModel == true)
+                   this.ShowDialog();
         }
 
         /// <summary>
@@ -367,8 +367,11 @@ namespace IxmeMex
             // Display Dialog box centered on its parent.
             // -------------------
             this.StartPosition = FormStartPosition.CenterParent;
-            this.Name = oData.sIdentifier;
-            this.Text = oData.sLabel;
+            if (oData != null)
+            {
+                this.Name = oData.sIdentifier;
+                this.Text = oData.sLabel;
+            }
             this.AutoScroll = true;
 
             //Set the Icon and Std Size
@@ -383,11 +386,9 @@ namespace IxmeMex
            
             this.Size = new Size(825, 690);
 
-            //Displays Dialog Box either as Modal or As Modeless
+            //Displays a modeless Dialog Box (the constructor shows a modal one)
             // ------------------------
-            if (bModel == true)
-                this.ShowDialog();
-            else
+            if (bModel == false)
                 this.Show();
 
             this.ResumeLayout(false);

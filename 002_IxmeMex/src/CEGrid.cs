@@ -175,8 +175,8 @@ Update(int iObserver, Object oVarNewValue) {
               (ISDKDDGridVector)(oMenuItem.GetValue(iVector));
           // Find number of rows in each grid vector
           int iNumRows = oGridVector.Count;
-          // Columns and rows are built once, when the column count differs from the number of
-          // vectors. The row count comes from the vector being processed when the build happens.
+          // Columns are built once, when the column count differs from the number of vectors.
+          // Rows are added as far as the longest vector reaches.
           if (dsAllDataTables.Tables["Grid_Data"].Columns.Count !=
               oMenuItem.GetLength(0)) {
             // Retrieve the column header names
@@ -194,12 +194,12 @@ Update(int iObserver, Object oVarNewValue) {
               dsAllDataTables.Tables["Grid_Data"].Columns.Add(sName);
               dsAllDataTables.Tables["dataHandling"].Columns.Add(sName);
             }
-            for (int insertLoop = 0; insertLoop < iNumRows; insertLoop++) {
-              DataRow rowAdd = this.dataGriDTable.NewRow();
-              DataRow rowHandling = this.dtHandling.NewRow();
-              dsAllDataTables.Tables["Grid_Data"].Rows.Add(rowAdd);
-              dsAllDataTables.Tables["dataHandling"].Rows.Add(rowHandling);
-            }
+          }
+          for (int insertLoop = this.dataGriDTable.Rows.Count; insertLoop < iNumRows; insertLoop++) {
+            DataRow rowAdd = this.dataGriDTable.NewRow();
+            DataRow rowHandling = this.dtHandling.NewRow();
+            dsAllDataTables.Tables["Grid_Data"].Rows.Add(rowAdd);
+            dsAllDataTables.Tables["dataHandling"].Rows.Add(rowHandling);
           }
           string sType = string.Empty;
           for (int rowLoop = 0; rowLoop < iNumRows; rowLoop++) {

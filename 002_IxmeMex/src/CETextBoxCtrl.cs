@@ -529,7 +529,7 @@ namespace IxmeMex
                                 }
                             }
                             else
-                                    ctrlParent.Size = new Size((int)windRelativeWidth - 20, (int)(Math.Min(oWindow.oWindObject.dContentHeight, ctrlParent.Size.Height)));
+                                    ctrlParent.Size = new Size((int)(windRelativeWidth * oWindow.oWindObject.dWinRelativeWidth) - 20, (int)(Math.Min(oWindow.oWindObject.dContentHeight, ctrlParent.Size.Height)));
                         }
 
                         

@@ -325,6 +325,9 @@ namespace EltaVel.Tests
                 Type((TextBox)All(oDialog).OfType<CETextBoxCtrl>().Single(c => Text(c, "VLabel") == "Temperature 2").Controls.Find("VTextBox", false).Single(), "90", '\r');
                 Pump(() => All(oWindow.Panel).OfType<CEGraph_XYCtrl>().Count(g => ChartValues(g).Length > 0) == 2);
                 Assert.All(All(oWindow.Panel).OfType<CEGraph_XYCtrl>().Where(g => ChartValues(g).Length > 0), g => Assert.Equal(oGraph.Location, g.Location));
+                // A point given a fraction draws as well.
+                Type((TextBox)All(oDialog).OfType<CETextBoxCtrl>().Single(c => Text(c, "VLabel") == "Temperature 3").Controls.Find("VTextBox", false).Single(), "45.5", '\r');
+                Pump(() => All(oWindow.Panel).OfType<CEGraph_XYCtrl>().Count(g => ChartValues(g).Length > 0) == 3);
                 oDialog.Close();
 
                 // The method button of the setup window follows its pages.

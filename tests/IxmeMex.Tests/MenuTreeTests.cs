@@ -135,5 +135,42 @@ namespace IxmeMex.Tests
 
             Assert.Single(oPanel.Controls.OfType<CEStaticCtrl>());
         }
+
+        [Fact]
+        public void AMethodMenuShownModallyTakesTheMenuTitle_ItsCloseWritesTheAbort()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            CEDialog oDialog = new CEDialog(new CEMenu(oSdk, "method_menu", enumSDKAccessType.SDKAccessServer, false), false);
+            oDialog.sLabel = "Method menu";
+            Common.Global.isMenuDisplay = true;
+            Common.Global.isMenuDisplayOpened = false;
+            Common.Global.menuDisplayTitle = "Choose a step";
+            string sShownTitle = null;
+            Timer oClose = new Timer { Interval = 100 };
+            oClose.Tick += (s, e) =>
+            {
+                Form oShown = Application.OpenForms.OfType<CEDialogCtrl>().FirstOrDefault(f => f.Visible);
+                if (oShown != null)
+                {
+                    oClose.Stop();
+                    sShownTitle = oShown.Text;
+                    ((Button)oShown.Controls.Find("btnCancel", true).Single()).PerformClick();
+                }
+            };
+            try
+            {
+                oClose.Start();
+                new CEDialogCtrl(oDialog, true).Dispose();
+
+                Assert.Equal("Choose a step", sShownTitle);
+                Assert.Contains("ExecuteMenuObject __DDC_ADDONS.0.__DDC__METHODGUI_MENU __DDC_ADDONS.0.__DDC__METHODGUI_BUTTONBARABORT_ENUM 2", oSdk.Calls);
+            }
+            finally
+            {
+                oClose.Dispose();
+                Common.Global.isMenuDisplay = false;
+                Common.Global.isMenuDisplayOpened = false;
+            }
+        }
     }
 }

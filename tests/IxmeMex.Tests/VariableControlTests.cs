@@ -76,39 +76,73 @@ namespace IxmeMex.Tests
             Assert.Equal("05/08/2024", oMade.Value);
         }
     
-        /// <summary>A chart "levels" of the given type in the window with one source "tank1" (scale
-        /// 0..100) showing the float variable "level1".</summary>
-        private static Panel OpenChart(FakeSdk oSdk, enumSDKDDChartType eChartType)
+        /// <summary>Charts "levels1", "levels2".. of the given type in the window; chart i has the
+        /// sources "tank{i}{j}" (label "Tank {i}{j}", each with its scale 0..100), each showing the
+        /// float variable "level{i}{j}".</summary>
+        private static Panel OpenCharts(FakeSdk oSdk, enumSDKDDChartType eChartType, int iCharts, int iSources)
         {
-            Panel oPanel = OpenWindow(oSdk, new object[,] { { "levels", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_CHART } });
-            oSdk.Push("levels", enumSDKStdAttributeObserver.eSSCHTYPE, (int)eChartType);
-            oSdk.Push("levels", enumSDKStdAttributeObserver.eSSDDCHLABEL, "Tank levels");
-            oSdk.Push("levels", enumSDKStdAttributeObserver.eSSDDCHMENUITEM,
-                      new object[] { new SydaTec.DDSDK1Manager.SDKDDObjectReference("tank1", enumSDKObjectType.sdkOTSource) });
-            oSdk.Push("tank1", enumSDKStdAttributeObserver.eSDKSALV_LABEL, "Tank 1");
-            oSdk.Push("tank1", enumSDKStdAttributeObserver.eSDKSALV_LINECOLOR, "255");
-            oSdk.Push("tank1", enumSDKStdAttributeObserver.eSDKSALV_REFERENCE,
-                      new SydaTec.DDSDK1Manager.SDKDDObjectReference("scale1", enumSDKObjectType.sdkOTAxis));
-            oSdk.Push("scale1", enumSDKStdAttributeObserver.eSSADOXMIN, 0);
-            oSdk.Push("scale1", enumSDKStdAttributeObserver.eSSADOXMAX, 100);
-            oSdk.Push("tank1", enumSDKStdAttributeObserver.eSDKSALV_LIST,
-                      new object[] { new SydaTec.DDSDK1Manager.SDKDDObjectReference("level1", enumSDKObjectType.sdkOTVariable) });
-            Type(oSdk, "level1", enumSDKVariableType.SDKVTYPE_FLOAT);
+            object[,] aCharts = new object[iCharts, 3];
+            for (int i = 0; i < iCharts; i++)
+            {
+                aCharts[i, 0] = "levels" + (i + 1);
+                aCharts[i, 1] = 0;
+                aCharts[i, 2] = (int)enumSDKDDMenuItemType.eSDKDDMI_CHART;
+            }
+            Panel oPanel = OpenWindow(oSdk, aCharts);
+            for (int i = 1; i <= iCharts; i++)
+            {
+                oSdk.Push("levels" + i, enumSDKStdAttributeObserver.eSSCHTYPE, (int)eChartType);
+                oSdk.Push("levels" + i, enumSDKStdAttributeObserver.eSSDDCHLABEL, "Tank levels " + i);
+                oSdk.Push("levels" + i, enumSDKStdAttributeObserver.eSSDDCHMENUITEM, Enumerable.Range(1, iSources)
+                    .Select(j => (object)new SydaTec.DDSDK1Manager.SDKDDObjectReference("tank" + i + j, enumSDKObjectType.sdkOTSource)).ToArray());
+                for (int j = 1; j <= iSources; j++)
+                {
+                    string sSource = "" + i + j;
+                    oSdk.Push("tank" + sSource, enumSDKStdAttributeObserver.eSDKSALV_LABEL, "Tank " + sSource);
+                    oSdk.Push("tank" + sSource, enumSDKStdAttributeObserver.eSDKSALV_LINECOLOR, "255");
+                    oSdk.Push("tank" + sSource, enumSDKStdAttributeObserver.eSDKSALV_REFERENCE,
+                              new SydaTec.DDSDK1Manager.SDKDDObjectReference("scale" + sSource, enumSDKObjectType.sdkOTAxis));
+                    oSdk.Push("scale" + sSource, enumSDKStdAttributeObserver.eSSADOXMIN, 0);
+                    oSdk.Push("scale" + sSource, enumSDKStdAttributeObserver.eSSADOXMAX, 100);
+                    oSdk.Push("tank" + sSource, enumSDKStdAttributeObserver.eSDKSALV_LIST,
+                              new object[] { new SydaTec.DDSDK1Manager.SDKDDObjectReference("level" + sSource, enumSDKObjectType.sdkOTVariable) });
+                    Type(oSdk, "level" + sSource, enumSDKVariableType.SDKVTYPE_FLOAT);
+                }
+            }
             return oPanel;
         }
 
-        [Fact]
-        public void BarChartRendersItsValueThroughTheChartStandIn()
+        /// <summary>Two charts of a kind on one screen, each of two sources: each source's
+        /// variable has its own control, the chart's controls pool its sources' readings, and
+        /// each chart draws its own (a strip chart at its second sample).</summary>
+        [Theory]
+        [InlineData(enumSDKDDChartType.eSDKDDChartHorizontalBar)]
+        [InlineData(enumSDKDDChartType.eSDKDDChartVerticalBar)]
+        [InlineData(enumSDKDDChartType.eSDKDDChartStrip)]
+        public void ChartsRenderTheirOwnSourcesValuesThroughTheChartStandIn(enumSDKDDChartType eChartType)
         {
             FakeSdk oSdk = new FakeSdk();
-            Panel oPanel = OpenChart(oSdk, enumSDKDDChartType.eSDKDDChartHorizontalBar);
+            using (Panel oPanel = OpenCharts(oSdk, eChartType, 2, 2))
+            {
+                oSdk.Push("level11", enumSDKStdAttributeObserver.OBSERVER_ITEMVALUE, 42.5);
+                oSdk.Push("level12", enumSDKStdAttributeObserver.OBSERVER_ITEMVALUE, 17.5);
+                oSdk.Push("level21", enumSDKStdAttributeObserver.OBSERVER_ITEMVALUE, 60.5);
+                oSdk.Push("level22", enumSDKStdAttributeObserver.OBSERVER_ITEMVALUE, 80.5);
+                foreach (IxmeMex.Controls.CEStripChartCtrl oStrip in oPanel.Controls.OfType<IxmeMex.Controls.CEStripChartCtrl>())
+                {
+                    oStrip.stripChartTimer_Tick(null, EventArgs.Empty);
+                    oStrip.stripChartTimer_Tick(null, EventArgs.Empty);
+                }
 
-            oSdk.Push("level1", enumSDKStdAttributeObserver.OBSERVER_ITEMVALUE, 42.5);
-
-            Control oChart = oPanel.Controls.OfType<IxmeMex.Controls.CE_hBarChartCtrl>().Single();
-            ChartDirector.WinChartViewer oViewer = oChart.Controls.OfType<ChartDirector.WinChartViewer>().Single();
-            Assert.NotNull(oViewer.Image);
-            Assert.Contains("Tank 1: 42.5", oViewer.ImageMap);
+                string[] asMaps = oPanel.Controls.Cast<Control>().Select(c => c.Controls.OfType<ChartDirector.WinChartViewer>().SingleOrDefault())
+                    .Where(v => v != null).Select(v => v.ImageMap ?? string.Empty).ToArray();
+                Assert.Contains(asMaps, m => m.Contains("42.5 '") && m.Contains("17.5 '") && !m.Contains("60.5 '"));
+                Assert.Contains(asMaps, m => m.Contains("60.5 '") && m.Contains("80.5 '") && !m.Contains("42.5 '"));
+                if (eChartType == enumSDKDDChartType.eSDKDDChartHorizontalBar)
+                {
+                    Assert.Contains(asMaps, m => m.Contains("Tank 11: 42.5"));
+                }
+            }
         }
 
         [Fact]
@@ -133,6 +167,36 @@ namespace IxmeMex.Tests
             oSdk.Push("step", enumSDKStdAttributeObserver.ENUM_OBS_ITEMS, new object[,] { { 1UL, "A" }, { 2UL, "B" }, { 5UL, "C" } });
             oSdk.Push("step", enumSDKStdAttributeObserver.BASIC_OBS_RAW_VALUE, 2);
             Assert.Equal(1, oPanel.Controls.OfType<CEComboBoxIndexCtrl>().Single().SelectedIndex);
+        }
+
+        /// <summary>A grid vector (column) of variables as the SDK hands it.</summary>
+        private class GridVector : ISDKDDGridVector
+        {
+            public string[] asItems;
+            public int Count { get { return asItems.Length; } }
+            public object GetItem(int index) { return new SydaTec.DDSDK1Manager.SDKDDObjectReference(asItems[index], enumSDKObjectType.sdkOTVariable); }
+            public ISDKDDObjectReference Description { get; set; }
+        }
+
+        [Fact]
+        public void GridShowsEachVectorsCellsWhenALaterVectorIsLonger()
+        {
+            FakeSdk oSdk = new FakeSdk();
+            Panel oPanel = OpenWindow(oSdk, new object[,] { { "settings", 0, (int)enumSDKDDMenuItemType.eSDKDDMI_GRID } });
+            oSdk.Push("settings", enumSDKStdAttributeObserver.sdkObsrvVectors, new object[]
+            {
+                new GridVector { asItems = new[] { "damping" }, Description = new SydaTec.DDSDK1Manager.SDKDDObjectReference("GRID_Damping", enumSDKObjectType.sdkOTVariable) },
+                new GridVector { asItems = new[] { "low", "high" }, Description = new SydaTec.DDSDK1Manager.SDKDDObjectReference("GRID_Limits", enumSDKObjectType.sdkOTVariable) },
+            });
+            foreach (string sName in new[] { "damping", "low", "high" })
+            {
+                Type(oSdk, sName, enumSDKVariableType.SDKVTYPE_FLOAT);
+                oSdk.Push(sName, enumSDKStdAttributeObserver.BASIC_OBS_CHECKED_VALUE, sName.Length);
+                oSdk.Push(sName, enumSDKStdAttributeObserver.BASIC_OBS_HANDLING, (int)enumSDKHandlingFlags.READ_WRITE);
+            }
+
+            System.Data.DataTable oTable = oPanel.Controls.OfType<IxmeMex.Controls.CEGridCtrl>().First().dtGridData;
+            Assert.Equal(new[] { "7", "3", "4" }, new[] { oTable.Rows[0]["Damping"], oTable.Rows[0]["Limits"], oTable.Rows[1]["Limits"] }.Select(o => o.ToString()));
         }
 
         [Fact]

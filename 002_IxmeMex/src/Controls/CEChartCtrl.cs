@@ -11,6 +11,7 @@ using RenderingEngine;
 using UserInterfaceBase;
 using System.Windows.Forms.VisualStyles;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using VelledexCollectionLayer;
 
 
@@ -34,12 +35,13 @@ namespace IxmeMex.Controls
         private ChartDirector.WinChartViewer chartViewer;
         private ChartDirector.AngularMeter angMeter;
         /// <summary>
-        /// These lists are static, so they are shared by every instance. Each constructor resets
-        /// them, so a new chart clears the state of the ones created before it.
+        /// The readings of the chart's band sources are shared by the controls of all its sources
+        /// (each source's variable has its own control) and kept per chart.
         /// </summary>
-        private static System.Collections.ArrayList valueSourceIDList = null;
-        private static CKeyedList sourceIDColourList = null;
-        private static bool valueColourListFill;
+        private static ConditionalWeakTable<CEData, System.Collections.ArrayList> chartValueSourceIDLists = new ConditionalWeakTable<CEData, System.Collections.ArrayList>();
+        private System.Collections.ArrayList valueSourceIDList = null;
+        private CKeyedList sourceIDColourList = null;
+        private bool valueColourListFill;
         protected bool bRearranged = false; //flag to check whether layout has rearranged the sizes properly or not
         public int nSourceCount = 0;
         private int iNiddleColour = 0;
@@ -68,9 +70,8 @@ namespace IxmeMex.Controls
             {
                 nSourceCount = oEdata.oParent.oParent.oMenuChildCollection.Count;
             }
-            // The capacity is one less than the child count, because child 0 is not a band source.
-            // It is kept at zero or more.
-            valueSourceIDList = new ArrayList(Math.Max(nSourceCount - 1, 0));
+            // The chart's list of band readings; child 0 is not a band source.
+            valueSourceIDList = oEdata.oParent.oParent != null ? chartValueSourceIDLists.GetOrCreateValue(oEdata.oParent.oParent) : new ArrayList();
             sourceIDColourList = new CKeyedList();
             valueColourListFill = false;
 			InitializeComponent();
@@ -140,7 +141,7 @@ namespace IxmeMex.Controls
 			this.chartViewer = new ChartDirector.WinChartViewer();
 			this.SuspendLayout();
 
-			System.Windows.Forms.Control cParent = this.oData.oParent.oParent.oParent.GetControl();
+			System.Windows.Forms.Control cParent = (this.oData.oParent.oParent != null && this.oData.oParent.oParent.oParent != null) ? this.oData.oParent.oParent.oParent.GetControl() : null;
 			this.chartViewer.Visible = false;
 			if(cParent!=null)
 			{
@@ -390,7 +391,7 @@ namespace IxmeMex.Controls
                         {
                             if (oEdata.sLabel != oEdata.oParent.oParent.sLabel)
                             {
-                                // The static source-to-colour list is rebuilt with one entry per
+                                // The source-to-colour list is rebuilt with one entry per
                                 // non-primary source. Child 0 is the primary source,
                                 // whose colour is the needle's.
                                 sourceIDColourList = new CKeyedList();

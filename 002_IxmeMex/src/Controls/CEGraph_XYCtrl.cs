@@ -399,7 +399,7 @@ namespace IxmeMex.Controls
 						}
 					}
 					//Build XAxis values
-					if((Convert.ToInt32(oCEData.sValue) != 0) && !bFirstX)
+					if(!bFirstX && (Convert.ToDouble(oCEData.sValue) != 0))
 					{
 						bFirstX = true;
 						xAxisIds = new string[iAllXvalueCount];
@@ -1023,7 +1023,7 @@ namespace IxmeMex.Controls
 			this.zoomOutButton = new System.Windows.Forms.Button();
 			this.resetButton = new System.Windows.Forms.Button();
 			this.SuspendLayout();
-			Control oParent = oData.oParent.oParent.oParent.GetControl();
+			Control oParent = (oData.oParent != null && oData.oParent.oParent != null && oData.oParent.oParent.oParent != null) ? oData.oParent.oParent.oParent.GetControl() : null;
 
 			this.chartViewer.Visible = false;
 			this.panButton.Visible = false;

@@ -88,7 +88,7 @@ namespace IxmeMex.Controls
 					for (int Column = 0; Column < dtGridData.Columns.Count; Column++)
 					{
 						ISDKDDGridVector oItemReferenceList = (ISDKDDGridVector)ogriddata.oParent.oMenuItem.GetValue(Column);
-						for (int Row = 0; Row < dtGridData.Rows.Count; Row++)
+						for (int Row = 0; Row < dtGridData.Rows.Count && Row < oItemReferenceList.Count; Row++)
 						{
 							string RowName = ((ISDKDDObjectReference)oItemReferenceList.GetItem(Row)).Name.ToString();
 

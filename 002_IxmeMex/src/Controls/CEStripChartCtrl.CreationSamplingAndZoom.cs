@@ -6,6 +6,7 @@ namespace IxmeMex.Controls
     using System.Collections;
     using System.Drawing;
     using System.Reflection;
+    using System.Runtime.CompilerServices;
     using System.Windows.Forms;
     using UserInterfaceBase;
     using VelledexCollectionLayer;
@@ -36,10 +37,7 @@ namespace IxmeMex.Controls
             nSourceCount = (oEdata.oParent != null && oEdata.oParent.oParent != null) ? oEdata.oParent.oParent.oMenuChildCollection.Count : 0;
             // Shared by the controls of all sources of a chart, so the first drawn sample finds
             // the first value of every source.
-            if (zeroCountValues == null)
-            {
-                zeroCountValues = new CKeyedList();
-            }
+            zeroCountValues = (oEdata.oParent != null && oEdata.oParent.oParent != null) ? chartZeroCountValues.GetOrCreateValue(oEdata.oParent.oParent) : new CKeyedList();
             Count = -1;
             TotalCount = 0;
             AllSources = new ArrayList();

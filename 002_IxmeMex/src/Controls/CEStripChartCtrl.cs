@@ -13,6 +13,7 @@ namespace IxmeMex.Controls
     using System.ComponentModel;
     using System.Drawing;
     using System.Reflection;
+    using System.Runtime.CompilerServices;
     using System.Windows.Forms;
 
     using UserInterfaceBase;
@@ -41,7 +42,12 @@ namespace IxmeMex.Controls
 
         private ToolTipManager VToolTip;
         private ToolTipManager VToolTipStatic;
-        private static CKeyedList zeroCountValues = null;
+        /// <summary>
+        /// The first value of each source, shared by the controls of all sources of a chart and
+        /// kept per chart.
+        /// </summary>
+        private static ConditionalWeakTable<CEData, CKeyedList> chartZeroCountValues = new ConditionalWeakTable<CEData, CKeyedList>();
+        private CKeyedList zeroCountValues = null;
 
         /// <summary>
         /// Class Level Async Object.
@@ -1802,7 +1808,7 @@ namespace IxmeMex.Controls
             this.resetButton = new System.Windows.Forms.Button();
             this.SuspendLayout();
 
-            System.Windows.Forms.Control oParentControl = this.oData.oParent.oParent.oParent.GetControl();
+            System.Windows.Forms.Control oParentControl = (this.oData.oParent != null && this.oData.oParent.oParent != null && this.oData.oParent.oParent.oParent != null) ? this.oData.oParent.oParent.oParent.GetControl() : null;
 
             this.chartViewer.Visible = false;
             this.panButton.Visible = false;

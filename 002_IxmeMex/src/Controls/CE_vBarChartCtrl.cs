@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using ChartDirector;
 using VelledexCollectionLayer;
@@ -43,13 +44,14 @@ namespace IxmeMex.Controls
         private string sParent;
 
         double[] data;
-        static int[] colourArray;
-        static string[] xLabels;
+        int[] colourArray;
+        string[] xLabels;
         /// <summary>
-        /// The static fields are shared by every instance of this class, and each new instance
-        /// replaces them in its constructor.
+        /// The readings of the chart's sources, shared by the controls of all its sources (each
+        /// source's variable has its own control) and kept per chart.
         /// </summary>
-        static CKeyedList dataValues = null;
+        static ConditionalWeakTable<CEData, CKeyedList> chartDataValues = new ConditionalWeakTable<CEData, CKeyedList>();
+        CKeyedList dataValues = null;
 
         public CBaseAsync oBaseAsync = null;
         public CEData oData = null;
@@ -84,9 +86,10 @@ namespace IxmeMex.Controls
                 nSourceCount = oEdata.oParent.oParent.oMenuChildCollection.Count;
             }
 
-            // The keyed list and the arrays start empty and are sized to the source count, so slot
-            // i belongs to child i of the grandparent collection.
-            dataValues = new CKeyedList();
+            // The arrays are sized to the source count, so slot i belongs to child i of the
+            // grandparent collection; the keyed list is the chart's, which the controls of its
+            // other sources fill too.
+            dataValues = oEdata.oParent.oParent != null ? chartDataValues.GetOrCreateValue(oEdata.oParent.oParent) : new CKeyedList();
             data = new double[nSourceCount];
             colourArray = new int[nSourceCount];
             xLabels = new string[nSourceCount];
@@ -349,7 +352,7 @@ namespace IxmeMex.Controls
             this.chartViewer = new WinChartViewer();
             this.SuspendLayout();
 
-            Control mParentControl = oData.oParent.oParent.oParent.GetControl();
+            Control mParentControl = (oData.oParent.oParent != null && oData.oParent.oParent.oParent != null) ? oData.oParent.oParent.oParent.GetControl() : null;
 
             chartViewer.Visible = false;
 
