@@ -6,7 +6,6 @@ namespace IxmeMex.Controls
     using System.Collections;
     using System.Drawing;
     using System.Reflection;
-    using System.Runtime.CompilerServices;
     using System.Windows.Forms;
     using UserInterfaceBase;
     using VelledexCollectionLayer;
